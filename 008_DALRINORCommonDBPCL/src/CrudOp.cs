@@ -1,0 +1,16 @@
+namespace DALRINOR.Common.DB.PCL
+{
+	/// <summary>
+	/// An enumeration representing the possible CRUD operations
+	/// </summary>
+	public enum CrudOp
+	{
+		/// <summary>
+		/// Create is 0, so a default CrudOp value means Create.
+		/// </summary>
+		Create,
+		Retrieve,
+		Update,
+		Delete
+	}
+}

@@ -1,0 +1,11 @@
+using DALRINOR.Common.PCL;
+
+namespace DALRINOR.Common.DB.PCL
+{
+    /// <summary>
+    /// Marker interface with no members, used to tag data-access types.
+    /// </summary>
+    public interface IDAL
+    {
+    }
+}

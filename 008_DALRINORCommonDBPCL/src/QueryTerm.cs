@@ -1,0 +1,33 @@
+namespace DALRINOR.Common.DB.PCL
+{
+    /// <summary>
+    /// Define built query statement type, to assist in some SQL statement formatting.
+    /// </summary>
+    public enum QueryTerm
+    {
+        /// <summary>
+        /// Generic select, naught
+        /// </summary>
+        Select,
+        /// <summary>
+        /// Generic where
+        /// </summary>
+        Where,
+        /// <summary>
+        /// Special "values"
+        /// </summary>
+        InsertValues,
+        /// <summary>
+        /// Generic delete
+        /// </summary>
+        Delete,
+        /// <summary>
+        /// Generic set
+        /// </summary>
+        Set,
+        /// <summary>
+        /// Replacing 'select' for a complete query
+        /// </summary>
+        QueryReplace
+    }
+}

@@ -1,0 +1,55 @@
+using System;
+
+using System.Threading;
+using System.Windows.Forms;
+
+using DALRINOR.Common;
+using DALRINOR.Common.WinForms;
+using DALRINOR.Entity.View.Core;
+
+using WeifenLuo.WinFormsUI.Docking;
+
+namespace DALRINOR.Entity.View.WinForms
+{
+    public abstract class CALBase : ICAL
+    {
+        public SynchronizationContext SynchronizationContext => SynchronizationContext.Current;
+
+        public void BeginInvokeOnMainThread(Action action)
+        {
+            // Send runs the action synchronously and blocks until it finishes, despite the method
+            // name; it uses the calling thread's context, so calling from a thread without one
+            // fails.
+            SynchronizationContext.Current.Send(nul => action(), null);
+        }
+
+        public void BeginInvokeOnMainThread<TParam>(Action<TParam> action, TParam iv)
+        {
+            SynchronizationContext.Current.Send(inv => action((TParam) inv), iv);
+        }
+
+        public void DoOnUIThread(Action action)
+        {
+            SynchronizationContext.Current.Send(nul => action(), null);
+        }
+
+        public void DoOnUIThread<TParam>(Action<TParam> action, TParam iv)
+        {
+            SynchronizationContext.Current.Send(inv => action((TParam) inv), iv);
+        }
+
+        public virtual void ShowLongProcessRunner(Action action, string message)
+        {
+            // The form owns running the action while shown modally; disposal follows when the
+            // dialog closes.
+            using (var longProcessRunnerForm = new LongProcessRunnerForm(action.Invoke, message))
+            {
+                Cursor.Current = Cursors.WaitCursor;
+                longProcessRunnerForm.ShowDialog(PlatformUtils.CurrentForm);
+                // Reset only runs if ShowDialog returns normally; an exception leaves the wait
+                // cursor set.
+                Cursor.Current = Cursors.Default;
+            }
+        }
+    }
+}

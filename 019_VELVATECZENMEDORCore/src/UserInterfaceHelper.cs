@@ -1,0 +1,41 @@
+using System.Collections.Generic;
+
+namespace VELVATEC.ZENMEDOR.Core
+{
+    public class UserInterfaceHelper : DALRINOR.Entity.View.Core.UIHelper.IUIHelper,UIDBHelper.IUIDBHelper
+    {
+        /// <summary>
+        /// These are set through the type name, so constructing this helper replaces the
+        /// process-wide message box and credential helpers. The last instance constructed wins.
+        /// </summary>
+        public UserInterfaceHelper()
+        {
+            DALRINOR.Entity.View.Core.UIHelper.MessageBox = new UserInterfaceHelperNonAsync();
+            DALRINOR.Entity.View.Core.UIHelper.CredentialHelper = new CredentialHelper();
+        }
+    }
+    public class PropertyDefinitionWrapper
+    {
+        public PropertyDefinitionWrapper()
+        {
+
+        }
+    }
+
+    public static class UIDBHelper
+    {
+        public static void EditPropertyInclusion(IEnumerable<PropertyDefinitionWrapper> props)
+        {
+            Helper.EditPropertyInclusion(props);
+        }
+        public interface IUIDBHelper : DALRINOR.Entity.View.Core.UIHelper.IUIHelper
+        {
+            void EditPropertyInclusion(IEnumerable<PropertyDefinitionWrapper> props);
+        }
+        /// <summary>
+        /// EditPropertyInclusion calls through this property, so it must be assigned before that
+        /// call.
+        /// </summary>
+        public static IUIDBHelper Helper { get; set; }
+    }
+}
