@@ -12,7 +12,7 @@ using System.Reflection;
 using DALRINOR.Common.Extensions.PCL;
 using DALRINOR.Common.PCL;
 using DALRINOR.Common.PCL.Gui;
-using DALUtils;
+using static DALRINOR.Common.DB.PCL.DALUtils;
 
 namespace DALRINOR.Common.DB.PCL
 {
@@ -1468,7 +1468,7 @@ namespace DALRINOR.Common.DB.PCL
         public static void RebuildDatabaseIndexes(IDBConnectionProvider connectionInfo, object invokerForm, bool allTables)
         {
             // If no count is given, 10 is passed on.
-            RebuildDatabaseIndexes(connectionInfo, invokerForm, allTables, 10);
+            DbDAL.Db.RebuildDatabaseIndexes(connectionInfo, invokerForm, allTables, 10);
         }
 
         /// <summary>

@@ -3,7 +3,6 @@ using System.Runtime.Serialization.Json;
 using System.Linq.Expressions;
 using DALRINOR.Common.Extensions;
 using System.Data.Common;
-using DALRINOR.Common.DA.Dal.Utils;
 using DALRINOR.Common;
 
 namespace DALRINOR.Common.DB.PCL

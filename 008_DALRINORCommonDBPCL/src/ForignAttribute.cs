@@ -79,6 +79,18 @@ namespace DALRINOR.Common.DB.PCL
             Retrieve = 1 << 1,
             Update = 1 << 2,
             Delete = 1 << 3,
+
+            /// <summary>
+            /// The names callers also use for the same bits. DELETE_NULL_ON_DELETE has a bit of
+            /// its own.
+            /// </summary>
+            Read = Retrieve,
+            Select = Retrieve,
+            RetrieveForeignData = Retrieve,
+            UpdateForeign = Update,
+            SaveNewRecordsOnSave = Create,
+            DELETE_CASCADE_ON_DELETE = Delete,
+            DELETE_NULL_ON_DELETE = 1 << 4,
         }
 
         /// <summary>
@@ -114,7 +126,13 @@ namespace DALRINOR.Common.DB.PCL
         {
             ForeignType,
             Property,
-            CustomTableProvider
+            CustomTableProvider,
+
+            /// <summary>
+            /// The names callers also use for the foreign type's own table.
+            /// </summary>
+            Default = ForeignType,
+            Primary = ForeignType
         }
 
         /// <summary>
@@ -344,7 +362,13 @@ namespace DALRINOR.Common.DB.PCL
         {
             TablePerConcreteType,
             TablePerType,
-            TablePerHierarchy
+            TablePerHierarchy,
+
+            /// <summary>
+            /// The name callers also use for a table per type, the base type getting a table of
+            /// its own.
+            /// </summary>
+            CREATEBASE = TablePerType
         }
 
         /// <summary>

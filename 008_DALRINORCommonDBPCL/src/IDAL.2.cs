@@ -5,7 +5,7 @@ namespace DALRINOR.Common.DB.PCL
     /// <summary>
     /// Marker interface with no members, used to tag data-access types.
     /// </summary>
-    public interface IDAL
+    public partial interface IDAL
     {
     }
 }

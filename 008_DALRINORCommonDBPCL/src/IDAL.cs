@@ -3,7 +3,7 @@ namespace DALRINOR.Common.DB.PCL
 	/// <summary>
 	/// Base interface for data access layers.
 	/// </summary>
-	public interface IDAL
+	public partial interface IDAL
 	{
 		/// <summary>
 		/// Every DAL, including IDBSet and ICommonDbDAL, exposes the provider its connections come

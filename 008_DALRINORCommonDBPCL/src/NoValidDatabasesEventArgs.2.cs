@@ -13,7 +13,7 @@ namespace DALRINOR.Common.DB.PCL
     /// <summary>
     /// No valid databases event
     /// </summary>
-    public class NoValidDatabasesEventArgs : EventArgs
+    public partial class NoValidDatabasesEventArgs : EventArgs
     {
         public NoValidDatabasesEventArgs(IEnumerable<IDBConnectionProvider> connections)
         {

@@ -5,7 +5,7 @@ namespace DALRINOR.Common.DB.PCL
     /// <summary>
     /// Handled starts false; a handler sets it to show that the event was dealt with.
     /// </summary>
-    public class NoValidDatabasesEventArgs:EventArgs
+    public partial class NoValidDatabasesEventArgs:EventArgs
     {
         private IDBConnectionProvider _ServerConnectionInfo;
         [Obsolete("This was removed to support a database agnostic aproach")]

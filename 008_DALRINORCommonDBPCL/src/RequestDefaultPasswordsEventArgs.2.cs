@@ -10,7 +10,7 @@ namespace DALRINOR.Common.DB.PCL
     /// <summary>
     /// RequestDefaultPasswordsEventArgs
     /// </summary>
-    public class RequestDefaultPasswordsEventArgs : EventArgs
+    public partial class RequestDefaultPasswordsEventArgs : EventArgs
     {
 
         /// <summary>

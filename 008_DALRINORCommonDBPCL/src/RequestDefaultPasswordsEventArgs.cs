@@ -7,7 +7,7 @@ namespace DALRINOR.Common.DB.PCL
     /// Handlers add candidate passwords to Passwords. The list starts empty and cannot be replaced,
     /// only filled.
     /// </summary>
-    public class RequestDefaultPasswordsEventArgs:EventArgs
+    public partial class RequestDefaultPasswordsEventArgs:EventArgs
     {
         private readonly List<string> _Passwords;
 

@@ -10,6 +10,21 @@ namespace DALRINOR.Common.DB.PCL
         /// </summary>
         Sqlite,
         TSql,
-        Azure
+        Azure,
+
+        /// <summary>
+        /// The names the callers use. A name for a dialect already listed takes that dialect's
+        /// value, so both spellings compare equal.
+        /// </summary>
+        SQLite = Sqlite,
+        sqLite = Sqlite,
+        TSQL = TSql,
+        SqlServer = TSql,
+        sqlDatabase = TSql,
+        SqlServerDotNetFrameworkCSharp = 3,
+        Access = 4,
+        MsAccessSChema = Access,
+        None = 5,
+        Undefined = None
     }
 }

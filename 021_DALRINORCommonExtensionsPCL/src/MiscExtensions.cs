@@ -7,7 +7,7 @@ using System.Text;
 
 namespace DALRINOR.Common.Extensions.PCL
 {
-	public static class MiscExtensions
+	public static partial class MiscExtensions
 	{
 		public static string ToShortTimeString(this DateTime dateTime)
 		{

@@ -6,6 +6,12 @@ namespace DALRINOR.Common.Extensions.PCL
     public enum PropertyGridAppendRule
     {
         Vertical,
-        Horizontal
+        Horizontal,
+        // Names callers use: every rule but Horizontally adds the item down the grid.
+        Vertically = Vertical,
+        Horizontally = Horizontal,
+        Default = Vertical,
+        Current = Vertical,
+        AppendEnd = Vertical
     }
 }

@@ -399,7 +399,7 @@ namespace DALRINOR.Entity.Storage.SQLite
             // the item untouched. The method returns -1 in both cases.
             if (wasCreated)
             {
-                pi.SetValue(item, row[ca.Name].ToDotNET(ca.Type));
+                pi.SetValue(item, SQLToDotNETUtils.ToDotNET(row[ca.Name], ca.Type));
             }
             return -1;
         }

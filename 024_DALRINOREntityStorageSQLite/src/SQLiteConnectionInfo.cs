@@ -89,13 +89,13 @@ namespace DALRINOR.Entity.Storage.SQLite
             // Maps each ConnectionString kind to its own property; values outside the enum throw.
             switch (conStringType)
             {
-                case ConnectionString.Legacy:
+                case ConnectionString.LegacyADODB:
                     return new SqliteConnection(LegacyADODBConnectionString);
 
-                case ConnectionString.Default:
+                case ConnectionString.ADONET:
                     return new SqliteConnection(ADONETConnectionString);
 
-                case ConnectionString.NoDTC:
+                case ConnectionString.ADONETDTCSafe:
                     return new SqliteConnection(ADONETDTCSafeConnectionString);
 
                 default:

@@ -189,7 +189,7 @@ namespace DALRINOR.Entity.Storage.SQLite
                 ca.Precision = 19;
                 ca.Scale = 4;
             }
-            string colDef = CreateColumnDefinition(ca, null);
+            string colDef = CreateColumnDefinition(ca);
             // NOT NULL is stripped so the added column allows nulls and existing rows need no
             // value. It comes back only through the default branch below.
             colDef = colDef.Replace("NOT NULL", "");
@@ -277,13 +277,13 @@ namespace DALRINOR.Entity.Storage.SQLite
             // Get the Properties ColumnAttribute
             ColumnAttribute colAttr = update.PropInfo.GetCustomAttribute<ColumnAttribute>();
 
-            if (update.UpdateAttribute.Type == UpdateType.AddColumn)
+            if (update.UpdateAttribute.Type == UpdateType.Add)
             {
                 string col = CreateColumnDefinition(colAttr);
 
                 alterCmd += "ALTER TABLE " + key + " ADD " + col + " DEFAULT (" + CustomTypeHelper.GetDefaultValue(colAttr.Type) + "); " + Environment.NewLine;
             }
-            else if (update.UpdateAttribute.Type == UpdateType.DropColumn)
+            else if (update.UpdateAttribute.Type == UpdateType.Remove)
             {
                 // NOT SUPPORTED!
                 throw new NotImplementedException();

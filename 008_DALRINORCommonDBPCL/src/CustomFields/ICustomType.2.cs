@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.Data;
 using System.ComponentModel;
-using DALRINOR.Common.Extensions.PCL.Interfaces;
 
 namespace DALRINOR.Common.DB.PCL.CustomFields
 {
@@ -15,7 +14,7 @@ namespace DALRINOR.Common.DB.PCL.CustomFields
 	/// have direct database value field types (myField1 vs myField)
 	/// </summary>
 	[TypeConverter(typeof(ToStringTypeConverter))]
-	public interface ICustomType : IEntityModel, IDatabaseEntity
+	public partial interface ICustomType : IEntityModel, IDatabaseEntity
 	{
 		/// <summary>
 		/// DefaultValue is read-only here; defaults for a particular column are applied through

@@ -7,7 +7,7 @@ namespace DALRINOR.Common.DB.PCL.CustomFields
     /// <summary>
     /// Custom field type interface, definition for lookup
     /// </summary>
-    public interface ICustomType
+    public partial interface ICustomType
     {
         string Description
         {

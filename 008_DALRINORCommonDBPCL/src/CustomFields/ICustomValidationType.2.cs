@@ -3,7 +3,7 @@ namespace DALRINOR.Common.DB.PCL.CustomFields
 	/// <summary>
 	/// Ties a validation type to the strategy used unless another is chosen.
 	/// </summary>
-	public interface ICustomValidationType
+	public partial interface ICustomValidationType
 	{
 		/// <summary>
 		/// Default strategy for validation type

@@ -6,7 +6,7 @@ namespace DALRINOR.Common.DB.PCL.CustomFields
     /// <summary>
     /// A kind of validation that can be attached to an extra field.
     /// </summary>
-    public interface ICustomValidationType
+    public partial interface ICustomValidationType
 	{
         string Description
         {

@@ -10,6 +10,16 @@ namespace DALRINOR.Common.PCL
         TextColor,
         BackColor,
         IsExpanded,
-        DisplayName
+        DisplayName,
+        // The names the grid and the entity parts use for the same dependencies.
+        VisualVisibleDependency = IsVisible,
+        Visible = IsVisible,
+        VisualEnabledDependency = IsEnabled,
+        Editable = IsEnabled,
+        VisualFontColorDependency = TextColor,
+        VisualBackgroundColorDependency = BackColor,
+        DefaultExpandedDependency = IsExpanded,
+        // The dependant property's default value follows the named property.
+        DefaultValueDependency = DisplayName + 1
     }
 }

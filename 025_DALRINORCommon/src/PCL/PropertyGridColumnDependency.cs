@@ -27,7 +27,7 @@ namespace DALRINOR.Common.PCL
         public string PropertyName { get; }
         public PropertyDependency DependencyType { get; }
 
-        public DependencyAttribute(string propertyName, PropertyDependency depednencyType)
+        public DependencyAttribute(string propertyName, PropertyDependency depednencyType = PropertyDependency.IsVisible)
         {
             PropertyName = propertyName;
             DependencyType = depednencyType;

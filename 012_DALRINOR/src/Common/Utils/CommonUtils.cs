@@ -271,6 +271,8 @@ namespace DALRINOR.Common.Utils
 
         public static void Initialize()
         {
+            // Exceptions shown through PortableUtils (the parts without WinForms) use this dialog.
+            PortableUtils.CommonUtils = Instance;
         }
 
         void ICommonUtils.DisplayException(Exception ex, object form)

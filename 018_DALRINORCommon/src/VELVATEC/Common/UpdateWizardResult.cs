@@ -21,6 +21,12 @@ namespace VELVATEC.Common {
         /// <summary>
         /// This means that there was an error checking for an application update.
         /// </summary>
-        Error
+        Error,
+
+        /// <summary>
+        /// The names the program's update check uses for NoUpdate and UpdateNotFound.
+        /// </summary>
+        NoUpdateAvailable = NoUpdate,
+        UnableToUpdate_FileNotFound = UpdateNotFound
     }
 }

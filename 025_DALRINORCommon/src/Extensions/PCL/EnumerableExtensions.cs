@@ -160,6 +160,29 @@ namespace DALRINOR.Common.Extensions.PCL
             source.Insert(toIndex, _fromItem);
         }
 
+        /// <summary>
+        /// The largest value, or default(T) when there are none.
+        /// </summary>
+        public static T MaxOrDefault<T>(this IEnumerable<T> source)
+        {
+            return source.Any() ? source.Max() : default(T);
+        }
+
+        /// <summary>
+        /// A view of a copy of the table whose rows stand in the order comparison gives.
+        /// </summary>
+        public static DataView ApplyCustomSort(this DataTable table, Comparison<DataRow> comparison)
+        {
+            var rows = table.Rows.Cast<DataRow>().ToList();
+            rows.Sort(comparison);
+            var sorted = table.Clone();
+            foreach (var row in rows)
+            {
+                sorted.ImportRow(row);
+            }
+            return sorted.DefaultView;
+        }
+
         public static DataTable ToDataTable<T>(this IEnumerable<T> data)
         {
             // One column is created for each readable property, including properties of base

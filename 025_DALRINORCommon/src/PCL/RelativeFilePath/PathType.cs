@@ -15,6 +15,11 @@ namespace DALRINOR.Common.PCL.RelativeFilePath
         /// Navigates through backwards directories, ex. ..\..\MyProject\Docs\index.json.
         /// Resolves to c:\MyProject\Docs\index.json if current directory is c:\Projects\bin
         /// </summary>
-        Relative
+        Relative,
+
+        /// <summary>
+        /// A full path to a file, as Absolute.
+        /// </summary>
+        File = Absolute
     }
 }

@@ -3,7 +3,7 @@ using System.Data;
 
 namespace DALRINOR.Common.Extensions.PCL
 {
-    public static class MiscExtensions
+    public static partial class MiscExtensions
     {
         /// <summary>
         /// Yields the rows lazily, so LINQ can run over DataTable.Rows, which is not generic.
