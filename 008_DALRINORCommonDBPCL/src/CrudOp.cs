@@ -11,6 +11,11 @@ namespace DALRINOR.Common.DB.PCL
 		Create,
 		Retrieve,
 		Update,
-		Delete
+		Delete,
+
+		/// <summary>
+		/// The name callers also use for Retrieve.
+		/// </summary>
+		READ = Retrieve
 	}
 }

@@ -20,7 +20,13 @@ namespace DALRINOR.Common.DB.PCL
         public enum UpdateType
         {
             Add,
-            Remove
+            Remove,
+
+            /// <summary>
+            /// The names callers also use for a type-level update: create or drop the table.
+            /// </summary>
+            Create = Add,
+            Drop = Remove
         }
     }
 }

@@ -116,7 +116,15 @@ namespace DALRINOR.Common.DB.PCL
             OneToManyLeaf,
             OneToManyJunction,
             ManyToMany,
-            OneToOneLeaf
+            OneToOneLeaf,
+
+            /// <summary>
+            /// The names callers also use, each mapped to a relationship strategy by the resolver.
+            /// </summary>
+            Parent,
+            Collection,
+            HierarchyParent,
+            HierarchyCollection
         }
 
         /// <summary>

@@ -28,6 +28,13 @@ namespace DALRINOR.Common.DB.PCL
         /// <summary>
         /// Replacing 'select' for a complete query
         /// </summary>
-        QueryReplace
+        QueryReplace,
+        /// <summary>
+        /// The terms callers also use: a single-entity read, a whole update command, and text
+        /// appended to a delete.
+        /// </summary>
+        Singular,
+        Command,
+        PostFix
     }
 }

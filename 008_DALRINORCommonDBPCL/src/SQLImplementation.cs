@@ -25,6 +25,11 @@ namespace DALRINOR.Common.DB.PCL
         Access = 4,
         MsAccessSChema = Access,
         None = 5,
-        Undefined = None
+        Undefined = None,
+
+        /// <summary>
+        /// The name callers also use for connections to JSON files.
+        /// </summary>
+        JSON = 6
     }
 }

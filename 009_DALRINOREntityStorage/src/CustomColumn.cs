@@ -4,9 +4,9 @@ using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 using System.Data;
 using System.Linq;
-using DALRINOR.Entity.Core;
-using DALRINOR.Entity.Storage.Core;
-using DALRINOR.Entity.Storage.Core.CustomFields;
+using DALRINOR.Common.PCL;
+using DALRINOR.Common.DB.PCL;
+using DALRINOR.Common.DB.PCL.CustomFields;
 using DALRINOR.Entity.View.Core;
 using DALRINOR.Entity.View.Core.MessageHelpers;
 using DALRINOR.Common.Extensions.PCL;
@@ -384,6 +384,14 @@ namespace DALRINOR.Entity.Storage
             {
                 handler(this, EventArgs.Empty);
             }
+        }
+
+        /// <summary>
+        /// A random value of the column's type, within the type's validations.
+        /// </summary>
+        public object RandomValue(ICustomEntityInstance entityInstance)
+        {
+            return CustomType.Random(CustomType.Validations);
         }
 
         //used by instance factories to set the custom data value

@@ -1,9 +1,9 @@
-using DALRINOR.Entity.Storage.Core;
+using DALRINOR.Common.DB.PCL;
 using System;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 using System.Data;
-using DALRINOR.Entity.Storage.Core.CustomFields;
+using DALRINOR.Common.DB.PCL.CustomFields;
 
 namespace DALRINOR.Entity.Storage
 {

@@ -4,9 +4,7 @@ using System.ComponentModel.DataAnnotations;
 using DALRINOR.Common.DB.PCL;
 using DALRINOR.Common.Extensions.PCL;
 using DALRINOR.Common.PCL;
-using DALRINOR.Entity.Core;
-using DALRINOR.Entity.Storage.Core;
-using DALRINOR.Entity.Storage.Core.CustomFields;
+using DALRINOR.Common.DB.PCL.CustomFields;
 
 namespace DALRINOR.Entity.Storage
 {
@@ -134,7 +132,7 @@ namespace DALRINOR.Entity.Storage
                 // connections, whatever HasCustomFields and AllowCustomization say.
                 ValidateDatabaseContext();
                 return _DiplayFieldCustomizationCommand
-                       && DBSet.ConnectionProvider.Implementation != DAL.JSON;
+                       && DBSet.ConnectionProvider.Implementation != SqlImplementation.JSON;
             }
             set
             {

@@ -1,7 +1,7 @@
 using DALRINOR.Common.Extensions;
-using DALRINOR.Entity.Storage.Core;
-using DALRINOR.Entity.Storage.Core.Beta;
-using DALRINOR.Entity.Storage.Core.CustomFields;
+using DALRINOR.Common.DB.PCL;
+using ForeignLookupAttribute = DALRINOR.Common.DB.PCL.Beta.ForeignLookupAttribute;
+using DALRINOR.Common.DB.PCL.CustomFields;
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;

@@ -1,8 +1,7 @@
 using DALRINOR.Common.DB.PCL;
 using DALRINOR.Common.Extensions.PCL;
-using DALRINOR.Entity.Core;
-using DALRINOR.Entity.Storage.Core;
-using DALRINOR.Entity.Storage.Core.CustomFields;
+using DALRINOR.Common.PCL;
+using DALRINOR.Common.DB.PCL.CustomFields;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

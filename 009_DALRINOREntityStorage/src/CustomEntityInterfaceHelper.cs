@@ -4,9 +4,9 @@ using System.ComponentModel;
 using System.Data.Common;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using DALRINOR.Entity.Core;
-using DALRINOR.Entity.Storage.Core;
-using DALRINOR.Entity.Storage.Core.CustomFields;
+using DALRINOR.Common.PCL;
+using DALRINOR.Common.DB.PCL;
+using DALRINOR.Common.DB.PCL.CustomFields;
 // ReSharper disable ExplicitCallerInfoArgument
 
 namespace DALRINOR.Entity.Storage

@@ -3,7 +3,7 @@ using System.Data;
 using System.ComponentModel;
 using System.Collections.ObjectModel;
 using System.Linq;
-using DALRINOR.Entity.Storage.Core;
+using DALRINOR.Common.DB.PCL;
 
 namespace DALRINOR.Entity.Storage
 {

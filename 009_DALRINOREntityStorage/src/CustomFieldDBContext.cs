@@ -1,8 +1,6 @@
 #region using statements
 using DALRINOR.Common.DB.PCL;
-using DALRINOR.Entity.Storage.Core;
-using DALRINOR.Entity.Storage.Core.CustomFields;
-using DALRINOR.Entity.Storage.Core.Schemas;
+using DALRINOR.Common.DB.PCL.CustomFields;
 #endregion
 
 namespace DALRINOR.Entity.Storage

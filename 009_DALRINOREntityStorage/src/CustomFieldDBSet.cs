@@ -1,8 +1,6 @@
 using DALRINOR.Common.DB.PCL;
-using DALRINOR.Entity.Core;
 using DALRINOR.Entity.View.Core;
-using DALRINOR.Entity.Storage.Core;
-using DALRINOR.Entity.Storage.Core.CustomFields;
+using DALRINOR.Common.DB.PCL.CustomFields;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -141,7 +139,7 @@ namespace DALRINOR.Entity.Storage
         /// Throws if the host record has no custom-field row, because every host record is expected
         /// to have one.
         /// </summary>
-        public override CustomFieldTableInstance Retrieve(int id, DALRINOR.Entity.Storage.Core.IRelationshipRecursionShield recursionShield, bool populateCollections = true, DbTransaction transaction = null)
+        public override CustomFieldTableInstance Retrieve(int id, DALRINOR.Common.DB.PCL.IRelationshipRecursionShield recursionShield, bool populateCollections = true, DbTransaction transaction = null)
         {
             var result = new CustomFieldTableInstance(CustomColumns, _CustomLookupFields, ConnectionProvider);
             var defDataList = result.DataPairs;

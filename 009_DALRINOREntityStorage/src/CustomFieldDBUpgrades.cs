@@ -1,5 +1,5 @@
 using DALRINOR.Common.DB.PCL;
-using DALRINOR.Entity.Storage.Core.DAL;
+using DALRINOR.Common.DB.PCL.DAL;
 using System;
 using System.Collections.Generic;
 using System.Linq;

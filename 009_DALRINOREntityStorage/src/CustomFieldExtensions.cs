@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
-using DALRINOR.Entity.Storage.Core.CustomFields;
+using DALRINOR.Common.DB.PCL.CustomFields;
 
 namespace DALRINOR.Entity.Storage
 {

@@ -3,11 +3,10 @@
 using DALRINOR.Common.DB.PCL;
 using DALRINOR.Common.Extensions.PCL;
 using DALRINOR.Common.PCL;
-using DALRINOR.Entity.Core;
-using DALRINOR.Entity.Storage.Core;
-using DALRINOR.Entity.Storage.Core.CustomFields;
-using DALRINOR.Entity.Storage.Core.DAL;
+using DALRINOR.Common.DB.PCL.CustomFields;
+using DALRINOR.Common.DB.PCL.DAL;
 using DALRINOR.Entity.View.Core;
+using MessageHelpers = DALRINOR.Entity.View.Core.MessageHelpers;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -56,7 +55,7 @@ namespace DALRINOR.Entity.Storage {
             // process runs.
             InstanceColumnsChanged += (sender, args) => {
                 Trace.WriteLine("Consistency Handler Called For Type: " + typeof(T).FullName);
-                CustomFieldsDBSet.ReInitialize(null);
+                CustomFieldsDBSet.ReInitialize((DbTransaction)null);
             };
 
             // At most one helper may exist for each table within one T. GetCustomFieldHelper
@@ -378,7 +377,7 @@ namespace DALRINOR.Entity.Storage {
             var lookupValueEI = EntityDBInitializer.GetOrCreate(typeof(CustomLookupValue), _LanguageService, null, newLookupField.LookupTable);
             DALUtils.Inline.ExecuteNonQuery(dbTransaction, lookupValueEI.CreateSqlScript);
             var lookupValueDBSet = new DBSet<CustomLookupValue>(CustomFieldsDBSet.ConnectionProvider, _LanguageService, lookupValueEI);
-            ((IDBSetInternal)lookupValueDBSet).Create(dbTransaction, CustomLookupValue.Undefined(null), doNotPerformInternalInitialization: true);
+            ((IDBSetInternal)lookupValueDBSet).Create(dbTransaction, CustomLookupValue.Undefined(null));
         }
 
         private void RemoveTableForLookup(ICustomColumn removedLookupField, DbTransaction dbTransaction) {

@@ -1,7 +1,7 @@
 using DALRINOR.Common.Extensions;
-using DALRINOR.Entity.Core;
-using DALRINOR.Entity.Storage.Core;
-using DALRINOR.Entity.Storage.Core.CustomFields;
+using DALRINOR.Common.PCL;
+using DALRINOR.Common.DB.PCL;
+using DALRINOR.Common.DB.PCL.CustomFields;
 using DALRINOR.Entity.View.Core;
 using System;
 using System.Collections.Generic;
@@ -27,6 +27,25 @@ namespace DALRINOR.Entity.Storage
         {
             // Per-object key, separate from the persisted Guid.
             this.InstanceKey = System.Guid.NewGuid().ToString();
+            this.DataPairs = new List<CustomFieldsDBSet.DefDataPair>();
+        }
+
+        /// <summary>
+        /// One editor field per custom column, paired with its column; a lookup column's field
+        /// lists the lookup's values and asks for the lookup to be edited through
+        /// LookupEditRequested.
+        /// </summary>
+        internal CustomFieldTableInstance(IEnumerable<ICustomColumn> customColumns, Dictionary<ICustomColumn, CustomFieldForeignEntityEditEventArgs> customLookupFields, IDBConnectionProvider connectionProvider)
+            : this()
+        {
+            this.CustomColumns = customColumns;
+            foreach (var column in customColumns)
+            {
+                customLookupFields.TryGetValue(column, out CustomFieldForeignEntityEditEventArgs lookupArgs);
+                var editLookupCommand = new WinCommand(o => this.OnLookupEditRequested(lookupArgs), o => lookupArgs != null);
+                var data = column.CustomType.CreatePropertyInstance(column, lookupArgs, editLookupCommand);
+                this.DataPairs.Add(new CustomFieldsDBSet.DefDataPair(column, data));
+            }
         }
 
         public IEnumerable<ICustomColumn> CustomColumns { get; internal set; }
@@ -100,7 +119,7 @@ namespace DALRINOR.Entity.Storage
             // Null means no field was added, so the set is reloaded only when one was.
             if(returnValue != null)
             {
-                CustomDBSet.ReInitialize(null);
+                CustomDBSet.ReInitialize((System.Data.Common.DbTransaction)null);
             }
 
             return returnValue;
@@ -139,7 +158,7 @@ namespace DALRINOR.Entity.Storage
         public async Task EditCustomFields()
         {
             await CustomDBSet.HostDBSet.CustomFieldHelper.EditCustomFields();
-            CustomDBSet.ReInitialize(null);
+            CustomDBSet.ReInitialize((System.Data.Common.DbTransaction)null);
         }
 
         public PropertyInstanceBase FieldInstanceForColumn(ICustomColumn custColumn)

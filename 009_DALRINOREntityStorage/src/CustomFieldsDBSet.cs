@@ -1,7 +1,6 @@
-using DALRINOR.Entity.Core;
-using DALRINOR.Entity.Storage.Core;
-using DALRINOR.Entity.Storage.Core.CustomFields;
+using DALRINOR.Common.PCL;
 using DALRINOR.Common.DB.PCL;
+using DALRINOR.Common.DB.PCL.CustomFields;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -11,7 +10,6 @@ using System.Collections;
 using System.Data.SqlClient;
 using System.ComponentModel.DataAnnotations;
 using System.Data.Common;
-using ColumnNameParameter = DALRINOR.Entity.Storage.Core.ColumnNameParameter;
 
 namespace DALRINOR.Entity.Storage
 {

@@ -1,16 +1,16 @@
-using DALRINOR.Entity.Core;
-using DALRINOR.Entity.Storage.Core;
+using DALRINOR.Common.PCL;
+using DALRINOR.Common.DB.PCL;
 using System;
 using System.ComponentModel;
 using System.Data;
 using System.Reflection;
 using System.ComponentModel.DataAnnotations;
 using System.Data.Common;
-using DALRINOR.Entity.Storage.Core.CustomFields;
+using DALRINOR.Common.DB.PCL.CustomFields;
 
 namespace DALRINOR.Entity.Storage
 {
-	public sealed class CustomLookupValue: EntityMirrorLookupValue<CustomLookupValue>
+	public sealed class CustomLookupValue: EntityMirrorLookupValue<CustomLookupValue>, ICustomLookupValue
 	{
 		public CustomLookupValue()
 		{

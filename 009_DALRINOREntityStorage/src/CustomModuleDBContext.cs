@@ -1,6 +1,5 @@
 using DALRINOR.Common.DB.PCL;
-using DALRINOR.Entity.Core;
-using DALRINOR.Entity.Storage.Core;
+using DALRINOR.Common.PCL;
 
 namespace DALRINOR.Entity.Storage
 {

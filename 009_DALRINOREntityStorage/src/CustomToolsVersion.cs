@@ -1,6 +1,6 @@
 using System.ComponentModel;
 using System.Data;
-using DALRINOR.Entity.Storage.Core;
+using DALRINOR.Common.DB.PCL;
 
 namespace DALRINOR.Entity.Storage
 {

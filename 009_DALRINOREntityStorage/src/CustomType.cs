@@ -1,9 +1,8 @@
 using DALRINOR.Common.DB.PCL;
 using DALRINOR.Common.Extensions.PCL;
-using DALRINOR.Entity.Core;
-using DALRINOR.Entity.Storage.Core;
-using DALRINOR.Entity.Storage.Core.CustomFields;
-using DALRINOR.Entity.Storage.Core.DAL;
+using DALRINOR.Common.PCL;
+using DALRINOR.Common.DB.PCL.CustomFields;
+using DALRINOR.Common.DB.PCL.DAL;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -19,6 +18,7 @@ namespace DALRINOR.Entity.Storage
 	/// </summary>
 	public abstract class CustomTypeStrategyForeignEntity : CustomTypeStrategy
 	{
+		public abstract TableAttribute BuildForeignTableAttribute(TableAttribute customFieldsTA, ICustomColumn col);
 	}
 
 	/// <summary>

@@ -3,10 +3,10 @@ using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.Data;
 using DALRINOR.Common.Extensions.PCL;
-using DALRINOR.Entity.Core;
-using DALRINOR.Entity.Storage.Core;
-using DALRINOR.Entity.Storage.Core.CustomFields;
-using DALRINOR.Entity.Storage.Core.DAL;
+using DALRINOR.Common.PCL;
+using DALRINOR.Common.DB.PCL;
+using DALRINOR.Common.DB.PCL.CustomFields;
+using DALRINOR.Common.DB.PCL.DAL;
 
 namespace DALRINOR.Entity.Storage
 {

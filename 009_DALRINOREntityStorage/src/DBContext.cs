@@ -4,7 +4,6 @@ using System.Linq;
 using System.Reflection;
 using DALRINOR.Common.DB.PCL;
 using static DALRINOR.Common.DB.PCL.DALUtils;
-using DALRINOR.Entity.Storage.Core;
 
 namespace DALRINOR.Entity.Storage
 {

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Reflection;
 
 using DALRINOR.Common.DB.PCL;
-using DALRINOR.Entity.Storage.Core;
 using static DALRINOR.Common.DB.PCL.DALUtils;
 
 namespace DALRINOR.Entity.Storage

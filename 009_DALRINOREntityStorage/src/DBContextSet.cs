@@ -1,5 +1,4 @@
 using DALRINOR.Common.DB.PCL;
-using DALRINOR.Entity.Storage.Core;
 
 
 namespace DALRINOR.Entity.Storage

@@ -9,8 +9,7 @@ namespace DALRINOR.Entity.Storage
     using System.Reflection;
     using DALRINOR.Common.DB.PCL;
     using DALRINOR.Common.Extensions.PCL;
-    using DALRINOR.Entity.Storage.Core;
-    using DALRINOR.Entity.Storage.Core.CustomFields;
+    using DALRINOR.Common.DB.PCL.CustomFields;
     using static CrudHelper;
     using static DALRINOR.Common.DB.PCL.DALUtils;
 

@@ -4,13 +4,12 @@ using System.ComponentModel.DataAnnotations.Schema;
 using System.Data.Common;
 using System.Linq;
 using DALRINOR.Common.DB.PCL;
-using DALRINOR.Entity.Storage.Core;
-using DALRINOR.Common.DB.PCL.DALUtils;
+using static DALRINOR.Common.DB.PCL.DALUtils;
 
 namespace DALRINOR.Entity.Storage
 {
     
-    public class DBSetDelete<TEntity> where TEntity : DALRINOR.Entity.Storage.Core.IEntityModel, new()
+    public class DBSetDelete<TEntity> where TEntity : DALRINOR.Common.DB.PCL.IEntityModel, new()
     {
         private readonly IEnumerable<CrudMechanic> _CrudBuilders;
         private readonly ISQLLanguageService _LanguageService;
@@ -68,7 +67,7 @@ namespace DALRINOR.Entity.Storage
                     var kvp = (IInstanceDataEntity)item;
                     if (transaction != null)
                     {
-                        this.CustomFields.CustomFieldsDBSet.Delete(kvp.CustomData, transaction);
+                        ((CustomFieldsDBSet)this.CustomFields.CustomFieldsDBSet).Delete((CustomFieldTableInstance)kvp.CustomData, transaction);
                     }
                     else
                     {
@@ -140,7 +139,7 @@ namespace DALRINOR.Entity.Storage
                        
                         if (transaction != null)
                         {
-                            this.CustomFields.CustomFieldsDBSet.Delete(kvp.CustomData, transaction);
+                            ((CustomFieldsDBSet)this.CustomFields.CustomFieldsDBSet).Delete((CustomFieldTableInstance)kvp.CustomData, transaction);
                         }
                         else
                         {

@@ -1,9 +1,8 @@
 using DALRINOR.Common.DB.PCL;
-using DALRINOR.Common.DB.PCL.DALUtils;
+using static DALRINOR.Common.DB.PCL.DALUtils;
 using DALRINOR.Entity.Storage;
-using DALRINOR.Entity.Storage.Core;
-using DALRINOR.Entity.Storage.Core.CustomFields;
-using DALRINOR.Entity.Storage.Core.DAL;
+using DALRINOR.Common.DB.PCL.CustomFields;
+using DALRINOR.Common.DB.PCL.DAL;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -393,11 +392,11 @@ namespace DALRINOR.Entity.Storage
             DataTable dataRows;
             if (transaction == null)
             {
-                dataRows = DAL.Inline.GetDataTable(this.ConnectionProvider, true, query, parameters);
+                dataRows = Inline.GetDataTable(this.ConnectionProvider, true, query, parameters);
             }
             else
             {
-                dataRows = DAL.Inline.GetDataTable(transaction, query, parameters);
+                dataRows = Inline.GetDataTable(transaction, query, parameters);
             }
 
             return dataRows;
@@ -414,7 +413,7 @@ namespace DALRINOR.Entity.Storage
             {
                 // This overload always uses a fresh connection; there is no transaction parameter.
                 // The reported params are always empty because this query takes no arguments.
-                dt = DAL.Inline.GetDataTable(this.ConnectionProvider, true, this._Queries.Retrieve);                
+                dt = Inline.GetDataTable(this.ConnectionProvider, true, this._Queries.Retrieve);                
             }
             catch (Exception ex)
             {
@@ -439,11 +438,11 @@ namespace DALRINOR.Entity.Storage
                 // to call without one.
                 if (transaction != null)
                 {
-                    dataRows = DAL.Inline.GetDataTable(transaction, this._Queries.Retrieve);
+                    dataRows = Inline.GetDataTable(transaction, this._Queries.Retrieve);
                 }
                 else
                 {
-                    dataRows = DAL.Inline.GetDataTable(this.ConnectionProvider, true, this._Queries.Retrieve);
+                    dataRows = Inline.GetDataTable(this.ConnectionProvider, true, this._Queries.Retrieve);
                 }
             }
             catch (Exception ex)
@@ -467,7 +466,7 @@ namespace DALRINOR.Entity.Storage
             foreach (var builder in this._CrudBuilders.Where(cm => cm.Op == CrudOp.READ &&
                 cm.Term == QueryTerm.Singular))
             {
-                query = builder.QueryCustomization(this.EntityInitializer, this._LanguageService, query);
+                query = builder.QueryCustomization(this.EntityInitializer, this._LanguageService, query, "");
             }
 
             DataTable dataRows;
@@ -477,11 +476,11 @@ namespace DALRINOR.Entity.Storage
                 {
                     // The parameter name is the key column name with an "@" prefix. For example,
                     // key column ID gives @ID, which RetrieveByID must use.
-                    dataRows = DAL.Inline.GetDataTable(transaction, query, "@" + this.EntityInitializer.KeyPair.Value.Name, id);
+                    dataRows = Inline.GetDataTable(transaction, query, "@" + this.EntityInitializer.KeyPair.Value.Name, id);
                 }
                 else
                 {
-                    dataRows = DAL.Inline.GetDataTable(this.ConnectionProvider, true, query, "@" + this.EntityInitializer.KeyPair.Value.Name, id);
+                    dataRows = Inline.GetDataTable(this.ConnectionProvider, true, query, "@" + this.EntityInitializer.KeyPair.Value.Name, id);
                 }
             }
             catch (Exception ex)
@@ -555,13 +554,13 @@ namespace DALRINOR.Entity.Storage
             {
                 // whereExpression is appended to the query text as is, while whereArgs are passed
                 // separately as name/value pairs. The expression must reference those names.
-                dataRows = DAL.Inline.GetDataTable(this.ConnectionProvider,
+                dataRows = Inline.GetDataTable(this.ConnectionProvider,
                     true,
                     this._Queries.Retrieve + " WHERE " + whereExpression, whereArgs.ToArray());
             }
             else
             {
-                dataRows = DAL.Inline.GetDataTable(transaction,
+                dataRows = Inline.GetDataTable(transaction,
                    this._Queries.Retrieve + " WHERE " + whereExpression, whereArgs.ToArray());
             }
             using (dataRows)
@@ -580,7 +579,7 @@ namespace DALRINOR.Entity.Storage
             if (queryBuilder.Joins.Any())
             {
                 var join = string.Join(Environment.NewLine,
-                    queryBuilder.Joins.Select(fo => fo.BuildInnerJoin(joinToType: false, includeKeyColumns: false)));
+                    queryBuilder.Joins.Select(fo => fo.BuildInnerJoin()));
                 query += join + Environment.NewLine;
             }
 
@@ -608,12 +607,12 @@ namespace DALRINOR.Entity.Storage
             foreach (var builder in this._CrudBuilders.Where(cm => cm.Op == CrudOp.READ &&
                 cm.Term == QueryTerm.Singular))
             {
-                query = builder.QueryCustomization(this.EntityInitializer, this._LanguageService, query);
+                query = builder.QueryCustomization(this.EntityInitializer, this._LanguageService, query, "");
             }
 
             // The transaction argument is not used here. The query always runs on a new
             // connection.
-            dataRows = DAL.Inline.GetDataTable(this.ConnectionProvider, true,
+            dataRows = Inline.GetDataTable(this.ConnectionProvider, true,
                 query,
                 queryBuilder.Where.Arguments.ToArray());
             return dataRows;

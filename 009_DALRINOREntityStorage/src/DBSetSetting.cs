@@ -2,7 +2,7 @@ using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 using System.Data;
 using DALRINOR.Common.Extensions.PCL;
-using DALRINOR.Entity.Storage.Core;
+using DALRINOR.Common.DB.PCL;
 
 namespace DALRINOR.Entity.Storage
 {

@@ -2,10 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Linq;
-using DALRINOR.Entity.Storage.Core;
-using DALRINOR.Entity.Core;
-using DALRINOR.Entity.Storage.Core.DAL;
 using DALRINOR.Common.DB.PCL;
+using DALRINOR.Common.PCL;
+using DALRINOR.Common.DB.PCL.DAL;
 
 namespace DALRINOR.Entity.Storage
 {

@@ -10,8 +10,7 @@ using DALRINOR.Common.Extensions.PCL;
 using System.Data.Common;
 using DALRINOR.Common.DB.PCL;
 
-using DALRINOR.Entity.Storage.Core;
-using DALRINOR.Common.DB.PCL.DALUtils;
+using static DALRINOR.Common.DB.PCL.DALUtils;
 
 namespace DALRINOR.Entity.Storage
 {

@@ -1,10 +1,8 @@
 using System;
 using System.Reflection;
 using DALRINOR.Common.DB.PCL;
-using DALRINOR.Common.DB.PCL.DALUtils;
+using static DALRINOR.Common.DB.PCL.DALUtils;
 using DALRINOR.Common.PCL;
-using DALRINOR.Entity.Core;
-using DALRINOR.Entity.Storage.Core;
 
 namespace DALRINOR.Entity.Storage
 {

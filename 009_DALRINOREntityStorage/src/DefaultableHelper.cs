@@ -2,9 +2,9 @@ using System;
 using System.Linq;
 using System.Reflection;
 using DALRINOR.Common.Extensions.PCL;
-using DALRINOR.Entity.Core;
-using DALRINOR.Entity.Storage.Core;
-using DALRINOR.Entity.Storage.Core.CustomFields;
+using DALRINOR.Common.PCL;
+using DALRINOR.Common.DB.PCL;
+using DALRINOR.Common.DB.PCL.CustomFields;
 
 namespace DALRINOR.Entity.Storage
 {

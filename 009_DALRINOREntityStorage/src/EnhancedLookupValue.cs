@@ -6,7 +6,6 @@ using System.Diagnostics;
 using System.Reflection;
 using DALRINOR.Common.DB.PCL;
 using DALRINOR.Common.Extensions.PCL;
-using DALRINOR.Entity.Storage.Core;
 
 namespace DALRINOR.Entity.Storage
 {

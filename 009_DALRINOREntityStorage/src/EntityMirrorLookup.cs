@@ -5,7 +5,6 @@ using System.Linq;
 using System.Linq.Expressions;
 using DALRINOR.Common.DB.PCL;
 using DALRINOR.Common.Extensions.PCL;
-using DALRINOR.Entity.Storage.Core;
 
 namespace DALRINOR.Entity.Storage
 {
@@ -153,6 +152,16 @@ namespace DALRINOR.Entity.Storage
                 // again.
                 Refresh();
             }
+        }
+
+        /// <summary>
+        /// Stores a new value through the DBSet and reloads the lookup.
+        /// </summary>
+        public override T Create(ref T val)
+        {
+            DBSet.Create(val);
+            Refresh();
+            return val;
         }
 
         /// <summary>

@@ -1,5 +1,5 @@
 using DALRINOR.Common.Extensions.PCL;
-using DALRINOR.Entity.Storage.Core;
+using DALRINOR.Common.DB.PCL;
 using DALRINOR.Entity.Storage.Properties;
 using System;
 using System.Collections.Generic;

@@ -1,11 +1,11 @@
-using DALRINOR.Entity.Storage.Core;
+using DALRINOR.Common.DB.PCL;
 using System;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 using System.Data;
 using System.Diagnostics;
 using System.Reflection;
-using DALRINOR.Entity.Storage.Core.Beta;
+using ForeignLookupAttribute = DALRINOR.Common.DB.PCL.Beta.ForeignLookupAttribute;
 
 namespace DALRINOR.Entity.Storage
 {
@@ -14,7 +14,7 @@ namespace DALRINOR.Entity.Storage
     /// TRedirect gets its own Undefined instance.
     /// </summary>
     [DebuggerDisplay("Description={Description}, Abbreviation={Abbreviation}, ID={ID}")]
-    public sealed class EntityStorageLookupValue<TRedirect> : LookupValue, IEquatable<EntityStorageLookupValue<TRedirect>>
+    public sealed class EntityStorageLookupValue<TRedirect> : LookupValue, IEquatable<EntityStorageLookupValue<TRedirect>>, IEntityModel
            where TRedirect : EntityStorageLookupValue<TRedirect>.IPropertyNameRedirect, new()
     {
 
@@ -74,8 +74,8 @@ namespace DALRINOR.Entity.Storage
                     if (this.DBSet == null)
                     {
                         var langService = (ISQLLanguageService)StorageContext.ConnectionProvider.LanguageService;
-                        var dbInitializer = EntityDBInitializer.GetOrCreate(typeof(EntityStorageLookupValue<TRedirect>), langService, tableAttribute: ta);
-                        this.DBSet = new DBSet<EntityStorageLookupValue<TRedirect>>(StorageContext.ConnectionProvider, langService, dbInitializer);
+                        var dbInitializer = EntityDBInitializer.GetOrCreate(typeof(EntityStorageLookupValue<TRedirect>), langService, customtableAttribute: ta);
+                        this.DBSet = new DBContextSet<EntityStorageLookupValue<TRedirect>>(StorageContext.ConnectionProvider, langService, dbInitializer);
                     }
                     _Values = new Lookup<EntityStorageLookupValue<TRedirect>>(this.DBSet);
                     // The flag records that the handler is attached, so later reads skip the else
@@ -119,6 +119,7 @@ namespace DALRINOR.Entity.Storage
             set { base.ID = value; }
         }
         public bool IsDatabaseStateInitialized { get; }
+        public void DatabaseStateInitialized() { }
         [Column("Description", SqlDbType.VarChar, 100), StringLength(100, MinimumLength = 1)]
         public override string Description
         {
@@ -138,7 +139,7 @@ namespace DALRINOR.Entity.Storage
         public event EventHandler Saved;
         public IDBSet DBSet { get; set; }
         public bool IsDirty { get; }
-        public DALRINOR.Entity.Storage.Core.IStorageContext StorageContext { get; }
+        public DALRINOR.Common.DB.PCL.IStorageContext StorageContext { get; }
         public bool ShowNonEditWindowFeatures { get; set; }
     }
 }

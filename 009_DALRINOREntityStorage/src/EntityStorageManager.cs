@@ -1,5 +1,5 @@
 using System.Data.SqlClient;
-using DALRINOR.Entity.Storage.Core;
+using DALRINOR.Common.DB.PCL;
 using System.Reflection;
 
 namespace DALRINOR.Entity.Storage

@@ -1,5 +1,5 @@
-using DALRINOR.Entity.Core;
-using DALRINOR.Entity.Storage.Core;
+using DALRINOR.Common.PCL;
+using DALRINOR.Common.DB.PCL;
 using System;
 using System.ComponentModel;
 

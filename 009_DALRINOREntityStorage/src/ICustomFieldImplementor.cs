@@ -1,4 +1,4 @@
-using DALRINOR.Entity.Core;
+using DALRINOR.Common.PCL;
 namespace DALRINOR.Entity.Storage
 {
     /// <summary>

@@ -1,4 +1,4 @@
-using DALRINOR.Entity.Storage.Core;
+using DALRINOR.Common.DB.PCL;
 
 namespace DALRINOR.Entity.Storage
 {

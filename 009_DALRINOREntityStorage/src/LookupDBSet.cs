@@ -1,6 +1,5 @@
 using System;
 using DALRINOR.Common.DB.PCL;
-using DALRINOR.Entity.Storage.Core;
 
 namespace DALRINOR.Entity.Storage
 {
@@ -54,7 +53,7 @@ namespace DALRINOR.Entity.Storage
         /// </summary>
         IEnhancedLookup ILookupDBSet.Lookup
         {
-            get => Lookup;
+            get => (IEnhancedLookup)Lookup;
             set => Lookup = (Lookup<TEntity>)value;
         }
 

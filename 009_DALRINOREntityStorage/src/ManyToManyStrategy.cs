@@ -3,7 +3,6 @@ namespace DALRINOR.Entity.Storage
     using DALRINOR.Common.DB.PCL;
     using DALRINOR.Common.Extensions.PCL;
     using DALRINOR.Common.PCL;
-    using DALRINOR.Entity.Storage.Core;
     using System;
     using System.Collections;
     using System.Collections.Generic;
@@ -12,7 +11,6 @@ namespace DALRINOR.Entity.Storage
     using System.Linq;
     using System.Linq.Expressions;
     using System.Reflection;
-    using static DALRINOR.Common.PCL.Check;
 
     public class ManyToManyStrategy : RelationshipTypeStrategy
     {

@@ -7,9 +7,8 @@ using System.Linq;
 using System.Reflection;
 using DALRINOR.Common.DB.PCL;
 using DALRINOR.Common.Extensions.PCL;
-using DALRINOR.Entity.Core;
-using DALRINOR.Entity.Storage.Core;
-using DALRINOR.Entity.Storage.Core.CustomFields;
+using DALRINOR.Common.PCL;
+using DALRINOR.Common.DB.PCL.CustomFields;
 
 
 namespace DALRINOR.Entity.Storage
@@ -265,6 +264,22 @@ namespace DALRINOR.Entity.Storage
 			};
 
 			return returnData;
+		}
+
+
+		/// <summary>
+		/// The foreign row is related when its leaf column holds the key of an existing host row.
+		/// </summary>
+		public override bool DoesHostHaveRelationshipToForeignValue(RelationshipResolver rel, IDBConnectionProvider connectionProvider, IEntityModel foreignEntity)
+		{
+			var leafColumn = rel.RelData.RelationshipColumns.First();
+			var foreignKey = rel.ForeignInitializer.KeyPair;
+			var hostKeyColumn = rel.InputData.HostInitializer.KeyPair.Value;
+			var sqlCommand = "SELECT COUNT(" + leafColumn.Name + ") FROM " + rel.ForeignInitializer.TableKey + " WHERE [" + foreignKey.Value.Name + "]=@val AND [" + leafColumn.Name + "] IN (SELECT [" + hostKeyColumn.Name + "] FROM " + rel.InputData.HostInitializer.TableKey + ")";
+
+			var count = DALUtils.Inline.GetScalar(connectionProvider, sqlCommand, "@val", foreignKey.Key.GetValue(foreignEntity));
+
+			return int.Parse(count.ToString()) != 0;
 		}
 
 

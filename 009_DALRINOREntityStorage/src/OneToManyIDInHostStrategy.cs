@@ -6,8 +6,7 @@ using System.Linq;
 using System.Reflection;
 using DALRINOR.Common.DB.PCL;
 using DALRINOR.Common.Extensions.PCL;
-using DALRINOR.Entity.Storage.Core;
-using DALRINOR.Entity.Storage.Core.CustomFields;
+using DALRINOR.Common.DB.PCL.CustomFields;
 using DataColumn = System.Data.DataColumn;
 
 namespace DALRINOR.Entity.Storage
@@ -148,10 +147,10 @@ namespace DALRINOR.Entity.Storage
       /// </summary>
       public override string BuildInnerJoin(RelationshipResolver rel, string foreignAlias = "", string hostAlias = "", bool inverted = false, bool skipHostToJoinTable = false)
       {
-         return BuildJoin(rel, DALRINOR.Entity.Storage.Core.JoinType.Inner, foreignAlias, hostAlias, inverted, skipHostToJoinTable);
+         return BuildJoin(rel, DALRINOR.Common.DB.PCL.JoinType.Inner, foreignAlias, hostAlias, inverted, skipHostToJoinTable);
       }
 
-      public override string BuildJoin(RelationshipResolver rel, DALRINOR.Entity.Storage.Core.JoinType joinType = DALRINOR.Entity.Storage.Core.JoinType.Inner, string foreignAlias = "", string hostAlias = "", bool inverted = false, bool skipHostToJoinTable = false)
+      public override string BuildJoin(RelationshipResolver rel, DALRINOR.Common.DB.PCL.JoinType joinType = DALRINOR.Common.DB.PCL.JoinType.Inner, string foreignAlias = "", string hostAlias = "", bool inverted = false, bool skipHostToJoinTable = false)
       {
          TableAttribute farTable = rel.ForeignInitializer.Table;
          ColumnAttribute farKeyCol = rel.ForeignInitializer.KeyPair.Value;
@@ -185,10 +184,10 @@ namespace DALRINOR.Entity.Storage
 
          switch (joinType)
          {
-            case DALRINOR.Entity.Storage.Core.JoinType.Inner:
+            case DALRINOR.Common.DB.PCL.JoinType.Inner:
                joinText = "INNER JOIN ";
                break;
-            case DALRINOR.Entity.Storage.Core.JoinType.LeftOuter:
+            case DALRINOR.Common.DB.PCL.JoinType.LeftOuter:
                joinText = "LEFT OUTER JOIN ";
                break;
             default:
@@ -210,7 +209,7 @@ namespace DALRINOR.Entity.Storage
 
       public override string BuildLeftOuterJoin(RelationshipResolver rel, string foreignAlias = "", string hostAlias = "", bool inverted = false, bool skipHostToJoinTable = false)
       {
-         return BuildJoin(rel, DALRINOR.Entity.Storage.Core.JoinType.LeftOuter, foreignAlias, hostAlias, inverted, skipHostToJoinTable);
+         return BuildJoin(rel, DALRINOR.Common.DB.PCL.JoinType.LeftOuter, foreignAlias, hostAlias, inverted, skipHostToJoinTable);
       }
 
       public override bool DoesHostHaveRelationshipToForeignValue(RelationshipResolver rel, IDBConnectionProvider connectionProvider, IEntityModel foreignEntity)

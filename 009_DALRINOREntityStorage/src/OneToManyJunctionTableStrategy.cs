@@ -6,7 +6,6 @@ using System.Linq;
 using System.Reflection;
 using DALRINOR.Common.DB.PCL;
 using DALRINOR.Common.Extensions.PCL;
-using DALRINOR.Entity.Storage.Core;
 using DataColumn = System.Data.DataColumn;
 
 namespace DALRINOR.Entity.Storage

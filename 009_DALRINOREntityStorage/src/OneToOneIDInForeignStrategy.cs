@@ -4,12 +4,11 @@ using System.Data.Common;
 using System.Linq;
 using System.Reflection;
 using System.Data;
-using DALRINOR.Entity.Core;
-using DALRINOR.Entity.Storage.Core.CustomFields;
-using DALRINOR.Entity.Storage.Core;
+using DALRINOR.Common.PCL;
+using DALRINOR.Common.DB.PCL.CustomFields;
+using DALRINOR.Common.DB.PCL;
 using DALRINOR.Entity.Storage;
 using DALRINOR.Common.Extensions.PCL;
-using DALRINOR.Common.DB.PCL;
 
 namespace DALRINOR.Entity.Storage
 {
@@ -305,6 +304,22 @@ namespace DALRINOR.Entity.Storage
 
             return data;
         }
+
+        /// <summary>
+        /// The foreign row is related when its leaf column holds the key of an existing host row.
+        /// </summary>
+        public override bool DoesHostHaveRelationshipToForeignValue(RelationshipResolver rel, IDBConnectionProvider connectionProvider, IEntityModel foreignEntity)
+        {
+            var leafColumn = rel.RelData.RelationshipColumns.First();
+            var foreignKey = rel.ForeignInitializer.KeyPair;
+            var hostKeyColumn = rel.InputData.HostInitializer.KeyPair.Value;
+            var sqlCommand = "SELECT COUNT(" + leafColumn.Name + ") FROM " + rel.ForeignInitializer.TableKey + " WHERE [" + foreignKey.Value.Name + "]=@val AND [" + leafColumn.Name + "] IN (SELECT [" + hostKeyColumn.Name + "] FROM " + rel.InputData.HostInitializer.TableKey + ")";
+
+            var count = DALUtils.Inline.GetScalar(connectionProvider, sqlCommand, "@val", foreignKey.Key.GetValue(foreignEntity));
+
+            return int.Parse(count.ToString()) != 0;
+        }
+
 
         public override string ToString(RelationshipResolver rel)
         {

@@ -2,15 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Data.Common;
 using System.Linq;
-using DALRINOR.Entity.Core;
 using System.Data;
-using DALRINOR.Entity.Storage.Core;
-using DALRINOR.Entity.Storage.Core.CustomFields;
+using DALRINOR.Common.DB.PCL;
+using DALRINOR.Common.DB.PCL.CustomFields;
 using DALRINOR.Entity.Storage;
 using DALRINOR.Common.Extensions.PCL;
 using DALRINOR.Common.PCL;
-using DALRINOR.Common.DB.PCL;
-using DALRINOR.Common.DB.PCL.DALUtils;
+using static DALRINOR.Common.DB.PCL.DALUtils;
 
 namespace DALRINOR.Entity.Storage
 {
@@ -60,7 +58,7 @@ namespace DALRINOR.Entity.Storage
             var foreignKeyAttribute = foreignInitializer.KeyPair.Value;
             var foreignTableAttribute = foreignInitializer.Table;
 
-            var columnDef = languageService.CreateColumnDefinition(columnAttribute, null);
+            var columnDef = languageService.CreateColumnDefinition(columnAttribute, (System.Reflection.PropertyInfo)null);
 
             var cascadeDeleteEnableStr = languageService.DropDefaultConstraintOnColumn(tableAttribute, columnAttribute);
             var setup = entityInitializer.LanguageService.CreateAlterTableAddColumn(tableAttribute, columnAttribute, CustomTypeHelper.GetDefaultValue(columnAttribute.Type), false);
@@ -199,7 +197,7 @@ namespace DALRINOR.Entity.Storage
             // the foreign value is in use.
             var sqlCommand = "SELECT COUNT(" + colAttr.Name + ") FROM " + hostTableName + " WHERE [" + colAttr.Name + "]=@val";
 
-            var count = DAL.Inline.GetScalar(connectionProvider, sqlCommand, "@val", foreignKeyValue);
+            var count = Inline.GetScalar(connectionProvider, sqlCommand, "@val", foreignKeyValue);
         
             var countInt = int.Parse(count.ToString());
         

@@ -1,5 +1,6 @@
 using System;
 using System.Linq.Expressions;
+using DALRINOR.Common.DB.PCL;
 
 namespace DALRINOR.Entity.Storage
 {

@@ -3,7 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Xml;
-using DALRINOR.Entity.Core;
+using DALRINOR.Common.PCL;
 using System.ComponentModel.DataAnnotations;
 using System.Xml.Serialization;
 

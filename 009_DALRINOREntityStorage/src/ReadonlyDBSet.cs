@@ -1,6 +1,5 @@
 using System;
 using DALRINOR.Common.DB.PCL;
-using DALRINOR.Entity.Storage.Core;
 
 namespace DALRINOR.Entity.Storage
 {

@@ -1,5 +1,4 @@
 using DALRINOR.Common.DB.PCL;
-using DALRINOR.Entity.Storage.Core;
 using System;
 using System.Collections.Generic;
 using System.Data.Common;

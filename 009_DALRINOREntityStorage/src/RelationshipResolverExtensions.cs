@@ -1,5 +1,5 @@
 using DALRINOR.Common.Extensions.PCL;
-using DALRINOR.Entity.Storage.Core;
+using DALRINOR.Common.DB.PCL;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;

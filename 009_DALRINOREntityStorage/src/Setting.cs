@@ -1,5 +1,5 @@
 using DALRINOR.Common.PCL;
-using DALRINOR.Entity.Storage.Core;
+using DALRINOR.Common.DB.PCL;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 using System.Data;

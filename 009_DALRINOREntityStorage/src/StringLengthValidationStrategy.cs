@@ -1,4 +1,4 @@
-using DALRINOR.Entity.Core;
+using DALRINOR.Common.PCL;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
@@ -40,23 +40,23 @@ namespace DALRINOR.Entity.Storage
 			// lie in 0 to Int32.MaxValue.
 			RangeAttribute attr = new RangeAttribute(0, Int32.MaxValue);
 			StringPropertyInstance maxProperty = new StringPropertyInstance(
-				name: MaximumProperty,
-				displayName: MaximumProperty,
+				propertyName: MaximumProperty,
+				label: MaximumProperty,
 				description: "Maximum length of a string value.",
-				viewType: ViewType.TextBox,
-				orderHint: 0,
-				attributes: new List<ValidationAttribute>() { attr },
-				width:3.0
+				editor: ViewType.TextBox,
+				order: 0,
+				validators: new List<ValidationAttribute>() { attr },
+				heightMultiplier:3.0
 			);
 
 			StringPropertyInstance minProperty = new StringPropertyInstance(
-				name: MinimumProperty,
-				displayName: MinimumProperty,
+				propertyName: MinimumProperty,
+				label: MinimumProperty,
 				description: "Minimum length of a string value.",
-				viewType: ViewType.TextBox,
-				orderHint: 0,
-				attributes: new List<ValidationAttribute>() { attr },
-				width:3.0
+				editor: ViewType.TextBox,
+				order: 0,
+				validators: new List<ValidationAttribute>() { attr },
+				heightMultiplier:3.0
 			);
 
 

@@ -1,5 +1,5 @@
-using DALRINOR.Entity.Storage.Core.CustomFields;
-using DALRINOR.Entity.Core;
+using DALRINOR.Common.DB.PCL.CustomFields;
+using DALRINOR.Common.PCL;
 using System;
 using System.ComponentModel.DataAnnotations;
 using System.Xml.Serialization;

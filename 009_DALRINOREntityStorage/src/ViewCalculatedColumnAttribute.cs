@@ -4,13 +4,13 @@ using System.Data;
 using System.Diagnostics;
 using System.Linq;
 using System.Reflection;
-using DALRINOR.Entity.Storage.Core;
+using DALRINOR.Common.DB.PCL;
 
 namespace DALRINOR.Entity.Storage
 {
     [DebuggerDisplay("Column={Name} Type={Type}")]
     [AttributeUsage(AttributeTargets.Property, AllowMultiple = false)]
-    public sealed class ViewCalculatedColumnAttribute : Attribute, IEquatable<Core.ColumnAttribute>
+    public sealed class ViewCalculatedColumnAttribute : Attribute, IEquatable<ColumnAttribute>
     {
         private readonly string _Action;
 
@@ -81,9 +81,9 @@ namespace DALRINOR.Entity.Storage
         /// Carries over Scale, Precision and Update so the plain column definition keeps the same
         /// settings.
         /// </summary>
-        public Core.ColumnAttribute AsColumnAttribute()
+        public ColumnAttribute AsColumnAttribute()
         {
-            return new Core.ColumnAttribute(Name , Type , VarcharCount)
+            return new ColumnAttribute(Name , Type , VarcharCount)
                    {
                        Scale = Scale ,
                        Precision = Precision ,
@@ -91,7 +91,7 @@ namespace DALRINOR.Entity.Storage
                    };
         }
 
-        public bool Equals(Core.ColumnAttribute other)
+        public bool Equals(ColumnAttribute other)
         {
             if (ReferenceEquals(null , other))
             {
@@ -118,7 +118,7 @@ namespace DALRINOR.Entity.Storage
                 return true;
             }
 
-            return obj is Core.ColumnAttribute && Equals((Core.ColumnAttribute) obj);
+            return obj is ColumnAttribute && Equals((ColumnAttribute) obj);
         }
 
         public override int GetHashCode()
@@ -154,7 +154,7 @@ namespace DALRINOR.Entity.Storage
         /// </summary>
         public class ViewCalculatedColumnArtifact
         {
-            public ViewCalculatedColumnArtifact(string query , string innerJoin , string selectColumn , Core.ColumnAttribute columnAttribute, Core.TableAttribute tableAccess, string checkExists, string leftOuterJoin)
+            public ViewCalculatedColumnArtifact(string query , string innerJoin , string selectColumn , ColumnAttribute columnAttribute, TableAttribute tableAccess, string checkExists, string leftOuterJoin)
             {
                 CreateSQL = query;
                 InnerJoinSQL = innerJoin;
@@ -168,8 +168,8 @@ namespace DALRINOR.Entity.Storage
             public string CreateSQL { get; }
             public string InnerJoinSQL { get; }
             public string SelectColumnSQL { get; }
-            public Core.ColumnAttribute ColumnAttribute { get; }
-            public Core.TableAttribute TableAccess { get; }
+            public ColumnAttribute ColumnAttribute { get; }
+            public TableAttribute TableAccess { get; }
             public string CheckExists { get; }
             public string LeftOuterJoinSQL { get; }
         }

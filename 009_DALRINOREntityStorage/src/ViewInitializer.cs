@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Reflection;
 using System.Collections.Generic;
-using DALRINOR.Entity.Storage.Core;
+using DALRINOR.Common.DB.PCL;
 
 namespace DALRINOR.Entity.Storage
 {

@@ -1,6 +1,6 @@
 using DALRINOR.Common.DB.PCL;
 using DALRINOR.Common.DB.PCL.DAL;
-using DALRINOR.Common.DB.PCL.DALUtils;
+using static DALRINOR.Common.DB.PCL.DALUtils;
 using DALRINOR.Common.Extensions.PCL;
 using System;
 using System.Collections.Generic;
@@ -328,7 +328,7 @@ namespace DALRINOR.Entity.Storage.TSQL
 
             // Every column, the key included, is sent as a parameter even when the key is left out
             // of the INSERT list; the extra parameter is simply not referenced by the statement.
-            object results = new DALRINOR.Common.DB.PCL.DALUtils.DAL().GetScalar(base.ConnectionProvider, sql, _CommandTimeout, paramaters);
+            object results = Inline.GetScalar(base.ConnectionProvider, sql, _CommandTimeout, paramaters);
 
             // With a non-identity key the scalar read back is not used and -1 is returned, so
             // callers must take the key from the item they passed in.
@@ -344,7 +344,7 @@ namespace DALRINOR.Entity.Storage.TSQL
 
             object[] paramaters = ToParams(item);
 
-            DataTable dt = new DALRINOR.Common.DB.PCL.DALUtils.DAL().GetDataTable(base.ConnectionProvider, true, sql, _CommandTimeout, paramaters);
+            DataTable dt = Inline.GetDataTable(base.ConnectionProvider, true, sql, _CommandTimeout, paramaters);
             DataRow dr = dt.Rows[0];
             // The upsert script always returns one row with a Created bit, so Rows[0] exists
             // whichever branch ran; the bit is rendered as "True" or "False", which bool.Parse
@@ -358,7 +358,7 @@ namespace DALRINOR.Entity.Storage.TSQL
             // already holds the key it was matched on.
             if (wasCreated)
             {
-                pi.SetValue(item, dr[ca.Name].ToDotNET(ca.Type));
+                pi.SetValue(item, SQLToDotNETUtils.ToDotNET(dr[ca.Name], ca.Type));
             }
 
             // This overload always returns -1; the outcome is reported through wasCreated and the
@@ -385,7 +385,7 @@ namespace DALRINOR.Entity.Storage.TSQL
             string sql;
             _Queries.TryGetValue("Delete", out sql);
 
-            var results = new DALRINOR.Common.DB.PCL.DALUtils.DAL().ExecuteNonQuery(base.ConnectionProvider, sql, _CommandTimeout,
+            var results = Inline.ExecuteNonQuery(base.ConnectionProvider, sql, _CommandTimeout,
                                                                                                 "@" + _KeyPair.Value.Name, _KeyPair.Key.GetValue(item));
         }
 
@@ -528,7 +528,7 @@ namespace DALRINOR.Entity.Storage.TSQL
 
             string schemaName = _TableAttribute.Schema ?? DBO;
             string checkSchemaSql = "select count(*) from sys.schemas where name=@schemaName";
-            DAL gd = new DAL();
+            DAL gd = Inline;
             object results = gd.GetScalar(base.ConnectionProvider, checkSchemaSql, "@schemaName", schemaName);
             int count = int.Parse(results.ToString());
             // The schema is created when it is missing, before the table, because CREATE TABLE
@@ -549,7 +549,7 @@ namespace DALRINOR.Entity.Storage.TSQL
             InitializeOMDAL();
 
             string sql = "select count(*) from information_schema.tables where TABLE_SCHEMA=@schemaName AND TABLE_NAME=@tableName";
-            var results = new DALRINOR.Common.DB.PCL.DALUtils.DAL().GetScalar(base.ConnectionProvider, sql, _CommandTimeout,
+            var results = Inline.GetScalar(base.ConnectionProvider, sql, _CommandTimeout,
                                                                     // parameters
                                                                     "@schemaName", _TableAttribute.Schema ?? DBO,
                                                                     "@tableName", _TableAttribute.Name);
@@ -578,11 +578,11 @@ namespace DALRINOR.Entity.Storage.TSQL
             // runs on that transaction's connection.
             if (transaction == null)
             {
-                dt = new DALRINOR.Common.DB.PCL.DALUtils.DAL().GetDataTable(base.ConnectionProvider, true, sql, _CommandTimeout);
+                dt = Inline.GetDataTable(base.ConnectionProvider, true, sql, _CommandTimeout);
             }
             else
             {
-                dt = new DALRINOR.Common.DB.PCL.DALUtils.DAL().GetDataTable(transaction, sql, _CommandTimeout);
+                dt = Inline.GetDataTable(transaction, sql, _CommandTimeout);
             }
 
             List<T> dalItems = new List<T>();
@@ -615,7 +615,7 @@ namespace DALRINOR.Entity.Storage.TSQL
                 // constructor gave them.
                 if ((dr.ItemArray[i] is DBNull) == false)
                 {
-                    var val = dr.ItemArray[i].ToDotNET(ca.Type);
+                    var val = SQLToDotNETUtils.ToDotNET(dr.ItemArray[i], ca.Type);
                     pi.SetValue(item, val);
                 }
             }
@@ -650,7 +650,7 @@ namespace DALRINOR.Entity.Storage.TSQL
 
             object[] paramaters = ToParams(item);
 
-            var results = new DALRINOR.Common.DB.PCL.DALUtils.DAL().ExecuteNonQuery(base.ConnectionProvider, sql, _CommandTimeout, paramaters);
+            var results = Inline.ExecuteNonQuery(base.ConnectionProvider, sql, _CommandTimeout, paramaters);
         }
     }
 }

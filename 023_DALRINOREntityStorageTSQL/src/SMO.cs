@@ -1911,7 +1911,7 @@ namespace DALRINOR.Entity.Storage.TSQL
 
             List<string> connectedUsers = new List<string>();
 
-            using (SqlConnection conn = new SqlConnection(connectionInfo.ADONETConnectionString))
+            using (Microsoft.Data.SqlClient.SqlConnection conn = new Microsoft.Data.SqlClient.SqlConnection(connectionInfo.ADONETConnectionString))
             {
                 ServerConnection server = new ServerConnection(conn);
                 using (DataTable whoData = new DataTable())
@@ -1970,7 +1970,7 @@ namespace DALRINOR.Entity.Storage.TSQL
         /// <returns>The drives attached to the specified server.</returns>
         public static DataTable ListServerDrives(Server server)
         {
-            return server.EnumAvailableMedia(MediaTypes.Disk);
+            return server.EnumAvailableMedia(MediaTypes.FixedDisk);
         }
 
         /// <summary>

@@ -1088,7 +1088,7 @@ namespace DALRINOR.Entity.Storage.TSQL
          ColumnAttribute ca = update.PropInfo.GetCustomAttribute<ColumnAttribute>();
 
          //Creates Alter Table Language
-         if (update.UpdateAttribute.Type == DBContextUpdateAttribute.UpdateType.New)
+         if (update.UpdateAttribute.Type == DBContextUpdateAttribute.UpdateType.Add)
          {
             var colDefinition = CreateColumnDefinition(ca);
 
@@ -1096,7 +1096,7 @@ namespace DALRINOR.Entity.Storage.TSQL
             alterTableStatements += @"ALTER TABLE " + tableName + " ADD " + colDefinition + " DEFAULT (" +
                                     CustomTypeHelper.GetDefaultValue(ca.Type) + "); " + Environment.NewLine;
          }
-         else if (update.UpdateAttribute.Type == DBContextUpdateAttribute.UpdateType.Update)
+         else if (update.UpdateAttribute.Type == DBContextUpdateAttribute.UpdateType.Remove)
          {
             throw new NotImplementedException();
          }

@@ -258,7 +258,7 @@ namespace DALRINOR.Entity.Storage.SQLite
                 cols += BuildCreateColumnDefinition(pi, ca) + ", " + System.Environment.NewLine;
             }
             // Cuts off the separator and line break appended after the last column definition.
-            cols = cols.Substring(0, cols.Length - 4);  // get rid of comma
+            cols = cols.Substring(0, cols.Length - (2 + System.Environment.NewLine.Length));  // get rid of comma
             var identity = keyPair.Key.GetCustomAttributes<IdentityAttribute>();
             string querypk = "";
             // The key becomes PRIMARY KEY when it has no IdentityAttribute or is marked as

@@ -1,3 +1,4 @@
+using DALRINOR.Common.DB.PCL;
 using System.Reflection;
 
 namespace DALRINOR.Entity.Storage.Core

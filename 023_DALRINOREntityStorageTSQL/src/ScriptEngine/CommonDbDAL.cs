@@ -1,6 +1,6 @@
 using DALRINOR.Common.DB.PCL;
 using DALRINOR.Entity.Storage.TSQL.ScriptEngine;
-using DALRINOR.Entity.Storage.TSQL.Scripts;
+using Scripts = DALRINOR.Entity.Storage.TSQL.ScriptEngine;
 
 
 namespace DALRINOR.Entity.Storage.TSQL.ScriptEngine

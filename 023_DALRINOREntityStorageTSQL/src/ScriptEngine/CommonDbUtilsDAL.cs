@@ -1,7 +1,7 @@
 namespace DALRINOR.Entity.Storage.TSQL.ScriptEngine
 {
     using DALRINOR.Common.DB.PCL;
-    using DALRINOR.Common.DB.PCL.DALUtils;
+    using DAL = DALRINOR.Common.DB.PCL.DALUtils;
     using DALRINOR.Common.Extensions.PCL;
     using DALRINOR.Common.PCL;
     using DALRINOR.Common.PCL.Gui;

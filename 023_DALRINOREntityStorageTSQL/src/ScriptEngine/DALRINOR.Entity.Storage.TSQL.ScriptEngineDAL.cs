@@ -25,15 +25,15 @@ namespace DALRINOR.Entity.Storage.TSQL.ScriptEngine
 		/// </summary>
 		public void BootstrapDB(IDBConnectionProvider connectionStringProvider)
 		{
-			bool historyTableNeeded = !connectionStringProvider.TableExists(DbScripts.ScriptEngine_HistoryTableName);
-			bool crupNeeded = !connectionStringProvider.StoredProcedureExists(DbScripts.ScriptEngine_CRUProcName);
+			bool historyTableNeeded = !CommonDBUtils.TableExists(connectionStringProvider, DbScripts.ScriptEngine_HistoryTableName);
+			bool crupNeeded = !CommonDBUtils.StoredProcedureExists(connectionStringProvider, DbScripts.ScriptEngine_CRUProcName);
 			// Bootstrap only executes if we need to do something.
 			if (!historyTableNeeded && !crupNeeded)
 			{
 				return;
 			}
 			// And then we proceed to use SMO to do it, all transacted and whatnot.
-			using (SqlConnection adoDbConnection = new SqlConnection(connectionStringProvider.ADONETConnectionString))
+			using (Microsoft.Data.SqlClient.SqlConnection adoDbConnection = new Microsoft.Data.SqlClient.SqlConnection(connectionStringProvider.ADONETConnectionString))
 			{
 				bool transactionHadIssues = false;
 				ServerConnection serverConnection = new ServerConnection(adoDbConnection);
@@ -81,7 +81,7 @@ namespace DALRINOR.Entity.Storage.TSQL.ScriptEngine
 		/// </summary>
 		public void ExecuteScripts<T>(ScriptEngine<T> scriptEngine, IEnumerable<T> scripts) where T : Script, new()
 		{
-			using (SqlConnection adoDbConnection = new SqlConnection(scriptEngine.ConnectionStringProvider.ADONETConnectionString))
+			using (Microsoft.Data.SqlClient.SqlConnection adoDbConnection = new Microsoft.Data.SqlClient.SqlConnection(scriptEngine.ConnectionStringProvider.ADONETConnectionString))
 			{
 				bool transactionHadIssues = false;
 				ServerConnection serverConnection = new ServerConnection(adoDbConnection);

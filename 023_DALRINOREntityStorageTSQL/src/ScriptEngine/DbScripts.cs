@@ -1,7 +1,7 @@
 namespace DALRINOR.Entity.Storage.TSQL.ScriptEngine
 {
     using DALRINOR.Common.DB.PCL;
-    using DALRINOR.Common.DB.PCL.DALUtils;
+    using static DALRINOR.Common.DB.PCL.DALUtils;
 
 
     public class DbScripts : DALBase, IDbScriptsDAL

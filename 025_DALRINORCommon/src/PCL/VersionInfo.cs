@@ -15,12 +15,16 @@ namespace DALRINOR.Common.PCL
             AssemblyFullName = assembly.FullName;
             AssemblyVersion = assemblyVersion ?? name.Version;
             FileVersion = fileVersion;
+            var token = name.GetPublicKeyToken();
+            PublicKeyTokenString = token == null ? string.Empty : BitConverter.ToString(token).Replace("-", string.Empty).ToLowerInvariant();
         }
 
         public string AssemblyName { get; }
         public string AssemblyFullName { get; }
         public Version AssemblyVersion { get; }
         public Version FileVersion { get; }
+        /// <summary>The assembly's public key token in hex; empty for an unsigned assembly.</summary>
+        public string PublicKeyTokenString { get; }
 
         public override string ToString()
         {

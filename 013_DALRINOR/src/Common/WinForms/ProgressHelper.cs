@@ -14,7 +14,7 @@ namespace DALRINOR.Common.WinForms
     /// If ProgressHelper is nested within another ProgressHelper, any settings changes in the nested ProgressHelper affect all
     /// levels until the inner ProgressHelper is disposed.
     /// </remarks>
-    public sealed class ProgressHelper : IDisposable
+    public sealed class ProgressHelper : IDisposable, DALRINOR.Common.PCL.Gui.IProgressHelper
     {
         /// <summary>
         /// Setting PercentComplete to this, hides the relavent ProgressBar.

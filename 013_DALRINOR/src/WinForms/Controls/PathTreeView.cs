@@ -65,7 +65,7 @@ namespace DALRINOR.WinForms.Controls
 		{
 			InitializeComponent();
 			// Above 96 DPI the expand and collapse images are rescaled to match the display.
-			if (DeviceDpi > 96)
+			if (this.GetDeviceDpi() > 96)
 			{
 				_TreeViewGrid.Tree.NodeImageCollapsed = Utilities.RescaleImageForHighDPI(Properties.Resources.bullet_toggle_plus, this);
 				_TreeViewGrid.Tree.NodeImageExpanded = Utilities.RescaleImageForHighDPI(Properties.Resources.bullet_toggle_minus, this);

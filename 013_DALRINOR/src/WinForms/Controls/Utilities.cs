@@ -17,6 +17,20 @@ namespace DALRINOR.WinForms.Controls
         public static Font DefaultFormFont { get; private set; }
         public static Font DefaultFormBoldFont { get; private set; }
 
+        /// <summary>
+        /// Control.DeviceDpi came with .NET Framework 4.7; a runtime without it (Mono) draws at
+        /// 96 DPI, so it is read through reflection.
+        /// </summary>
+        private static readonly System.Reflection.PropertyInfo DeviceDpiProperty = typeof(Control).GetProperty("DeviceDpi");
+
+        /// <summary>
+        /// The control's DPI, or 96 where the runtime does not report it.
+        /// </summary>
+        public static int GetDeviceDpi(this Control control)
+        {
+            return DeviceDpiProperty == null ? 96 : (int)DeviceDpiProperty.GetValue(control);
+        }
+
         static Utilities()
         {
             DefaultFormFont = new Font("Segoe UI", 10F);
@@ -167,7 +181,7 @@ namespace DALRINOR.WinForms.Controls
         {
             // At 96 DPI or lower the same instance comes back; otherwise a new bitmap comes back
             // that the caller owns.
-            if (control.DeviceDpi <= 96)
+            if (control.GetDeviceDpi() <= 96)
             {
                 return image;
             }
@@ -182,7 +196,7 @@ namespace DALRINOR.WinForms.Controls
         public static void ScaleFormControlImages(this Control control)
         {
             // At standard DPI nothing is replaced.
-            if (control.DeviceDpi <= 96)
+            if (control.GetDeviceDpi() <= 96)
             {
                 return;
             }

@@ -1,0 +1,316 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.ComponentModel.DataAnnotations;
+using System.Data;
+using System.Data.Common;
+using System.Data.SqlClient;
+using System.IO;
+using System.Linq;
+using DALRINOR.Common.DB.PCL;
+using DALRINOR.Common.DB.PCL.CustomFields;
+using DALRINOR.Entity.Storage;
+using DALRINOR.Entity.Storage.SQLite;
+using DALRINOR.Entity.Storage.TSQL;
+using Xunit;
+
+namespace Backend.Tests
+{
+    /// <summary>
+    /// Part 009's entity storage: a DBContext's DBSets keeping entities, a relationship and a
+    /// custom field in a SQLite file (part 024's provider), and the T-SQL its relationship
+    /// strategies build for SQL Server.
+    /// </summary>
+    public class EntityStorageTests : IDisposable
+    {
+        [Table("Job", IncludeSettingsTable = false, IncludeCustomFieldsTable = false)]
+        public class Job : DatabaseEntity
+        {
+            [Column("Name", SqlDbType.VarChar, 50)]
+            public string Name { get; set; } = "";
+
+            [Column("Hours", SqlDbType.Int)]
+            public int Hours { get; set; }
+        }
+
+        [Table("Invoice", IncludeSettingsTable = false, IncludeCustomFieldsTable = false)]
+        public class Invoice : DatabaseEntity
+        {
+            [Column("Number", SqlDbType.VarChar, 20)]
+            public string Number { get; set; } = "";
+
+            [Foreign(OneToManyIDInForeignStrategy.ATTRIBUTE_TAG, "Lines", LeafKeyPropertyName = "InvoiceID")]
+            public ObservableCollection<InvoiceLine> Lines { get; set; } = new ObservableCollection<InvoiceLine>();
+        }
+
+        [Table("InvoiceLine", IncludeSettingsTable = false, IncludeCustomFieldsTable = false)]
+        public class InvoiceLine : DatabaseEntity
+        {
+            [Column("InvoiceID", SqlDbType.Int)]
+            public int InvoiceID { get; set; }
+
+            [Column("Item", SqlDbType.VarChar, 50)]
+            public string Item { get; set; } = "";
+        }
+
+        /// <summary>
+        /// Keeps user-defined fields in a SiteCustomFields table.
+        /// </summary>
+        [Table("Site", IncludeSettingsTable = false)]
+        public class Site : CustomDataEntity
+        {
+            [Column("Name", SqlDbType.VarChar, 50)]
+            public string Name { get; set; } = "";
+        }
+
+        public class YardContext : DBContext
+        {
+            public YardContext(IDBConnectionProvider connectionProvider) : base(connectionProvider, SQLiteLanguageService.Current)
+            {
+            }
+
+            public DBSet<Job> Jobs { get; set; }
+
+            public DBSet<Invoice> Invoices { get; set; }
+
+            public DBSet<InvoiceLine> InvoiceLines { get; set; }
+
+            public DBSet<Site> Sites { get; set; }
+        }
+
+        private readonly string _File = Path.Combine(Path.GetTempPath(), "entitystorage_" + Guid.NewGuid().ToString("N") + ".db");
+        private readonly SQLiteConnectionInfo _Connection;
+        private readonly YardContext _Context;
+
+        /// <summary>
+        /// The custom field storage (relationship and field types) is set up first, as the sets
+        /// need it, then the context's tables are created.
+        /// </summary>
+        public EntityStorageTests()
+        {
+            _Connection = new SQLiteConnectionInfo(_File);
+            EntityStorageManager.Initialize(new CustomFieldDBContext(_Connection, SQLiteLanguageService.Current));
+            _Context = new YardContext(_Connection);
+            new DBContextManager(_Context, SQLiteLanguageService.Current).EnsureDBContextExists();
+        }
+
+        public void Dispose()
+        {
+            _Context.Dispose();
+            EntityStorageManager.CustomFieldDBContext.Dispose();
+            File.Delete(_File);
+        }
+
+        [Fact]
+        public void DBSetCreatesRetrievesUpdatesAndDeletesAnEntity()
+        {
+            Assert.True(_Context.AllDatabaseObjectsExist());
+
+            var job = (Job)_Context.Jobs.Default();
+            job.Name = "Survey";
+            job.Hours = 8;
+            job.Save();
+            Assert.True(job.ID > 0);
+
+            var stored = _Context.Jobs.Retrieve(job.ID);
+            Assert.Equal(("Survey", 8, job.Guid), (stored.Name, stored.Hours, stored.Guid));
+
+            // An entity read through the set saves itself back through it.
+            stored.Hours = 10;
+            stored.Save();
+            Assert.Equal(10, _Context.Jobs.Retrieve().Single().Hours);
+
+            stored.Delete();
+            Assert.Empty(_Context.Jobs.Retrieve());
+            Assert.Equal(0, _Context.Jobs.Count());
+        }
+
+        [Fact]
+        public void RelationshipSavesAndLoadsTheHostsCollection()
+        {
+            var invoice = (Invoice)_Context.Invoices.Default();
+            invoice.Number = "INV-7";
+            foreach (var item in new[] { "Gravel", "Asphalt" })
+            {
+                var line = (InvoiceLine)_Context.InvoiceLines.Default();
+                line.Item = item;
+                invoice.Lines.Add(line);
+            }
+
+            // Saving the host saves its lines with the host's key in their InvoiceID column.
+            invoice.Save();
+
+            var stored = _Context.Invoices.Retrieve(invoice.ID);
+            Assert.Equal(new[] { "Asphalt", "Gravel" }, stored.Lines.Select(l => l.Item).OrderBy(i => i));
+            Assert.All(stored.Lines, l => Assert.Equal(invoice.ID, l.InvoiceID));
+
+            var resolver = _Context.Invoices.EntityInitializer.RelationshipResolvers.Single();
+            Assert.True(resolver.DoesHostHaveRelationshipToForeignValue(_Connection, stored.Lines.First()));
+        }
+
+        [Fact]
+        public void CustomFieldIsStoredAndReadBackWithItsEntity()
+        {
+            // The field and relationship types are rows of the custom field storage; starting it
+            // again on the same file finds them instead of adding them twice.
+            var previousContext = EntityStorageManager.CustomFieldDBContext;
+            EntityStorageManager.Initialize(new CustomFieldDBContext(_Connection, SQLiteLanguageService.Current));
+            previousContext.Dispose();
+            Assert.All(CustomEntityRelationshipType.Strategies.Keys, type => Assert.True(type.ID > 0));
+            Assert.Equal(CustomEntityRelationshipType.Strategies.Count, EntityStorageManager.CustomFieldDBContext.EntityRelationshipType.Retrieve().Count);
+            Assert.Equal(CustomType.TypeValues.Count(), EntityStorageManager.CustomFieldDBContext.CustomType.Retrieve().Count);
+
+            // A text field "Color" on sites: its definition is handed to the custom fields set,
+            // and its table gets the column.
+            var customFields = (CustomFieldsDBSet)_Context.Sites.CustomFieldHelper.CustomFieldsDBSet;
+            var color = new CustomColumn(true) { DisplayName = "Color", AbbreviatedName = "Col", CustomType = CustomType.DefaultCustomTypes.String };
+            var language = SQLiteLanguageService.Current;
+            var table = customFields.EntityInitializer;
+            DALUtils.Inline.ExecuteNonQuery(_Connection, language.CreateTable(table.Table, table.ColumnAttributes, table.KeyPair, null));
+            DALUtils.Inline.ExecuteNonQuery(_Connection, language.CreateAlterTableAddColumn(table.Table, color.Attribute, color.CustomType.DefaultValue));
+            customFields.DisableInitialize = true;
+            customFields.ReInitialize(new ICustomColumn[] { color });
+
+            var site = (Site)_Context.Sites.Default();
+            site.Name = "North yard";
+            site.CustomData["Color"] = "Red";
+            site.Save();
+
+            var stored = _Context.Sites.Retrieve(site.ID);
+            Assert.Equal("North yard", stored.Name);
+            Assert.Equal("Red", stored.CustomData["Color"]);
+            Assert.Equal(site.ID, stored.CustomData.ID);
+        }
+
+        [Fact]
+        public void RelationshipStrategyBuildsGuardedTsqlForTheLeafColumn()
+        {
+            var initializer = EntityDBInitializer.GetOrCreate(typeof(Invoice), TsqlLanguageService.Current);
+            var queries = initializer.RelationshipResolvers.Single().RelData.Queries;
+
+            Assert.Equal("dbo_Invoice_Lines_JunctionedWith_dbo_InvoiceLine", queries.Name);
+            // The column and its foreign key are added only when the column is not there yet.
+            Assert.StartsWith("IF NOT EXISTS (SELECT Column_Name FROM INFORMATION_SCHEMA.COLUMNS WHERE Table_Schema='dbo' AND Table_Name='InvoiceLine' AND Column_Name='InvoiceID')", queries.CreateRelationship);
+            Assert.Contains("ALTER TABLE [dbo].[InvoiceLine] ADD", queries.CreateRelationship);
+            Assert.Contains("REFERENCES", queries.CreateRelationship);
+            Assert.Contains("SELECT 1", queries.IsRelationshipPresent);
+        }
+
+        [Fact]
+        public void BatchUpdateBuildsItsTsqlProcedureForTheColumn()
+        {
+            var connection = new RecordingConnectionProvider();
+            var initializer = EntityDBInitializer.GetOrCreate(typeof(Job), TsqlLanguageService.Current);
+            var update = new DBSetUpdate<Job>(null, null, connection, TsqlLanguageService.Current, new CrudMechanic[0], initializer, null, null);
+
+            // The IDs go in as a SqlClient table-valued parameter, which only a SQL Server
+            // connection takes: here the batch is rolled back at that step.
+            var error = Assert.Throws<Exception>(() => update.UpdateBatch(new Job { Hours = 12 }, new PropertyDefinitionWrapper(typeof(Job).GetProperty("Hours")), new[] { 3, 5 }));
+            Assert.Equal("Rolled back transaction.", error.Message);
+
+            Assert.Equal(new[] { "BEGIN", "EXEC", "EXEC", "COMMIT", "BEGIN", "EXEC", "ROLLBACK" }, connection.Log.Select(entry => entry.Split(' ')[0]));
+            Assert.Contains("CREATE TYPE dbo.IDList AS TABLE(ID INT);", connection.Log[1]);
+            Assert.Contains("DROP PROCEDURE [dbo].[EntityMirrorBatchUpdate];", connection.Log[2]);
+            var procedure = connection.Log[5];
+            Assert.Contains("CREATE PROCEDURE [dbo].[EntityMirrorBatchUpdate]", procedure);
+            // The value parameter is declared from the column: @Hours of the column's type.
+            Assert.Matches(@"@ids dbo\.IDList READONLY,\s+@Hours\[int\]\s+AS", procedure);
+            Assert.Contains("UPDATE [dbo].[Job] SET [Hours]=@Hours", procedure);
+            Assert.Contains("INNER JOIN @ids idList ON idList.ID=[dbo].[Job].ID;", procedure);
+        }
+
+        /// <summary>
+        /// A connection that records the batches sent to it instead of running them.
+        /// </summary>
+        private sealed class RecordingConnectionProvider : IDBConnectionProvider
+        {
+            public List<string> Log { get; } = new List<string>();
+
+            public DbConnection CreateConnection() => new RecordingConnection(Log);
+            public DbConnection CreateConnection(ConnectionString conStringType) => CreateConnection();
+            public DbConnection CreateConnection(bool dtcSafeConnection) => CreateConnection();
+            public string LegacyADODBConnectionString => "";
+            public string ADONETConnectionString => "recording";
+            public string ADONETDTCSafeConnectionString => "recording";
+            public SqlImplementation Implementation => SqlImplementation.SqlServer;
+            public string Server => "";
+            public string Database => "";
+            public string Username => "";
+            public string Password => "";
+            public ILanguageService LanguageService => TsqlLanguageService.Current;
+            public DbDataAdapter CreateDataAdapter() => throw new NotSupportedException();
+            public DbDataAdapter CreateDataAdapter(DbCommand selectCommand) => throw new NotSupportedException();
+            public void ClearAllPools() { }
+            public IDBConnectionProvider Clone(string server) => this;
+            public IDBConnectionProvider Clone(string server, string username, string password) => this;
+            public IDBConnectionProvider Clone(string server, string database, string username, string password) => this;
+            public object Clone() => this;
+        }
+
+        private sealed class RecordingConnection : DbConnection
+        {
+            private readonly List<string> _Log;
+            private ConnectionState _State = ConnectionState.Closed;
+
+            public RecordingConnection(List<string> log) { _Log = log; }
+
+            public override string ConnectionString { get; set; } = "recording";
+            public override string Database => "";
+            public override string DataSource => "";
+            public override string ServerVersion => "";
+            public override ConnectionState State => _State;
+            public override void ChangeDatabase(string databaseName) { }
+            public override void Close() { _State = ConnectionState.Closed; }
+            public override void Open() { _State = ConnectionState.Open; }
+
+            protected override DbTransaction BeginDbTransaction(IsolationLevel isolationLevel)
+            {
+                _Log.Add("BEGIN");
+                return new RecordingTransaction(this, _Log);
+            }
+
+            protected override DbCommand CreateDbCommand() => new RecordingCommand(this, _Log);
+        }
+
+        private sealed class RecordingTransaction : DbTransaction
+        {
+            private readonly List<string> _Log;
+            private readonly DbConnection _Connection;
+
+            public RecordingTransaction(DbConnection connection, List<string> log) { _Connection = connection; _Log = log; }
+
+            public override IsolationLevel IsolationLevel => IsolationLevel.ReadCommitted;
+            protected override DbConnection DbConnection => _Connection;
+            public override void Commit() => _Log.Add("COMMIT");
+            public override void Rollback() => _Log.Add("ROLLBACK");
+        }
+
+        private sealed class RecordingCommand : DbCommand
+        {
+            private readonly List<string> _Log;
+            private readonly SqlCommand _Parameters = new SqlCommand();
+
+            public RecordingCommand(DbConnection connection, List<string> log) { DbConnection = connection; _Log = log; }
+
+            public override string CommandText { get; set; }
+            public override int CommandTimeout { get; set; }
+            public override CommandType CommandType { get; set; }
+            public override bool DesignTimeVisible { get; set; }
+            public override UpdateRowSource UpdatedRowSource { get; set; }
+            protected override DbConnection DbConnection { get; set; }
+            protected override DbTransaction DbTransaction { get; set; }
+            protected override DbParameterCollection DbParameterCollection => _Parameters.Parameters;
+            public override void Cancel() { }
+            public override void Prepare() { }
+            protected override DbParameter CreateDbParameter() => new SqlParameter();
+            public override object ExecuteScalar() => throw new NotSupportedException();
+            protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior) => throw new NotSupportedException();
+
+            public override int ExecuteNonQuery()
+            {
+                _Log.Add("EXEC " + CommandText);
+                return 0;
+            }
+        }
+    }
+}

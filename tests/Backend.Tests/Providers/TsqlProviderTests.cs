@@ -1,0 +1,67 @@
+using System;
+using System.ComponentModel.DataAnnotations;
+using System.Data;
+using System.Linq;
+using DALRINOR.Common.DB.PCL;
+using DALRINOR.Entity.Storage.TSQL;
+using Xunit;
+
+namespace Backend.Tests
+{
+    /// <summary>
+    /// Part 023's GenericTSQLDAL keeping an annotated entity in a database of the SQL Server
+    /// stand-in (stubs/SqlServer, started by test.sh), reached through SqlDBConnectionInfo's
+    /// ordinary connection string.
+    /// </summary>
+    public class TsqlProviderTests
+    {
+        [Table("Crew", "field")]
+        public class CrewMember
+        {
+            [Key, Identity(true), Column("CrewID", SqlDbType.Int)]
+            public int ID { get; set; }
+
+            [Column("Name", SqlDbType.VarChar), StringLength(50)]
+            public string Name { get; set; }
+
+            [Column("Hours", SqlDbType.Int)]
+            public int Hours { get; set; }
+        }
+
+        /// <summary>A new database on the stand-in, reached with its login.</summary>
+        private static SqlDBConnectionInfo NewDatabase()
+        {
+            string port = Environment.GetEnvironmentVariable("SQLSERVER_STANDIN_PORT");
+            Assert.False(string.IsNullOrEmpty(port), "SQLSERVER_STANDIN_PORT is not set: start the SQL Server stand-in (stubs/start-services.sh).");
+            var server = new SqlServerConnectionInfo("127.0.0.1," + port,
+                Environment.GetEnvironmentVariable("SQLSERVER_STANDIN_USER"), Environment.GetEnvironmentVariable("SQLSERVER_STANDIN_PASSWORD"));
+            string database = "Providers_" + Guid.NewGuid().ToString("N");
+            DALUtils.Inline.ExecuteNonQuery(server, "CREATE DATABASE [" + database + "]");
+            return new SqlDBConnectionInfo(server, database);
+        }
+
+        [Fact]
+        public void GenericTSQLDALCreatesReadsUpdatesAndDeletesRows()
+        {
+            var dal = new GenericTSQLDAL<CrewMember>(NewDatabase());
+            // Creates the schema first, then the table with an IDENTITY key.
+            dal.InitializeTable();
+            Assert.True(dal.IsTableInitialized());
+
+            int first = dal.Create(new CrewMember { Name = "Ada", Hours = 8 });
+            int second = dal.Create(new CrewMember { Name = "Bo", Hours = 6 });
+            Assert.NotEqual(first, second);
+
+            CrewMember bo = dal.Retrieve().Single(c => c.ID == second);
+            Assert.Equal("Bo", bo.Name);
+
+            bo.Hours = 10;
+            dal.Update(bo);
+            dal.Delete(dal.Retrieve().Single(c => c.ID == first));
+
+            CrewMember left = dal.Retrieve().Single();
+            Assert.Equal(second, left.ID);
+            Assert.Equal(10, left.Hours);
+        }
+    }
+}
