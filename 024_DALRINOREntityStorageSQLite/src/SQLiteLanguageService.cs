@@ -26,7 +26,7 @@ namespace DALRINOR.Entity.Storage.SQLite
         /// </summary>
         public static void Install()
         {
-            SQLLanguageService.Install(Current, SqlImplementation.SqlServer);
+            SQLLanguageService.Install(Current, SqlImplementation.SQLite);
         }
 
         /// <summary>
