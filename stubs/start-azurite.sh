@@ -9,6 +9,7 @@ _AZURITE_ROOT="$(cd "$(dirname "${BASH_SOURCE[0]}")/.." && pwd)"
 _AZURITE_DIR="$_AZURITE_ROOT/.run/azurite"
 
 if [ ! -x "$_AZURITE_DIR/node_modules/.bin/azurite-blob" ]; then
+	command -v npm >/dev/null || { apt-get update -qq && DEBIAN_FRONTEND=noninteractive apt-get install -y -qq nodejs npm >/dev/null; }
 	npm install --prefix "$_AZURITE_DIR" azurite@3.37.0 --no-audit --no-fund --loglevel=error >/dev/null
 fi
 

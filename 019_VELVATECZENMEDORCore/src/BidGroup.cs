@@ -3,11 +3,7 @@ using System.Data.SQLite;
 using DALRINOR.Common.PCL;
 using DALRINOR.Entity.Storage.SQLite;
 using VELVATEC.Common;
-using VELVATEC.Common.Entity;
 using VELVATEC.Common.DB;
-using DALRINOR.Common.PCL.CollectionExtensions;
-using DALRINOR.Common.PCL.ObjectExtensions;
-using DALRINOR.Common.PCL.StringExtensions;
 
 namespace VELVATEC.ZENMEDOR.Core
 {

@@ -16,7 +16,6 @@ using DALRINOR.Common.WinForms;
 using DALRINOR.Common.Extensions.PCL;
 using DALRINOR.Common.DB.PCL;
 using System.Collections.ObjectModel;
-using DALRINOR.Common.PCL.DesignByContract;
 using System.Diagnostics;
 using System.Runtime.CompilerServices;
 

@@ -11,7 +11,7 @@ using DALRINOR.Entity.Storage.SQLite;
 using DALRINOR.Entity.Storage.TSQL;
 using System.Data.SqlClient;
 using System.Threading.Tasks;
-using DALUtils = VELVATEC.Common.DB.DALUtils;
+using DALUtils = DALRINOR.Common.DB.PCL.DALUtils;
 
 namespace VELVATEC.ZENMEDOR.Core
 {

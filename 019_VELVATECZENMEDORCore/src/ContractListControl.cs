@@ -389,7 +389,7 @@ namespace VELVATEC.ZENMEDOR.Core
 				var selectedCheckedOutBy = _CheckedOutByComboBox.SelectedItem.ToString().Trim();
 
 				var activeOnly = _ActiveOnlyRadioButton.Checked;
-				var searchText = _SearchTextBox.GetFormattedText(SearchTextBox.CSHARP_FILTER_FORMAT).Trim();
+				var searchText = _SearchTextBox.GetFormattedText(SearchTextBox.CSHARP_FILTER_FORMAT.ESCAPE_APOSTROPHES).Trim();
 
 				var jalletecOnly = _JALLETECOnlyRadioButton.Checked;
 				var localOnly = _LocalOnlyRadioButton.Checked;
@@ -935,7 +935,7 @@ namespace VELVATEC.ZENMEDOR.Core
 					OnWaitStarted();
 
 					// Adjust which columns are shown
-					_ListEngine.ShowHideGridColumns(grid: _ContractsGridTreeview);
+					_ListEngine.ShowHideGridColumns(gridControl: _ContractsGridTreeview);
 
 					if (_ContractListFormSettings.ActiveContractsOnly)
 					{

@@ -1,4 +1,4 @@
-using DALRINOR.Common.DB.PCL.DALUtils;
+using static DALRINOR.Common.DB.PCL.DALUtils;
 using C1.Win.C1FlexGrid;
 using System;
 using System.Collections.Generic;

@@ -11,7 +11,6 @@ using System.Drawing.Design;
 using System.Windows.Forms;
 using VisualHint.SmartPropertyGrid;
 using WeifenLuo.WinFormsUI.Docking;
-using DALRINOR.Common.DB.Core;
 using static VELVATEC.ZENMEDOR.Core.CoreDBUtils;
 
 namespace VELVATEC.ZENMEDOR.Core
@@ -126,7 +125,7 @@ namespace VELVATEC.ZENMEDOR.Core
 			}
 		}
 
-		private void _Contract_PropertyChanged(object sender, PropertyChangedEventArgs e)
+		private void _Contract_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
 		{
 			try
 			{

@@ -9,7 +9,8 @@ using System.Diagnostics;
 using System.Linq;
 
 using VELVATEC.Common.DB;
-using VELVATEC.Common.DB.DALUtils;
+using static DALRINOR.Common.DB.PCL.DALUtils;
+using DALRINOR.Common.DB.PCL;
 
 using DALRINOR.Common.PCL.Security;
 using DALRINOR.Entity.Storage.TSQL;
@@ -71,13 +72,13 @@ namespace VELVATEC.ZENMEDOR.Core
                     var dbVersionTableExists = CommonDBUtils.TableExists(trans, Resources.DBVersionInfo_DBVersion_TableName);
                     if (!dbVersionTableExists)
                     {
-                        Common.DB.DALUtils.Inline.ExecuteNonQuery(trans, Resources.DBVersionInfo_DBVersion_TableDefinition);
+                        DALRINOR.Common.DB.PCL.DALUtils.Inline.ExecuteNonQuery(trans, Resources.DBVersionInfo_DBVersion_TableDefinition);
                     }
 
                     var functionExists = CommonDBUtils.FunctionExists(trans, Resources.DBVersionInfo_GetMERLDBVersion_FunctionName);
                     if (!functionExists)
                     {
-                        Common.DB.DALUtils.Inline.ExecuteNonQuery(trans, Resources.DBVersionInfo_GetMERLDBVersion_FunctionDefinition);
+                        DALRINOR.Common.DB.PCL.DALUtils.Inline.ExecuteNonQuery(trans, Resources.DBVersionInfo_GetMERLDBVersion_FunctionDefinition);
                     }
 
                     // The MinAppVersion column is added before the function is created. Its own
@@ -94,13 +95,13 @@ namespace VELVATEC.ZENMEDOR.Core
                     var procExists = CommonDBUtils.StoredProcedureExists(trans, Resources.DBVersionInfo_DBVersionInfo_ProcName);
                     if (!procExists)
                     {
-                        Common.DB.DALUtils.Inline.ExecuteNonQuery(trans, Resources.DBVersionInfo_DBVersionInfo_ProcedureDefinition);
+                        DALRINOR.Common.DB.PCL.DALUtils.Inline.ExecuteNonQuery(trans, Resources.DBVersionInfo_DBVersionInfo_ProcedureDefinition);
                     }
 
                     procExists = CommonDBUtils.StoredProcedureExists(trans, Resources.DBVersionInfo_DBVersionInfo_UpdateDBVersion_ProcName);
                     if (!procExists)
                     {
-                        Common.DB.DALUtils.Inline.ExecuteNonQuery(trans, Resources.DBVersionInfo_DBVersionInfo_UpdateDBVersion_ProcedureDefinition);
+                        DALRINOR.Common.DB.PCL.DALUtils.Inline.ExecuteNonQuery(trans, Resources.DBVersionInfo_DBVersionInfo_UpdateDBVersion_ProcedureDefinition);
                     }
 
                     trans.Commit();

@@ -1,7 +1,6 @@
 using System.ComponentModel;
 using DALRINOR.DockPanelSuite;
 using VELVATEC.Common;
-using VELVATEC.Common.Settings;
 
 namespace VELVATEC.ZENMEDOR.Core
 {

@@ -3,7 +3,7 @@ using System.ComponentModel;
 namespace VELVATEC.ZENMEDOR.Core
 {
     /// <summary>
-    /// Values run from 0 to 12; Undefined is 0 for an unset value.
+    /// Values run from 0 to 13; Undefined is 0 for an unset value.
     /// </summary>
     public enum MenuType
     {
@@ -35,6 +35,8 @@ namespace VELVATEC.ZENMEDOR.Core
         [Description("Project Estimator")]
         ProjectEstimator = 11,
         [Description("Job Manager")]
-        JobManager = 12
+        JobManager = 12,
+        [Description("Debug")]
+        Debug = 13
     }
 }

@@ -2,12 +2,7 @@ using System.Windows.Forms;
 using DALRINOR.Common;
 using DALRINOR.Common.PCL;
 using VELVATEC.Common;
-using VELVATEC.Common.Entity;
-using VELVATEC.Common.Extensions;
 using VELVATEC.Common.DB;
-using VELVATEC.Common.Interfaces;
-using VELVATEC.Common.Interfaces.ListOfValues;
-using VELVATEC.Common.Database_Operations;
 
 namespace VELVATEC.ZENMEDOR.Core
 {

@@ -1,8 +1,9 @@
 using System.Collections.Generic;
+using VELVATEC.Common.DB;
 
 namespace VELVATEC.ZENMEDOR.Core
 {
-    public class UserInterfaceHelper : DALRINOR.Entity.View.Core.UIHelper.IUIHelper,UIDBHelper.IUIDBHelper
+    public partial class UserInterfaceHelper : DALRINOR.Entity.View.Core.UIHelper.IUIHelper,UIDBHelper.IUIDBHelper
     {
         /// <summary>
         /// These are set through the type name, so constructing this helper replaces the

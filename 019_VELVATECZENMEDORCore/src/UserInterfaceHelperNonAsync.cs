@@ -9,32 +9,32 @@ namespace VELVATEC.ZENMEDOR.Core
         public DALRINOR.Entity.View.Core.DialogResult Show(string text)
         {
             // No owner window is passed, so the dialog is not tied to any open form.
-            return System.Windows.Forms.MessageBox.Show(text);
+            return (DALRINOR.Entity.View.Core.DialogResult)System.Windows.Forms.MessageBox.Show(text);
         }
 
         public DALRINOR.Entity.View.Core.DialogResult Show(string text, string caption)
         {
-            return System.Windows.Forms.MessageBox.Show(text, caption);
+            return (DALRINOR.Entity.View.Core.DialogResult)System.Windows.Forms.MessageBox.Show(text, caption);
         }
 
         public DALRINOR.Entity.View.Core.DialogResult Show(string text, string caption, DALRINOR.Entity.View.Core.MessageHelpers.MessageBoxButtons buttons)
         {
-            return System.Windows.Forms.MessageBox.Show(text, caption, buttons);
+            return (DALRINOR.Entity.View.Core.DialogResult)System.Windows.Forms.MessageBox.Show(text, caption, (System.Windows.Forms.MessageBoxButtons)buttons);
         }
 
         public DALRINOR.Entity.View.Core.DialogResult Show(string text, string caption, DALRINOR.Entity.View.Core.MessageHelpers.MessageBoxButtons buttons, DALRINOR.Entity.View.Core.MessageHelpers.MessageBoxIcon icon)
         {
-            return System.Windows.Forms.MessageBox.Show(text, caption, buttons, icon);
+            return (DALRINOR.Entity.View.Core.DialogResult)System.Windows.Forms.MessageBox.Show(text, caption, (System.Windows.Forms.MessageBoxButtons)buttons, (System.Windows.Forms.MessageBoxIcon)icon);
         }
 
         public DALRINOR.Entity.View.Core.DialogResult Show(string text, string caption, DALRINOR.Entity.View.Core.MessageHelpers.MessageBoxButtons buttons, DALRINOR.Entity.View.Core.MessageHelpers.MessageBoxIcon icon, DALRINOR.Entity.View.Core.MessageHelpers.MessageBoxDefaultButton defaultButton)
         {
-            return System.Windows.Forms.MessageBox.Show(text, caption, buttons, icon, defaultButton);
+            return (DALRINOR.Entity.View.Core.DialogResult)System.Windows.Forms.MessageBox.Show(text, caption, (System.Windows.Forms.MessageBoxButtons)buttons, (System.Windows.Forms.MessageBoxIcon)icon, (System.Windows.Forms.MessageBoxDefaultButton)defaultButton);
         }
 
         public DALRINOR.Entity.View.Core.DialogResult Show(string text, string caption, DALRINOR.Entity.View.Core.MessageHelpers.MessageBoxButtons buttons, DALRINOR.Entity.View.Core.MessageHelpers.MessageBoxIcon icon, DALRINOR.Entity.View.Core.MessageHelpers.MessageBoxDefaultButton defaultButton, DALRINOR.Entity.View.Core.MessageHelpers.MessageBoxOptions options)
         {
-            return System.Windows.Forms.MessageBox.Show(text, caption, buttons, icon, defaultButton, options);
+            return (DALRINOR.Entity.View.Core.DialogResult)System.Windows.Forms.MessageBox.Show(text, caption, (System.Windows.Forms.MessageBoxButtons)buttons, (System.Windows.Forms.MessageBoxIcon)icon, (System.Windows.Forms.MessageBoxDefaultButton)defaultButton, (System.Windows.Forms.MessageBoxOptions)options);
         }
 
         /// <summary>
@@ -42,7 +42,7 @@ namespace VELVATEC.ZENMEDOR.Core
         /// </summary>
         public DALRINOR.Entity.View.Core.DialogResult Show(string text, string caption, DALRINOR.Entity.View.Core.MessageHelpers.MessageBoxButtons buttons, DALRINOR.Entity.View.Core.MessageHelpers.MessageBoxIcon icon, DALRINOR.Entity.View.Core.MessageHelpers.MessageBoxDefaultButton defaultButton, DALRINOR.Entity.View.Core.MessageHelpers.MessageBoxOptions options, string helpFilePath)
         {
-            return System.Windows.Forms.MessageBox.Show(text, caption, buttons, icon, defaultButton, options, helpFilePath);
+            return (DALRINOR.Entity.View.Core.DialogResult)System.Windows.Forms.MessageBox.Show(text, caption, (System.Windows.Forms.MessageBoxButtons)buttons, (System.Windows.Forms.MessageBoxIcon)icon, (System.Windows.Forms.MessageBoxDefaultButton)defaultButton, (System.Windows.Forms.MessageBoxOptions)options, helpFilePath);
         }
 
         /// <summary>
@@ -50,7 +50,7 @@ namespace VELVATEC.ZENMEDOR.Core
         /// </summary>
         public DALRINOR.Entity.View.Core.DialogResult Show(string text, string caption, DALRINOR.Entity.View.Core.MessageHelpers.MessageBoxButtons buttons, DALRINOR.Entity.View.Core.MessageHelpers.MessageBoxIcon icon, DALRINOR.Entity.View.Core.MessageHelpers.MessageBoxDefaultButton defaultButton, DALRINOR.Entity.View.Core.MessageHelpers.MessageBoxOptions options, bool displayHelpButton)
         {
-            return System.Windows.Forms.MessageBox.Show(text, caption, buttons, icon, defaultButton, options, displayHelpButton);
+            return (DALRINOR.Entity.View.Core.DialogResult)System.Windows.Forms.MessageBox.Show(text, caption, (System.Windows.Forms.MessageBoxButtons)buttons, (System.Windows.Forms.MessageBoxIcon)icon, (System.Windows.Forms.MessageBoxDefaultButton)defaultButton, (System.Windows.Forms.MessageBoxOptions)options, displayHelpButton);
         }
 
         /// <summary>
@@ -59,7 +59,7 @@ namespace VELVATEC.ZENMEDOR.Core
         /// </summary>
         public DALRINOR.Entity.View.Core.DialogResult Show(string text, string caption, DALRINOR.Entity.View.Core.MessageHelpers.MessageBoxButtons buttons, DALRINOR.Entity.View.Core.MessageHelpers.MessageBoxIcon icon, DALRINOR.Entity.View.Core.MessageHelpers.MessageBoxDefaultButton defaultButton, DALRINOR.Entity.View.Core.MessageHelpers.MessageBoxOptions options, string helpFilePath, DALRINOR.Entity.View.Core.MessageHelpers.HelpNavigator navigator)
         {
-            return System.Windows.Forms.MessageBox.Show(text, caption, buttons, icon, defaultButton, options, helpFilePath, navigator);
+            return (DALRINOR.Entity.View.Core.DialogResult)System.Windows.Forms.MessageBox.Show(text, caption, (System.Windows.Forms.MessageBoxButtons)buttons, (System.Windows.Forms.MessageBoxIcon)icon, (System.Windows.Forms.MessageBoxDefaultButton)defaultButton, (System.Windows.Forms.MessageBoxOptions)options, helpFilePath, (System.Windows.Forms.HelpNavigator)navigator);
         }
 
         /// <summary>
@@ -67,12 +67,12 @@ namespace VELVATEC.ZENMEDOR.Core
         /// </summary>
         public DALRINOR.Entity.View.Core.DialogResult Show(string text, string caption, DALRINOR.Entity.View.Core.MessageHelpers.MessageBoxButtons buttons, DALRINOR.Entity.View.Core.MessageHelpers.MessageBoxIcon icon, DALRINOR.Entity.View.Core.MessageHelpers.MessageBoxDefaultButton defaultButton, DALRINOR.Entity.View.Core.MessageHelpers.MessageBoxOptions options, string helpFilePath, string keyword)
         {
-            return System.Windows.Forms.MessageBox.Show(text, caption, buttons, icon, defaultButton, options, helpFilePath, keyword);
+            return (DALRINOR.Entity.View.Core.DialogResult)System.Windows.Forms.MessageBox.Show(text, caption, (System.Windows.Forms.MessageBoxButtons)buttons, (System.Windows.Forms.MessageBoxIcon)icon, (System.Windows.Forms.MessageBoxDefaultButton)defaultButton, (System.Windows.Forms.MessageBoxOptions)options, helpFilePath, keyword);
         }
 
         public DALRINOR.Entity.View.Core.DialogResult Show(string text, string caption, DALRINOR.Entity.View.Core.MessageHelpers.MessageBoxButtons buttons, DALRINOR.Entity.View.Core.MessageHelpers.MessageBoxIcon icon, DALRINOR.Entity.View.Core.MessageHelpers.MessageBoxDefaultButton defaultButton, DALRINOR.Entity.View.Core.MessageHelpers.MessageBoxOptions options, string helpFilePath, DALRINOR.Entity.View.Core.MessageHelpers.HelpNavigator navigator, object param)
         {
-            return System.Windows.Forms.MessageBox.Show(text, caption, buttons, icon, defaultButton, options, helpFilePath, navigator);
+            return (DALRINOR.Entity.View.Core.DialogResult)System.Windows.Forms.MessageBox.Show(text, caption, (System.Windows.Forms.MessageBoxButtons)buttons, (System.Windows.Forms.MessageBoxIcon)icon, (System.Windows.Forms.MessageBoxDefaultButton)defaultButton, (System.Windows.Forms.MessageBoxOptions)options, helpFilePath, (System.Windows.Forms.HelpNavigator)navigator);
         }
     }
 }

@@ -10,7 +10,7 @@ namespace VELVATEC.ZENMEDOR.Core
     /// Modal dialog that checks the new password and stores it hashed on the supplied user info,
     /// which it updates and saves in place.
     /// </summary>
-    public class UserPasswordChangeForm : ZENMEDORBaseForm
+    public partial class UserPasswordChangeForm : ZENMEDORBaseForm
     {
         private ZENMEDORUserInfo _userInfo;
 

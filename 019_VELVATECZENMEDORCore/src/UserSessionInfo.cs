@@ -3,7 +3,7 @@ using DALRINOR.Common.DB;
 using DALRINOR.Common.DB.PCL;
 using DALRINOR.Common.PCL;
 using System.Data;
-using VELVATEC.Common.DB.DALUtils;
+using DAL = DALRINOR.Common.DB.PCL.DALUtils;
 
 
 namespace VELVATEC.ZENMEDOR.Core

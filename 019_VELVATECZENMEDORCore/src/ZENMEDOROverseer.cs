@@ -10,7 +10,7 @@ using DALRINOR.Common.DB;
 using DALRINOR.Common.DB.PCL;
 using DALRINOR.Common.Extensions.PCL;
 
-using DAL = VELVATEC.Common.DB.DALUtils;
+using DAL = DALRINOR.Common.DB.PCL.DALUtils;
 
 namespace VELVATEC.ZENMEDOR.Core
 {

@@ -15,10 +15,11 @@ using DALRINOR.DockPanelSuite;
 using DALRINOR.Entity.Storage.TSQL;
 using DALRINOR.Common.Extensions;
 using DALRINOR.Common.Extensions.PCL;
+using StringExtensions = DALRINOR.Common.Extensions.PCL.StringExtensions;
 using SettingsStrings = VELVATEC.ZENMEDOR.Properties.Settings;
 using DALRINOR;
 using VELVATEC.Common;
-using DALRINOR.Common.DB.PCL.DALUtils;
+using DAL = DALRINOR.Common.DB.PCL.DALUtils;
 using System.Data.SqlClient;
 using DALRINOR.Common.WinForms;
 using System.Data;
@@ -30,6 +31,8 @@ namespace VELVATEC.ZENMEDOR
         public MainForm()
         {
             this.InitializeComponent();
+            // The dock panel needs its theme before any window docks in it; the saved theme applies from the start.
+            ThemeUtils.ApplyTheme(this._DockPanel, SettingsStrings.Default.DockPanelTheme);
             // The saved per-plugin dock list can deserialize as null on first run. The indexers
             // used later need an instance.
             if (SettingsStrings.Default.PluginDocumentStates == null) { SettingsStrings.Default.PluginDocumentStates = new Core.PluginDocumentStates(); }
@@ -245,13 +248,13 @@ namespace VELVATEC.ZENMEDOR
             menuDict.Add(Core.MenuType.File, this._FileMenuItem.DropDownItems);
             menuDict.Add(Core.MenuType.Reports, this._ReportsMenuItem.DropDownItems);
             menuDict.Add(Core.MenuType.Tools, this._ToolsMenuItem.DropDownItems);
-            menuDict.Add(Core.MenuType.Main, this._MenuStrip.Items);
+            menuDict.Add(Core.MenuType.Root, this._MenuStrip.Items);
             menuDict.Add(Core.MenuType.Settings, this._SettingsMenuItem.DropDownItems);
             menuDict.Add(Core.MenuType.SettingsReset, this._SettingsResetTopMenuItem.DropDownItems);
             menuDict.Add(Core.MenuType.Help, this._HelpMenuItem.DropDownItems);
             menuDict.Add(Core.MenuType.Debug, this._DebugMenuItem.DropDownItems);
             menuDict.Add(Core.MenuType.BidUtility, this._BidUtilityMenuItem.DropDownItems);
-            menuDict.Add(Core.MenuType.Estimator, this._EstimatorMenuItem.DropDownItems);
+            menuDict.Add(Core.MenuType.ProjectEstimator, this._EstimatorMenuItem.DropDownItems);
             menuDict.Add(Core.MenuType.JobManager, this._JobManagerMenuItem.DropDownItems);
 
             Utils.Plugins.BootstrapPluginMenus(menuDict);
@@ -1291,7 +1294,7 @@ namespace VELVATEC.ZENMEDOR
                                     // The bulk import and the ledger record share one transaction,
                                     // so a file is only marked as applied when its data actually
                                     // committed.
-                                    new VELVATEC.Common.DB.BulkFileImporter().Import(tran, filePath, Path.GetFileNameWithoutExtension(updateFile));
+                                    new DALRINOR.Common.DB.PCL.BulkFileImporter().Import(tran, filePath, Path.GetFileNameWithoutExtension(updateFile));
                                     // The ledger date is the date published in the update index,
                                     // not the local time. The next check compares against this
                                     // value.

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Reflection;
 
 using DALRINOR.Common.PCL;
+using VELVATEC.ZENMEDOR.Core;
 
 namespace VELVATEC.ZENMEDOR
 {

@@ -5,7 +5,7 @@ using System.Data.SqlClient;
 using System.Linq;
 using System.Text;
 
-using DALRINOR.Common.DB.PCL.DALUtils;
+using static DALRINOR.Common.DB.PCL.DALUtils;
 using DALRINOR.Common.PCL;
 using DALRINOR.Common.Extensions.PCL;
 using DALRINOR.Entity.Storage.TSQL;

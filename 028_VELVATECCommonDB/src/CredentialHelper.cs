@@ -1,7 +1,7 @@
 namespace VELVATEC.Common.DB
 {
 	using System.Threading;
-	using DALRINOR.Entity.View.Core.UIHelper;
+	using static DALRINOR.Entity.View.Core.UIHelper;
 
 	/// <summary>
 	/// Implements IUICredentialHelper explicitly, so these methods are reachable only through an

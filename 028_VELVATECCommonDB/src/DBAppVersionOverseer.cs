@@ -16,7 +16,7 @@ using System.Xml.Serialization;
 using DALRINOR.Common;
 using DALRINOR.Common.DB;
 using DALRINOR.Common.DB.PCL;
-using DALRINOR.Common.DB.PCL.DALUtils;
+using DAL = DALRINOR.Common.DB.PCL.DALUtils;
 using DALRINOR.Common.Extensions.PCL;
 using DALRINOR.Common.PCL;
 using DALRINOR.Common.PCL.Security;
@@ -385,7 +385,7 @@ namespace VELVATEC.Common.DB
 			if (connectionProvider == null)
 				throw new ArgumentNullException("connectionProvider", "Parameter 'connectionProvider' can not be null.");
 
-			using (var connection = connectionProvider.CreateConnection(forceRawDBConnection: true))
+			using (var connection = connectionProvider.CreateConnection(dtcSafeConnection: true))
 				{
 				connection.Open();
 				using (var transaction = connection.BeginTransaction()) // Defaults to read committed isolation level.

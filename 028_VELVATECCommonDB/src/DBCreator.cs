@@ -10,6 +10,7 @@ using DALRINOR.Common.Utils;
 using DALRINOR.Common.Extensions;
 using DALRINOR.Common.DB.PCL;
 using DALRINOR.Entity.Storage.TSQL;
+using DALRINOR.Entity.Storage.TSQL.ScriptEngine;
 
 namespace VELVATEC.Common.DB
 {
@@ -141,7 +142,7 @@ namespace VELVATEC.Common.DB
 				SMO.CreateDatabase(connectionInfo.Server, database);
 				SMO.BindLogin(connectionInfo.Server, userName, database);
 				SMO.ChangeUserDefaultSchema(connectionInfo.Server, userName, database, userName);
-				SMO.AddUserToDatabaseRole(connectionInfo.Server, database, userName, DBRoles.owner);
+				SMO.AddUserToDatabaseRole(connectionInfo.Server, database, userName, DBRoles.db_owner);
 			}
 			else
 			{
@@ -149,7 +150,7 @@ namespace VELVATEC.Common.DB
 				SMO.CreateDatabase(connectionInfo.Server, connectionInfo.Username, connectionInfo.Password, database);
 				SMO.BindLogin(connectionInfo.Server, userName, connectionInfo.Username, connectionInfo.Password, database);
 				SMO.ChangeUserDefaultSchema(connectionInfo.Server, connectionInfo.Username, connectionInfo.Password, userName, database, userName);
-				SMO.AddUserToDatabaseRole(connectionInfo.Server, database, connectionInfo.Username, connectionInfo.Password, userName, DBRoles.owner);
+				SMO.AddUserToDatabaseRole(connectionInfo.Server, database, connectionInfo.Username, connectionInfo.Password, userName, DBRoles.db_owner);
 			}
 			// The returned connection uses the new owner login, not the administrative credentials
 			// used to create it.

@@ -12,6 +12,7 @@ using DALRINOR.Common.PCL;
 using DALRINOR.Common.Utils;
 using DALRINOR.Common.WinForms;
 using DALRINOR.Entity.Storage.TSQL;
+using DALRINOR.Common.DB.PCL;
 using DALRINOR.WinForms.Controls;
 using System.IO;
 using System.ComponentModel;
@@ -32,7 +33,7 @@ namespace VELVATEC.Common.DB
         private bool _GonnaOverwriteBackup;
         private bool _CloseOnSuccessfulBackup;
         private bool _IsBizzy;
-        private SerializableDictionary<string, string> _LastBackupRestorePaths;
+        private Dictionary<string, string> _LastBackupRestorePaths;
         #endregion Private Fields
 
         #region Constructors
@@ -667,7 +668,7 @@ namespace VELVATEC.Common.DB
                     stripped = Path.GetFileNameWithoutExtension(stripped) + "_" + version + ".bak";
                 }
 
-                if (false || MiscExtensions.InDebugMode())
+                if (false || DALRINOR.Common.Extensions.MiscExtensions.InDebugMode())
                 {
                     // Runs after the version suffix, so in debug mode the result is
                     // "Sales_<version>_DEV.bak".

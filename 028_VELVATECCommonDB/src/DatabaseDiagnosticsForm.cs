@@ -83,6 +83,7 @@ namespace VELVATEC.Common.DB
       /// NUM_PAGES_THRESHOLD pages.
       /// </summary>
       private const int FRAG_THRESHOLD = 0, NUM_PAGES_THRESHOLD = 1000;
+      private static readonly object[] EMPTY_OBJECT_ARRAY = new object[0];
       #endregion
 
       #region Constructor
@@ -292,7 +293,7 @@ namespace VELVATEC.Common.DB
                   this.DoOnUIThread( () =>
                   {
                      _ProgressLabel.Text = tableName;
-                  }, waitForCompletion: true );
+                  }, runSynchronously: true );
 
                   try
                   {
@@ -323,7 +324,7 @@ namespace VELVATEC.Common.DB
 
                      // The 300-second timeout applies to each table's statement on its own, not to
                      // the whole run.
-                     int effectedRows = Inline.ExecuteNonQuery( _ConnectionInfo, command, commandTimeOutSeconds: 300, parameterValues: EMPTY_OBJECT_ARRAY );
+                     int effectedRows = Inline.ExecuteNonQuery( _ConnectionInfo, command, commandTimeout: 300, parameters: EMPTY_OBJECT_ARRAY );
                   }
                   catch ( SqlException ex )
                   {
@@ -346,7 +347,7 @@ namespace VELVATEC.Common.DB
                UIManagerShowView( UIViews.DISCONNECTED );
                Cursor = Cursors.Default;
                _ProgressLabel.Visible = false;
-            }, waitForCompletion: false );
+            }, runSynchronously: false );
          }
       }
 
@@ -396,7 +397,7 @@ namespace VELVATEC.Common.DB
                ex.DisplayException( this );
                isConnected = false;
                UIManagerShowView( UIViews.DISCONNECTED );
-            }, waitForCompletion: false );
+            }, runSynchronously: false );
          }
       }
 
@@ -566,7 +567,7 @@ namespace VELVATEC.Common.DB
                    this.DoOnUIThread( () =>
                     {
                        _DatabaseComboBox.DataSource = null;
-                    }, waitForCompletion: true );
+                    }, runSynchronously: true );
 
                    if ( allGood )
                    {
@@ -632,7 +633,7 @@ namespace VELVATEC.Common.DB
                        // The grid is bound on the UI thread, and the worker waits for that before
                        // the callback shows the CONNECTED view.
                        _DiagnosticsDataGridView.DataSource = table;
-                    }, waitForCompletion: true );
+                    }, runSynchronously: true );
                 }
                 catch ( Exception ex )
                 {

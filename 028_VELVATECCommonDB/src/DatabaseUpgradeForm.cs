@@ -10,6 +10,7 @@ using DALRINOR.Common.Extensions.PCL;
 using DALRINOR.Common.Utils;
 using DALRINOR.Common.WinForms;
 using DALRINOR.Entity.Storage.TSQL;
+using DALRINOR.Common.DB.PCL;
 using DALRINOR.WinForms.Controls;
 
 namespace VELVATEC.Common.DB {

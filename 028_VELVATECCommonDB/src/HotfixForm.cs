@@ -8,6 +8,7 @@ using System.Windows.Forms;
 using DALRINOR.Common.Extensions.PCL;
 using DALRINOR.Common.Utils;
 using DALRINOR.Entity.Storage.TSQL;
+using DALRINOR.Common.DB.PCL;
 using DALRINOR.WinForms.Controls;
 using System.IO;
 using System.Linq;

@@ -480,12 +480,6 @@ namespace VELVATEC.Common.DB
                             // Closing is allowed only here: the flag stops Connection_StateChange
                             // from treating this close as an explicit one and throwing.
                             _ShushItsJustMe = true;
-                            // The connection is closed before the root TransactionScope is
-                            // disposed; the root's scope is the last one disposed.
-                            _Connection.Close();
-                            _Connection.Dispose();
-                            _Connection.StateChange -= new StateChangeEventHandler(Connection_StateChange);
-                            _Connection.Disposed -= new EventHandler(Connection_Disposed); ;
                             DateTime _TransEnded;
                             string _TransTime;
                             try
@@ -500,6 +494,15 @@ namespace VELVATEC.Common.DB
                             {
                                 System.Diagnostics.Trace.WriteLine("Swallowed exception (" + sTAEx.GetType().Name + "). I bet the transaction timed out, didn't it: " + sTAEx.ToString(), typeof(LocalTransactionScope).Name);
                             }
+
+                            // The connection is closed after the root TransactionScope is
+                            // disposed (the transaction has ended): Mono's SqlClient reads the
+                            // enlisted transaction on Close, which its System.Transactions refuses
+                            // while a completed scope is still the current one.
+                            _Connection.Close();
+                            _Connection.Dispose();
+                            _Connection.StateChange -= new StateChangeEventHandler(Connection_StateChange);
+                            _Connection.Disposed -= new EventHandler(Connection_Disposed); ;
 
                             _TransactionScope = null;
                             _Connection = null;

@@ -18,6 +18,7 @@ using DALRINOR.WinForms.Controls;
 
 using DALRINOR.SmartPropertyGrid;
 using VisualHint.SmartPropertyGrid;
+using DALRINOR.Entity.Storage.TSQL.ScriptEngine;
 
 namespace VELVATEC.Common.DB
 {

@@ -10,6 +10,7 @@ using System.Data;
 using System.Linq;
 using System.Windows.Forms;
 using System.Diagnostics;
+using DALRINOR.Entity.Storage.TSQL.ScriptEngine;
 
 namespace VELVATEC.Common.DB
 {

@@ -9,6 +9,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using DALRINOR.Entity.Storage.TSQL.ScriptEngine;
 
 namespace VELVATEC.Common.DB
 {
@@ -262,7 +263,7 @@ namespace VELVATEC.Common.DB
 		{
 			var assemblyDirectoryPath = Path.GetDirectoryName(assemblyFullPath);
 			var allTypes = new List<Type>();
-			var scriptType = typeof(VELVATEC.Common.DB.Script);
+			var scriptType = typeof(Script);
 			// Types are loaded through a separate AppDomain whose base directory is the assembly's
 			// folder, so that the assembly's dependencies can be resolved from there.
 			var domain = AppDomain.CreateDomain("ScriptVersioning_AppDomain", AppDomain.CurrentDomain.Evidence, assemblyDirectoryPath, string.Empty, false);

@@ -182,7 +182,7 @@ namespace VELVATEC.ZENMEDOR.Core.Plugins
         {
             try
             {
-                using (ScriptVersioningForm frm = new ScriptVersioningForm())
+                using (ScriptVersioningForm frm = new ScriptVersioningForm(typeof(CoreDBUtils).Assembly.Location, System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"..\..\..\")))
                 {
                     frm.ShowDialog(ZENMEDOROverseer.HostingWindow);
                 }
@@ -413,7 +413,7 @@ namespace VELVATEC.ZENMEDOR.Core.Plugins
             codesList.Add(new CommonTask("Pay Item Code List", MenuTaskPayItemCodeList_Click, "Show the Pay Item Code List", Resources.payitemcodes));
             codesList.Add(new CommonTask("Average Unit Price Item List", MenuTaskAUPItemList_Click, "Show the Pay Item Code List--only include items with an Average Unit Price", Resources.AUP));
             codesList.Add(new CommonTask("User Defined Pay Item Codes", MenuTaskUserItemList_Click, "Add/Edit user-defined pay item codes", Resources.UserCodes));
-            ret[CommonTaskType.Code] = codesList;
+            ret[CommonTaskType.PayItems] = codesList;
             //
             // Create one or more lists of file locations. File location lists are displayed in 
             // the tasks bar of the parent ZENMEDOR form to provide the user with a location in the 
@@ -423,7 +423,7 @@ namespace VELVATEC.ZENMEDOR.Core.Plugins
             var files = new List<CommonTask>();
             files.Add(new CommonTask("Resource Library", MenuTaskResourceLibrary_Click, "Show the Resource Library", Resources.resource_library));
             files.Add(new CommonTask("Backup ZENMEDOR Database", MenuTaskBackupDatabase_Click, "Backup the ZENMEDOR Database", Resources.database_save));
-            ret[CommonTaskType.File] = files;
+            ret[CommonTaskType.Tools] = files;
 
             return ret;
         }
@@ -487,7 +487,7 @@ namespace VELVATEC.ZENMEDOR.Core.Plugins
         /// <returns>Interfaces the plugin provides.</returns>
         public override PluginType ImplementsPlugin()
         {
-            return PluginType.Basic;
+            return PluginType.None;
         }
 
         /// <summary>

@@ -56,7 +56,7 @@ namespace VELVATEC.ZENMEDOR.LocalJobManager
             // The taskpad offers only new and open. The other actions are in the File menu.
             commonTasks.Add(new CommonTask("New Local Job", this.MenuTaskNewLocalJob_Click, "Add a New Local Job", Properties.Resources.book_add));
             commonTasks.Add(new CommonTask("Open Local Job", this.MenuTaskOpenLocalJob_Click, "Open an existing Local Job", Properties.Resources.book_edit));
-            tasks.Add(CommonTaskType.FILE_TASKS, commonTasks);
+            tasks.Add(CommonTaskType.JobManager, commonTasks);
 
             return tasks;
         }
@@ -144,7 +144,7 @@ namespace VELVATEC.ZENMEDOR.LocalJobManager
             menuTasks.Add(RecentMenuItems[5]);
             menuTasks.Add(RecentMenuItems[6]);
 
-            menus.Add(MenuType.FILE_MENU, menuTasks);
+            menus.Add(MenuType.JobManager, menuTasks);
 
             // reports menu
             List<ToolStripItem> menuReports = new List<ToolStripItem>();
@@ -153,7 +153,7 @@ namespace VELVATEC.ZENMEDOR.LocalJobManager
             menuItem = new ClonableToolStripMenuItem("Local Job Reports...", Properties.Resources.printer, MenuTaskReports_Click);
             menuReports.Add(menuItem);
 
-            menus.Add(MenuType.MENU_REPORTS, menuReports);
+            menus.Add(MenuType.Reports, menuReports);
 
             // settings menu
             List<ToolStripItem> menuSettings = new List<ToolStripItem>();
@@ -161,7 +161,7 @@ namespace VELVATEC.ZENMEDOR.LocalJobManager
             // reset dock settings
             menuSettings.Add(resetDockPanelSettingsMenuItem.Clone());
 
-            menus.Add(MenuType.MENU_SETTINGS, menuSettings);
+            menus.Add(MenuType.SettingsReset, menuSettings);
 
             return menus;
         }
@@ -169,10 +169,10 @@ namespace VELVATEC.ZENMEDOR.LocalJobManager
         /// <summary>
         /// Returns the overall type of plugin
         /// </summary>
-        /// <returns>Returns PluginType.LOCAL_JOB_MANAGER</returns>
+        /// <returns>Returns PluginType.JobManager</returns>
         public override PluginType ImplementsPlugin()
         {
-            return PluginType.LOCAL_JOB_MANAGER;
+            return PluginType.JobManager;
         }
         /// <summary>
         /// Initializes the plugin
@@ -211,7 +211,7 @@ namespace VELVATEC.ZENMEDOR.LocalJobManager
             }
 
             // Both new and loaded settings are initialized with this plugin before use.
-            _Settings.Initialize(this, PluginType.LOCAL_JOB_MANAGER);
+            _Settings.Initialize(this, PluginType.JobManager);
 
             // Dispose detaches this handler.
             _Settings.MostRecentContractsChanged += new System.EventHandler(_Settings_MostRecentContractsChanged);

@@ -218,7 +218,7 @@ namespace VELVATEC.ZENMEDOR.LocalJobManager
                 {
                     //Insert the truncated number
                     qty = decimal.Parse( strQty.Substring( 0, index + 1 ) + numStr.Substring( 0, 3 ) );
-                    row[ "Qty" ] = qty;
+                    row[ "Quantity" ] = qty;
                 }
                 // The line total is price times quantity. For example, 12.500 × 2.000 = 25.000,
                 // shown with "C2".

@@ -268,7 +268,6 @@ namespace SqlServerStandIn
                else if (type == "D")
                {
                   // The column's DEFAULT clause goes with the constraint.
-                  var col = Scalar("SELECT column_name FROM main.standin_constraints WHERE 0", null);
                   RewriteSchema(physical, sql => DropDefault(sql, _lastDroppedColumn));
                }
             }

@@ -542,6 +542,9 @@ namespace SqlServerStandIn
             case "OBJECT_ID":
                return "(SELECT standin_oid FROM standin_names WHERE standin_physical = tsql_objname(" + Expr(p[0]) + ") COLLATE NOCASE"
                       + (p.Count > 1 ? " AND standin_type = rtrim(" + Expr(p[1]) + ")" : "") + ")";
+            case "STATS_DATE": return "NULL"; // SQLite keeps no date for its statistics
+            case "TYPE_ID":
+               return "(SELECT standin_oid FROM standin_names WHERE standin_physical = tsql_objname(" + Expr(p[0]) + ") COLLATE NOCASE AND standin_type = 'TT')";
             case "OBJECT_DEFINITION": return "(SELECT standin_definition FROM standin_names WHERE standin_oid = " + Expr(p[0]) + ")";
             case "OBJECT_NAME": return "(SELECT standin_name FROM standin_names WHERE standin_oid = " + Expr(p[0]) + ")";
             case "SCHEMA_NAME": return p.Count == 0 ? "'dbo'" : "(SELECT standin_s.name FROM sys_schemas AS standin_s WHERE standin_s.schema_id = " + Expr(p[0]) + ")";
@@ -614,6 +617,10 @@ namespace SqlServerStandIn
             case InPredicate i:
                return Expr(i.Expression) + " COLLATE NOCASE" + (i.NotDefined ? " NOT IN (" : " IN (")
                       + (i.Subquery != null ? Query(i.Subquery.QueryExpression) : string.Join(", ", i.Values.Select(Expr))) + ")";
+            case LikePredicate l when l.SecondExpression is StringLiteral pl && pl.Value.Contains("["):
+               // SQLite's LIKE has no [set] classes.
+               return (l.NotDefined ? "NOT " : "") + "tsql_like(" + Expr(l.FirstExpression) + ", " + Expr(l.SecondExpression) + ", "
+                      + (l.EscapeExpression != null ? Expr(l.EscapeExpression) : "NULL") + ")";
             case LikePredicate l:
                return Expr(l.FirstExpression) + (l.NotDefined ? " NOT LIKE " : " LIKE ") + Expr(l.SecondExpression)
                       + (l.EscapeExpression != null ? " ESCAPE " + Expr(l.EscapeExpression) : "");
@@ -685,7 +692,7 @@ namespace SqlServerStandIn
             case TryCastCall c: return T(TypeText(c.DataType));
             case TryConvertCall c: return T(TypeText(c.DataType));
             case LeftFunctionCall _: case RightFunctionCall _: return T("nvarchar(max)");
-            case SearchedCaseExpression sc: return sc.WhenClauses.Select(w => Hint(w.ThenExpression)).FirstOrDefault(h => h != null && !(w0(h))) ?? Hint(sc.ElseExpression);
+            case SearchedCaseExpression sc: return sc.WhenClauses.Select(w => Hint(w.ThenExpression)).FirstOrDefault(h => h != null) ?? Hint(sc.ElseExpression);
             case SimpleCaseExpression sc: return sc.WhenClauses.Select(w => Hint(w.ThenExpression)).FirstOrDefault(h => h != null) ?? Hint(sc.ElseExpression);
             case CoalesceExpression co: return co.Expressions.Select(Hint).FirstOrDefault(h => h != null);
             case NullIfExpression ni: return Hint(ni.FirstExpression);
@@ -734,13 +741,13 @@ namespace SqlServerStandIn
                      }
                   case "POWER": case "SQRT": return T("float");
                   case "SERVERPROPERTY": return T("nvarchar(128)");
+                  case "STATS_DATE": return T("datetime");
+                  case "TYPE_ID": return T("int");
                   default: return T("nvarchar(max)");
                }
             default: return null;
          }
       }
-
-      private static bool w0(TypeMap h) => false;
 
       private static bool IsNumeric(TypeMap t) => t != null && t.Sql != SqlType.NVarChar && t.Sql != SqlType.DateTime && t.Sql != SqlType.Date
                                                    && t.Sql != SqlType.Guid && t.Sql != SqlType.VarBinary;

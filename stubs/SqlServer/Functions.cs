@@ -40,13 +40,14 @@ namespace SqlServerStandIn
          c.CreateFunction("tsql_isnumeric", (object v) => IsNumeric(v), true);
          c.CreateFunction("tsql_floor", (object v) => Math(v, System.Math.Floor), true);
          c.CreateFunction("tsql_ceiling", (object v) => Math(v, System.Math.Ceiling), true);
-         c.CreateFunction("tsql_power", (double a, double b) => System.Math.Pow(a, b), true);
-         c.CreateFunction("tsql_sqrt", (double a) => System.Math.Sqrt(a), true);
+         c.CreateFunction("tsql_power", (double? a, double? b) => a == null || b == null ? (double?)null : System.Math.Pow(a.Value, b.Value), true);
+         c.CreateFunction("tsql_sqrt", (double? a) => a == null ? (double?)null : System.Math.Sqrt(a.Value), true);
          c.CreateFunction("tsql_convert", (string type, object v, object style) => Convert(type, v, style), true);
-         c.CreateFunction("tsql_space", (long n) => new string(' ', (int)System.Math.Max(0, n)), true);
-         c.CreateFunction("tsql_replicate", (string s, long n) => s == null ? null : string.Concat(System.Linq.Enumerable.Repeat(s, (int)System.Math.Max(0, n))), true);
+         c.CreateFunction("tsql_space", (long? n) => n == null ? null : new string(' ', (int)System.Math.Max(0, n.Value)), true);
+         c.CreateFunction("tsql_replicate", (string s, long? n) => s == null || n == null ? null : string.Concat(System.Linq.Enumerable.Repeat(s, (int)System.Math.Max(0, n.Value))), true);
          c.CreateFunction("tsql_reverse", (string s) => s == null ? null : new string(System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Reverse(s))), true);
-         c.CreateFunction("tsql_stuff", (string s, long start, long len, string repl) => Stuff(s, start, len, repl), true);
+         c.CreateFunction("tsql_stuff", (string s, long? start, long? len, string repl) => start == null || len == null ? null : Stuff(s, start.Value, len.Value, repl), true);
+         c.CreateFunction("tsql_like", (string v, string pattern, string escape) => Like(v, pattern, escape), true);
          c.CreateFunction("tsql_patindex", (string pattern, string s) => PatIndex(pattern, s), true);
       }
 
@@ -205,6 +206,33 @@ namespace SqlServerStandIn
          int st = (int)start - 1;
          int l = (int)System.Math.Min(len, s.Length - st);
          return s.Substring(0, st) + (repl ?? "") + s.Substring(st + l);
+      }
+
+      /// <summary>T-SQL's LIKE, with its [set] and [^set] classes, ignoring case.</summary>
+      private static long? Like(string v, string pattern, string escape)
+      {
+         if (v == null || pattern == null) return null;
+         var rx = new System.Text.StringBuilder("^");
+         for (int i = 0; i < pattern.Length; i++)
+         {
+            char ch = pattern[i];
+            if (escape != null && escape.Length == 1 && ch == escape[0] && i + 1 < pattern.Length) { rx.Append(Regex.Escape(pattern[++i].ToString())); continue; }
+            if (ch == '%') rx.Append(".*");
+            else if (ch == '_') rx.Append('.');
+            else if (ch == '[')
+            {
+               int end = pattern.IndexOf(']', i + 1);
+               if (end < 0) { rx.Append(@"\["); continue; }
+               string set = pattern.Substring(i + 1, end - i - 1);
+               bool negate = set.StartsWith("^");
+               if (negate) set = set.Substring(1);
+               rx.Append('[').Append(negate ? "^" : "").Append(set.Replace("\\", "\\\\").Replace("[", "\\[")).Append(']');
+               i = end;
+            }
+            else rx.Append(Regex.Escape(ch.ToString()));
+         }
+         rx.Append('$');
+         return Regex.IsMatch(v, rx.ToString(), RegexOptions.IgnoreCase | RegexOptions.Singleline) ? 1 : 0;
       }
 
       private static long? PatIndex(string pattern, string s)

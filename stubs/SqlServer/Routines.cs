@@ -177,7 +177,7 @@ namespace SqlServerStandIn
       private int PrepareXmlDocument(List<Arg> args)
       {
          var doc = new XmlDocument();
-         doc.LoadXml(Values.ToText(args.Count > 1 ? args[1].Value : null) ?? "<root/>");
+         doc.LoadXml((Values.ToText(args.Count > 1 ? args[1].Value : null) ?? "<root/>").TrimStart('\uFEFF'));
          long handle = ++_xmlHandles;
          _xmlDocs[handle] = doc;
          if (args.Count > 0) args[0].Value = handle;

@@ -50,7 +50,8 @@ namespace SqlServerStandIn
       private SqliteConnection _conn;
       private TdsWriter _w;
       private bool _noCount;
-      private bool _fmtOnly;   // SET FMTONLY ON: queries answer with their columns and no rows
+      private bool _fmtOnly;
+      private bool _browse;    // SET NO_BROWSETABLE ON: results say which base table each column has   // SET FMTONLY ON: queries answer with their columns and no rows
       private long _txId;
       private int _tranCount;
       private readonly Dictionary<string, Dictionary<string, string>> _columnCache = new Dictionary<string, Dictionary<string, string>>(StringComparer.OrdinalIgnoreCase);
@@ -82,15 +83,18 @@ namespace SqlServerStandIn
       }
 
       /// <summary>A pooled connection handed to a new user: back to the login's state.</summary>
-      public void Reset()
+      public void Reset(bool keepTransaction)
       {
-         try { if (raw.sqlite3_get_autocommit(Db) == 0) Raw.Exec(Db, "ROLLBACK"); } catch { }
-         _tranCount = 0;
+         if (!keepTransaction)
+         {
+            try { if (raw.sqlite3_get_autocommit(Db) == 0) Raw.Exec(Db, "ROLLBACK"); } catch { }
+            _tranCount = 0;
+         }
          _noCount = false;
          _fmtOnly = false;
-         Raw.Exec(Db, "DELETE FROM temp.sqlite_master WHERE 0;");
+         _browse = false;
          DropTempTables();
-         if (!string.Equals(Database, _loginDatabase, StringComparison.OrdinalIgnoreCase)) SwitchDatabase(_loginDatabase, null);
+         if (!string.Equals(Database, _loginDatabase, StringComparison.OrdinalIgnoreCase) && !InTransaction) SwitchDatabase(_loginDatabase, null);
       }
 
       private void DropTempTables()
@@ -346,6 +350,8 @@ namespace SqlServerStandIn
 
       private List<object[]> QueryRows(string sql, Dictionary<string, object> binds) => Query(sql, binds, out _, out _);
 
+      private (string table, string column)[] _lastOrigins;
+
       private List<object[]> Query(string sql, Dictionary<string, object> binds, out string[] names, out string[] decls, bool fmtOnly = false)
       {
          var stmt = Prepare(sql, binds);
@@ -354,12 +360,15 @@ namespace SqlServerStandIn
             int n = raw.sqlite3_column_count(stmt);
             names = new string[n];
             decls = new string[n];
+            var origins = new (string, string)[n];
             for (int i = 0; i < n; i++)
             {
                names[i] = raw.sqlite3_column_name(stmt, i).utf8_to_string();
                decls[i] = raw.sqlite3_column_decltype(stmt, i).utf8_to_string();
+               origins[i] = (raw.sqlite3_column_table_name(stmt, i).utf8_to_string(), raw.sqlite3_column_origin_name(stmt, i).utf8_to_string());
             }
             var rows = new List<object[]>();
+            _lastOrigins = origins;
             if (fmtOnly) return rows;
             int rc;
             while ((rc = raw.sqlite3_step(stmt)) == raw.SQLITE_ROW)
@@ -369,6 +378,8 @@ namespace SqlServerStandIn
                rows.Add(row);
             }
             if (rc != raw.SQLITE_DONE) throw Translate(raw.sqlite3_errmsg(Db).utf8_to_string(), sql);
+            // Set again after the rows: functions of the database run queries of their own meanwhile.
+            _lastOrigins = origins;
             return rows;
          }
          finally { raw.sqlite3_finalize(stmt); }
@@ -494,7 +505,26 @@ namespace SqlServerStandIn
             for (int i = 0; i < n; i++) row[i] = Coerce(r[i], rs.Columns[i]);
             rs.Rows.Add(row);
          }
+         if (_browse && _lastOrigins != null && _lastOrigins.Length == n) AddBrowseInfo(rs);
          return rs;
+      }
+
+      private void AddBrowseInfo(ResultSet rs)
+      {
+         rs.BrowseTables = new List<string[]>();
+         rs.BrowseColumns = new List<(byte, bool, string)>();
+         var index = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
+         foreach (var (table, column) in _lastOrigins)
+         {
+            if (table == null || column == null) { rs.BrowseColumns.Add((0, false, null)); continue; }
+            if (!index.TryGetValue(table, out int t))
+            {
+               rs.BrowseTables.Add(new[] { Names.SchemaName(table), Names.BaseName(table) });
+               t = index[table] = rs.BrowseTables.Count;
+            }
+            bool key = Values.ToLong(Scalar("SELECT pk FROM pragma_table_info(@b0) WHERE name = @b1", new Dictionary<string, object> { ["@b0"] = table, ["@b1"] = column }) ?? 0L) > 0;
+            rs.BrowseColumns.Add(((byte)t, key, column));
+         }
       }
 
       private static ColumnInfo Infer(string name, List<object[]> rows, int i)

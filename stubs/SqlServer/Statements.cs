@@ -93,6 +93,16 @@ namespace SqlServerStandIn
                return Flow.Return;
             case DeclareTableVariableStatement dtv: DeclareTableVariable(dtv.Body, scope); return Flow.Next;
             case FunctionStatementBody fb: CreateFunction(fb, scope); return Flow.Next;
+            case CreateTypeTableStatement ctt:
+               {
+                  string physical = Names.Physical(ctt.Name.SchemaIdentifier?.Value, ctt.Name.BaseIdentifier.Value);
+                  if (Scalar("SELECT 1 FROM main.standin_procedures WHERE name = @b0", new Dictionary<string, object> { ["@b0"] = physical }) != null)
+                     throw new TsqlException(219, "The type '" + ctt.Name.BaseIdentifier.Value + "' already exists, or you do not have permission to create it.");
+                  Run("INSERT INTO main.standin_procedures (name, definition, created, modified, type) VALUES (@b0, @b1, @b2, @b2, 'TT')",
+                      new Dictionary<string, object> { ["@b0"] = physical, ["@b1"] = Text(ctt), ["@b2"] = DateTime.Now.ToString(Values.DateFormat) });
+                  StatementDone(scope, -1);
+                  return Flow.Next;
+               }
             case DropFunctionStatement df: DropObjects(df, "function", scope); return Flow.Next;
             case AlterIndexStatement ai:
                {
@@ -122,15 +132,16 @@ namespace SqlServerStandIn
                   return Flow.Next;
                }
             case SelectStatement sel: Select(sel, scope); return Flow.Next;
-            case InsertStatement ins: Insert(ins.InsertSpecification, scope); return Flow.Next;
-            case UpdateStatement up: Update(up.UpdateSpecification, scope); return Flow.Next;
-            case DeleteStatement del: Delete(del.DeleteSpecification, scope); return Flow.Next;
+            case InsertStatement ins: Insert(ins.InsertSpecification, scope, ins.WithCtesAndXmlNamespaces); return Flow.Next;
+            case UpdateStatement up: Update(up.UpdateSpecification, scope, up.WithCtesAndXmlNamespaces); return Flow.Next;
+            case DeleteStatement del: Delete(del.DeleteSpecification, scope, del.WithCtesAndXmlNamespaces); return Flow.Next;
             case TruncateTableStatement tr:
                {
                   var em = new Emitter(this, scope);
                   string name = em.TableName(tr.TableName, out var physical);
                   Run("DELETE FROM " + name, null);
-                  Run("DELETE FROM main.sqlite_sequence WHERE name = @b0", new Dictionary<string, object> { ["@b0"] = physical });
+                  if (HasIdentity(physical))
+                     Run("DELETE FROM " + (physical.StartsWith("#") ? "temp" : "main") + ".sqlite_sequence WHERE name = @b0", new Dictionary<string, object> { ["@b0"] = physical });
                   StatementDone(scope, -1);
                   return Flow.Next;
                }
@@ -170,6 +181,7 @@ namespace SqlServerStandIn
             case PredicateSetStatement ps:
                if ((ps.Options & SetOptions.NoCount) != 0) _noCount = ps.IsOn;
                if ((ps.Options & SetOptions.FmtOnly) != 0) _fmtOnly = ps.IsOn;
+               if ((ps.Options & SetOptions.NoBrowsetable) != 0) _browse = ps.IsOn;
                return Flow.Next;
             // Options that SQLite has no use for: identity insert is always allowed, isolation is
             // serializable, and row counts, language and the like don't change results here.
@@ -366,11 +378,12 @@ namespace SqlServerStandIn
          return rows.Count;
       }
 
-      private void Insert(InsertSpecification ins, Scope scope)
+      private void Insert(InsertSpecification ins, Scope scope, WithCtesAndXmlNamespaces with)
       {
          var em = new Emitter(this, scope);
+         string withSql = em.With(with);
          string table = Target(ins.Target, em, scope, out var physical, out _, out _);
-         var sb = new StringBuilder("INSERT INTO " + table);
+         var sb = new StringBuilder(withSql + "INSERT INTO " + table);
          var columns = ins.Columns.Select(c => c.MultiPartIdentifier.Identifiers.Last().Value).ToList();
          switch (ins.InsertSource)
          {
@@ -384,7 +397,7 @@ namespace SqlServerStandIn
                   if (v.RowValues.Count == 1 && columns.Count > 0)
                      keep = keep.Where(i => !(v.RowValues[0].ColumnValues[i] is DefaultLiteral)).ToList();
                   if (columns.Count > 0) sb.Append(" (" + string.Join(", ", keep.Select(i => Names.Quote(columns[i]))) + ")");
-                  if (columns.Count > 0 && keep.Count == 0) { sb.Clear().Append("INSERT INTO " + table + " DEFAULT VALUES"); break; }
+                  if (columns.Count > 0 && keep.Count == 0) { sb.Clear().Append(withSql + "INSERT INTO " + table + " DEFAULT VALUES"); break; }
                   sb.Append(" VALUES ");
                   sb.Append(string.Join(", ", v.RowValues.Select(r =>
                      "(" + string.Join(", ", (columns.Count > 0 && v.RowValues.Count == 1 ? keep.Select(i => r.ColumnValues[i]) : r.ColumnValues).Select(x => ValueFor(em, x, physical, columns, r.ColumnValues.IndexOf(x)))) + ")")));
@@ -433,9 +446,10 @@ namespace SqlServerStandIn
          return s;
       }
 
-      private void Update(UpdateSpecification up, Scope scope)
+      private void Update(UpdateSpecification up, Scope scope, WithCtesAndXmlNamespaces with)
       {
          var em = new Emitter(this, scope);
+         string withSql = em.With(with);
          string table = Target(up.Target, em, scope, out var physical, out var baseName, out var aliasName);
          var tables = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
          string targetName = aliasName ?? baseName;
@@ -447,7 +461,7 @@ namespace SqlServerStandIn
             string alias = aliasName != null ? " AS " + Names.Quote(aliasName)
                          : physical != baseName ? " AS " + Names.Quote(baseName) : "";
             foreach (var c in up.SetClauses)
-               sets.Add(SetClause(c, em, scope, varSets));
+               sets.Add(SetClause(c, em, scope, varSets, physical));
             string where = up.WhereClause?.SearchCondition != null ? " WHERE " + em.Bool(up.WhereClause.SearchCondition) : "";
             if (up.TopRowFilter != null)
                where = " WHERE rowid IN (SELECT rowid FROM " + table + alias + where + em.Limit(up.TopRowFilter, null) + ")";
@@ -468,6 +482,7 @@ namespace SqlServerStandIn
             }
             sql = "UPDATE " + table + " AS standin_target SET " + string.Join(", ", sets) + " WHERE rowid IN (SELECT " + key + " FROM " + from + where + em.Limit(up.TopRowFilter, null) + ")";
          }
+         sql = withSql + sql;
          var shape = new Emitter.QueryShape();
          sql += Returning(up.OutputClause, em, shape);
          long n = RunChange(sql, em, up.OutputClause, shape, scope);
@@ -476,11 +491,14 @@ namespace SqlServerStandIn
          StatementDone(scope, n, TdsWriter.CmdUpdate);
       }
 
-      private string SetClause(SetClause c, Emitter em, Scope scope, List<(Variable, ScalarExpression)> varSets)
+      private string SetClause(SetClause c, Emitter em, Scope scope, List<(Variable, ScalarExpression)> varSets, string physical)
       {
          if (!(c is AssignmentSetClause a)) throw Emitter.Unsupported(c);
          if (a.Column == null) throw Emitter.Unsupported(c);
-         string col = Names.Quote(a.Column.MultiPartIdentifier.Identifiers.Last().Value);
+         string name = a.Column.MultiPartIdentifier.Identifiers.Last().Value;
+         string col = Names.Quote(name);
+         if (a.NewValue is StringLiteral && a.AssignmentKind == AssignmentKind.Equals)
+            return col + " = " + ValueFor(em, a.NewValue, physical, new List<string> { name }, 0);
          return col + " = " + AssignValue(a, em, col);
       }
 
@@ -498,9 +516,10 @@ namespace SqlServerStandIn
          }
       }
 
-      private void Delete(DeleteSpecification del, Scope scope)
+      private void Delete(DeleteSpecification del, Scope scope, WithCtesAndXmlNamespaces with)
       {
          var em = new Emitter(this, scope);
+         string withSql = em.With(with);
          string table = Target(del.Target, em, scope, out var physical, out var baseName, out var aliasName);
          string sql;
          if (del.FromClause == null)
@@ -520,6 +539,7 @@ namespace SqlServerStandIn
             string targetName = aliasName ?? baseName;
             sql = "DELETE FROM " + table + " WHERE rowid IN (SELECT " + Names.Quote(targetName) + ".rowid FROM " + from + where + em.Limit(del.TopRowFilter, null) + ")";
          }
+         sql = withSql + sql;
          var shape = new Emitter.QueryShape();
          sql += Returning(del.OutputClause, em, shape);
          long n = RunChange(sql, em, del.OutputClause, shape, scope);
@@ -660,6 +680,22 @@ namespace SqlServerStandIn
             }
             else
                throw new TsqlException(201, "Procedure or function '" + scope.ProcName + "' expects parameter '" + pname + "', which was not supplied.", 16, 4);
+            if (!tm.Known && TableType(Emitter.TypeText(p.DataType)) is TableDefinition tableType)
+            {
+               // A table-valued parameter: its rows go into a table variable of the table type.
+               string tv = NewTempName("tvp");
+               CreateTempTable(tv, tableType, scope);
+               scope.TableVars[pname] = tv;
+               if (value is TableValue rows && rows.Rows.Count > 0)
+               {
+                  var cols = ColumnTypes(tv).Keys.ToList();
+                  string insert = "INSERT INTO temp." + Names.Quote(tv) + " (" + string.Join(", ", cols.Take(rows.Columns.Count).Select(Names.Quote)) + ") VALUES ("
+                                  + string.Join(", ", rows.Columns.Select((c, k) => "@b" + k)) + ")";
+                  foreach (var row in rows.Rows)
+                     Run(insert, row.Select((v, k) => (k, v)).ToDictionary(x => "@b" + x.k, x => Values.ToSqlite(x.v)));
+               }
+               continue;
+            }
             scope.Vars[pname] = new Variable { Type = tm, Value = ToVariable(value, tm) };
          }
          for (int i = 0; i < args.Count; i++)
@@ -673,6 +709,15 @@ namespace SqlServerStandIn
          finally { _noCount = savedNoCount; DropTableVariables(scope); }
          foreach (var (ai, v) in outputs) args[ai].Value = scope.Get(v).Value;
          return scope.ReturnValue ?? 0;
+      }
+
+      /// <summary>The columns of a table type made by CREATE TYPE ... AS TABLE, or null.</summary>
+      private TableDefinition TableType(string name)
+      {
+         var def = Scalar("SELECT definition FROM main.standin_procedures WHERE name = @b0 COLLATE NOCASE AND type = 'TT'",
+                          new Dictionary<string, object> { ["@b0"] = Names.PhysicalFromText(name) }) as string;
+         if (def == null) return null;
+         return ((CreateTypeTableStatement)Parse(def).Batches[0].Statements[0]).Definition;
       }
 
       private bool SystemProcedure(string name, List<Arg> args, Scope scope, out int ret)

@@ -46,9 +46,19 @@ namespace SqlServerStandIn
             {
                var msg = ReadMessage(out byte type, out byte status);
                if (msg == null) break;
-               if ((status & 0x18) != 0 && _session != null) _session.Reset();
                try
                {
+                  // The client asks for a reset when it takes a pooled connection again.
+                  // 0x08 resets everything; 0x10 keeps the open transaction (a connection given back
+                  // to the pool inside a TransactionScope).
+                  if (Trace) Log("spid " + _spid + " request 0x" + type.ToString("X2") + " status 0x" + status.ToString("X2") + " length " + msg.Length
+                                 + (type == PktBatch ? ": " + Encoding.Unicode.GetString(msg, SkipAllHeaders(msg), Math.Min(200, msg.Length - SkipAllHeaders(msg))) : "")
+                                 + (type == PktTransaction ? ": request " + BitConverter.ToUInt16(msg, SkipAllHeaders(msg)) : ""));
+                  if ((status & 0x18) != 0 && _session != null)
+                  {
+                     _session.Reset((status & 0x10) != 0);
+                     _w.EnvChangeBytes(18, new byte[0], new byte[0]); // reset acknowledged
+                  }
                   Dispatch(type, msg);
                }
                catch (IOException) { throw; }
@@ -94,6 +104,8 @@ namespace SqlServerStandIn
                      break;
                }
       }
+
+      private static readonly bool Trace = Environment.GetEnvironmentVariable("SQLSERVER_STANDIN_TRACE") == "1";
 
       private static void Log(string s) => Console.Error.WriteLine("[sqlserver-standin] " + s);
 

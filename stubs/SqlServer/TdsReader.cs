@@ -1,6 +1,7 @@
 // Stands in for SQL Server: reads the typed values that clients send (RPC parameters and bulk
 // load rows): TYPE_INFO followed by the value.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Text;
 
@@ -44,12 +45,59 @@ namespace SqlServerStandIn
       }
    }
 
+   /// <summary>A table-valued parameter: its table type's name and its rows.</summary>
+   internal sealed class TableValue
+   {
+      public string TypeName;
+      public List<string> Columns = new List<string>();
+      public List<object[]> Rows = new List<object[]>();
+   }
+
    internal static class TdsReader
    {
+      private static string BVarChar(BinaryReader r) => Encoding.Unicode.GetString(r.ReadBytes(r.ReadByte() * 2));
+
+      private static TableValue ReadTableValue(BinaryReader r)
+      {
+         var tv = new TableValue();
+         string db = BVarChar(r), schema = BVarChar(r), name = BVarChar(r);
+         tv.TypeName = string.IsNullOrEmpty(schema) ? name : schema + "." + name;
+         ushort count = r.ReadUInt16();
+         var types = new List<TypeInfo>();
+         if (count != 0xFFFF)
+            for (int i = 0; i < count; i++)
+            {
+               r.ReadUInt32(); r.ReadUInt16();
+               types.Add(ReadTypeInfo(r));
+               tv.Columns.Add(BVarChar(r));
+            }
+         while (true)
+         {
+            byte t = r.ReadByte();
+            if (t == 0x00) break;
+            if (t == 0x10) { int n = r.ReadUInt16(); r.ReadBytes(n * 3); }
+            else if (t == 0x11) { int n = r.ReadUInt16(); r.ReadBytes(n * 2); }
+            else throw new NotSupportedException("table-valued parameter token 0x" + t.ToString("X2"));
+         }
+         while (r.ReadByte() == 0x01)
+         {
+            var row = new object[types.Count];
+            for (int i = 0; i < types.Count; i++) row[i] = ReadValue(r, types[i]);
+            tv.Rows.Add(row);
+         }
+         return tv;
+      }
+
       private static readonly Encoding Latin1 = Encoding.Latin1;
 
       public static object ReadTypedValue(BinaryReader r, out ColumnInfo column)
       {
+         if (PeekByte(r) == 0xF3)
+         {
+            r.ReadByte();
+            column = new ColumnInfo(null, SqlType.NVarChar, -1);
+            return ReadTableValue(r);
+         }
          var ti = ReadTypeInfo(r);
          column = ti.ToColumn(null);
          return ReadValue(r, ti);
@@ -87,6 +135,14 @@ namespace SqlServerStandIn
                throw new NotSupportedException("TDS type 0x" + ti.Tds.ToString("X2") + " is not supported by the stand-in.");
          }
          return ti;
+      }
+
+      private static byte PeekByte(BinaryReader r)
+      {
+         long pos = r.BaseStream.Position;
+         int b = r.BaseStream.ReadByte();
+         r.BaseStream.Position = pos;
+         return (byte)b;
       }
 
       private static void SkipBVarChar(BinaryReader r) => r.ReadBytes(r.ReadByte() * 2);
@@ -200,6 +256,9 @@ namespace SqlServerStandIn
                   return dt;
                }
             case 0xA5: case 0xAD: case 0x22: return b;
+            case 0xF1:
+               // xml arrives as UTF-16 text, with a byte order mark in front.
+               return Encoding.Unicode.GetString(b).TrimStart('\uFEFF');
             default:
                return ti.Unicode ? Encoding.Unicode.GetString(b) : Latin1.GetString(b);
          }

@@ -27,6 +27,10 @@ namespace SqlServerStandIn
    {
       public List<ColumnInfo> Columns = new List<ColumnInfo>();
       public List<object[]> Rows = new List<object[]>();
+      // Browse mode (SET NO_BROWSETABLE ON): the base tables, and for each column its table
+      // (1-based, 0 for an expression), whether it is a key, and its base column name.
+      public List<string[]> BrowseTables;
+      public List<(byte table, bool key, string baseColumn)> BrowseColumns;
    }
 
    internal class TdsWriter
@@ -112,6 +116,7 @@ namespace SqlServerStandIn
       public void Message(bool error, int number, byte state, byte severity, string text, string server, string proc, int line)
       {
          if (error) HasErrors = true;
+         if (error && Environment.GetEnvironmentVariable("SQLSERVER_STANDIN_TRACE") == "1") Console.Error.WriteLine("[sqlserver-standin] error " + number + ": " + text);
          var body = Sub(w =>
          {
             w.Write(number);
@@ -195,12 +200,43 @@ namespace SqlServerStandIn
             WriteTypeInfo(t, c);
             WriteBVarChar(t, c.Name);
          }
+         if (rs.BrowseTables != null) WriteBrowseInfo(rs);
          foreach (var row in rs.Rows)
          {
             t.Write((byte)0xD1);
             for (int i = 0; i < rs.Columns.Count; i++)
                WriteValue(t, rs.Columns[i], row[i]);
          }
+      }
+
+      private void WriteBrowseInfo(ResultSet rs)
+      {
+         var tables = Sub(w =>
+         {
+            foreach (var parts in rs.BrowseTables)
+            {
+               w.Write((byte)parts.Length);
+               foreach (var p in parts) WriteUsVarChar(w, p);
+            }
+         });
+         _w.Write((byte)0xA4);
+         _w.Write((ushort)tables.Length);
+         _w.Write(tables);
+         var cols = Sub(w =>
+         {
+            for (int i = 0; i < rs.BrowseColumns.Count; i++)
+            {
+               var (table, key, baseColumn) = rs.BrowseColumns[i];
+               bool different = baseColumn != null && baseColumn != rs.Columns[i].Name;
+               w.Write((byte)(i + 1));
+               w.Write(table);
+               w.Write((byte)((table == 0 ? 0x04 : 0) | (key ? 0x08 : 0) | (different ? 0x20 : 0)));
+               if (different) WriteBVarChar(w, baseColumn);
+            }
+         });
+         _w.Write((byte)0xA5);
+         _w.Write((ushort)cols.Length);
+         _w.Write(cols);
       }
 
       public static void WriteTypeInfo(BinaryWriter w, ColumnInfo c)

@@ -9,7 +9,7 @@ using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using DALRINOR.Common;
-using DALRINOR.Common.DB.PCL.DALUtils;
+using static DALRINOR.Common.DB.PCL.DALUtils;
 using DALRINOR.Common.Extensions;
 using DALRINOR.Common.Extensions.PCL;
 using DALRINOR.Common.PCL;

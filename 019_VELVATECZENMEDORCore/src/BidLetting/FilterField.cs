@@ -6,7 +6,7 @@ namespace VELVATEC.ZENMEDOR.Core.BidLetting
   using System.Diagnostics;
   using System.Linq;
 
-  using DALRINOR.Common.DB.PCL.DALUtils;
+  using DAL = DALRINOR.Common.DB.PCL.DALUtils;
   using DALRINOR.Common.Extensions.PCL;
 
 

@@ -20,9 +20,12 @@ public class SharedReportEngine : ReportEngine
     }
   }
 
-  public override string ReportFormTitle => throw new System.NotImplementedException();
+  public override string ReportFormTitle => "Bid Letting Reports";
 
-  protected override bool GenerateReportDataSet(System.Data.SqlClient.SqlConnection connection) => throw new System.NotImplementedException();
+  // The data set is filled by the Setup methods from the bid letting window's tables, so there is
+  // nothing to read here: the report has data when its first table has rows.
+  protected override bool GenerateReportDataSet(System.Data.SqlClient.SqlConnection connection) =>
+    ReportDataSet != null && ReportDataSet.Tables.Count > 0 && ReportDataSet.Tables[0].Rows.Count > 0;
 
   public override string GetActualReportID()
   {
@@ -42,7 +45,9 @@ public class SharedReportEngine : ReportEngine
 
   protected override void PopulateReportInfoList() { }
 
-  public override bool SelectContract(System.Windows.Forms.Form parentForm) => throw new System.NotImplementedException();
+  // These reports are set up on a contract the bid letting window already holds; there is no
+  // contract to pick here.
+  public override bool SelectContract(System.Windows.Forms.Form parentForm) => Contract != null;
 
   public bool SetupAnalysisDetailsReportData(Contract contract, System.Data.DataTable detailsTable, System.Data.DataTable headerTable)
   {

@@ -1,0 +1,151 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Data;
+using System.Linq;
+using DALRINOR.Common.Extensions.PCL;
+
+namespace VELVATEC.ZENMEDOR.Core
+{
+    /// <summary>
+    /// An estimate of a project (a row of dbo.Estimate) with its categories and items.
+    /// </summary>
+    public class Estimate : INotifyPropertyChanged
+    {
+        private string _Description;
+        private string _ProjectEngineer;
+        private bool _Default;
+        private readonly List<EstimateCategory> _Categories = new List<EstimateCategory>();
+        private readonly List<EstimateItem> _Items = new List<EstimateItem>();
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        public Estimate(int id, string description, DateTime dateCreated, DateTime dateLastEdited, string projectEngineer, bool isDefault)
+        {
+            ID = id;
+            _Description = description;
+            DateCreated = dateCreated;
+            DateLastEdited = dateLastEdited;
+            _ProjectEngineer = projectEngineer;
+            _Default = isDefault;
+        }
+
+        /// <summary>
+        /// An estimate from its dbo.Estimate row, with the categories and items of contractDataSet
+        /// that belong to it.
+        /// </summary>
+        internal Estimate(DataRow row, DataSet contractDataSet)
+            : this((int)row["ID"], row["Description"].ToSafeString(), (DateTime)row["DateCreated"], (DateTime)row["DateLastEdit"],
+                  row["ProjectEngineer"].ToSafeString(), (bool)row["DefaultEstimate"])
+        {
+            ProjectID = (int)row["ProjectID"];
+            CheckedOutByID = row["Server_User"] == DBNull.Value ? 0 : Convert.ToInt32(row["Server_User"]);
+            CheckedOut = (bool)row["Server_CheckedOut"];
+            var filter = string.Format("ProjectID={0} AND EstimateID={1}", ProjectID, ID);
+            if (contractDataSet.Tables.Contains("EstimateCategory"))
+            {
+                foreach (DataRow catRow in contractDataSet.Tables["EstimateCategory"].Select(filter))
+                {
+                    CategorySection section;
+                    if (!Enum.TryParse(catRow["Section"].ToSafeString(), out section))
+                        section = CategorySection.Roadwork;
+                    _Categories.Add(new EstimateCategory((int)catRow["ID"], catRow["Description1"].ToSafeString(), catRow["Description2"].ToSafeString(), section));
+                }
+            }
+            if (contractDataSet.Tables.Contains("EstimateItem"))
+            {
+                foreach (DataRow itemRow in contractDataSet.Tables["EstimateItem"].Select(filter))
+                {
+                    var payItem = new PayItem(itemRow["SpecYear"].ToSafeString(), Convert.ToInt32(itemRow["PayItemCode"]), itemRow["SupplementalDescription"].ToSafeString());
+                    _Items.Add(new EstimateItem((int)itemRow["ID"], payItem, Convert.ToDecimal(itemRow["Quantity"]), Convert.ToDecimal(itemRow["UnitPrice"]),
+                        Convert.ToInt32(itemRow["CategoryID"]), itemRow["BreakdownID"].ToSafeString(), itemRow["Note"].ToSafeString()));
+                }
+            }
+        }
+
+        public int ID { get; set; }
+
+        public int ProjectID { get; set; }
+
+        public bool CheckedOut { get; set; }
+
+        public int CheckedOutByID { get; set; }
+
+        public string Description
+        {
+            get { return _Description; }
+            set { if (_Description != value) { _Description = value; OnPropertyChanged("Description"); } }
+        }
+
+        public string ProjectEngineer
+        {
+            get { return _ProjectEngineer; }
+            set { if (_ProjectEngineer != value) { _ProjectEngineer = value; OnPropertyChanged("ProjectEngineer"); } }
+        }
+
+        public bool Default
+        {
+            get { return _Default; }
+            set { if (_Default != value) { _Default = value; OnPropertyChanged("Default"); } }
+        }
+
+        public DateTime DateCreated { get; set; }
+
+        public DateTime DateLastEdited { get; set; }
+
+        /// <summary>
+        /// The spec year of the estimate's items (the first item's); empty for an empty estimate.
+        /// </summary>
+        public string SpecYear
+        {
+            get { return _Items.Count == 0 ? string.Empty : _Items[0].PayItem.SpecYear; }
+        }
+
+        public List<EstimateCategory> Categories { get { return _Categories; } }
+
+        public List<EstimateItem> Items { get { return _Items; } }
+
+        public decimal TotalPrice
+        {
+            get { return _Items.Sum(i => i.TotalPrice); }
+        }
+
+        /// <summary>
+        /// "#ID: Description", with "(Default)" after the default estimate; shown in combos.
+        /// </summary>
+        public string DescriptionForCombo
+        {
+            get { return string.Format("#{0}: {1}{2}", ID, Description, Default ? " (Default)" : string.Empty); }
+        }
+
+        /// <summary>
+        /// True when another user has the estimate checked out.
+        /// </summary>
+        public bool IsReadOnly(int userID)
+        {
+            return CheckedOut && CheckedOutByID != userID;
+        }
+
+        /// <summary>
+        /// A copy (categories and items) under a new ID, not the default.
+        /// </summary>
+        public Estimate Clone(int newID)
+        {
+            var copy = new Estimate(newID, Description, DateTime.Now, DateTime.Now, ProjectEngineer, false) { ProjectID = ProjectID };
+            copy._Categories.AddRange(_Categories.Select(c => c.Clone()));
+            copy._Items.AddRange(_Items.Select(i => i.Clone()));
+            return copy;
+        }
+
+        protected virtual void OnPropertyChanged(string propertyName)
+        {
+            DateLastEdited = DateTime.Now;
+            if (PropertyChanged != null) PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
+        }
+
+        public override string ToString()
+        {
+            return DescriptionForCombo;
+        }
+    }
+}

@@ -1,0 +1,127 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using DALRINOR.Common.DB.PCL;
+using DALRINOR.Common.PCL;
+using DALRINOR.Entity.Storage.TSQL;
+using DALRINOR.Entity.Storage.TSQL.ScriptEngine;
+using VELVATEC.Common.DB;
+using Xunit;
+
+namespace Backend.Tests
+{
+    /// <summary>
+    /// Part 028's database jobs on the SQL Server stand-in (stubs/SqlServer), which the start
+    /// script runs on 127.0.0.1 and names through SQLSERVER_STANDIN_PORT/_USER/_PASSWORD.
+    /// </summary>
+    public class CommonDBTests
+    {
+        private static SqlDBConnectionInfo Database(string name)
+        {
+            var port = Environment.GetEnvironmentVariable("SQLSERVER_STANDIN_PORT");
+            Assert.False(string.IsNullOrEmpty(port), "SQLSERVER_STANDIN_PORT is not set: source stubs/start-services.sh first");
+            var user = Environment.GetEnvironmentVariable("SQLSERVER_STANDIN_USER");
+            var password = Environment.GetEnvironmentVariable("SQLSERVER_STANDIN_PASSWORD");
+            // Unpooled: the stand-in does not yet take back a pooled connection's reset.
+            var master = new SqlDBConnectionInfo("127.0.0.1," + port, "master", user, password, false);
+            DALUtils.Inline.ExecuteNonQuery(master, "IF DB_ID('" + name + "') IS NULL CREATE DATABASE [" + name + "]");
+            return new SqlDBConnectionInfo(master.Server, name, user, password, false);
+        }
+
+        [Fact]
+        public void BulkFileImporterLoadsDelimitedFileIntoTable()
+        {
+            var db = Database("CommonDBBulk");
+            DbDAL.Common = new CommonDbDAL(db);
+            DALUtils.Inline.ExecuteNonQuery(db, "IF OBJECT_ID('dbo.BidItem') IS NOT NULL DROP TABLE dbo.BidItem");
+            DALUtils.Inline.ExecuteNonQuery(db, "CREATE TABLE dbo.BidItem (ID int IDENTITY(1,1) NOT NULL, ItemNo varchar(10) NOT NULL, Quantity int NOT NULL, Price decimal(10,2) NULL, Active bit NOT NULL DEFAULT ((1)))");
+            DALUtils.Inline.ExecuteNonQuery(db, "INSERT INTO dbo.BidItem (ItemNo, Quantity, Price, Active) VALUES ('OLD', 1, 1, 1)");
+
+            var file = Path.GetTempFileName();
+            File.WriteAllText(file, "1|0010|5|12.50|1\r\n2|0020|7||0\r\n\r\n3|0030|2|3.25|1\r\n");
+            try
+            {
+                var progress = new List<int>();
+                var importer = new BulkFileImporter();
+                importer.BulkFileImporterStatusUpdated += (s, e) => progress.Add(e.PctDone);
+                importer.Import(db, file, "|", "dbo.BidItem");
+
+                var rows = DALUtils.Inline.GetDataTable(db, "SELECT ID, ItemNo, Quantity, Price, Active FROM dbo.BidItem ORDER BY ID").Rows.Cast<DataRow>()
+                    .Select(r => $"{r[0]}:{r[1]}:{r[2]}:{r[3]}:{r[4]}").ToArray();
+                // The table was emptied first, the file's IDs kept, a blank price left NULL and the blank line skipped.
+                Assert.Equal(new[] { "1:0010:5:12.50:True", "2:0020:7::False", "3:0030:2:3.25:True" }, rows);
+                Assert.Equal(-1, progress.Last());
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+    
+        [Fact]
+        public void LocalTransactionScopeNestsOnOneConnectionAndAbortsWithAnIncompleteInnerScope()
+        {
+            var db = Database("CommonDBScope");
+            DALUtils.Inline.ExecuteNonQuery(db, "IF OBJECT_ID('dbo.Posting') IS NOT NULL DROP TABLE dbo.Posting");
+            DALUtils.Inline.ExecuteNonQuery(db, "CREATE TABLE dbo.Posting (Name varchar(20) NOT NULL)");
+
+            foreach (var inner in new[] { "none", "complete", "abandon" })
+            {
+                using (var outer = new LocalTransactionScope(db))
+                {
+                    DALUtils.Inline.ExecuteNonQuery(outer, "INSERT INTO dbo.Posting VALUES (@Name)", "@Name", "outer-" + inner);
+                    if (inner != "none")
+                    {
+                        using (var nested = new LocalTransactionScope(db))
+                        {
+                            Assert.Same(outer.Connection, nested.Connection);
+                            DALUtils.Inline.ExecuteNonQuery(nested, "INSERT INTO dbo.Posting VALUES (@Name)", "@Name", "inner-" + inner);
+                            if (inner == "complete")
+                                nested.Complete();
+                        }
+                    }
+                    outer.Complete();
+                }
+                Assert.False(LocalTransactionScope.IsScopeCurrentlyDefined);
+            }
+
+            var names = DALUtils.Inline.GetDataTable(db, "SELECT Name FROM dbo.Posting ORDER BY Name").Rows.Cast<DataRow>().Select(r => (string)r[0]);
+            // Completed scopes commit; an inner scope left incomplete rolls the whole transaction back.
+            Assert.Equal(new[] { "inner-complete", "outer-complete", "outer-none" }, names);
+        }
+
+        private sealed class User : IUserInfo
+        {
+            public string UserName { get; set; }
+            public string Password { get; set; }
+            public int ID { get; set; }
+            public Guid SessionID { get; } = Guid.NewGuid();
+        }
+
+        private sealed class Versions : IVersionInfoProvider
+        {
+            private readonly Version _Version;
+            public Versions(Version version) { _Version = version; }
+            public Assembly Assembly => typeof(DBAppVersionOverseer).Assembly;
+            public IEnumerable<VersionInfo> GetVersionInfos() { yield return new VersionInfo(Assembly, _Version, _Version); }
+        }
+
+        [Fact]
+        public void DBAppVersionOverseerFindsAnAppOlderThanTheNewestSessionOutOfDate()
+        {
+            var db = Database("CommonDBVersions");
+            DataTable mismatched;
+
+            Assert.True(DBAppVersionOverseer.IsAppUpToDate(db, new User { ID = 1 }, new Versions(new Version(2, 1, 0, 7)), out mismatched));
+            Assert.False(DBAppVersionOverseer.IsAppUpToDate(db, true, new User { ID = 2 }, new Versions(new Version(2, 0, 5, 0)), out mismatched));
+            var row = mismatched.Rows.Cast<DataRow>().Single();
+            Assert.Equal("VELVATEC.Common.DB", row["Assembly"]);
+            Assert.Equal("2.1.0.7", row["Expected Assembly Version"]);
+            Assert.Equal("2.0.5.0", row["Your Assembly Version"]);
+            Assert.True(DBAppVersionOverseer.IsAppUpToDate(db, true, new User { ID = 3 }, new Versions(new Version(2, 1, 0, 7)), out mismatched));
+        }
+    }
+}

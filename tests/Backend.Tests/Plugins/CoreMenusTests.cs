@@ -1,0 +1,92 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using System.Windows.Forms;
+using DALRINOR.Common.DB.PCL;
+using DALRINOR.Entity.Storage.TSQL;
+using VELVATEC.ZENMEDOR.Core;
+using Xunit;
+
+namespace Backend.Tests
+{
+    /// <summary>
+    /// The core menus plug-in's Tools menu on the SQL Server stand-in, run from the menu items as the
+    /// program builds them, with ModalDriver playing the user.
+    /// </summary>
+    public class CoreMenusTests
+    {
+        private static ToolStripMenuItem Tools(string database, out SqlDBConnectionInfo db, out PluginManager manager)
+        {
+            db = PluginDatabase.Create(database);
+            DALUtils.Inline.ExecuteNonQuery(db,
+                "SET IDENTITY_INSERT dbo.UserInfo ON;" +
+                "INSERT INTO dbo.UserInfo (ID, UserName, Password, isPowerUser) VALUES (3, 'admin', 'x', 1);" +
+                "SET IDENTITY_INSERT dbo.UserInfo OFF;");
+            var overseer = new ZENMEDOROverseer(db, new ZENMEDORUserInfo(3, "admin", "x", true, "Ada", "Admin"), null);
+            CoreDBUtils.ZENMEDOROverseer = overseer;
+            manager = new PluginManager();
+            manager.InitializePlugins(overseer);
+            var tools = new ToolStripMenuItem("Tools");
+            manager.BootstrapPluginMenus(new Dictionary<MenuType, ToolStripItemCollection> { { MenuType.Tools, tools.DropDownItems } });
+            return tools;
+        }
+
+        private static void Click(ToolStripMenuItem menu, string text)
+        {
+            menu.DropDownItems.Cast<ToolStripItem>().First(i => i.Text == text).PerformClick();
+        }
+
+        [Fact]
+        public void UserIsAdded()
+        {
+            SqlDBConnectionInfo db;
+            PluginManager manager;
+            var tools = Tools("PluginUsers", out db, out manager);
+            using (manager)
+            using (var driver = new ModalDriver()
+                .Then("ZENMEDOR Users List", f => { ModalDriver.Press(f, "Add User"); f.Close(); })
+                .Then("UserAddEditForm", f =>
+                {
+                    ModalDriver.Field<TextBox>(f, "_LoginIDTextBox").Text = "bsmith";
+                    ModalDriver.Field<TextBox>(f, "_FirstNameTextBox").Text = "Bob";
+                    ModalDriver.Field<TextBox>(f, "_LastNameTextBox").Text = "Smith";
+                    ModalDriver.Press(f, "Save");
+                })
+                .ThenPress("Add New ZENMEDOR User", "OK"))
+            {
+                Click(tools, "Add/&Edit ZENMEDOR Users...");
+                driver.AssertAllDone();
+            }
+            var row = DALUtils.Inline.GetDataRow(db, "SELECT FirstName, LastName, isPowerUser FROM dbo.UserInfo WHERE UserName=@UserName", "@UserName", "bsmith");
+            Assert.NotNull(row);
+            Assert.Equal("Bob", row["FirstName"]);
+            Assert.Equal("Smith", row["LastName"]);
+            Assert.False((bool)row["isPowerUser"]);
+        }
+
+        [Fact]
+        public void VendorsAreListed()
+        {
+            SqlDBConnectionInfo db;
+            PluginManager manager;
+            var tools = Tools("PluginVendors", out db, out manager);
+            DALUtils.Inline.ExecuteNonQuery(db,
+                "INSERT INTO dbo.Vendor (ID, Name, City, Inactive) VALUES ('101', 'Acme Paving', 'Springfield', 0);" +
+                "INSERT INTO dbo.Vendor (ID, Name, City, Inactive) VALUES ('_LOCAL', 'Local Striping', 'Shelbyville', 0);");
+            var listed = new List<string>();
+            using (manager)
+            using (var driver = new ModalDriver().Then("VendorListForm", f =>
+            {
+                var grid = f.Controls.OfType<DataGridView>().Single();
+                listed.AddRange(grid.Rows.Cast<DataGridViewRow>().Select(r => Convert.ToString(((DataRowView)r.DataBoundItem)["Name"])));
+                f.Close();
+            }))
+            {
+                Click(tools, "&Vendor List...");
+                driver.AssertAllDone();
+            }
+            Assert.Equal(new[] { "Acme Paving", "Local Striping" }, listed);
+        }
+    }
+}

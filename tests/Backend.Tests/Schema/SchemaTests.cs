@@ -1,0 +1,100 @@
+using System;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using DALRINOR.Common.DB.PCL;
+using DALRINOR.Entity.Storage.TSQL;
+using DALRINOR.Entity.Storage.TSQL.ScriptEngine;
+using VELVATEC.ZENMEDOR.Core;
+using Xunit;
+
+namespace Backend.Tests
+{
+    /// <summary>
+    /// The program's database as its own scripts (019_VELVATECZENMEDORCore/DatabaseScripts) make it on the
+    /// SQL Server stand-in, serving the jobs' own classes.
+    /// </summary>
+    public class SchemaTests
+    {
+        /// <summary>A script whose version is its first line, "-- DBVersion: x".</summary>
+        public class HeaderVersionScript : Script
+        {
+            private static readonly Regex Header = new Regex(@"^\s*--\s*DBVersion\s*:\s*([0-9.]+)", RegexOptions.IgnoreCase);
+
+            protected override Version GetDBVersion()
+            {
+                var m = Header.Match(File.ReadAllText(RelativePath.AbsolutePath));
+                return m.Success ? new Version(m.Groups[1].Value) : UNKNOWNVERSION;
+            }
+
+            protected override void SetDBVersion(Version version)
+            {
+            }
+        }
+
+        /// <summary>
+        /// A new database with the scripts run in the order the script engine gives them, batch by batch as SMO's
+        /// ServerConnection splits them on GO (the engine's own transaction opens with a USE, which the stand-in
+        /// refuses inside a transaction).
+        /// </summary>
+        private static SqlDBConnectionInfo CreateDatabase(string name)
+        {
+            var port = Environment.GetEnvironmentVariable("SQLSERVER_STANDIN_PORT");
+            Assert.False(string.IsNullOrEmpty(port), "SQLSERVER_STANDIN_PORT is not set: source stubs/start-services.sh first");
+            var user = Environment.GetEnvironmentVariable("SQLSERVER_STANDIN_USER");
+            var password = Environment.GetEnvironmentVariable("SQLSERVER_STANDIN_PASSWORD");
+            var master = new SqlDBConnectionInfo("127.0.0.1," + port, "master", user, password, false);
+            DALUtils.Inline.ExecuteNonQuery(master, "IF DB_ID('" + name + "') IS NOT NULL DROP DATABASE [" + name + "]");
+            DALUtils.Inline.ExecuteNonQuery(master, "CREATE DATABASE [" + name + "]");
+            var db = new SqlDBConnectionInfo(master.Server, name, user, password, false);
+
+            var root = AppDomain.CurrentDomain.BaseDirectory;
+            while (!Directory.Exists(Path.Combine(root, "019_VELVATECZENMEDORCore")))
+                root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
+            var engine = new ScriptEngine<HeaderVersionScript>(Path.Combine(root, "019_VELVATECZENMEDORCore", "DatabaseScripts"), null);
+            foreach (var script in engine.Scripts)
+                foreach (var batch in Regex.Split(script.Contents, @"^\s*GO\s*$", RegexOptions.Multiline | RegexOptions.IgnoreCase))
+                    if (Regex.Replace(batch, "--[^\n]*", string.Empty).Trim().Length > 0)
+                        DALUtils.Inline.ExecuteNonQuery(db, batch);
+            return db;
+        }
+
+        [Fact]
+        public void UserSessionIsWrittenListedForOtherUsersAndRemoved()
+        {
+            var db = CreateDatabase("SchemaSessions");
+            var me = new ZENMEDORUserInfo { UserName = "estimator", Password = "secret" };
+            CoreDBUtils.ZENMEDOROverseer = new ZENMEDOROverseer(db, me, null);
+            me.Save();
+            var other = new ZENMEDORUserInfo { UserName = "inspector", Password = "secret" };
+            other.Save();
+
+            using (new UserSessionInfo(other, db))
+            {
+                using (var mine = new UserSessionInfo(me, db))
+                {
+                    var sessions = mine.GetUserSessionsTable();
+                    Assert.Equal(new[] { "inspector" }, sessions.Rows.Cast<DataRow>().Select(r => (string)r["User Name"]));
+                    Assert.Equal(Environment.MachineName, sessions.Rows[0]["Computer"]);
+                }
+                Assert.NotNull(DALUtils.Inline.GetScalar(db, "SELECT LastLogin FROM dbo.UserInfo WHERE ID=@ID", "@ID", me.ID) as DateTime?);
+            }
+            Assert.Equal(0, Convert.ToInt32(DALUtils.Inline.GetScalar(db, "SELECT COUNT(*) FROM dbo.UserSessions")));
+        }
+
+        [Fact]
+        public void VendorDeleteRefusesAVendorWithBidsAndDeletesAnUnusedOne()
+        {
+            var db = CreateDatabase("SchemaVendors");
+            CoreDBUtils.ZENMEDOROverseer = new ZENMEDOROverseer(db, new ZENMEDORUserInfo(), null);
+            DALUtils.Inline.ExecuteNonQuery(db, "INSERT INTO dbo.Vendor (ID, Name, Inactive) VALUES (@ID, @Name, 0)", "@ID", "_PAVE", "@Name", "Paving Co");
+            DALUtils.Inline.ExecuteNonQuery(db, "INSERT INTO dbo.Bids (ContractID, BidItemID, BidderID, Bid) VALUES (1, 1, @ID, 12.5)", "@ID", "_PAVE");
+
+            Assert.Equal("Vendor is in use.", Vendor.Delete("_PAVE"));
+            DALUtils.Inline.ExecuteNonQuery(db, "DELETE FROM dbo.Bids");
+            Assert.Equal(string.Empty, Vendor.Delete("_PAVE"));
+            Assert.Equal(0, Convert.ToInt32(DALUtils.Inline.GetScalar(db, "SELECT COUNT(*) FROM dbo.Vendor")));
+        }
+    }
+}
