@@ -13,13 +13,11 @@ fi
 dotnet build Backend.sln -c Debug -v q -nologo 2>&1 | grep -E "error|Build succeeded|Warn|Error" | grep -v "warning" | tail -40
 [ "${PIPESTATUS[0]}" -eq 0 ] || { echo "build failed"; echo "0 passed, 1 failed"; exit 1; }
 [ -x stubs/start-services.sh ] && . stubs/start-services.sh
-[ -f stubs/start-azurite.sh ] && . stubs/start-azurite.sh
 RUNNER=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
 OUT=$(mktemp)
 xvfb-run -a mono "$RUNNER" tests/Backend.Tests/bin/Debug/Backend.Tests.dll -noshadow -parallel none 2>&1 | tee "$OUT"
 RC=${PIPESTATUS[0]}
 [ "$(type -t stop_services)" = function ] && stop_services
-[ "$(type -t stop_azurite)" = function ] && stop_azurite
 LINE=$(grep -E "Total: [0-9]+, Errors: [0-9]+, Failed: [0-9]+" "$OUT" | tail -1)
 TOTAL=$(sed -E 's/.*Total: ([0-9]+).*/\1/' <<<"$LINE"); FAILED=$(sed -E 's/.*Failed: ([0-9]+).*/\1/' <<<"$LINE")
 ERRS=$(sed -E 's/.*Errors: ([0-9]+).*/\1/' <<<"$LINE"); SKIP=$(sed -E 's/.*Skipped: ([0-9]+).*/\1/' <<<"$LINE")

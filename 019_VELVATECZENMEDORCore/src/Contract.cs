@@ -227,10 +227,77 @@ namespace VELVATEC.ZENMEDOR.Core
         }
 
         /// <summary>
+        /// The spec year of all the contract's estimate items; MIXED_SPEC_YEAR when they differ,
+        /// 0 when there are none.
+        /// </summary>
+        public const int MIXED_SPEC_YEAR = -1;
+
+        public int GetPayItemSpecYear()
+        {
+            var years = _Projects.SelectMany(p => p.Estimates).SelectMany(e => e.Items).Select(i => i.PayItem.SpecYear).Distinct().ToList();
+            if (years.Count == 0)
+                return 0;
+            int year;
+            return years.Count == 1 && int.TryParse(years[0], out year) ? year : MIXED_SPEC_YEAR;
+        }
+
+        /// <summary>
+        /// Writes one estimate of one project as an exported estimate file (the contract file's
+        /// layout with only that project and estimate).
+        /// </summary>
+        public void ExportEstimate(string fileName, int projectID, int estimateID)
+        {
+            var project = ProjectByID(projectID);
+            WriteExport(fileName, new[] { project }, p => p.Estimates.Where(e => e.ID == estimateID), false);
+        }
+
+        /// <summary>
+        /// The data of a Road Conductor job for the chosen projects: a Job table (name,
+        /// description, tracking, dates, contract) and an Items table with the default estimate's
+        /// items of each project.
+        /// </summary>
+        public static DataSet CreateRoadConductorJob(int contractID, List<int> projectIDs, bool isTracking, string name, string description, DateTime beginDate, DateTime endDate)
+        {
+            using (var contract = Load(contractID))
+            {
+                var dataSet = new DataSet("RoadConductorJob");
+                var job = dataSet.Tables.Add("Job");
+                job.Columns.Add("Name", typeof(string));
+                job.Columns.Add("Description", typeof(string));
+                job.Columns.Add("IsTracking", typeof(bool));
+                job.Columns.Add("BeginDate", typeof(DateTime));
+                job.Columns.Add("EndDate", typeof(DateTime));
+                job.Columns.Add("ContractNumber", typeof(string));
+                job.Rows.Add(name, description, isTracking, beginDate, endDate, contract.ContractNumber);
+
+                var items = dataSet.Tables.Add("Items");
+                items.Columns.Add("ProjectNumber", typeof(string));
+                items.Columns.Add("PayItemCode", typeof(int));
+                items.Columns.Add("SpecYear", typeof(string));
+                items.Columns.Add("SupplementalDescription", typeof(string));
+                items.Columns.Add("Quantity", typeof(decimal));
+                items.Columns.Add("UnitPrice", typeof(decimal));
+                foreach (var project in contract.Projects.Where(p => projectIDs.Contains(p.ID) && p.DefaultEstimate != null))
+                {
+                    foreach (var item in project.DefaultEstimate.Items)
+                    {
+                        items.Rows.Add(project.ProjectNumber, item.PayItem.PayItemCode, item.PayItem.SpecYear, item.PayItem.SupplementalDescription, item.Quantity, item.UnitPrice);
+                    }
+                }
+                return dataSet;
+            }
+        }
+
+        /// <summary>
         /// Writes the contract as an exported contract file: a header and version line, the
         /// contract, its projects, estimates and items, then the bid project and the job sections.
         /// </summary>
         public void Export(string fileName)
+        {
+            WriteExport(fileName, _Projects, p => p.Estimates, true);
+        }
+
+        private void WriteExport(string fileName, IEnumerable<Project> projects, Func<Project, IEnumerable<Estimate>> estimatesOf, bool withBidsAndJob)
         {
             const string nl = "¶";
             var export = new StringBuilder();
@@ -238,12 +305,12 @@ namespace VELVATEC.ZENMEDOR.Core
             export.AppendLine(CoreUtils.VERSION50.ToString());
             export.AppendLine(string.Join("\t", "CONTRACT", ID, ContractNumber, (Description ?? string.Empty).Replace(Environment.NewLine, nl),
                 Inactive, ContractYear, Location1, Location2, (int)WorkType, Group, JALLETEC));
-            foreach (var project in _Projects)
+            foreach (var project in projects)
             {
                 export.AppendLine(string.Join("\t", "PROJECT", project.ID, project.ProjectNumber, project.Location1, project.Location2,
                     (project.Description ?? string.Empty).Replace(Environment.NewLine, nl), project.FedStateNumber, project.FedItemNumber,
                     project.ControlSection, (int)project.Type));
-                foreach (var estimate in project.Estimates)
+                foreach (var estimate in estimatesOf(project))
                 {
                     export.AppendLine(string.Join("\t", "ESTIMATE", project.ID, estimate.ID, estimate.Description, estimate.DateCreated.ToString("s"),
                         estimate.DateLastEdited.ToString("s"), estimate.ProjectEngineer, estimate.Default));
@@ -259,11 +326,11 @@ namespace VELVATEC.ZENMEDOR.Core
                     }
                 }
             }
-            if (BidProject != null)
+            if (withBidsAndJob && BidProject != null)
             {
                 export.Append(BidProject.LegacyExportString(ID));
             }
-            if (Job != null)
+            if (withBidsAndJob && Job != null)
             {
                 export.Append(Job.LegacyExportString(ID));
             }

@@ -3,7 +3,9 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
 using System.Linq;
+using System.Xml.Linq;
 using DALRINOR.Common.Extensions.PCL;
+using DAL = DALRINOR.Common.DB.PCL.DALUtils;
 
 namespace VELVATEC.ZENMEDOR.Core
 {
@@ -135,6 +137,113 @@ namespace VELVATEC.ZENMEDOR.Core
             copy._Categories.AddRange(_Categories.Select(c => c.Clone()));
             copy._Items.AddRange(_Items.Select(i => i.Clone()));
             return copy;
+        }
+
+        /// <summary>
+        /// The units of a lump sum pay item.
+        /// </summary>
+        private const string LUMP_SUM_UNITS = "LS";
+
+        /// <summary>
+        /// One row per item: ID, PayItemCode, SpecYear, Description, SupplementalDescription, Units,
+        /// Quantity, UnitPrice, TotalPrice, CategoryID, BreakdownID, Note.
+        /// </summary>
+        public DataTable GetItemsAsDataTable()
+        {
+            var table = new DataTable("EstimateItems");
+            table.Columns.Add("ID", typeof(int));
+            table.Columns.Add("PayItemCode", typeof(int));
+            table.Columns.Add("SpecYear", typeof(string));
+            table.Columns.Add("Description", typeof(string));
+            table.Columns.Add("SupplementalDescription", typeof(string));
+            table.Columns.Add("Units", typeof(string));
+            table.Columns.Add("Quantity", typeof(decimal));
+            table.Columns.Add("UnitPrice", typeof(decimal));
+            table.Columns.Add("TotalPrice", typeof(decimal));
+            table.Columns.Add("CategoryID", typeof(int));
+            table.Columns.Add("BreakdownID", typeof(string));
+            table.Columns.Add("Note", typeof(string));
+            foreach (var item in _Items)
+            {
+                table.Rows.Add(item.ID, item.PayItem.PayItemCode, item.PayItem.SpecYear, item.PayItem.Description, item.PayItem.SupplementalDescription,
+                    item.PayItem.Units, item.Quantity, item.UnitPrice, item.TotalPrice, item.CategoryID, item.BreakdownID, item.Note);
+            }
+            return table;
+        }
+
+        /// <summary>
+        /// The items whose pay item code needs a supplemental description (NoteRequired in
+        /// dbo.zlkPayItemCodes) and has none.
+        /// </summary>
+        public List<EstimateItem> ValidateItems_MissingSuppDesc()
+        {
+            var blank = _Items.Where(i => i.PayItem.SupplementalDescription.IsNullOrEmpty()).ToList();
+            if (blank.Count == 0)
+                return blank;
+            using (var codes = DAL.Inline.GetDataTable(CoreDBUtils.DBConnectionProvider,
+                "SELECT SpecYear, PayItemCode FROM dbo.zlkPayItemCodes WHERE NoteRequired=1"))
+            {
+                var required = new HashSet<string>(codes.Rows.Cast<DataRow>().Select(r => r["SpecYear"] + "|" + r["PayItemCode"]));
+                return blank.Where(i => required.Contains(i.PayItem.SpecYear + "|" + i.PayItem.PayItemCode)).ToList();
+            }
+        }
+
+        /// <summary>
+        /// The items not in one of the estimate's categories.
+        /// </summary>
+        public List<EstimateItem> ValidateItems_MissingCategory()
+        {
+            var categoryIDs = new HashSet<int>(_Categories.Select(c => c.ID));
+            return _Items.Where(i => !categoryIDs.Contains(i.CategoryID)).ToList();
+        }
+
+        /// <summary>
+        /// The lump sum items whose pay item's quantity, over all its lines, is above 1.
+        /// </summary>
+        public List<EstimateItem> ValidateItems_JALLETECLumpSumWholeQuantities()
+        {
+            return _Items.Where(i => i.PayItem.Units.Trim().EqualsIgnoreCase(LUMP_SUM_UNITS))
+                .GroupBy(i => i.PayItem)
+                .Where(g => g.Sum(i => i.Quantity) > 1)
+                .SelectMany(g => g).ToList();
+        }
+
+        /// <summary>
+        /// The items of a pay item that has different unit prices across categories or breakdowns.
+        /// </summary>
+        public List<EstimateItem> ValidateItems_MismatchedPrices()
+        {
+            return _Items.GroupBy(i => i.PayItem)
+                .Where(g => g.Select(i => i.UnitPrice).Distinct().Count() > 1)
+                .SelectMany(g => g).ToList();
+        }
+
+        /// <summary>
+        /// The estimate as XML for the agency's Trns*Port system: the contract, the project and
+        /// one element per item.
+        /// </summary>
+        public static string ExportToTrnsPortXML(int contractID, int projectID, int estimateID)
+        {
+            using (var contract = Contract.Load(contractID))
+            {
+                var project = contract.ProjectByID(projectID);
+                var estimate = project.EstimateByID(estimateID);
+                var xml = new XDocument(new XElement("TrnsPortEstimate",
+                    new XElement("Contract", new XAttribute("Number", contract.ContractNumber ?? string.Empty),
+                        new XElement("Description", contract.Description ?? string.Empty),
+                        new XElement("Project", new XAttribute("Number", project.ProjectNumber ?? string.Empty),
+                            new XElement("Description", project.Description ?? string.Empty),
+                            new XElement("Location", project.Location),
+                            new XElement("Items", estimate.Items.Select(i => new XElement("Item",
+                                new XAttribute("ID", i.ID),
+                                new XElement("PayItemCode", i.PayItem.PayItemCode),
+                                new XElement("SpecYear", i.PayItem.SpecYear),
+                                new XElement("SupplementalDescription", i.PayItem.SupplementalDescription),
+                                new XElement("Category", i.CategoryID),
+                                new XElement("Quantity", i.Quantity),
+                                new XElement("UnitPrice", i.UnitPrice))))))));
+                return xml.ToString();
+            }
         }
 
         protected virtual void OnPropertyChanged(string propertyName)

@@ -13,16 +13,12 @@ namespace VELVATEC.ZENMEDOR.Core
 {
     /// <summary>
     /// The pay item code list (dbo.zlkPayItemCodes, obsolete codes left out) with a search box;
-    /// the current row is the selected pay item. Loading runs in the background between
+    /// the current row is the selected pay item. A miscellaneous code is one whose items need a
+    /// supplemental description to say what they are (NoteRequired). Loading runs in the background between
     /// WaitStarted and WaitCompleted.
     /// </summary>
     public class PayItemListControl : UserControl
     {
-        /// <summary>
-        /// Codes from this one on are the miscellaneous codes.
-        /// </summary>
-        private const int FIRST_MISC_CODE = 9000000;
-
         private readonly DataGridView _Grid;
         private readonly TextBox _SearchTextBox;
         private DataView _View;
@@ -65,8 +61,8 @@ namespace VELVATEC.ZENMEDOR.Core
                 var row = _Grid.CurrentRow == null ? null : _Grid.CurrentRow.DataBoundItem as DataRowView;
                 if (row == null)
                     return new PayItem(string.Empty, 0, string.Empty);
-                var code = Convert.ToInt32(row["PayItemCode"]);
-                return new PayItem(row["SpecYear"].ToString(), code, row["Description"].ToString(), row["Units"].ToString(), code >= FIRST_MISC_CODE, false, string.Empty);
+                return new PayItem(row["SpecYear"].ToString(), Convert.ToInt32(row["PayItemCode"]), row["Description"].ToString(), row["Units"].ToString(),
+                    (bool)row["NoteRequired"], false, string.Empty);
             }
         }
 
@@ -79,7 +75,7 @@ namespace VELVATEC.ZENMEDOR.Core
             OnWaitStarted();
             Task.Run(() =>
             {
-                var sql = "SELECT SpecYear, PayItemCode, Description, Units FROM dbo.zlkPayItemCodes WHERE Obsolete=0"
+                var sql = "SELECT SpecYear, PayItemCode, Description, Units, NoteRequired FROM dbo.zlkPayItemCodes WHERE Obsolete=0"
                     + (AUPItemsOnly ? " AND PayItemCode IN (SELECT PayItemCode FROM dbo.zlkAUPDetails)" : string.Empty)
                     + " ORDER BY SpecYear DESC, PayItemCode";
                 return DAL.Inline.GetDataTable(CoreDBUtils.DBConnectionProvider, sql);
@@ -97,8 +93,7 @@ namespace VELVATEC.ZENMEDOR.Core
                         var table = t.Result;
                         foreach (var row in table.Rows.Cast<DataRow>().ToList())
                         {
-                            var code = Convert.ToInt32(row["PayItemCode"]);
-                            if ((excludeMiscCodes && code >= FIRST_MISC_CODE)
+                            if ((excludeMiscCodes && (bool)row["NoteRequired"])
                                 || (limitSpecYearList != null && limitSpecYearList.Count > 0 && !limitSpecYearList.Contains(row["SpecYear"].ToString())))
                                 row.Delete();
                         }

@@ -59,7 +59,7 @@ namespace VELVATEC.ZENMEDOR.Core
             return EditModelList(formTitle, null, modelList);
         }
 
-        public void EditPropertyInclusion(IEnumerable<PropertyDefinitionWrapper> props)
+        public void EditPropertyInclusion(IEnumerable<DALRINOR.Entity.Storage.PropertyDefinitionWrapper> props)
         {
             ShowGridDialog("Property Inclusion", props.Cast<object>().ToArray());
         }

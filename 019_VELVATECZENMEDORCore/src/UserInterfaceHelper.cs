@@ -3,7 +3,7 @@ using VELVATEC.Common.DB;
 
 namespace VELVATEC.ZENMEDOR.Core
 {
-    public partial class UserInterfaceHelper : DALRINOR.Entity.View.Core.UIHelper.IUIHelper,UIDBHelper.IUIDBHelper
+    public partial class UserInterfaceHelper : DALRINOR.Entity.View.Core.UIHelper.IUIHelper,DALRINOR.Entity.Storage.UIDBHelper.IUIDBHelper
     {
         /// <summary>
         /// These are set through the type name, so constructing this helper replaces the

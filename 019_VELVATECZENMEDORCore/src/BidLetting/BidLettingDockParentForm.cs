@@ -40,6 +40,7 @@ namespace VELVATEC.ZENMEDOR.Core.BidLetting {
         /// </summary>
         public BidLettingDockParentForm() {
             InitializeComponent();
+            DALRINOR.DockPanelSuite.ThemeUtils.ApplyTheme(_DockPanel);
             _ContractsGrid.AutoGenerateColumns = false;
 
             _ContractsGrid.Scroll += (s, sea) =>

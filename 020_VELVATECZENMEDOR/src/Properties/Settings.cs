@@ -13,6 +13,19 @@ namespace VELVATEC.ZENMEDOR.Properties
             get { return defaultInstance; }
         }
 
+        /// <summary>
+        /// Mono's settings provider writes a setting that was not changed in this session as an empty value;
+        /// setting each one to its own value first keeps its value (or default) in the saved file.
+        /// </summary>
+        public override void Save()
+        {
+            foreach (global::System.Configuration.SettingsProperty property in this.Properties)
+            {
+                this[property.Name] = this[property.Name];
+            }
+            base.Save();
+        }
+
         #region Database / User
 
         [global::System.Configuration.UserScopedSettingAttribute()]

@@ -25,17 +25,16 @@ namespace Backend.Tests
             Assert.False(string.IsNullOrEmpty(port), "SQLSERVER_STANDIN_PORT is not set: source stubs/start-services.sh first");
             var user = Environment.GetEnvironmentVariable("SQLSERVER_STANDIN_USER");
             var password = Environment.GetEnvironmentVariable("SQLSERVER_STANDIN_PASSWORD");
-            // Unpooled: the stand-in does not yet take back a pooled connection's reset.
-            var master = new SqlDBConnectionInfo("127.0.0.1," + port, "master", user, password, false);
-            DALUtils.Inline.ExecuteNonQuery(master, "IF DB_ID('" + name + "') IS NULL CREATE DATABASE [" + name + "]");
-            return new SqlDBConnectionInfo(master.Server, name, user, password, false);
+            var server = new SqlServerConnectionInfo("127.0.0.1," + port, user, password);
+            DALUtils.Inline.ExecuteNonQuery(server, "IF DB_ID('" + name + "') IS NULL CREATE DATABASE [" + name + "]");
+            return new SqlDBConnectionInfo(server, name);
         }
 
         [Fact]
         public void BulkFileImporterLoadsDelimitedFileIntoTable()
         {
             var db = Database("CommonDBBulk");
-            DbDAL.Common = new CommonDbDAL(db);
+            DbDAL.Common = new CommonDbDAL(db); // as the program's start (020 Program.cs) registers it
             DALUtils.Inline.ExecuteNonQuery(db, "IF OBJECT_ID('dbo.BidItem') IS NOT NULL DROP TABLE dbo.BidItem");
             DALUtils.Inline.ExecuteNonQuery(db, "CREATE TABLE dbo.BidItem (ID int IDENTITY(1,1) NOT NULL, ItemNo varchar(10) NOT NULL, Quantity int NOT NULL, Price decimal(10,2) NULL, Active bit NOT NULL DEFAULT ((1)))");
             DALUtils.Inline.ExecuteNonQuery(db, "INSERT INTO dbo.BidItem (ItemNo, Quantity, Price, Active) VALUES ('OLD', 1, 1, 1)");

@@ -17,22 +17,6 @@ namespace Backend.Tests
     /// </summary>
     public class SchemaTests
     {
-        /// <summary>A script whose version is its first line, "-- DBVersion: x".</summary>
-        public class HeaderVersionScript : Script
-        {
-            private static readonly Regex Header = new Regex(@"^\s*--\s*DBVersion\s*:\s*([0-9.]+)", RegexOptions.IgnoreCase);
-
-            protected override Version GetDBVersion()
-            {
-                var m = Header.Match(File.ReadAllText(RelativePath.AbsolutePath));
-                return m.Success ? new Version(m.Groups[1].Value) : UNKNOWNVERSION;
-            }
-
-            protected override void SetDBVersion(Version version)
-            {
-            }
-        }
-
         /// <summary>
         /// A new database with the scripts run in the order the script engine gives them, batch by batch as SMO's
         /// ServerConnection splits them on GO (the engine's own transaction opens with a USE, which the stand-in
@@ -52,7 +36,7 @@ namespace Backend.Tests
             var root = AppDomain.CurrentDomain.BaseDirectory;
             while (!Directory.Exists(Path.Combine(root, "019_VELVATECZENMEDORCore")))
                 root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
-            var engine = new ScriptEngine<HeaderVersionScript>(Path.Combine(root, "019_VELVATECZENMEDORCore", "DatabaseScripts"), null);
+            var engine = new ScriptEngine<VELVATEC.ZENMEDOR.Core.Script>(Path.Combine(root, "019_VELVATECZENMEDORCore", "DatabaseScripts"), null);
             foreach (var script in engine.Scripts)
                 foreach (var batch in Regex.Split(script.Contents, @"^\s*GO\s*$", RegexOptions.Multiline | RegexOptions.IgnoreCase))
                     if (Regex.Replace(batch, "--[^\n]*", string.Empty).Trim().Length > 0)
@@ -66,21 +50,30 @@ namespace Backend.Tests
             var db = CreateDatabase("SchemaSessions");
             var me = new ZENMEDORUserInfo { UserName = "estimator", Password = "secret" };
             CoreDBUtils.ZENMEDOROverseer = new ZENMEDOROverseer(db, me, null);
-            me.Save();
-            var other = new ZENMEDORUserInfo { UserName = "inspector", Password = "secret" };
-            other.Save();
-
-            using (new UserSessionInfo(other, db))
+            try
             {
-                using (var mine = new UserSessionInfo(me, db))
+                me.Save();
+                var other = new ZENMEDORUserInfo { UserName = "inspector", Password = "secret" };
+                other.Save();
+
+                using (new UserSessionInfo(other, db))
                 {
-                    var sessions = mine.GetUserSessionsTable();
-                    Assert.Equal(new[] { "inspector" }, sessions.Rows.Cast<DataRow>().Select(r => (string)r["User Name"]));
-                    Assert.Equal(Environment.MachineName, sessions.Rows[0]["Computer"]);
+                    using (var mine = new UserSessionInfo(me, db))
+                    {
+                        // Only the other user's session is listed; its columns come from dbo.UserSessions in the
+                        // order UserSessionInfo's INSERT (no column list) writes them.
+                        var sessions = mine.GetUserSessionsTable();
+                        Assert.Equal(new[] { "inspector" }, sessions.Rows.Cast<DataRow>().Select(r => (string)r["User Name"]));
+                        Assert.Equal(Environment.MachineName, sessions.Rows[0]["Computer"]);
+                    }
+                    Assert.NotNull(DALUtils.Inline.GetScalar(db, "SELECT LastLogin FROM dbo.UserInfo WHERE ID=@ID", "@ID", me.ID) as DateTime?);
                 }
-                Assert.NotNull(DALUtils.Inline.GetScalar(db, "SELECT LastLogin FROM dbo.UserInfo WHERE ID=@ID", "@ID", me.ID) as DateTime?);
+                Assert.Equal(0, Convert.ToInt32(DALUtils.Inline.GetScalar(db, "SELECT COUNT(*) FROM dbo.UserSessions")));
             }
-            Assert.Equal(0, Convert.ToInt32(DALUtils.Inline.GetScalar(db, "SELECT COUNT(*) FROM dbo.UserSessions")));
+            finally
+            {
+                CoreDBUtils.ZENMEDOROverseer = null;
+            }
         }
 
         [Fact]
@@ -88,13 +81,21 @@ namespace Backend.Tests
         {
             var db = CreateDatabase("SchemaVendors");
             CoreDBUtils.ZENMEDOROverseer = new ZENMEDOROverseer(db, new ZENMEDORUserInfo(), null);
-            DALUtils.Inline.ExecuteNonQuery(db, "INSERT INTO dbo.Vendor (ID, Name, Inactive) VALUES (@ID, @Name, 0)", "@ID", "_PAVE", "@Name", "Paving Co");
-            DALUtils.Inline.ExecuteNonQuery(db, "INSERT INTO dbo.Bids (ContractID, BidItemID, BidderID, Bid) VALUES (1, 1, @ID, 12.5)", "@ID", "_PAVE");
+            try
+            {
+                DALUtils.Inline.ExecuteNonQuery(db, "INSERT INTO dbo.Vendor (ID, Name, Inactive) VALUES (@ID, @Name, 0)", "@ID", "_PAVE", "@Name", "Paving Co");
+                DALUtils.Inline.ExecuteNonQuery(db, "INSERT INTO dbo.Bids (ContractID, BidItemID, BidderID, Bid) VALUES (1, 1, @ID, 12.5)", "@ID", "_PAVE");
 
-            Assert.Equal("Vendor is in use.", Vendor.Delete("_PAVE"));
-            DALUtils.Inline.ExecuteNonQuery(db, "DELETE FROM dbo.Bids");
-            Assert.Equal(string.Empty, Vendor.Delete("_PAVE"));
-            Assert.Equal(0, Convert.ToInt32(DALUtils.Inline.GetScalar(db, "SELECT COUNT(*) FROM dbo.Vendor")));
+                // VENDOR_Delete's return value: 1 while the vendor has bids, 0 once deleted.
+                Assert.Equal("Vendor is in use.", Vendor.Delete("_PAVE"));
+                DALUtils.Inline.ExecuteNonQuery(db, "DELETE FROM dbo.Bids");
+                Assert.Equal(string.Empty, Vendor.Delete("_PAVE"));
+                Assert.Equal(0, Convert.ToInt32(DALUtils.Inline.GetScalar(db, "SELECT COUNT(*) FROM dbo.Vendor")));
+            }
+            finally
+            {
+                CoreDBUtils.ZENMEDOROverseer = null;
+            }
         }
     }
 }
