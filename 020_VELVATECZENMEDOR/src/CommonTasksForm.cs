@@ -92,7 +92,7 @@ namespace VELVATEC.ZENMEDOR
 
         private Control CreateTaskLink(CommonTask task)
         {
-            var link = new LinkLabel() { Text = task.Text, AutoSize = true, Image = task.Image, ImageAlign = ContentAlignment.MiddleLeft, Padding = new Padding(task.Image == null ? 0 : 18, 2, 0, 2) };
+            var link = new LinkLabel() { Text = task.Text, AutoSize = true, Margin = new Padding(12, 2, 0, 2) };
             this._ToolTip.SetToolTip(link, task.ToolTip);
             link.LinkClicked += (s, ea) =>
             {

@@ -37,6 +37,8 @@ namespace VELVATEC.ZENMEDOR
             }
             while (mainForm.ReloadMe && !mainForm.FullRestart);
 
+            // Kept for the next start also when the window did not save on closing (a docking reset clears the layout).
+            Properties.Settings.Default.Save();
             if (mainForm.FullRestart) { Application.Restart(); }
         }
     }

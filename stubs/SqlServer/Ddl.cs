@@ -16,6 +16,8 @@ namespace SqlServerStandIn
       // Each column is written on its own line; this comment marks the end of the columns, so that
       // a column added later goes before the table's constraints.
       private const string EndOfColumns = "/*standin:end-of-columns*/";
+      // An identity column is SQLite's INTEGER PRIMARY KEY; this comment after it keeps the declared type.
+      private const string IdentityType = "standin:identity ";
 
       private static string Text(TSqlFragment f) =>
          string.Concat(Enumerable.Range(f.FirstTokenIndex, f.LastTokenIndex - f.FirstTokenIndex + 1).Select(i => f.ScriptTokenStream[i].Text));
@@ -29,13 +31,14 @@ namespace SqlServerStandIn
             return Names.Quote(name) + " AS (" + em.Expr(cd.ComputedColumnExpression) + ")";
          string decl = cd.DataType != null ? Emitter.TypeText(cd.DataType) : "sql_variant";
          if (cd.IdentityOptions != null && allowIdentity)
-            return Names.Quote(name) + " INTEGER PRIMARY KEY AUTOINCREMENT";
+            return Names.Quote(name) + " INTEGER PRIMARY KEY AUTOINCREMENT /*" + IdentityType + decl + "*/";
          var sb = new StringBuilder(Names.Quote(name) + " " + decl);
          foreach (var c in cd.Constraints)
          {
             switch (c)
             {
                case NullableConstraintDefinition n: if (!n.Nullable) sb.Append(" NOT NULL"); break;
+               case UniqueConstraintDefinition u when u.Columns.Count > 0: break; // a table constraint: see TableConstraints
                case UniqueConstraintDefinition u:
                   sb.Append(u.IsPrimaryKey ? " PRIMARY KEY" : " UNIQUE");
                   if (c.ConstraintIdentifier != null && !temp) record.Add(Record(c.ConstraintIdentifier.Value, u.IsPrimaryKey ? "PK" : "UQ", physical, name, null, null, null, 0));
@@ -64,6 +67,10 @@ namespace SqlServerStandIn
          if (IsText(decl)) sb.Append(" COLLATE NOCASE");
          return sb.ToString();
       }
+
+      /// <summary>The table's constraints, with a key written after a column without its comma (ScriptDom gives it to that column, with its own column list).</summary>
+      private static IEnumerable<ConstraintDefinition> TableConstraints(TableDefinition def) =>
+         def.TableConstraints.Concat(def.ColumnDefinitions.SelectMany(c => c.Constraints).OfType<UniqueConstraintDefinition>().Where(u => u.Columns.Count > 0));
 
       private static string AutoName(string prefix, string table, string column) =>
          prefix + "__" + Names.BaseName(table) + "__" + column + "__" + Guid.NewGuid().ToString("N").Substring(0, 16).ToUpperInvariant();
@@ -136,7 +143,7 @@ namespace SqlServerStandIn
          var record = new List<string>();
          var cols = def.ColumnDefinitions.Select(c => ColumnText(c, em, physical, temp, c == identity, record)).ToList();
          var cons = new List<string>();
-         foreach (var c in def.TableConstraints)
+         foreach (var c in TableConstraints(def))
          {
             var t = TableConstraintText(c, em, physical, temp, identity?.ColumnIdentifier.Value, record, out _);
             if (t != null) cons.Add(t);

@@ -45,7 +45,7 @@ namespace SqlServerStandIn
          var record = new List<string>();
          var identity = def.ColumnDefinitions.FirstOrDefault(c => c.IdentityOptions != null);
          var cols = def.ColumnDefinitions.Select(c => ColumnText(c, em, physical, true, c == identity, record)).ToList();
-         foreach (var c in def.TableConstraints)
+         foreach (var c in TableConstraints(def))
          {
             var t = TableConstraintText(c, em, physical, true, identity?.ColumnIdentifier.Value, record, out _);
             if (t != null) cols.Add(t);

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using Microsoft.Data.Sqlite;
 using Microsoft.SqlServer.TransactSql.ScriptDom;
 using SQLitePCL;
@@ -108,14 +109,17 @@ namespace SqlServerStandIn
          var found = _server.Databases.Find(name);
          if (found == null)
             throw new TsqlException(911, "Database '" + name + "' does not exist. Make sure that the name is entered correctly.");
-         if (InTransaction) throw new TsqlException(3902, "The stand-in cannot change databases inside a transaction.");
+         if (InTransaction && found != Database) throw new TsqlException(3902, "The stand-in cannot change databases inside a transaction.");
          var old = Database;
-         var conn = _server.Databases.Open(found);
-         _conn.Dispose();
-         _conn = conn;
-         RegisterSessionFunctions();
-         Database = found;
-         _columnCache.Clear();
+         if (found != Database)
+         {
+            var conn = _server.Databases.Open(found);
+            _conn.Dispose();
+            _conn = conn;
+            RegisterSessionFunctions();
+            Database = found;
+            _columnCache.Clear();
+         }
          if (w != null)
          {
             w.EnvChange(1, Database, old);
@@ -421,14 +425,19 @@ namespace SqlServerStandIn
          d = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
          foreach (var r in QueryRows("SELECT name, type FROM pragma_table_info(@b0)", new Dictionary<string, object> { ["@b0"] = physical }))
             d[(string)r[0]] = (string)r[1];
+         var m = Regex.Match(TableSql(physical) ?? "", "\"((?:[^\"]|\"\")+)\" INTEGER PRIMARY KEY AUTOINCREMENT /\\*" + IdentityType + "(.+?)\\*/");
+         if (m.Success) d[m.Groups[1].Value.Replace("\"\"", "\"")] = m.Groups[2].Value;
          _columnCache[physical] = d;
          return d;
       }
 
+      private string TableSql(string physical) =>
+         Scalar("SELECT sql FROM sqlite_master WHERE name = @b0 COLLATE NOCASE UNION ALL SELECT sql FROM temp.sqlite_master WHERE name = @b0 COLLATE NOCASE",
+                new Dictionary<string, object> { ["@b0"] = physical }) as string;
+
       private bool HasIdentity(string physical)
       {
-         var sql = Scalar("SELECT sql FROM sqlite_master WHERE name = @b0 COLLATE NOCASE UNION ALL SELECT sql FROM temp.sqlite_master WHERE name = @b0 COLLATE NOCASE",
-                          new Dictionary<string, object> { ["@b0"] = physical }) as string;
+         var sql = TableSql(physical);
          return sql != null && sql.IndexOf("AUTOINCREMENT", StringComparison.OrdinalIgnoreCase) >= 0;
       }
 
@@ -494,7 +503,7 @@ namespace SqlServerStandIn
                if (c.Type == SqlType.NVarChar && c.Length > 0 && rows.Any(r => r[i] != null && Values.ToText(r[i]).Length > c.Length)) c.Length = -1;
             }
             else c = Infer(names[i], rows, i);
-            if (decls[i] == "INTEGER" && (c.Type == SqlType.Int || c.Type == SqlType.BigInt) && rows.All(r => r[i] != null)) c.Identity = true;
+            if (decls[i] == "INTEGER" && c.Type >= SqlType.Int && c.Type <= SqlType.TinyInt && rows.All(r => r[i] != null)) c.Identity = true;
             string name = useHints && shape.Names.Count == n && shape.Names[i] != null ? shape.Names[i] : names[i];
             c.Name = name;
             rs.Columns.Add(c);

@@ -244,6 +244,8 @@ namespace SqlServerStandIn
          // An identity column is NOT NULL: sent as the fixed-length INT4/INT8, as SQL Server does.
          if (c.Identity && c.Type == SqlType.Int) { w.Write((byte)0x38); return; }
          if (c.Identity && c.Type == SqlType.BigInt) { w.Write((byte)0x7F); return; }
+         if (c.Identity && c.Type == SqlType.SmallInt) { w.Write((byte)0x34); return; }
+         if (c.Identity && c.Type == SqlType.TinyInt) { w.Write((byte)0x30); return; }
          switch (c.Type)
          {
             case SqlType.Int: w.Write((byte)0x26); w.Write((byte)4); break;
@@ -284,14 +286,9 @@ namespace SqlServerStandIn
             case SqlType.TinyInt:
                {
                   int len = c.Type == SqlType.Int ? 4 : c.Type == SqlType.BigInt ? 8 : c.Type == SqlType.SmallInt ? 2 : 1;
-                  if (c.Identity && v != null && (len == 4 || len == 8))
-                  {
-                     if (len == 8) w.Write(Values.ToLong(v)); else w.Write((int)Values.ToLong(v));
-                     break;
-                  }
                   if (v == null) { w.Write((byte)0); break; }
                   long l = Values.ToLong(v);
-                  w.Write((byte)len);
+                  if (!c.Identity) w.Write((byte)len);
                   if (len == 8) w.Write(l); else if (len == 4) w.Write((int)l); else if (len == 2) w.Write((short)l); else w.Write((byte)l);
                   break;
                }

@@ -112,16 +112,78 @@ namespace Backend.Tests
             Assert.NotNull(engine.ReportDataSet);
         }
 
-        [Fact]
-        public void ContractBulkExporterZipsWebContractFiles()
+        /// <summary>
+        /// A database of that name on the SQL Server stand-in (stubs/SqlServer), which the test
+        /// script runs on 127.0.0.1 and names through SQLSERVER_STANDIN_PORT/_USER/_PASSWORD.
+        /// </summary>
+        private static SqlDBConnectionInfo Database(string name)
         {
             var port = Environment.GetEnvironmentVariable("SQLSERVER_STANDIN_PORT");
             Assert.False(string.IsNullOrEmpty(port), "SQLSERVER_STANDIN_PORT is not set: source stubs/start-services.sh first");
             var user = Environment.GetEnvironmentVariable("SQLSERVER_STANDIN_USER");
             var password = Environment.GetEnvironmentVariable("SQLSERVER_STANDIN_PASSWORD");
             var master = new SqlDBConnectionInfo("127.0.0.1," + port, "master", user, password, false);
-            DALUtils.Inline.ExecuteNonQuery(master, "IF DB_ID('CoreBulkExport') IS NULL CREATE DATABASE [CoreBulkExport]");
-            var db = new SqlDBConnectionInfo(master.Server, "CoreBulkExport", user, password, false);
+            DALUtils.Inline.ExecuteNonQuery(master, "IF DB_ID('" + name + "') IS NULL CREATE DATABASE [" + name + "]");
+            return new SqlDBConnectionInfo(master.Server, name, user, password, false);
+        }
+
+        [Fact]
+        public void UsersAndTheirSessions()
+        {
+            var db = Database("CoreUsers");
+            foreach (var table in new[] { "UserSessions", "UserPluginPermissions", "UserInfo", "Contract" })
+                DALUtils.Inline.ExecuteNonQuery(db, "IF OBJECT_ID('dbo." + table + "') IS NOT NULL DROP TABLE dbo." + table);
+            DALUtils.Inline.ExecuteNonQuery(db, "CREATE TABLE dbo.UserInfo (ID int IDENTITY(1,1) NOT NULL PRIMARY KEY, UserName nvarchar(50) NOT NULL, Password nvarchar(50) NOT NULL, isPowerUser bit NOT NULL DEFAULT (0), FirstName nvarchar(50) NULL, LastName nvarchar(50) NULL, LastLogin datetime NULL)");
+            DALUtils.Inline.ExecuteNonQuery(db, "CREATE TABLE dbo.UserPluginPermissions (UserID int NOT NULL, PluginType int NOT NULL, Permissions int NOT NULL)");
+            DALUtils.Inline.ExecuteNonQuery(db, "CREATE TABLE dbo.UserSessions (SessionID uniqueidentifier NOT NULL PRIMARY KEY, UserID int NOT NULL, Workstation nvarchar(50) NOT NULL, WindowsUserID nvarchar(100) NOT NULL, LastLogin datetime NOT NULL)");
+            DALUtils.Inline.ExecuteNonQuery(db, "CREATE TABLE dbo.Contract (ID int NOT NULL PRIMARY KEY, Server_CheckedOut bit NOT NULL, Server_User int NULL)");
+
+            CoreDBUtils.ZENMEDOROverseer = new ZENMEDOROverseer(db, new ZENMEDORUserInfo(), SynchronizationContext.Current);
+            try
+            {
+                var ann = new ZENMEDORUserInfo { UserName = "ann", Password = "x", FirstName = "Ann" };
+                ann[PluginType.JobManager] = PluginPermissions.Read;
+                ann.Save();
+                var bob = new ZENMEDORUserInfo { UserName = "bob", Password = "y", IsPowerUser = true };
+                bob.Save();
+
+                // A new user takes the ID the database gives it; names are unique but for the user's own.
+                Assert.True(ann.ID > 0 && bob.ID > ann.ID);
+                Assert.True(ZENMEDORUserInfo.Exists("ANN", bob.ID, false, db));
+                Assert.False(ZENMEDORUserInfo.Exists("ann", ann.ID, false, db));
+                Assert.Equal("bob", CoreDBUtils.GetUserNameForID(bob.ID));
+                var reloaded = new ZENMEDORUserInfo(ann.ID, "ann", "x", false, "Ann", null);
+                Assert.Equal(PluginPermissions.Read, reloaded[PluginType.JobManager]);
+                Assert.Equal(PluginPermissions.ReadWrite, reloaded[PluginType.BidUtility]);
+
+                // Each session is a row; a user sees the others' sessions, and a session's row goes with it.
+                using (var annSession = new UserSessionInfo(ann, db))
+                {
+                    using (new UserSessionInfo(bob, db))
+                    {
+                        var others = annSession.GetUserSessionsTable();
+                        Assert.Equal(new[] { "bob" }, others.Rows.Cast<DataRow>().Select(r => r["User Name"].ToString()).ToArray());
+                    }
+                    Assert.Equal(0, annSession.GetUserSessionsTable().Rows.Count);
+                }
+                Assert.IsType<DateTime>(DALUtils.Inline.GetScalar(db, "SELECT LastLogin FROM dbo.UserInfo WHERE ID=@ID", "@ID", ann.ID));
+
+                // A user with a contract checked out stays.
+                DALUtils.Inline.ExecuteNonQuery(db, "INSERT INTO dbo.Contract VALUES (1, 1, @ID)", "@ID", bob.ID);
+                Assert.False(ZENMEDORUserInfo.DeleteUser(bob.ID));
+                Assert.True(ZENMEDORUserInfo.DeleteUser(ann.ID));
+                Assert.Equal(new[] { "bob" }, ZENMEDORUserInfo.ListUsers().Rows.Cast<DataRow>().Select(r => r["UserName"].ToString()).ToArray());
+            }
+            finally
+            {
+                CoreDBUtils.ZENMEDOROverseer = null;
+            }
+        }
+
+        [Fact]
+        public void ContractBulkExporterZipsWebContractFiles()
+        {
+            var db = Database("CoreBulkExport");
 
             DALUtils.Inline.ExecuteNonQuery(db, "IF OBJECT_ID('dbo.Contract_GetContract') IS NOT NULL DROP PROCEDURE dbo.Contract_GetContract");
             DALUtils.Inline.ExecuteNonQuery(db, "IF OBJECT_ID('dbo.Contract') IS NOT NULL DROP TABLE dbo.Contract");

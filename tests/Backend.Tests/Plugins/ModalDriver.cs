@@ -57,6 +57,8 @@ namespace Backend.Tests
 
         private void Timer_Tick(object sender, EventArgs e)
         {
+            if (Environment.GetEnvironmentVariable("MODALDRIVER_TRACE") != null)
+                Console.Error.WriteLine("tick: " + string.Join(", ", Application.OpenForms.Cast<Form>().Select(f => f.GetType().Name + "'" + f.Text + "' v=" + f.Visible + " m=" + f.Modal)));
             var form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f.Modal && !_Seen.Contains(f) && !(f is LongProcessRunnerForm));
             if (form == null)
                 return;

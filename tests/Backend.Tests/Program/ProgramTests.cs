@@ -1,0 +1,144 @@
+using System;
+using System.Configuration;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using DALRINOR.Common.AzureStorage;
+using DALRINOR.DockPanelSuite;
+using VELVATEC.Common;
+using VELVATEC.ZENMEDOR;
+using VELVATEC.ZENMEDOR.Core;
+using WeifenLuo.WinFormsUI.Docking;
+using Xunit;
+using ProgramSettings = VELVATEC.ZENMEDOR.Properties.Settings;
+
+namespace Backend.Tests
+{
+    /// <summary>
+    /// The program (020): its start-up arguments, its settings, its dock layout, its debug console and its update check.
+    /// </summary>
+    public class ProgramTests
+    {
+        [Fact]
+        public void CommandLine_DebugSwitchIsParsedInAnyForm()
+        {
+            Assert.True(Utils.InitializeCommandLineArgs(new[] { "-log", "/tdgdbg" }));
+            Assert.True(Utils.CommandLineArgs.TDGDBG);
+
+            Assert.True(Utils.InitializeCommandLineArgs(new[] { "TDGDBGX" }));
+            Assert.False(Utils.CommandLineArgs.TDGDBG);
+        }
+
+        [Fact]
+        public void PluginDocumentStates_SurviveTheSettingsSerialization()
+        {
+            var states = new PluginDocumentStates();
+            states.Add(new PluginDocumentState(PluginType.JobManager, true));
+            states.Add(new PluginDocumentState(PluginType.BidUtility, false));
+
+            // The settings provider stores a setting as its SerializedValue and reads it back through it.
+            var property = ProgramSettings.Default.Properties["PluginDocumentStates"];
+            var saved = new SettingsPropertyValue(property) { PropertyValue = states };
+            var reloaded = new SettingsPropertyValue(property) { SerializedValue = saved.SerializedValue };
+            var readBack = (PluginDocumentStates)reloaded.PropertyValue;
+
+            Assert.True(readBack[PluginType.JobManager].Floating);
+            Assert.False(readBack[PluginType.BidUtility].Floating);
+            Assert.Null(readBack[PluginType.ProjectEstimator]);
+        }
+
+        [Fact]
+        public void TraceForm_ShowsTraceLinesWhileOpen()
+        {
+            string text;
+            using (var traceForm = new TraceForm())
+            {
+                Trace.WriteLine("dock state restored", "MainForm");
+                text = traceForm.TraceText;
+            }
+            Assert.Contains("MainForm: dock state restored", text);
+        }
+
+        [Fact]
+        public void DockLayout_SavedLayoutIsRestored_ABrokenOneGivesTheDefault()
+        {
+            Utils.InitializeCommandLineArgs(new string[0]);
+            // A layout saved as MainForm saves it on close: the Common Tasks window docked right.
+            string layout;
+            var layoutFile = Path.GetTempFileName();
+            using (var host = new Form())
+            {
+                var panel = new DockPanel() { Dock = DockStyle.Fill };
+                ThemeUtils.ApplyTheme(panel);
+                host.Controls.Add(panel);
+                new CommonTasksForm().Show(panel, DockState.DockRight);
+                panel.SaveAsXml(layoutFile);
+                layout = File.ReadAllText(layoutFile);
+                File.Delete(layoutFile);
+            }
+            try
+            {
+                Assert.Equal(DockState.DockRight, CommonTasksStateAfterRestoring(layout));
+                Assert.Equal(DockState.DockLeft, CommonTasksStateAfterRestoring("<not a layout/>"));
+            }
+            finally
+            {
+                ProgramSettings.Default.DockPanelStateXML = string.Empty;
+            }
+        }
+
+        private static DockState CommonTasksStateAfterRestoring(string layout)
+        {
+            ProgramSettings.Default.DockPanelStateXML = layout;
+            using (var mainForm = new MainForm())
+            {
+                typeof(MainForm).GetMethod("ApplyDockPanelSavedState", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(mainForm, null);
+                var dockPanel = (DockPanel)typeof(MainForm).GetField("_DockPanel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(mainForm);
+                return dockPanel.Contents.OfType<CommonTasksForm>().Single().DockState;
+            }
+        }
+
+        [Fact]
+        public async Task UpdateCheck_OffersTheHighestReleaseAboveTheRunningOne()
+        {
+            var port = Environment.GetEnvironmentVariable("AZURITE_BLOB_PORT");
+            Assert.False(string.IsNullOrEmpty(port), "AZURITE_BLOB_PORT is not set: source stubs/start-azurite.sh first");
+            var connectionString = "DefaultEndpointsProtocol=http;AccountName=devstoreaccount1;" +
+                "AccountKey=Eby8vdM02xNOcqFlqUwJPLlmEtlCDXJ1OUzFT50uSRZ6IFsuFq2UVErCz4I6tq/K1SZFPTOtr/KBHBeksoGMGw==;" +
+                $"BlobEndpoint=http://127.0.0.1:{port}/devstoreaccount1;";
+            var container = "updates-" + Guid.NewGuid().ToString("N").Substring(0, 12);
+            var helper = new AzureStorageHelper(connectionString);
+            await helper.CreateContainer(container, "Agency A", "");
+
+            // No release list yet: the check reports the file as not found.
+            Assert.Equal(UpdateWizardResult.UnableToUpdate_FileNotFound, (await UpdateWizard.CheckForUpdatesAsync(connectionString, container, new Version(5, 0))).CheckForUpdateResult);
+
+            var work = Path.Combine(Path.GetTempPath(), container);
+            Directory.CreateDirectory(work);
+            try
+            {
+                File.WriteAllLines(Path.Combine(work, UpdateWizard.RELEASE_LIST_FILE), new[] { "Version\tFile\tDescription", "5.2\tZ52.msi\tThe newest", "5.1\tZ51.msi\tAn older one" });
+                await helper.UploadFileToContainer(container, Path.Combine(work, UpdateWizard.RELEASE_LIST_FILE), "");
+                File.WriteAllText(Path.Combine(work, "Z52.msi"), "installer");
+                await helper.UploadFileToContainer(container, Path.Combine(work, "Z52.msi"), "");
+
+                var update = await UpdateWizard.CheckForUpdatesAsync(connectionString, container, new Version(5, 0));
+                Assert.Equal(UpdateWizardResult.UpdateAvailable, update.CheckForUpdateResult);
+                Assert.Equal(new Version(5, 2), update.UpdateVersion);
+                var installer = await update.DownloadUpdateAsync();
+                Assert.Equal("installer", File.ReadAllText(installer));
+                File.Delete(installer);
+
+                Assert.Equal(UpdateWizardResult.NoUpdateAvailable, (await UpdateWizard.CheckForUpdatesAsync(connectionString, container, new Version(5, 2))).CheckForUpdateResult);
+            }
+            finally
+            {
+                Directory.Delete(work, true);
+                helper.DeleteContainer(container);
+            }
+        }
+    }
+}

@@ -1,0 +1,53 @@
+using System;
+using System.IO;
+using System.Linq;
+using DALRINOR.Common.DB.PCL;
+using DALRINOR.Entity.Storage.TSQL;
+using DALRINOR.Entity.Storage.TSQL.ScriptEngine;
+using Xunit;
+
+namespace Backend.Tests
+{
+    /// <summary>
+    /// Part 023's script engine running the program's own database scripts (019_VELVATECZENMEDORCore/DatabaseScripts,
+    /// versioned by VELVATEC.ZENMEDOR.Core.Script) on a new database of the SQL Server stand-in: GO batches through SMO's
+    /// ServerConnection in one transaction, then its history and the new version.
+    /// </summary>
+    public class ScriptEngineRunTests
+    {
+        private sealed class VersionInfo : IDBVersionInfoProvider
+        {
+            public Version CurrentDBVersion { get; set; }
+            public Version ExpectedVersion { get; set; }
+            public void SetVersion(Version version) { CurrentDBVersion = version; }
+            public void Bootstrap(SqlDBConnectionInfo connectionInfo) { }
+        }
+
+        [Fact]
+        public void TheProgramsScriptsRunOnANewDatabaseAndAreRecorded()
+        {
+            string port = Environment.GetEnvironmentVariable("SQLSERVER_STANDIN_PORT");
+            Assert.False(string.IsNullOrEmpty(port), "SQLSERVER_STANDIN_PORT is not set: start the SQL Server stand-in (stubs/start-services.sh).");
+            string user = Environment.GetEnvironmentVariable("SQLSERVER_STANDIN_USER"), password = Environment.GetEnvironmentVariable("SQLSERVER_STANDIN_PASSWORD");
+            var master = new SqlDBConnectionInfo("127.0.0.1," + port, "master", user, password, false);
+            string database = "Scripts_" + Guid.NewGuid().ToString("N");
+            DALUtils.Inline.ExecuteNonQuery(master, "CREATE DATABASE [" + database + "]");
+            var db = new SqlDBConnectionInfo(master.Server, database, user, password, false);
+            DbDAL.Common = new CommonDbDAL(db); // as the program's start (020 Program.cs) registers it
+            var root = AppDomain.CurrentDomain.BaseDirectory;
+            while (!Directory.Exists(Path.Combine(root, "019_VELVATECZENMEDORCore")))
+                root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
+            var versionInfo = new VersionInfo { CurrentDBVersion = new Version(0, 0, 0, 1), ExpectedVersion = new Version(5, 0) };
+
+            var engine = new ScriptEngine<VELVATEC.ZENMEDOR.Core.Script>(versionInfo, db, Path.Combine(root, "019_VELVATECZENMEDORCore", "DatabaseScripts"), null);
+            int toRun = engine.GetScriptsToRun().Count();
+            engine.ExecuteScripts();
+
+            Assert.True(toRun > 1);
+            Assert.Equal(new Version(5, 0), versionInfo.CurrentDBVersion);
+            // One history row a script, keyed on its path (several finish within one millisecond).
+            Assert.Equal(toRun, Convert.ToInt32(DALUtils.Inline.GetScalar(db, "SELECT COUNT(*) FROM [dbo].[ScriptEngineHistory] WHERE [Version] = '5.0'")));
+            Assert.IsType<int>(DALUtils.Inline.GetScalar(db, "SELECT OBJECT_ID('dbo.BL_Filter')"));
+        }
+    }
+}
