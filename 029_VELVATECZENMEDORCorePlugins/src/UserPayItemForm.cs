@@ -4,7 +4,6 @@ using System.Windows.Forms;
 
 using DALRINOR.Common.DB.PCL;
 using DALRINOR.Common.Utils;
-using DALRINOR.WinForms.Controls;
 
 namespace VELVATEC.ZENMEDOR.Core.Plugins
 {
@@ -22,11 +21,8 @@ namespace VELVATEC.ZENMEDOR.Core.Plugins
 
 		public UserPayItemForm()
 		{
+			// No auto-sized columns: the grid's new-row line breaks auto sizing under Mono.
 			InitializeComponent();
-			_Grid.SetDataGridViewDefaults();
-			_Grid.ReadOnly = false;
-			_Grid.AllowUserToAddRows = true;
-			_Grid.AllowUserToDeleteRows = true;
 			Load += Form_Load;
 			FormClosing += Form_FormClosing;
 		}
@@ -63,7 +59,6 @@ namespace VELVATEC.ZENMEDOR.Core.Plugins
 			try
 			{
 				_Grid.EndEdit();
-				Validate();
 				foreach (DataRow row in _Table.Rows)
 				{
 					if (row.RowState == DataRowState.Deleted)
@@ -103,7 +98,7 @@ namespace VELVATEC.ZENMEDOR.Core.Plugins
 
 		private void InitializeComponent()
 		{
-			_Grid = new DataGridView { Dock = DockStyle.Fill, AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.DisplayedCells };
+			_Grid = new DataGridView { Dock = DockStyle.Fill };
 			_SaveButton = new Button { Text = "&Save", AutoSize = true };
 			_CloseButton = new Button { Text = "&Close", AutoSize = true, DialogResult = DialogResult.Cancel };
 			_SaveButton.Click += _SaveButton_Click;

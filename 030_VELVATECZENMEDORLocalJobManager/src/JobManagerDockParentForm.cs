@@ -39,6 +39,7 @@ namespace VELVATEC.ZENMEDOR.LocalJobManager
 		private ToolStripButton _ReportButton;
 		private ToolStripDropDownButton _ReportsDropDown;
 		private TabControl _TabControl;
+		private DataGridView _SummaryGrid;
 		private DataGridView _ItemsGrid;
 		private DataGridView _PostingsGrid;
 		private DataGridView _EstimatesGrid;
@@ -76,7 +77,7 @@ namespace VELVATEC.ZENMEDOR.LocalJobManager
 			_ProjectComboBox.ComboBox.DisplayMember = "ProjectNumberWithLocation";
 			_AddPostingButton.Enabled = _EditPostingButton.Enabled = _DeletePostingButton.Enabled = !_ReadOnly;
 
-			foreach (DataGridView grid in new[] { _ItemsGrid, _PostingsGrid, _EstimatesGrid, _ContractModsGrid })
+			foreach (DataGridView grid in new[] { _SummaryGrid, _ItemsGrid, _PostingsGrid, _EstimatesGrid, _ContractModsGrid })
 				grid.SetDataGridViewDefaults();
 
 			RefreshGrids();
@@ -183,19 +184,19 @@ namespace VELVATEC.ZENMEDOR.LocalJobManager
 
 		/// <summary>
 		/// Reports on the selected posting, pay estimate or contract modification of the open tab,
-		/// or the item summary on the items tab.
+		/// or the item summary on the summary and items tabs.
 		/// </summary>
 		private void _ReportButton_Click(object sender, EventArgs e)
 		{
 			try
 			{
-				if (_TabControl.SelectedIndex == 0)
+				if (_TabControl.SelectedIndex <= 1)
 					RequestItemSummary(JobManagerReportEngine.ItemSummaryFilterOption.AllItems);
-				else if (_TabControl.SelectedIndex == 1 && SelectedPosting != null && DailyPostingReportRequested != null)
+				else if (_TabControl.SelectedIndex == 2 && SelectedPosting != null && DailyPostingReportRequested != null)
 					DailyPostingReportRequested(_Contract, SelectedPosting.ID);
-				else if (_TabControl.SelectedIndex == 2 && SelectedID(_EstimatesGrid) != 0 && PayEstimateReportRequested != null)
+				else if (_TabControl.SelectedIndex == 3 && SelectedID(_EstimatesGrid) != 0 && PayEstimateReportRequested != null)
 					PayEstimateReportRequested(_Contract, SelectedID(_EstimatesGrid));
-				else if (_TabControl.SelectedIndex == 3 && SelectedID(_ContractModsGrid) != 0 && ContractModReportRequested != null)
+				else if (_TabControl.SelectedIndex == 4 && SelectedID(_ContractModsGrid) != 0 && ContractModReportRequested != null)
 					ContractModReportRequested(_Contract, SelectedID(_ContractModsGrid));
 			}
 			catch (Exception ex)
@@ -284,6 +285,9 @@ namespace VELVATEC.ZENMEDOR.LocalJobManager
 
 		private void RefreshGrids()
 		{
+			// The job keeps its summary (contract total, placed, paid, withheld, retained) current
+			// as postings and estimates change.
+			_SummaryGrid.DataSource = Job.Summary.SummaryTable;
 			_ItemsGrid.DataSource = Job.JobItemDataTable();
 
 			var postings = new DataTable();
@@ -357,6 +361,7 @@ namespace VELVATEC.ZENMEDOR.LocalJobManager
 				new ToolStripSeparator(), _ReportButton, _ReportsDropDown });
 
 			_TabControl = new TabControl { Dock = DockStyle.Fill };
+			_SummaryGrid = NewGrid(_TabControl, "Summary");
 			_ItemsGrid = NewGrid(_TabControl, "Items");
 			_PostingsGrid = NewGrid(_TabControl, "Postings");
 			_EstimatesGrid = NewGrid(_TabControl, "Pay Estimates");

@@ -18,6 +18,7 @@ namespace Backend.Tests
         private readonly Queue<KeyValuePair<string, Action<Form>>> _Steps = new Queue<KeyValuePair<string, Action<Form>>>();
         private readonly HashSet<Form> _Seen = new HashSet<Form>();
         private readonly Timer _Timer = new Timer { Interval = 100 };
+        private DateTime _LastProgress = DateTime.UtcNow;
 
         public readonly List<string> Unexpected = new List<string>();
 
@@ -61,8 +62,19 @@ namespace Backend.Tests
                 Console.Error.WriteLine("tick: " + string.Join(", ", Application.OpenForms.Cast<Form>().Select(f => f.GetType().Name + "'" + f.Text + "' v=" + f.Visible + " m=" + f.Modal)));
             var form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f.Modal && !_Seen.Contains(f) && !(f is LongProcessRunnerForm));
             if (form == null)
+            {
+                // A window the steps left open (its button did nothing) would wait forever.
+                var stuck = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f.Modal);
+                if (stuck != null && DateTime.UtcNow - _LastProgress > TimeSpan.FromSeconds(15))
+                {
+                    Unexpected.Add("Still open after 15 s: " + stuck.GetType().Name + " '" + stuck.Text + "'");
+                    _LastProgress = DateTime.UtcNow;
+                    stuck.Close();
+                }
                 return;
+            }
             _Seen.Add(form);
+            _LastProgress = DateTime.UtcNow;
 
             if (_Steps.Count == 0 || !(form.GetType().Name + " " + form.Text).Contains(_Steps.Peek().Key))
             {
