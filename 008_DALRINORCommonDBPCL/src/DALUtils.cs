@@ -28,6 +28,13 @@ namespace DALRINOR.Common.DB.PCL {
             get { return _ProcedureDAL; }
         }
 
+        /// <summary>
+        /// Set by VELVATEC.Common.DB's LocalTransactionScope while a scope is defined: runs a call in a scope nested on
+        /// the scope's one connection, so the provider overloads join its transaction (unless excludeFromDTC) rather
+        /// than enlist a second connection, which would promote it to a distributed one.
+        /// </summary>
+        public static Func<IDBConnectionProvider, Func<DbConnection, object>, object> RunInCurrentScope { get; set; }
+
         private static void DoTrace(DbCommand command, params object[] parameters) {
             if (Debugger.IsAttached) {
                 var paramString = string.Empty;
@@ -92,6 +99,7 @@ namespace DALRINOR.Common.DB.PCL {
         /// </summary>
         public static int ExecuteNonQuery(IDBConnectionProvider connectionProvider, bool excludeFromDTC, string sql, CommandType sqlType, int commandTimeout, params object[] parameters) {
             if (connectionProvider == null) { throw new ArgumentNullException("connectionProvider", "Parameter 'connectionProvider' can not be null."); }
+            if (!excludeFromDTC && RunInCurrentScope != null) { return (int)RunInCurrentScope(connectionProvider, c => ExecuteNonQuery(c, sql, sqlType, commandTimeout, parameters)); }
             var retVal = -1;
             using (var connection = connectionProvider.CreateConnection(excludeFromDTC)) {
                 connection.Open();
@@ -166,6 +174,7 @@ namespace DALRINOR.Common.DB.PCL {
         }
         public static int ExecuteNonQueryWithOutput(IDBConnectionProvider connectionProvider, bool excludeFromDTC, string sql, CommandType sqlType, List<IDbDataParameter> outputParams, int commandTimeout, params object[] parameters) {
             if (connectionProvider == null) { throw new ArgumentNullException("connectionProvider", "Parameter 'connectionProvider' can not be null."); }
+            if (!excludeFromDTC && RunInCurrentScope != null) { return (int)RunInCurrentScope(connectionProvider, c => ExecuteNonQueryWithOutput(c, sql, sqlType, outputParams, commandTimeout, parameters)); }
             var retVal = -1;
             using (var connection = connectionProvider.CreateConnection(excludeFromDTC)) {
                 connection.Open();
@@ -237,6 +246,7 @@ namespace DALRINOR.Common.DB.PCL {
         }
         public static DataSet GetDataSet(IDBConnectionProvider connectionProvider, bool excludeFromDTC, string sql, CommandType sqlType, byte expectedTableCount, int commandTimeout, params object[] parameters) {
             if (connectionProvider == null) { throw new ArgumentNullException("connectionProvider", "Parameter 'connectionProvider' can not be null."); }
+            if (!excludeFromDTC && RunInCurrentScope != null) { return (DataSet)RunInCurrentScope(connectionProvider, c => GetDataSet(c, sql, sqlType, expectedTableCount, commandTimeout, parameters)); }
             var ret = new DataSet();
             using (var connection = connectionProvider.CreateConnection(excludeFromDTC)) {
                 connection.Open();
@@ -298,6 +308,7 @@ namespace DALRINOR.Common.DB.PCL {
         }
         public static DataRow GetDataRow(IDBConnectionProvider connectionProvider, bool excludeFromDTC, string sql, CommandType sqlType, int commandTimeout, params object[] parameters) {
             if (connectionProvider == null) { throw new ArgumentNullException("connectionProvider", "Parameter 'connectionProvider' can not be null."); }
+            if (!excludeFromDTC && RunInCurrentScope != null) { return (DataRow)RunInCurrentScope(connectionProvider, c => GetDataRow(c, sql, sqlType, commandTimeout, parameters)); }
             DataRow retVal = null;
             using (var connection = connectionProvider.CreateConnection(excludeFromDTC)) {
                 connection.Open();
@@ -416,6 +427,7 @@ namespace DALRINOR.Common.DB.PCL {
         }
         public static DataTable GetDataTable(IDBConnectionProvider connectionProvider, bool excludeFromDTC, string sql, CommandType sqlType, int commandTimeout, params object[] parameters) {
             if (connectionProvider == null) { throw new ArgumentNullException("connectionProvider", "Parameter 'connectionProvider' can not be null."); }
+            if (!excludeFromDTC && RunInCurrentScope != null) { return (DataTable)RunInCurrentScope(connectionProvider, c => GetDataTable(c, sql, sqlType, commandTimeout, parameters)); }
             var retVal = new DataTable();
             using (var connection = connectionProvider.CreateConnection(excludeFromDTC)) {
                 connection.Open();
@@ -479,6 +491,7 @@ namespace DALRINOR.Common.DB.PCL {
         }
         public static object GetScalar(IDBConnectionProvider connectionProvider, bool excludeFromDTC, string sql, CommandType sqlType, int commandTimeout, params object[] parameters) {
             if (connectionProvider == null) { throw new ArgumentNullException("connectionProvider", "Parameter 'connectionProvider' can not be null."); }
+            if (!excludeFromDTC && RunInCurrentScope != null) { return RunInCurrentScope(connectionProvider, c => GetScalar(c, sql, sqlType, commandTimeout, parameters)); }
             object retVal = null;
             using (var connection = connectionProvider.CreateConnection(excludeFromDTC)) {
                 connection.Open();

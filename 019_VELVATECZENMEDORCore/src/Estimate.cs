@@ -48,9 +48,15 @@ namespace VELVATEC.ZENMEDOR.Core
             {
                 foreach (DataRow catRow in contractDataSet.Tables["EstimateCategory"].Select(filter))
                 {
+                    // Stored as the section's abbreviation (e.g. "1RD"), or its name or number.
+                    var sectionText = catRow["Section"].ToSafeString().Trim();
                     CategorySection section;
-                    if (!Enum.TryParse(catRow["Section"].ToSafeString(), out section))
-                        section = CategorySection.Roadwork;
+                    if (!Enum.TryParse(sectionText, out section))
+                    {
+                        var byAbbreviation = Enum.GetValues(typeof(CategorySection)).Cast<CategorySection>()
+                            .Where(v => CoreUtils.GetCategorySectionAbbreviation(v).EqualsIgnoreCase(sectionText)).ToList();
+                        section = byAbbreviation.Count > 0 ? byAbbreviation[0] : EstimateCategory.DEFAULT_SECTION;
+                    }
                     _Categories.Add(new EstimateCategory((int)catRow["ID"], catRow["Description1"].ToSafeString(), catRow["Description2"].ToSafeString(), section));
                 }
             }

@@ -305,6 +305,7 @@ namespace VELVATEC.Common.DB
                 this.Connection.Disposed += new EventHandler(Connection_Disposed);
                 this.Connection.Open();
                 OnOpened();
+                DALUtils.RunInCurrentScope = RunInScope;
 
             }
             else
@@ -384,6 +385,19 @@ namespace VELVATEC.Common.DB
             }
 
             return cmd;
+        }
+
+        /// <summary>
+        /// What DALUtils' provider overloads run while a scope is defined: the call in a nested scope, on its connection.
+        /// </summary>
+        static object RunInScope(IDBConnectionProvider connectionProvider, Func<DbConnection, object> call)
+        {
+            using (LocalTransactionScope lts = new LocalTransactionScope(connectionProvider))
+            {
+                object retVal = call(lts.Connection);
+                lts.Complete();
+                return retVal;
+            }
         }
 
         /// <summary>
@@ -506,6 +520,7 @@ namespace VELVATEC.Common.DB
 
                             _TransactionScope = null;
                             _Connection = null;
+                            DALUtils.RunInCurrentScope = null;
                             _TransEnded = DateTime.Now;
                             _TransTime = string.Empty;
                             try

@@ -1,11 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Data.SqlClient;
+using System.Data.SQLite;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
 using DALRINOR.Common.DB.PCL;
+using DALRINOR.Common.WinForms;
+using DALRINOR.Entity.Storage.SQLite;
 using DALRINOR.Entity.Storage.TSQL;
 using ICSharpCode.SharpZipLib.Zip;
 using VELVATEC.ZENMEDOR.Core;
@@ -16,9 +20,13 @@ using Xunit;
 namespace Backend.Tests
 {
     /// <summary>
-    /// Part 019's jobs: the bulk export of contracts to a zip (on the SQL Server stand-in), the bid
-    /// letting filter's query, and the shared report engine's report choice and data set.
+    /// Part 019's jobs: the bid letting filter's query and the shared report engine's report choice
+    /// and data set; on the SQL Server stand-in users and their sessions, a contract loaded from the
+    /// program's database and written to a SQLite file, and the bulk export of contracts to a zip.
+    /// The tests that set the process-wide CoreDBUtils.ZENMEDOROverseer share one collection, which
+    /// runs alone, after the parallel ones.
     /// </summary>
+    [Collection(CoreDBUtilsCollection.Name)]
     public class CoreTests
     {
         /// <summary>
@@ -181,6 +189,62 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void ContractIsLoadedAndWrittenToSqliteFile()
+        {
+            // The program's own database (its scripts), with one contract, project, estimate and item.
+            var db = PluginDatabase.Create("CoreSqliteExport");
+            DALUtils.Inline.ExecuteNonQuery(db, "INSERT INTO dbo.Contract (ContractID, Description, Inactive, ContractYear, Location1, WorkType, Server_CheckedOut, Grp, JALLETEC) VALUES ('C-9', 'Overlay', 0, 2020, 'Main St', 1, 0, 'G1', 1)");
+            var id = Convert.ToInt32(DALUtils.Inline.GetScalar(db, "SELECT ID FROM dbo.Contract WHERE ContractID='C-9'"));
+            DALUtils.Inline.ExecuteNonQuery(db, "INSERT INTO dbo.Project (ID, ContractID, ProjectNumber, Location1, Description, ProjectType, Server_CheckedOut) VALUES (1, @C, 'P-1', 'Main St', 'Overlay', 1, 0);" +
+                "INSERT INTO dbo.Estimate (ContractID, ProjectID, ID, DateCreated, DateLastEdit, SortCol1, SortCol2, SortCol3, DefaultEstimate, Server_CheckedOut, Description) VALUES (@C, 1, 1, GETDATE(), GETDATE(), 0, 0, 0, 1, 0, 'E1');" +
+                "INSERT INTO dbo.EstimateCategory (ContractID, ProjectID, EstimateID, ID, Description1, Section) VALUES (@C, 1, 1, 1, 'Bridge', '1ST');" +
+                "INSERT INTO dbo.EstimateItem (ContractID, ProjectID, EstimateID, ID, PayItemCode, SpecYear, Quantity, UnitPrice, CategoryID) VALUES (@C, 1, 1, 1, 2010100, '2012', 10, 2.5, 1)", "@C", id);
+
+            CoreDBUtils.ZENMEDOROverseer = new ZENMEDOROverseer(db, new ZENMEDORUserInfo(), SynchronizationContext.Current);
+            try
+            {
+                using (var contract = Contract.Load(id))
+                {
+                    // The contract total is its projects' default estimates; a category's section is stored by abbreviation.
+                    Assert.Equal(25m, contract.TotalPrice);
+                    var estimate = contract.ProjectByID(1).DefaultEstimate;
+                    Assert.Equal(CategorySection.StructureWork, estimate.Categories.Single().Section);
+                    Assert.Equal(2012, contract.GetPayItemSpecYear());
+
+                    SQLiteConnectionInfo lite;
+                    Assert.True(CloudServices.CreateLiteDatabase("CoreExportTest", db, out lite));
+                    SQLiteExportUtils.CreateContractTables(lite);
+                    bool populated = false;
+                    LongProcessStatusForm status = null;
+                    status = new LongProcessStatusForm(() =>
+                    {
+                        using (var connection = new SqlConnection(db.ADONETConnectionString))
+                        {
+                            connection.Open();
+                            populated = SQLiteExportUtils.PopulateContract(lite, db, connection, contract, status);
+                        }
+                    }, "Creating Job Database");
+                    status.ShowDialog();
+
+                    Assert.True(populated);
+                    using (var connection = new SQLiteConnection(lite.ADONETConnectionString))
+                    {
+                        connection.Open();
+                        var command = connection.CreateCommand();
+                        command.CommandText = "SELECT ContractID FROM Contract";
+                        Assert.Equal("C-9", command.ExecuteScalar());
+                        command.CommandText = "SELECT Quantity * UnitPrice FROM EstimateItem";
+                        Assert.Equal(25d, Convert.ToDouble(command.ExecuteScalar()));
+                    }
+                }
+            }
+            finally
+            {
+                CoreDBUtils.ZENMEDOROverseer = null;
+            }
+        }
+
+        [Fact]
         public void ContractBulkExporterZipsWebContractFiles()
         {
             var db = Database("CoreBulkExport");
@@ -220,5 +284,11 @@ namespace Backend.Tests
                 File.Delete(zipPath);
             }
         }
+    }
+
+    [CollectionDefinition(Name, DisableParallelization = true)]
+    public class CoreDBUtilsCollection
+    {
+        public const string Name = "CoreDBUtils.ZENMEDOROverseer";
     }
 }

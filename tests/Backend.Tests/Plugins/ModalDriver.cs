@@ -51,15 +51,8 @@ namespace Backend.Tests
             Xunit.Assert.True(_Steps.Count == 0, "No window came for: " + string.Join(", ", _Steps.Select(s => s.Key)));
         }
 
-        public bool Done
-        {
-            get { return _Steps.Count == 0; }
-        }
-
         private void Timer_Tick(object sender, EventArgs e)
         {
-            if (Environment.GetEnvironmentVariable("MODALDRIVER_TRACE") != null)
-                Console.Error.WriteLine("tick: " + string.Join(", ", Application.OpenForms.Cast<Form>().Select(f => f.GetType().Name + "'" + f.Text + "' v=" + f.Visible + " m=" + f.Modal)));
             var form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f.Modal && !_Seen.Contains(f) && !(f is LongProcessRunnerForm));
             if (form == null)
             {

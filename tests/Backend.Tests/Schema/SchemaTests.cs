@@ -97,5 +97,60 @@ namespace Backend.Tests
                 CoreDBUtils.ZENMEDOROverseer = null;
             }
         }
+
+        [Fact]
+        public void NewVendorIsInsertedRefusedUnderATakenNameLoadedAndUpdated()
+        {
+            CoreDBUtils.ZENMEDOROverseer = new ZENMEDOROverseer(CreateDatabase("SchemaVendorSave"), new ZENMEDORUserInfo(), null);
+            try
+            {
+                var vendor = Vendor.CreateNew();
+                vendor.ID = "PAVE";
+                vendor.Name = "Paving Co";
+                vendor.City = "Town";
+                Assert.Equal(string.Empty, vendor.Save());
+                var twin = Vendor.CreateNew();
+                twin.ID = "PAVE2";
+                twin.Name = "Paving Co";
+                Assert.Equal("Insert Failed, Duplicate Name", twin.Save());
+
+                // A new vendor's ID gets the leading underscore; a loaded one saves as an update.
+                vendor = Vendor.Load("_PAVE");
+                Assert.Equal("Town", vendor.City);
+                vendor.Inactive = true;
+                Assert.Equal(string.Empty, vendor.Save());
+                Assert.True(Vendor.Load("_PAVE").Inactive);
+            }
+            finally
+            {
+                CoreDBUtils.ZENMEDOROverseer = null;
+            }
+        }
+
+        [Fact]
+        public void BidProjectIsCreatedFromTheDefaultEstimate()
+        {
+            var db = CreateDatabase("SchemaBids");
+            var me = new ZENMEDORUserInfo { UserName = "estimator", Password = "secret" };
+            CoreDBUtils.ZENMEDOROverseer = new ZENMEDOROverseer(db, me, null);
+            try
+            {
+                me.Save();
+                DALUtils.Inline.ExecuteNonQuery(db, "INSERT INTO dbo.Contract (ID, ContractID, Description, Inactive, ContractYear, WorkType, Server_CheckedOut, JALLETEC) VALUES (7, 'C-7', 'Main St', 0, 2026, 1, 0, 0)");
+                DALUtils.Inline.ExecuteNonQuery(db, "INSERT INTO dbo.Project (ID, ContractID, ProjectNumber, Server_CheckedOut) VALUES (1, 7, 'P-1', 0)");
+                DALUtils.Inline.ExecuteNonQuery(db, "INSERT INTO dbo.Estimate (ContractID, ProjectID, ID, DateCreated, DateLastEdit, SortCol1, SortCol2, SortCol3, DefaultEstimate, Server_CheckedOut) VALUES (7, 1, 1, GETDATE(), GETDATE(), 0, 0, 0, 1, 0)");
+                DALUtils.Inline.ExecuteNonQuery(db, "INSERT INTO dbo.EstimateItem (ContractID, ProjectID, EstimateID, ID, PayItemCode, SpecYear, Quantity, UnitPrice, CategoryID) VALUES (7, 1, 1, 1, 100, '2020', 10.5, 2.25, 1)");
+                DALUtils.Inline.ExecuteNonQuery(db, "INSERT INTO dbo.zlkPayItemCodes VALUES ('2020', 100, 'Asphalt', 'TON', 0, 0)");
+
+                // Inside its LocalTransactionScope the new project reads its checker-out's name through the provider.
+                var project = BidProject.CreateBidProject(7, BidGroup.PayItemCode, new DateTime(2026, 5, 1), me.ID);
+                Assert.Equal(10.5m, project.BidItems.Values.Single().Quantity);
+                Assert.Equal(1, Convert.ToInt32(DALUtils.Inline.GetScalar(db, "SELECT COUNT(*) FROM dbo.BidItems WHERE ContractID=7")));
+            }
+            finally
+            {
+                CoreDBUtils.ZENMEDOROverseer = null;
+            }
+        }
     }
 }

@@ -193,18 +193,40 @@ namespace Backend.Tests
                     view.RowFilter = "Vendor LIKE '" + search.GetFormattedText(SearchTextBox.CSHARP_FILTER_FORMAT.ESCAPE_APOSTROPHES) + "%'";
                 };
                 form.Show();
+                // The search is posted to the context current when typing. Under the test runner the WinForms one
+                // can belong to another thread's message queue, so this test's own context runs it on this thread.
+                var uiContext = System.Threading.SynchronizationContext.Current;
+                var context = new TestContext();
+                System.Threading.SynchronizationContext.SetSynchronizationContext(context);
 
                 foreach (var text in new[] { "O", "O'", "O'B", "O'Brien" })
                 {
                     search.Text = text;
                     Application.DoEvents();
                 }
-                Pump(() => searches > 0);
-                Pump(() => false, 400);
+                Pump(() => context.RunPosted() && searches > 0);
+                Pump(() => !context.RunPosted(), 400);
+                System.Threading.SynchronizationContext.SetSynchronizationContext(uiContext);
 
                 Assert.Equal(1, searches);
                 Assert.Equal(new[] { "O'Brien Paving", "O'Brien Sand" }, view.Cast<DataRowView>().Select(r => (string)r["Vendor"]));
                 Assert.Equal("O'Brien", search.GetFormattedText(SearchTextBox.CSHARP_FILTER_FORMAT.NONE));
+            }
+        }
+
+        /// <summary>Keeps what is posted for the test's thread to run, as a UI thread's queue does.</summary>
+        private sealed class TestContext : System.Threading.SynchronizationContext
+        {
+            private readonly System.Collections.Concurrent.ConcurrentQueue<Action> _Posted = new System.Collections.Concurrent.ConcurrentQueue<Action>();
+
+            public override void Post(System.Threading.SendOrPostCallback d, object state) => _Posted.Enqueue(() => d(state));
+
+            /// <summary>Runs what was posted; always true.</summary>
+            public bool RunPosted()
+            {
+                Action posted;
+                while (_Posted.TryDequeue(out posted)) { posted(); }
+                return true;
             }
         }
 
