@@ -34,6 +34,9 @@ export AZURITE_CONNECTION_STRING="DefaultEndpointsProtocol=http;AccountName=devs
 
 stop_azurite() {
 	kill "$AZURITE_PID" 2>/dev/null
+	# Azurite's graceful close can wait on idle connections: after 5 s it is killed outright.
+	for _i in $(seq 1 50); do kill -0 "$AZURITE_PID" 2>/dev/null || break; sleep 0.1; done
+	kill -9 "$AZURITE_PID" 2>/dev/null
 	wait "$AZURITE_PID" 2>/dev/null
 	rm -rf "$_AZURITE_DATA" "$_AZURITE_DATA.log"
 }

@@ -54,6 +54,8 @@ stop_services() {
   [ "$(type -t stop_azurite)" = function ] && stop_azurite
   if [ -n "${_standin_pid:-}" ]; then
     kill "$_standin_pid" 2>/dev/null
+    for _i in $(seq 1 50); do kill -0 "$_standin_pid" 2>/dev/null || break; sleep 0.1; done
+    kill -9 "$_standin_pid" 2>/dev/null
     wait "$_standin_pid" 2>/dev/null
     _standin_pid=
   fi

@@ -252,11 +252,11 @@ namespace VELVATEC.ZENMEDOR.Core
         }
 
         /// <summary>
-        /// The data of a Road Conductor job for the chosen projects: a Job table (name,
+        /// The data of a Road Conductor job for the projects not excluded: a Job table (name,
         /// description, tracking, dates, contract) and an Items table with the default estimate's
         /// items of each project.
         /// </summary>
-        public static DataSet CreateRoadConductorJob(int contractID, List<int> projectIDs, bool isTracking, string name, string description, DateTime beginDate, DateTime endDate)
+        public static DataSet CreateRoadConductorJob(int contractID, List<int> excludedProjectIDs, bool isTracking, string name, string description, DateTime beginDate, DateTime endDate)
         {
             using (var contract = Load(contractID))
             {
@@ -277,7 +277,7 @@ namespace VELVATEC.ZENMEDOR.Core
                 items.Columns.Add("SupplementalDescription", typeof(string));
                 items.Columns.Add("Quantity", typeof(decimal));
                 items.Columns.Add("UnitPrice", typeof(decimal));
-                foreach (var project in contract.Projects.Where(p => projectIDs.Contains(p.ID) && p.DefaultEstimate != null))
+                foreach (var project in contract.Projects.Where(p => !excludedProjectIDs.Contains(p.ID) && p.DefaultEstimate != null))
                 {
                     foreach (var item in project.DefaultEstimate.Items)
                     {

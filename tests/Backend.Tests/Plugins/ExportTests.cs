@@ -105,6 +105,7 @@ namespace Backend.Tests
                 var job = new DataSet();
                 job.ReadXml(file(Contract.ExportContractFileName("C-100", ZENMEDORFileExtension.RoadConductorJob)));
                 Assert.Equal("C-100", job.Tables["Job"].Rows[0]["ContractNumber"]);
+                Assert.Equal(2, job.Tables["Items"].Rows.Count);
             }
             finally
             {
