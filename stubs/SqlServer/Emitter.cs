@@ -517,7 +517,7 @@ namespace SqlServerStandIn
                }
             case "CHARINDEX": return "tsql_charindex(" + Expr(p[0]) + ", " + Expr(p[1]) + ", " + (p.Count > 2 ? Expr(p[2]) : "NULL") + ")";
             case "PATINDEX": return "tsql_patindex(" + Args(f) + ")";
-            case "SPACE": case "REPLICATE": case "REVERSE": case "STUFF": case "FLOOR": case "CEILING": case "POWER": case "SQRT": case "ISNUMERIC":
+            case "SPACE": case "REPLICATE": case "REVERSE": case "STUFF": case "FLOOR": case "CEILING": case "POWER": case "SQRT": case "ISNUMERIC": case "PARSENAME":
                return "tsql_" + name.ToLowerInvariant() + "(" + Args(f) + ")";
             case "STR": return "CAST(" + Expr(p[0]) + " AS TEXT)";
             case "CONCAT": return "(" + string.Join(" || ", p.Select(x => "ifnull(" + Expr(x) + ", '')")) + ")";

@@ -48,6 +48,7 @@ namespace SqlServerStandIn
          c.CreateFunction("tsql_reverse", (string s) => s == null ? null : new string(System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Reverse(s))), true);
          c.CreateFunction("tsql_stuff", (string s, long? start, long? len, string repl) => start == null || len == null ? null : Stuff(s, start.Value, len.Value, repl), true);
          c.CreateFunction("tsql_like", (string v, string pattern, string escape) => Like(v, pattern, escape), true);
+         c.CreateFunction("tsql_parsename", (string s, long? n) => s == null || n == null || s.Split('.').Length > 4 || n < 1 || n > s.Split('.').Length ? null : s.Split('.')[s.Split('.').Length - (int)n.Value], true);
          c.CreateFunction("tsql_patindex", (string pattern, string s) => PatIndex(pattern, s), true);
       }
 

@@ -266,7 +266,8 @@ namespace SqlServerStandIn
       {
          if (_tranCount == 0)
          {
-            Raw.Exec(Db, "BEGIN IMMEDIATE");
+            // Deferred, as SQL Server's BEGIN TRAN takes no lock itself: the write lock comes with the first write.
+            Raw.Exec(Db, "BEGIN DEFERRED");
             _txId++;
             w.EnvChangeBytes(8, TxBytes(), new byte[0]);
          }

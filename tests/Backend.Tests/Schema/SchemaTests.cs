@@ -19,8 +19,7 @@ namespace Backend.Tests
     {
         /// <summary>
         /// A new database with the scripts run in the order the script engine gives them, batch by batch as SMO's
-        /// ServerConnection splits them on GO (the engine's own transaction opens with a USE, which the stand-in
-        /// refuses inside a transaction).
+        /// ServerConnection splits them on GO (the engine's own run is tested in ScriptEngineRunTests).
         /// </summary>
         private static SqlDBConnectionInfo CreateDatabase(string name)
         {
@@ -32,6 +31,7 @@ namespace Backend.Tests
             DALUtils.Inline.ExecuteNonQuery(master, "IF DB_ID('" + name + "') IS NOT NULL DROP DATABASE [" + name + "]");
             DALUtils.Inline.ExecuteNonQuery(master, "CREATE DATABASE [" + name + "]");
             var db = new SqlDBConnectionInfo(master.Server, name, user, password, false);
+            new DBVersionInfo((Version)null).Bootstrap(db); // as start.sh makes the database: the version objects first
 
             var root = AppDomain.CurrentDomain.BaseDirectory;
             while (!Directory.Exists(Path.Combine(root, "019_VELVATECZENMEDORCore")))
@@ -42,6 +42,23 @@ namespace Backend.Tests
                     if (Regex.Replace(batch, "--[^\n]*", string.Empty).Trim().Length > 0)
                         DALUtils.Inline.ExecuteNonQuery(db, batch);
             return db;
+        }
+
+        [Fact]
+        public void VersionCheckAtStartReportsUpToDateOnceTheScriptsVersionIsRecorded()
+        {
+            var db = CreateDatabase("SchemaVersion");
+            var expected = ((DALRINOR.Common.PCL.ApplicationReleaseVersionAttribute)Attribute.GetCustomAttribute(
+                System.Reflection.Assembly.Load("VELVATEC.ZENMEDOR"), typeof(DALRINOR.Common.PCL.ApplicationReleaseVersionAttribute))).Version;
+
+            // The scripts leave the empty database's version; the script engine then records the version reached.
+            var version = DBVersionInfo.Load(db, expected);
+            Assert.Equal(new Version(0, 0, 0, 0), version.CurrentDBVersion);
+            version.SetVersion(expected);
+
+            Assert.False(DBVersionInfo.Load(db, expected).CurrentDBVersion < expected);
+            var newer = new Version(expected.Major + 1, 0);
+            Assert.True(DBVersionInfo.Load(db, newer).CurrentDBVersion < newer);
         }
 
         [Fact]
