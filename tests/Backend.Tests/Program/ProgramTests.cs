@@ -4,10 +4,15 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Security;
+using System.Security.Cryptography;
+using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using DALRINOR.Common.AzureStorage;
 using DALRINOR.DockPanelSuite;
+using DALRINOR.Entity.Storage.TSQL;
 using VELVATEC.Common;
 using VELVATEC.ZENMEDOR;
 using VELVATEC.ZENMEDOR.Core;
@@ -18,7 +23,7 @@ using ProgramSettings = VELVATEC.ZENMEDOR.Properties.Settings;
 namespace Backend.Tests
 {
     /// <summary>
-    /// The program (020): its start-up arguments, its settings, its dock layout, its debug console and its update check.
+    /// The program (020): its start-up arguments, its settings, its dock layout, its debug console, its update check and its start.
     /// </summary>
     public class ProgramTests
     {
@@ -99,6 +104,66 @@ namespace Backend.Tests
                 var dockPanel = (DockPanel)typeof(MainForm).GetField("_DockPanel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(mainForm);
                 return dockPanel.Contents.OfType<CommonTasksForm>().Single().DockState;
             }
+        }
+
+        [Fact]
+        public void MainWindowLoad_ReachesItsConnectionLabel_OnTheStandIn()
+        {
+            var db = (SqlDBConnectionInfo)typeof(SchemaTests).GetMethod("CreateDatabase", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { "ProgramStart" });
+            var user = Environment.GetEnvironmentVariable("SQLSERVER_STANDIN_USER");
+            var password = Environment.GetEnvironmentVariable("SQLSERVER_STANDIN_PASSWORD");
+
+            // The program's settings pointed at it as start.sh points them: Mono's user.config for the program's path
+            // (the exe beside the tests), under the app domain's name.
+            var exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "VELVATEC.ZENMEDOR.exe");
+            var hash = BitConverter.ToString(SHA1.Create().ComputeHash(Encoding.UTF8.GetBytes("file://" + exe))).Replace("-", "").ToLowerInvariant();
+            var configFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "VELVATEC", Path.GetFileName(exe) + "_Url_" + hash);
+            const string Sys = "System, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b77a5c561934e089";
+            var settings = new[] { "ZENMEDORServer", db.Server, "ZENMEDORDatabase", "ProgramStart", "ZENMEDORUser", user,
+                "ZENMEDORUserPassword", DALRINOR.Common.PCL.Security.Security.ReversableEncrypt(user, password), "PromptToExitZENMEDOR", "False" };
+            Directory.CreateDirectory(configFolder);
+            File.WriteAllText(Path.Combine(configFolder, "user.config"), "<?xml version=\"1.0\" encoding=\"utf-8\"?><configuration><configSections>" +
+                "<sectionGroup name=\"userSettings\" type=\"System.Configuration.UserSettingsGroup, " + Sys + "\"><section name=\"VELVATEC.ZENMEDOR.Properties.Settings\" " +
+                "type=\"System.Configuration.ClientSettingsSection, " + Sys + "\" requirePermission=\"false\" /></sectionGroup></configSections>" +
+                "<userSettings><VELVATEC.ZENMEDOR.Properties.Settings>" + string.Concat(Enumerable.Range(0, settings.Length / 2).Select(i =>
+                    "<setting name=\"" + settings[2 * i] + "\" serializeAs=\"String\"><value>" + SecurityElement.Escape(settings[2 * i + 1]) + "</value></setting>")) +
+                "</VELVATEC.ZENMEDOR.Properties.Settings></userSettings></configuration>");
+
+            // The program's own Main, in a domain of its own where it is the entry assembly (its release version is read from there).
+            var domain = AppDomain.CreateDomain(Path.GetFileName(exe), null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = exe + ".config" });
+            var program = new Thread(() => domain.ExecuteAssembly(exe));
+            program.SetApartmentState(ApartmentState.STA);
+            try
+            {
+                program.Start();
+                string label = null;
+                for (var wait = Stopwatch.StartNew(); wait.Elapsed < TimeSpan.FromSeconds(60) && !(label ?? "").Contains("ProgramStart"); Thread.Sleep(200))
+                {
+                    domain.DoCallBack(ReadConnectionLabel);
+                    label = (string)domain.GetData("label");
+                }
+                Assert.Equal("Connected to [ProgramStart] on [" + db.Server + "] as ", label);
+            }
+            finally
+            {
+                domain.DoCallBack(CloseMainWindow);
+                // A window stuck in a dialog is left to the process's end rather than hang the unload.
+                if (program.Join(TimeSpan.FromSeconds(30))) { AppDomain.Unload(domain); }
+                Directory.Delete(configFolder, true);
+            }
+        }
+
+        private static void ReadConnectionLabel()
+        {
+            var mainForm = Application.OpenForms.OfType<MainForm>().FirstOrDefault();
+            if (mainForm == null || !mainForm.IsHandleCreated) { return; }
+            var label = (ToolStripItem)typeof(MainForm).GetField("_ConnectionLabel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(mainForm);
+            AppDomain.CurrentDomain.SetData("label", mainForm.Invoke(new Func<string>(() => label.Text)));
+        }
+
+        private static void CloseMainWindow()
+        {
+            foreach (var mainForm in Application.OpenForms.OfType<MainForm>().ToList()) { mainForm.BeginInvoke(new Action(mainForm.Close)); }
         }
 
         [Fact]
