@@ -14,6 +14,7 @@ RUN=$ROOT/.run
 PORT=${ZENMEDOR_SQL_PORT:-14300}
 DB=ZENMEDOR
 LOGIN=ZENMEDORUser
+ADMIN=admin
 
 if ! command -v mono >/dev/null || ! command -v xvfb-run >/dev/null || ! command -v csharp >/dev/null; then
   apt-get update -qq && DEBIAN_FRONTEND=noninteractive apt-get install -y -qq mono-devel mono-csharp-shell libgdiplus xvfb xauth >/dev/null
@@ -36,8 +37,12 @@ trap 'kill $SQLPID 2>/dev/null; stop_azurite' EXIT INT TERM
 for _ in $(seq 1 150); do (exec 3<>"/dev/tcp/127.0.0.1/$PORT") 2>/dev/null && break; sleep 0.2; done
 SERVER="127.0.0.1,$PORT"
 
+USERENC=
 if [ "$FIRST" = 1 ]; then
-  echo "Making the program's database $DB on the stand-in..."
+  echo "Making the program's database $DB on the stand-in, with its first power user $ADMIN..."
+  # The first user's password, made once like the login's; the user's row keeps its hash, as the program's forms do.
+  [ -f "$RUN/$ADMIN.login" ] || { od -An -N9 -tx1 /dev/urandom | tr -d ' \n' > "$RUN/$ADMIN.login"; chmod 600 "$RUN/$ADMIN.login"; }
+  UPW=$(cat "$RUN/$ADMIN.login")
   (cd "$BIN" && csharp -r:System.Data -r:DALRINOR.Common.PCL.dll -r:DALRINOR.Common.DB.PCL.dll -r:DALRINOR.Entity.Storage.TSQL.dll -r:VELVATEC.ZENMEDOR.Core.dll -e "
     System.AppDomain.CurrentDomain.AssemblyResolve += (s, a) => new System.Reflection.AssemblyName(a.Name).Name == \"System.Resources.Extensions\"
       ? System.Reflection.Assembly.LoadFrom(\"$BIN/System.Resources.Extensions.dll\") : null;
@@ -52,7 +57,14 @@ if [ "$FIRST" = 1 ]; then
     version.Bootstrap(ci);
     new DALRINOR.Entity.Storage.TSQL.ScriptEngine.ScriptEngine<VELVATEC.ZENMEDOR.Core.Script>(version, ci,
       \"$ROOT/019_VELVATECZENMEDORCore/DatabaseScripts\", new System.Threading.SynchronizationContext()).ExecuteScripts();
-    print(\"database made\");") || { rm -f "$RUN/sqlserver/$DB.sqlite"; echo "making the database failed" >&2; exit 1; }
+    VELVATEC.ZENMEDOR.Core.CoreDBUtils.ZENMEDOROverseer = new VELVATEC.ZENMEDOR.Core.ZENMEDOROverseer(ci, null, null);
+    var admin = new VELVATEC.ZENMEDOR.Core.ZENMEDORUserInfo { UserName = \"$ADMIN\", IsPowerUser = true };
+    admin.Password = DALRINOR.Common.PCL.Security.Security.CreateHashString(admin.UserName, \"$UPW\");
+    admin.Save();
+    print(\"database made; $ADMIN's password is in $RUN/$ADMIN.login\");") || { rm -f "$RUN/sqlserver/$DB.sqlite"; echo "making the database failed" >&2; exit 1; }
+  # The settings keep the password the row keeps, encrypted as Utils does.
+  USERENC=$(cd "$BIN" && csharp -r:DALRINOR.Common.PCL.dll -e "print(DALRINOR.Common.PCL.Security.Security.ReversableEncrypt(\"$ADMIN\",
+    DALRINOR.Common.PCL.Security.Security.CreateHashString(\"$ADMIN\", \"$UPW\")))" | tail -1)
 fi
 
 # Point the program's settings at the stand-in and Azurite (Mono keeps user settings in this user.config).
@@ -60,9 +72,9 @@ ENC=$(cd "$BIN" && csharp -r:DALRINOR.Common.PCL.dll -e "print(DALRINOR.Common.P
 HASH=$(printf %s "file://$(readlink -f "$EXE")" | sha1sum | cut -d' ' -f1)
 CFG="$HOME/.local/share/VELVATEC/$(basename "$EXE")_Url_$HASH/user.config"
 mkdir -p "$(dirname "$CFG")"
-python3 - "$CFG" "$SERVER" "$DB" "$LOGIN" "$ENC" "${AZURITE_CONNECTION_STRING:-UseDevelopmentStorage=true}" <<'PY'
+python3 - "$CFG" "$SERVER" "$DB" "$LOGIN" "$ENC" "${AZURITE_CONNECTION_STRING:-UseDevelopmentStorage=true}" "$ADMIN" "$USERENC" <<'PY'
 import os, sys, xml.etree.ElementTree as ET
-cfg, server, db, login, enc, azure = sys.argv[1:]
+cfg, server, db, login, enc, azure, user, userenc = sys.argv[1:]
 SYS = "System, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b77a5c561934e089"
 NAME = "VELVATEC.ZENMEDOR.Properties.Settings"
 root = ET.parse(cfg).getroot() if os.path.exists(cfg) and os.path.getsize(cfg) else ET.Element("configuration")
@@ -77,7 +89,8 @@ if group.find("section[@name='%s']" % NAME) is None:
     ET.SubElement(group, "section", name=NAME, type="System.Configuration.ClientSettingsSection, " + SYS, requirePermission="false")
 settings = child(child(root, "userSettings"), NAME)
 for name, value in [("ZENMEDORServer", server), ("ZENMEDORDatabase", db), ("ZENMEDORUser", login),
-                    ("ZENMEDORUserPassword", enc), ("AzureConnectionString", azure), ("UpdatesConnString", azure)]:
+                    ("ZENMEDORUserPassword", enc), ("AzureConnectionString", azure), ("UpdatesConnString", azure)] + (
+                   [("UserName", user), ("UserPassword", userenc)] if userenc else []):  # the first user, made on a first start
     setting = settings.find("setting[@name='%s']" % name)
     if setting is None:
         setting = ET.SubElement(settings, "setting", name=name, serializeAs="String")

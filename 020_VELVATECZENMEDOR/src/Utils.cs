@@ -191,11 +191,29 @@ namespace VELVATEC.ZENMEDOR
             {
                 if (_MasterZENMEDORUserInfo == null)
                 {
-                    // Only the user name is restored from settings. The password starts out unset
-                    // on this object.
+                    // The user name is restored from settings; the password starts out unset
+                    // on this object until the user is signed in below.
                     _MasterZENMEDORUserInfo = new ZENMEDORUserInfo();
 
                     _MasterZENMEDORUserInfo.UserName = Properties.Settings.Default.UserName;
+
+                    // Sign in: the saved password (what the user's row keeps, encrypted with the user
+                    // name) must match the row. No row, or another password, keeps the unsaved user.
+                    try
+                    {
+                        string savedPassword = Security.ReversableDecrypt(Properties.Settings.Default.UserName, Properties.Settings.Default.UserPassword);
+                        DataRow row = DALUtils.Inline.GetDataRow(ConnectionInfo, "SELECT ID, Password, isPowerUser, FirstName, LastName FROM dbo.UserInfo WHERE UserName=@UserName",
+                            "@UserName", Properties.Settings.Default.UserName);
+                        if (row != null && savedPassword == row["Password"].ToString())
+                        {
+                            _MasterZENMEDORUserInfo = new ZENMEDORUserInfo(Convert.ToInt32(row["ID"]), Properties.Settings.Default.UserName, savedPassword,
+                                Convert.ToBoolean(row["isPowerUser"]), row["FirstName"] as string, row["LastName"] as string);
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        System.Diagnostics.Trace.WriteLine("Swallowed exception (" + ex.GetType().Name + ") Signing in " + Properties.Settings.Default.UserName + ": " + ex.ToString(), typeof(Utils).Name);
+                    }
 
                     _MasterZENMEDORUserInfo.PropertyChanged += _MasterZENMEDORUserInfo_PropertyChanged;
                 }

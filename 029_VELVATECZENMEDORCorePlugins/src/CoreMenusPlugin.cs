@@ -444,6 +444,8 @@ namespace VELVATEC.ZENMEDOR.Core.Plugins
             // The Enabled state is read from the current user's IsPowerUser once, when the menus
             // are generated. It does not update if the user changes later.
             addEditUsers.Enabled = this.ZENMEDOROverseer.UserInfo.IsPowerUser;
+            // Only a signed-in user has a row whose password can change (an unsaved one would be stored without a name).
+            changePassword.Enabled = this.ZENMEDOROverseer.UserInfo.ID != -1;
             toolMenus.Add(changePassword);
             toolMenus.Add(addEditUsers);
             toolMenus.Add(new ToolStripSeparator());

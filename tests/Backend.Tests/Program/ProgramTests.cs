@@ -11,6 +11,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using DALRINOR.Common.AzureStorage;
+using DALRINOR.Common.DB.PCL;
 using DALRINOR.DockPanelSuite;
 using DALRINOR.Entity.Storage.TSQL;
 using VELVATEC.Common;
@@ -19,6 +20,7 @@ using VELVATEC.ZENMEDOR.Core;
 using WeifenLuo.WinFormsUI.Docking;
 using Xunit;
 using ProgramSettings = VELVATEC.ZENMEDOR.Properties.Settings;
+using Sec = DALRINOR.Common.PCL.Security.Security;
 
 namespace Backend.Tests
 {
@@ -107,9 +109,30 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void MainWindowLoad_ReachesItsConnectionLabel_OnTheStandIn()
+        public void MainWindowLoad_SignsInTheSavedPowerUser_NotWithAWrongPassword()
         {
             var db = (SqlDBConnectionInfo)typeof(SchemaTests).GetMethod("CreateDatabase", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { "ProgramStart" });
+            // A power user as start.sh makes the first one: the row keeps the password's hash, the settings keep that encrypted.
+            var hash = Sec.CreateHashString("admin", "s3cret");
+            DALUtils.Inline.ExecuteNonQuery(db, "INSERT INTO dbo.UserInfo (UserName, Password, isPowerUser) VALUES (@UserName, @Password, 1)", "@UserName", "admin", "@Password", hash);
+
+            var enabled = StartMainWindow(db, Sec.ReversableEncrypt("admin", hash));
+            Assert.Contains("Add/&Edit ZENMEDOR Users...", enabled);
+            Assert.Contains("ZENMEDOR Online Backups...", enabled);
+            // The session was written with the user's ID.
+            Assert.IsType<DateTime>(DALUtils.Inline.GetScalar(db, "SELECT LastLogin FROM dbo.UserInfo WHERE UserName='admin'"));
+
+            enabled = StartMainWindow(db, Sec.ReversableEncrypt("admin", Sec.CreateHashString("admin", "wrong")));
+            Assert.DoesNotContain("Add/&Edit ZENMEDOR Users...", enabled);
+            Assert.DoesNotContain("ZENMEDOR Online Backups...", enabled);
+        }
+
+        /// <summary>
+        /// Starts the program's own Main on db with admin's saved password: the enabled Tools menu items once the main
+        /// window's label names admin.
+        /// </summary>
+        private static string[] StartMainWindow(SqlDBConnectionInfo db, string savedPassword)
+        {
             var user = Environment.GetEnvironmentVariable("SQLSERVER_STANDIN_USER");
             var password = Environment.GetEnvironmentVariable("SQLSERVER_STANDIN_PASSWORD");
 
@@ -120,7 +143,7 @@ namespace Backend.Tests
             var configFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "VELVATEC", Path.GetFileName(exe) + "_Url_" + hash);
             const string Sys = "System, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b77a5c561934e089";
             var settings = new[] { "ZENMEDORServer", db.Server, "ZENMEDORDatabase", "ProgramStart", "ZENMEDORUser", user,
-                "ZENMEDORUserPassword", DALRINOR.Common.PCL.Security.Security.ReversableEncrypt(user, password), "PromptToExitZENMEDOR", "False" };
+                "ZENMEDORUserPassword", Sec.ReversableEncrypt(user, password), "PromptToExitZENMEDOR", "False", "UserName", "admin", "UserPassword", savedPassword };
             Directory.CreateDirectory(configFolder);
             File.WriteAllText(Path.Combine(configFolder, "user.config"), "<?xml version=\"1.0\" encoding=\"utf-8\"?><configuration><configSections>" +
                 "<sectionGroup name=\"userSettings\" type=\"System.Configuration.UserSettingsGroup, " + Sys + "\"><section name=\"VELVATEC.ZENMEDOR.Properties.Settings\" " +
@@ -142,7 +165,8 @@ namespace Backend.Tests
                     domain.DoCallBack(ReadConnectionLabel);
                     label = (string)domain.GetData("label");
                 }
-                Assert.Equal("Connected to [ProgramStart] on [" + db.Server + "] as ", label);
+                Assert.Equal("Connected to [ProgramStart] on [" + db.Server + "] as admin", label);
+                return (string[])domain.GetData("enabled");
             }
             finally
             {
@@ -159,6 +183,8 @@ namespace Backend.Tests
             if (mainForm == null || !mainForm.IsHandleCreated) { return; }
             var label = (ToolStripItem)typeof(MainForm).GetField("_ConnectionLabel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(mainForm);
             AppDomain.CurrentDomain.SetData("label", mainForm.Invoke(new Func<string>(() => label.Text)));
+            var tools = (ToolStripMenuItem)typeof(MainForm).GetField("_ToolsMenuItem", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(mainForm);
+            AppDomain.CurrentDomain.SetData("enabled", mainForm.Invoke(new Func<string[]>(() => tools.DropDownItems.OfType<ToolStripItem>().Where(i => i.Enabled).Select(i => i.Text).ToArray())));
         }
 
         private static void CloseMainWindow()
