@@ -1,9 +1,11 @@
 using System;
+using System.Data;
 
 using System.Threading;
 using System.Windows.Forms;
 
 using DALRINOR.Common;
+using DALRINOR.Common.Extensions;
 using DALRINOR.Common.WinForms;
 using DALRINOR.Entity.View.Core;
 
@@ -11,7 +13,7 @@ using WeifenLuo.WinFormsUI.Docking;
 
 namespace DALRINOR.Entity.View.WinForms
 {
-    public abstract class CALBase : ICAL
+    public abstract class CALBase : ICommonCAL
     {
         public SynchronizationContext SynchronizationContext => SynchronizationContext.Current;
 
@@ -36,6 +38,23 @@ namespace DALRINOR.Entity.View.WinForms
         public void DoOnUIThread<TParam>(Action<TParam> action, TParam iv)
         {
             SynchronizationContext.Current.Send(inv => action((TParam) inv), iv);
+        }
+
+        /// <summary>
+        /// On the invoker's thread when it is a control (waiting for the action), else as DoOnUIThread(action).
+        /// </summary>
+        public void DoOnUIThread(Action action, object invoker)
+        {
+            if (invoker is Control control) { control.DoOnUIThread(action.Invoke, true); }
+            else { DoOnUIThread(action); }
+        }
+
+        /// <summary>
+        /// The script history in an editable grid over the current form; the numbers of both DialogResults match.
+        /// </summary>
+        public Core.DialogResult ShowScriptHistoryEditForm(DataTable scriptHistory)
+        {
+            return (Core.DialogResult)SelectListForm.ShowEditableGrid(scriptHistory, PlatformUtils.CurrentForm, "Script History", "The scripts run on the database; changes are kept on OK.");
         }
 
         public virtual void ShowLongProcessRunner(Action action, string message)

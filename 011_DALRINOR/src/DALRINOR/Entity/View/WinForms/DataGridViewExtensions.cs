@@ -8,8 +8,8 @@ using DALRINOR.Common.Extensions;
 using DALRINOR.Common.Extensions.PCL;
 using DALRINOR.Common.Utils;
 using DALRINOR.Entity.Storage;
-using DALRINOR.Entity.Storage.Core;
-using DALRINOR.Entity.Storage.Core.CustomFields;
+using DALRINOR.Common.DB.PCL;
+using DALRINOR.Common.DB.PCL.CustomFields;
 
 namespace DALRINOR.Entity.View.WinForms
 {
