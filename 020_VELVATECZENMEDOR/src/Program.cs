@@ -1,7 +1,10 @@
 using System;
+using System.Data;
 using System.Windows.Forms;
 using DALRINOR.Common.DB.PCL;
 using DALRINOR.Entity.Storage.TSQL.ScriptEngine;
+using DALRINOR.Common.WinForms;
+using VELVATEC.Common.DB;
 
 namespace VELVATEC.ZENMEDOR
 {
@@ -20,6 +23,11 @@ namespace VELVATEC.ZENMEDOR
             // The parts without WinForms show exceptions and progress through the WinForms ones.
             DALRINOR.Common.Utils.CommonUtils.Initialize();
             DALRINOR.Common.PCL.Gui.ProgressHelper.Creator = new DALRINOR.Common.WinForms.ProgressHelperCreator();
+            // ...and their dialogs, message boxes and credential prompts (the helper's constructor sets those two), and UI-thread calls.
+            var uiHelper = new Core.UserInterfaceHelper();
+            DALRINOR.Entity.View.Core.UIHelper.Helper = uiHelper;
+            DALRINOR.Entity.Storage.UIDBHelper.Helper = uiHelper;
+            DALRINOR.Entity.View.Core.CAL.Common = new ZENMEDORCAL();
             // The program's database is SQL Server.
             DALRINOR.Entity.Storage.TSQL.TsqlLanguageService.Install();
 
@@ -28,6 +36,18 @@ namespace VELVATEC.ZENMEDOR
             // Its script engine and database utilities work on the program's database.
             DbDAL.Common = new CommonDbDAL(Utils.ConnectionInfo);
             DbDAL.Db = new CommonDbUtilsDAL(Utils.ConnectionInfo);
+            // The database records this session's assembly versions (making its version objects the first time); when they
+            // are older than it expects, the start ends unless IgnoreVersionDifferences says to go on.
+            try
+            {
+                DataTable mismatched;
+                if (!DBAppVersionOverseer.IsAppUpToDate(Utils.ConnectionInfo, Utils.UserInfo, new VersionInfoProvider(), out mismatched) && !Utils.IgnoreVersionDifferences(null))
+                {
+                    SelectListForm.ShowEditableGrid(mismatched, null, "ZENMEDOR Is Out of Date", "These parts are older than the database expects:", false, null, true);
+                    return;
+                }
+            }
+            catch (Exception ex) { Utils.StaticDisplayException(ex); return; }
 
             MainForm mainForm;
             do

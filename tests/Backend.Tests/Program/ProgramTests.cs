@@ -109,7 +109,42 @@ namespace Backend.Tests
         [Fact]
         public void MainWindowLoad_ReachesItsConnectionLabel_OnTheStandIn()
         {
-            var db = (SqlDBConnectionInfo)typeof(SchemaTests).GetMethod("CreateDatabase", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { "ProgramStart" });
+            RunProgram("ProgramStart", (domain, db) => Assert.Equal("Connected to [ProgramStart] on [" + db.Server + "] as ", domain.GetData("label")));
+        }
+
+        [Fact]
+        public void Start_SetsTheHoldersItsLibrariesCallThrough()
+        {
+            RunProgram("ProgramHolders", (domain, db) =>
+            {
+                domain.DoCallBack(ReadHolders);
+                Assert.Equal("UserInterfaceHelper UserInterfaceHelperNonAsync CredentialHelper UserInterfaceHelper ZENMEDORCAL", domain.GetData("holders"));
+            });
+        }
+
+        private static void ReadHolders()
+        {
+            AppDomain.CurrentDomain.SetData("holders", string.Join(" ", new object[] { DALRINOR.Entity.View.Core.UIHelper.Helper, DALRINOR.Entity.View.Core.UIHelper.MessageBox,
+                DALRINOR.Entity.View.Core.UIHelper.CredentialHelper, DALRINOR.Entity.Storage.UIDBHelper.Helper, DALRINOR.Entity.View.Core.CAL.Common }.Select(h => h?.GetType().Name)));
+        }
+
+        [Fact]
+        public void Start_VersionCheckRecordsTheSessionsVersions()
+        {
+            RunProgram("ProgramVersions", (domain, db) =>
+            {
+                var expected = new System.Data.DataTable();
+                VELVATEC.Common.DB.DBAppVersionOverseer.GetRequiredVersionInfoDataTable(db, expected);
+                Assert.Equal(typeof(MainForm).Assembly.GetName().Version.ToString(), expected.Select("[Assembly] = 'VELVATEC.ZENMEDOR'").Single()["Assembly Version"]);
+            });
+        }
+
+        /// <summary>
+        /// Runs the program's own Main on a new database of the stand-in, and the check once its main window shows the database.
+        /// </summary>
+        private static void RunProgram(string database, Action<AppDomain, SqlDBConnectionInfo> check)
+        {
+            var db = (SqlDBConnectionInfo)typeof(SchemaTests).GetMethod("CreateDatabase", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { database });
             var user = Environment.GetEnvironmentVariable("SQLSERVER_STANDIN_USER");
             var password = Environment.GetEnvironmentVariable("SQLSERVER_STANDIN_PASSWORD");
 
@@ -119,7 +154,7 @@ namespace Backend.Tests
             var hash = BitConverter.ToString(SHA1.Create().ComputeHash(Encoding.UTF8.GetBytes("file://" + exe))).Replace("-", "").ToLowerInvariant();
             var configFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "VELVATEC", Path.GetFileName(exe) + "_Url_" + hash);
             const string Sys = "System, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b77a5c561934e089";
-            var settings = new[] { "ZENMEDORServer", db.Server, "ZENMEDORDatabase", "ProgramStart", "ZENMEDORUser", user,
+            var settings = new[] { "ZENMEDORServer", db.Server, "ZENMEDORDatabase", database, "ZENMEDORUser", user,
                 "ZENMEDORUserPassword", DALRINOR.Common.PCL.Security.Security.ReversableEncrypt(user, password), "PromptToExitZENMEDOR", "False" };
             Directory.CreateDirectory(configFolder);
             File.WriteAllText(Path.Combine(configFolder, "user.config"), "<?xml version=\"1.0\" encoding=\"utf-8\"?><configuration><configSections>" +
@@ -137,12 +172,12 @@ namespace Backend.Tests
             {
                 program.Start();
                 string label = null;
-                for (var wait = Stopwatch.StartNew(); wait.Elapsed < TimeSpan.FromSeconds(60) && !(label ?? "").Contains("ProgramStart"); Thread.Sleep(200))
+                for (var wait = Stopwatch.StartNew(); wait.Elapsed < TimeSpan.FromSeconds(60) && !(label ?? "").Contains(database); Thread.Sleep(200))
                 {
                     domain.DoCallBack(ReadConnectionLabel);
                     label = (string)domain.GetData("label");
                 }
-                Assert.Equal("Connected to [ProgramStart] on [" + db.Server + "] as ", label);
+                check(domain, db);
             }
             finally
             {
