@@ -86,4 +86,7 @@ for name, value in [("ZENMEDORServer", server), ("ZENMEDORDatabase", db), ("ZENM
 ET.ElementTree(root).write(cfg, encoding="utf-8", xml_declaration=True)
 PY
 
-if [ -z "${DISPLAY:-}" ]; then xvfb-run -a mono "$EXE" "$@"; else mono "$EXE" "$@"; fi
+# Application.Restart (a theme change, a layout reset) starts the program anew and ends the running copy: every copy
+# carries ZENMEDOR_START in its environment, and the script waits for them all before its exit trap stops the servers.
+RUN='ZENMEDOR_START=$$ mono "$@"; rc=$?; while grep -qsxz "ZENMEDOR_START=$$" /proc/[0-9]*/environ; do sleep 1; done; exit $rc'
+if [ -z "${DISPLAY:-}" ]; then xvfb-run -a bash -c "$RUN" bash "$EXE" "$@"; else bash -c "$RUN" bash "$EXE" "$@"; fi
