@@ -111,27 +111,65 @@ namespace Backend.Tests
         [Fact]
         public void MainWindowLoad_SignsInTheSavedPowerUser_NotWithAWrongPassword()
         {
-            var db = (SqlDBConnectionInfo)typeof(SchemaTests).GetMethod("CreateDatabase", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { "ProgramStart" });
+            var db = CreateDatabase("ProgramStart");
             // A power user as start.sh makes the first one: the row keeps the password's hash, the settings keep that encrypted.
             var hash = Sec.CreateHashString("admin", "s3cret");
             DALUtils.Inline.ExecuteNonQuery(db, "INSERT INTO dbo.UserInfo (UserName, Password, isPowerUser) VALUES (@UserName, @Password, 1)", "@UserName", "admin", "@Password", hash);
 
-            var enabled = StartMainWindow(db, Sec.ReversableEncrypt("admin", hash));
-            Assert.Contains("Add/&Edit ZENMEDOR Users...", enabled);
-            Assert.Contains("ZENMEDOR Online Backups...", enabled);
+            RunProgram(db, Sec.ReversableEncrypt("admin", hash), domain =>
+            {
+                Assert.Equal("Connected to [ProgramStart] on [" + db.Server + "] as admin", domain.GetData("label"));
+                var enabled = (string[])domain.GetData("enabled");
+                Assert.Contains("Add/&Edit ZENMEDOR Users...", enabled);
+                Assert.Contains("ZENMEDOR Online Backups...", enabled);
+            });
             // The session was written with the user's ID.
             Assert.IsType<DateTime>(DALUtils.Inline.GetScalar(db, "SELECT LastLogin FROM dbo.UserInfo WHERE UserName='admin'"));
 
-            enabled = StartMainWindow(db, Sec.ReversableEncrypt("admin", Sec.CreateHashString("admin", "wrong")));
-            Assert.DoesNotContain("Add/&Edit ZENMEDOR Users...", enabled);
-            Assert.DoesNotContain("ZENMEDOR Online Backups...", enabled);
+            RunProgram(db, Sec.ReversableEncrypt("admin", Sec.CreateHashString("admin", "wrong")), domain =>
+            {
+                var enabled = (string[])domain.GetData("enabled");
+                Assert.DoesNotContain("Add/&Edit ZENMEDOR Users...", enabled);
+                Assert.DoesNotContain("ZENMEDOR Online Backups...", enabled);
+            });
         }
 
+        [Fact]
+        public void Start_SetsTheHoldersItsLibrariesCallThrough()
+        {
+            RunProgram(CreateDatabase("ProgramHolders"), null, domain =>
+            {
+                domain.DoCallBack(ReadHolders);
+                Assert.Equal("UserInterfaceHelper UserInterfaceHelperNonAsync CredentialHelper UserInterfaceHelper ZENMEDORCAL", domain.GetData("holders"));
+            });
+        }
+
+        private static void ReadHolders()
+        {
+            AppDomain.CurrentDomain.SetData("holders", string.Join(" ", new object[] { DALRINOR.Entity.View.Core.UIHelper.Helper, DALRINOR.Entity.View.Core.UIHelper.MessageBox,
+                DALRINOR.Entity.View.Core.UIHelper.CredentialHelper, DALRINOR.Entity.Storage.UIDBHelper.Helper, DALRINOR.Entity.View.Core.CAL.Common }.Select(h => h?.GetType().Name)));
+        }
+
+        [Fact]
+        public void Start_VersionCheckRecordsTheSessionsVersions()
+        {
+            var db = CreateDatabase("ProgramVersions");
+            RunProgram(db, null, domain =>
+            {
+                var expected = new System.Data.DataTable();
+                VELVATEC.Common.DB.DBAppVersionOverseer.GetRequiredVersionInfoDataTable(db, expected);
+                Assert.Equal(typeof(MainForm).Assembly.GetName().Version.ToString(), expected.Select("[Assembly] = 'VELVATEC.ZENMEDOR'").Single()["Assembly Version"]);
+            });
+        }
+
+        private static SqlDBConnectionInfo CreateDatabase(string database) =>
+            (SqlDBConnectionInfo)typeof(SchemaTests).GetMethod("CreateDatabase", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { database });
+
         /// <summary>
-        /// Starts the program's own Main on db with admin's saved password: the enabled Tools menu items once the main
-        /// window's label names admin.
+        /// Runs the program's own Main on db, with admin's saved password when one is given, and the check once its main
+        /// window shows the database.
         /// </summary>
-        private static string[] StartMainWindow(SqlDBConnectionInfo db, string savedPassword)
+        private static void RunProgram(SqlDBConnectionInfo db, string savedPassword, Action<AppDomain> check)
         {
             var user = Environment.GetEnvironmentVariable("SQLSERVER_STANDIN_USER");
             var password = Environment.GetEnvironmentVariable("SQLSERVER_STANDIN_PASSWORD");
@@ -142,8 +180,9 @@ namespace Backend.Tests
             var hash = BitConverter.ToString(SHA1.Create().ComputeHash(Encoding.UTF8.GetBytes("file://" + exe))).Replace("-", "").ToLowerInvariant();
             var configFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "VELVATEC", Path.GetFileName(exe) + "_Url_" + hash);
             const string Sys = "System, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b77a5c561934e089";
-            var settings = new[] { "ZENMEDORServer", db.Server, "ZENMEDORDatabase", "ProgramStart", "ZENMEDORUser", user,
-                "ZENMEDORUserPassword", Sec.ReversableEncrypt(user, password), "PromptToExitZENMEDOR", "False", "UserName", "admin", "UserPassword", savedPassword };
+            var settings = new[] { "ZENMEDORServer", db.Server, "ZENMEDORDatabase", db.Database, "ZENMEDORUser", user,
+                "ZENMEDORUserPassword", Sec.ReversableEncrypt(user, password), "PromptToExitZENMEDOR", "False" }
+                .Concat(savedPassword == null ? new string[0] : new[] { "UserName", "admin", "UserPassword", savedPassword }).ToArray();
             Directory.CreateDirectory(configFolder);
             File.WriteAllText(Path.Combine(configFolder, "user.config"), "<?xml version=\"1.0\" encoding=\"utf-8\"?><configuration><configSections>" +
                 "<sectionGroup name=\"userSettings\" type=\"System.Configuration.UserSettingsGroup, " + Sys + "\"><section name=\"VELVATEC.ZENMEDOR.Properties.Settings\" " +
@@ -160,13 +199,12 @@ namespace Backend.Tests
             {
                 program.Start();
                 string label = null;
-                for (var wait = Stopwatch.StartNew(); wait.Elapsed < TimeSpan.FromSeconds(60) && !(label ?? "").Contains("ProgramStart"); Thread.Sleep(200))
+                for (var wait = Stopwatch.StartNew(); wait.Elapsed < TimeSpan.FromSeconds(60) && !(label ?? "").Contains(db.Database); Thread.Sleep(200))
                 {
                     domain.DoCallBack(ReadConnectionLabel);
                     label = (string)domain.GetData("label");
                 }
-                Assert.Equal("Connected to [ProgramStart] on [" + db.Server + "] as admin", label);
-                return (string[])domain.GetData("enabled");
+                check(domain);
             }
             finally
             {
