@@ -751,7 +751,7 @@ namespace DALRINOR.Common.DB.PCL
                 }
                 catch (Exception e)
                 {
-                    throw new DALRINOR.Common.PCL.DALRINORCommonPortableException("Exception importing text file (Line #" + lineCounter + 1 + ")", e);
+                    throw new DALRINOR.Common.PCL.DALRINORCommonPortableException("Exception importing text file (Line #" + lineCounter + ")", e);
                 }
             }
         }

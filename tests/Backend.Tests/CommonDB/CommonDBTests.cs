@@ -61,6 +61,25 @@ namespace Backend.Tests
         }
     
         [Fact]
+        public void BulkFileImporterNamesTheFailingLine()
+        {
+            var db = Database("CommonDBBulk");
+            DALUtils.Inline.ExecuteNonQuery(db, "IF OBJECT_ID('dbo.BadLine') IS NOT NULL DROP TABLE dbo.BadLine");
+            DALUtils.Inline.ExecuteNonQuery(db, "CREATE TABLE dbo.BadLine (ItemNo varchar(10) NOT NULL, Quantity int NOT NULL)");
+            var file = Path.GetTempFileName();
+            File.WriteAllText(file, "0010|5\r\n0020|five\r\n0030|7\r\n");
+            try
+            {
+                var ex = Assert.Throws<DALRINORCommonPortableException>(() => new BulkFileImporter().Import(db, file, "|", "dbo.BadLine"));
+                Assert.Equal("Exception importing text file (Line #2)", ex.Message);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
         public void LocalTransactionScopeNestsOnOneConnectionAndAbortsWithAnIncompleteInnerScope()
         {
             var db = Database("CommonDBScope");
