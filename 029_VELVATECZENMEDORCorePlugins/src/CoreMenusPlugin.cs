@@ -478,6 +478,11 @@ namespace VELVATEC.ZENMEDOR.Core.Plugins
 
             ret[MenuType.Tools] = toolMenus;
 
+            List<ToolStripItem> bidUtilityMenus = new List<ToolStripItem>();
+            ClonableToolStripMenuItem bidLetMenu = new ClonableToolStripMenuItem("&Bid Letting...", null, MenuTaskBidLet_Click);
+            bidUtilityMenus.Add(bidLetMenu);
+            ret[MenuType.BidUtility] = bidUtilityMenus;
+
             return ret;
         }
 

@@ -59,6 +59,8 @@ namespace VELVATEC.ZENMEDOR.Core.Plugins
 			try
 			{
 				_Grid.EndEdit();
+				// The current row's edit stays pending in its DataRowView until the row is left.
+				_Grid.BindingContext[_Table].EndCurrentEdit();
 				foreach (DataRow row in _Table.Rows)
 				{
 					if (row.RowState == DataRowState.Deleted)
@@ -71,7 +73,7 @@ namespace VELVATEC.ZENMEDOR.Core.Plugins
 							throw new CorePluginsException("Each user-defined pay item code needs a code and units.");
 
 						DALUtils.Procs.ExecuteNonQuery(CoreDBUtils.DBConnectionProvider, "dbo.UserPayItemCodes_Save",
-							"@ID", row["ID"] == DBNull.Value ? 0 : row["ID"],
+							"@ID", row.RowState == DataRowState.Added || row["ID"] == DBNull.Value ? 0 : row["ID"],
 							"@CodeGroup", row["CodeGroup"].ToString(),
 							"@PayItemCode", row["PayItemCode"],
 							"@Description", row["Description"].ToString(),

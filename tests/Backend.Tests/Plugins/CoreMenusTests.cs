@@ -88,5 +88,70 @@ namespace Backend.Tests
             }
             Assert.Equal(new[] { "Acme Paving", "Local Striping" }, listed);
         }
+
+        [Fact]
+        public void UserPayItemCodesAreAddedAndEdited()
+        {
+            SqlDBConnectionInfo db;
+            PluginManager manager;
+            var tools = Tools("PluginUserCodes", out db, out manager);
+            DALUtils.Inline.ExecuteNonQuery(db, "INSERT INTO dbo.UserPayItemCodes (CodeGroup, PayItemCode, Description, Units, AUP, Obsolete) VALUES ('MISC', 100, 'Old', 'EA', 1, 0)");
+            using (manager)
+            using (var driver = new ModalDriver().Then("User Defined Pay Item Codes", f =>
+            {
+                var grid = ModalDriver.Field<DataGridView>(f, "_Grid");
+                var table = (DataTable)grid.DataSource;
+                table.Rows.Add(null, "MISC", 200, "First", "LF", 2m, false);
+                table.Rows.Add(null, "MISC", 300, "Second", "SY", 3m, false);
+                // The edit is typed into the grid and its row stays the current one.
+                grid.CurrentCell = grid.Rows[0].Cells["Description"];
+                grid.BeginEdit(true);
+                grid.EditingControl.Text = "Edited";
+                ModalDriver.Press(f, "Save");
+                f.Close();
+            }))
+            {
+                Click(tools.DropDownItems.OfType<ToolStripMenuItem>().First(i => i.Text == "Pay Items"), "&User Defined Pay Item Codes...");
+                driver.AssertAllDone();
+            }
+            var codes = DALUtils.Inline.GetDataTable(db, "SELECT PayItemCode, Description FROM dbo.UserPayItemCodes ORDER BY PayItemCode").Rows.Cast<DataRow>()
+                .Select(r => r[0] + ":" + r[1]);
+            Assert.Equal(new[] { "100:Edited", "200:First", "300:Second" }, codes);
+        }
+
+        [Fact]
+        public void BidLettingOpensFromBidUtilityMenu()
+        {
+            SqlDBConnectionInfo db;
+            PluginManager manager;
+            Tools("PluginBidLetting", out db, out manager);
+            DALUtils.Inline.ExecuteNonQuery(db, "INSERT INTO dbo.BL_Contract (ContractID, Description, LettingDate) VALUES ('C1001', 'Resurfacing', '2024-03-14')");
+            CoreUtils.Settings = new CoreSettings();
+            var bidUtility = new ToolStripMenuItem("Bid Utility");
+            var listed = new List<string>();
+            using (manager)
+            using (var driver = new ModalDriver().Then("BidLettingDockParentForm", f =>
+            {
+                // The contracts load in the window's Shown, under a modal progress window, so
+                // they are polled for rather than waited on.
+                var grid = ModalDriver.Field<DataGridView>(f, "_ContractsGrid");
+                var poll = new Timer { Interval = 100 };
+                poll.Tick += delegate
+                {
+                    if (grid.Rows.Count == 0)
+                        return;
+                    poll.Dispose();
+                    listed.AddRange(grid.Rows.Cast<DataGridViewRow>().Select(r => Convert.ToString(((DataRowView)r.DataBoundItem)["ContractID"])));
+                    f.Close();
+                };
+                poll.Start();
+            }))
+            {
+                manager.BootstrapPluginMenus(new Dictionary<MenuType, ToolStripItemCollection> { { MenuType.BidUtility, bidUtility.DropDownItems } });
+                Click(bidUtility, "&Bid Letting...");
+                driver.AssertAllDone();
+            }
+            Assert.Equal(new[] { "C1001" }, listed);
+        }
     }
 }
