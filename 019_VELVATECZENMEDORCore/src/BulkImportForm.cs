@@ -139,6 +139,8 @@ namespace VELVATEC.ZENMEDOR.Core
 				statusForm = new LongProcessStatusForm(worker, status);
 				Cursor = Cursors.WaitCursor;
 				statusForm.ShowDialog(this);
+				// Disposed, so the importer's progress handler that holds it drops its updates.
+				statusForm.Dispose();
 				Cursor = Cursors.Default;
 
 				// If parsing failed, the grid and Load button stay disabled and no data source is
@@ -220,6 +222,8 @@ namespace VELVATEC.ZENMEDOR.Core
 				statusForm = new LongProcessStatusForm(worker, "Loading Selected Contracts...");
 				Cursor = Cursors.WaitCursor;
 				statusForm.ShowDialog(this);
+				// Disposed, so the importer's progress handler that holds it drops its updates.
+				statusForm.Dispose();
 				Cursor = Cursors.Default;
 
 				if (allGood)

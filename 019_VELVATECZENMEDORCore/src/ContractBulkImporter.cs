@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using DALRINOR.Common.Extensions.PCL;
@@ -86,9 +87,9 @@ namespace VELVATEC.ZENMEDOR.Core
                     var contractRow = dataSet.Tables["Contract"].Rows[0];
                     var contractNumber = contractRow["ContractID"].ToSafeString();
                     row["ContractNumber"] = contractNumber;
-                    row["Year"] = contractRow["ContractYear"].ToSafeString();
-                    row["Group"] = contractRow["Grp"].ToSafeString();
-                    row["Location"] = (contractRow["Location1"].ToSafeString() + " " + contractRow["Location2"].ToSafeString()).Trim();
+                    row["Year"] = Text(contractRow, "ContractYear");
+                    row["Group"] = Text(contractRow, "Grp");
+                    row["Location"] = (Text(contractRow, "Location1") + " " + Text(contractRow, "Location2")).Trim();
                     row["Exists"] = ContractExists(contractNumber);
                     row["Import"] = !(bool)row["Exists"];
                     _ContractDataSets[row["FileName"].ToString()] = dataSet;
@@ -101,6 +102,48 @@ namespace VELVATEC.ZENMEDOR.Core
                 _ContractTable.Rows.Add(row);
             }
             return _ContractTable;
+        }
+
+        /// <summary>
+        /// A column's text; empty for a column the file leaves out (the XML holds no element for a null value).
+        /// </summary>
+        private static string Text(DataRow row, string column)
+        {
+            return row.Table.Columns.Contains(column) ? row[column].ToSafeString() : string.Empty;
+        }
+
+        /// <summary>
+        /// The tables and columns of a contract's data set (Contract.GetContractDataSet) that the
+        /// database stores under another name.
+        /// </summary>
+        private static readonly Dictionary<string, string> STORED_NAMES = new Dictionary<string, string>
+        {
+            { "JobPostings", "JobPosting" }, { "JobPostingItems", "JobPostingItem" }, { "JobPayEstimates", "JobPayEstimate" },
+            { "JobPayEstimateItems", "JobPayEstimateItem" }, { "JobContractMods", "JobContractMod" }, { "JobContractModItems", "JobContractModItem" },
+            { "JobItems.ID", "ItemID" }, { "JobPostingItems.ItemID", "ProjItemID" }
+        };
+
+        private static string StoredName(string table, string column = null)
+        {
+            string stored;
+            return STORED_NAMES.TryGetValue(column == null ? table : table + "." + column, out stored) ? stored : (column ?? table);
+        }
+
+        /// <summary>
+        /// Each column of a table of the file with the column of the database table that stores it
+        /// (whose type its text is read as); columns the database does not store are left out.
+        /// </summary>
+        private static List<KeyValuePair<DataColumn, DataColumn>> TargetColumns(LocalTransactionScope ltScope, DataTable table)
+        {
+            var target = DAL.Inline.GetDataTable(ltScope, string.Format("SELECT * FROM dbo.[{0}] WHERE 1=0", StoredName(table.TableName).Replace("]", "]]")));
+            return table.Columns.Cast<DataColumn>().Where(c => target.Columns.Contains(StoredName(table.TableName, c.ColumnName)))
+                .Select(c => new KeyValuePair<DataColumn, DataColumn>(c, target.Columns[StoredName(table.TableName, c.ColumnName)])).ToList();
+        }
+
+        private static object Value(DataRow row, KeyValuePair<DataColumn, DataColumn> column)
+        {
+            var value = row[column.Key];
+            return value == DBNull.Value ? value : Convert.ChangeType(value, column.Value.DataType, CultureInfo.InvariantCulture);
         }
 
         private static bool ContractExists(string contractNumber)
@@ -149,43 +192,43 @@ namespace VELVATEC.ZENMEDOR.Core
 
         /// <summary>
         /// Inserts the contract row (taking a new ID, checked in, in the group when one is given)
-        /// and every other table's rows under that ID, each into the table of its name.
+        /// and every other table's rows under that ID, each into the table that stores it.
         /// </summary>
         private void InsertContract(LocalTransactionScope ltScope, DataSet dataSet, string group)
         {
             var contractRow = dataSet.Tables["Contract"].Rows[0];
-            var contractColumns = dataSet.Tables["Contract"].Columns.Cast<DataColumn>().Where(c => c.ColumnName != "ID").ToList();
+            var contractColumns = TargetColumns(ltScope, dataSet.Tables["Contract"]).Where(c => c.Value.ColumnName != "ID").ToList();
             var args = new List<object>();
             foreach (var column in contractColumns)
             {
-                object value = contractRow[column];
-                if (column.ColumnName == "Grp" && !group.IsNullOrEmpty()) value = group;
-                if (column.ColumnName == "Server_CheckedOut") value = false;
-                if (column.ColumnName == "Server_User") value = DBNull.Value;
-                args.Add("@" + column.ColumnName);
+                object value = Value(contractRow, column);
+                if (column.Value.ColumnName == "Grp" && !group.IsNullOrEmpty()) value = group;
+                if (column.Value.ColumnName == "Server_CheckedOut") value = false;
+                if (column.Value.ColumnName == "Server_User") value = DBNull.Value;
+                args.Add("@" + column.Value.ColumnName);
                 args.Add(value);
             }
             var newID = Convert.ToInt32(DAL.Inline.GetScalar(ltScope,
                 string.Format("INSERT INTO dbo.Contract ({0}) VALUES ({1});\r\nSELECT CAST(SCOPE_IDENTITY() AS int)",
-                    string.Join(", ", contractColumns.Select(c => "[" + c.ColumnName + "]")),
-                    string.Join(", ", contractColumns.Select(c => "@" + c.ColumnName))),
+                    string.Join(", ", contractColumns.Select(c => "[" + c.Value.ColumnName + "]")),
+                    string.Join(", ", contractColumns.Select(c => "@" + c.Value.ColumnName))),
                 args.ToArray()));
 
             foreach (DataTable table in dataSet.Tables)
             {
                 if (table.TableName == "Contract" || !table.Columns.Contains("ContractID"))
                     continue;
-                var columns = table.Columns.Cast<DataColumn>().ToList();
-                var sql = string.Format("INSERT INTO dbo.[{0}] ({1}) VALUES ({2})", table.TableName.Replace("]", "]]"),
-                    string.Join(", ", columns.Select(c => "[" + c.ColumnName + "]")),
-                    string.Join(", ", columns.Select(c => "@" + c.ColumnName)));
+                var columns = TargetColumns(ltScope, table);
+                var sql = string.Format("INSERT INTO dbo.[{0}] ({1}) VALUES ({2})", StoredName(table.TableName).Replace("]", "]]"),
+                    string.Join(", ", columns.Select(c => "[" + c.Value.ColumnName + "]")),
+                    string.Join(", ", columns.Select(c => "@" + c.Value.ColumnName)));
                 foreach (DataRow dataRow in table.Rows)
                 {
                     var rowArgs = new List<object>();
                     foreach (var column in columns)
                     {
-                        rowArgs.Add("@" + column.ColumnName);
-                        rowArgs.Add(column.ColumnName == "ContractID" ? newID : dataRow[column]);
+                        rowArgs.Add("@" + column.Value.ColumnName);
+                        rowArgs.Add(column.Value.ColumnName == "ContractID" ? newID : Value(dataRow, column));
                     }
                     DAL.Inline.ExecuteNonQuery(ltScope, sql, rowArgs.ToArray());
                 }

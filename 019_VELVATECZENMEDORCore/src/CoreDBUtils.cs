@@ -63,7 +63,8 @@ namespace VELVATEC.ZENMEDOR.Core
         public static int GetDaysSinceLastBackup()
         {
             var helper = new AzureStorageHelper(ZENMEDOROverseer.AzureConnectionString);
-            var blobs = helper.GetBlobList(ZENMEDOROverseer.AzureContainerKey, ".zip").GetAwaiter().GetResult();
+            // Listed on a pool thread: awaited on the UI thread its continuation would wait for the blocked UI thread.
+            var blobs = System.Threading.Tasks.Task.Run(() => helper.GetBlobList(ZENMEDOROverseer.AzureContainerKey, ".zip")).GetAwaiter().GetResult();
             DateTime newest = DateTime.MinValue;
             foreach (var name in blobs.Select(b => Path.GetFileNameWithoutExtension(b)).Where(b => b.StartsWith(ONLINE_BACKUP_PREFIX, StringComparison.OrdinalIgnoreCase)))
             {

@@ -181,7 +181,7 @@ namespace VELVATEC.ZENMEDOR
                     {
                         try
                         {
-                            new ContractBulkExporter(contractIDs, backupFile, ZENMEDORFileExtension.Zenmedor5Contract).Export();
+                            new ContractBulkExporter(contractIDs, backupFile, ZENMEDORFileExtension.ZenmedorWebContract).Export();
                             exported = true;
                         }
                         catch (Exception exc)

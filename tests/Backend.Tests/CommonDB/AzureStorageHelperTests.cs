@@ -12,7 +12,7 @@ namespace Backend.Tests
     /// </summary>
     public class AzureStorageHelperTests
     {
-        private static string ConnectionString()
+        internal static string ConnectionString()
         {
             var port = Environment.GetEnvironmentVariable("AZURITE_BLOB_PORT");
             Assert.False(string.IsNullOrEmpty(port), "AZURITE_BLOB_PORT is not set: source stubs/start-azurite.sh first");

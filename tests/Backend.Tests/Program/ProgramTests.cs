@@ -11,6 +11,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using DALRINOR.Common.AzureStorage;
+using DALRINOR.Common.DB.PCL;
 using DALRINOR.DockPanelSuite;
 using DALRINOR.Entity.Storage.TSQL;
 using VELVATEC.Common;
@@ -23,7 +24,8 @@ using ProgramSettings = VELVATEC.ZENMEDOR.Properties.Settings;
 namespace Backend.Tests
 {
     /// <summary>
-    /// The program (020): its start-up arguments, its settings, its dock layout, its debug console, its update check and its start.
+    /// The program (020): its start-up arguments, its settings, its dock layout, its debug console, its update check, its start
+    /// (with the backup reminder) and its online backups.
     /// </summary>
     public class ProgramTests
     {
@@ -110,6 +112,38 @@ namespace Backend.Tests
         public void MainWindowLoad_ReachesItsConnectionLabel_OnTheStandIn()
         {
             var db = (SqlDBConnectionInfo)typeof(SchemaTests).GetMethod("CreateDatabase", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { "ProgramStart" });
+            Assert.Equal("Connected to [ProgramStart] on [" + db.Server + "] as ", RunProgram(db, new string[0], () => { }, ReadConnectionLabel, "ProgramStart"));
+        }
+
+        [Fact]
+        public void Start_WithACloudKeyAndABackupOnStorage_ShowsTheBackupReminder()
+        {
+            var db = (SqlDBConnectionInfo)typeof(SchemaTests).GetMethod("CreateDatabase", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { "BackupReminder" });
+            var key = "reminder-" + Guid.NewGuid().ToString("N").Substring(0, 12);
+            var helper = new AzureStorageHelper(AzureStorageHelperTests.ConnectionString());
+            helper.CreateContainer(key, "Agency A", "").GetAwaiter().GetResult();
+            var backup = Path.Combine(Path.GetTempPath(), OnlineBackupForm.BACKUP_PREFIX + DateTime.Now.AddDays(-10).AddHours(-1).ToString("yyyy-MM-dd_HH-mm-ss") + ".zip");
+            File.WriteAllText(backup, string.Empty);
+            helper.UploadFileToContainer(key, backup, "").GetAwaiter().GetResult();
+            File.Delete(backup);
+            DALUtils.Inline.ExecuteNonQuery(db, "INSERT INTO dbo.zlkCloudKey (CloudKey) VALUES (@Key)", "@Key", key);
+            try
+            {
+                Assert.Equal("It has been 10 days since your last backup. Click to open the Online Backup Form.",
+                    RunProgram(db, new[] { "AzureConnectionString", AzureStorageHelperTests.ConnectionString() }, SignInPowerUser, ReadBackupReminder, "It has been"));
+            }
+            finally
+            {
+                helper.DeleteContainer(key);
+            }
+        }
+
+        /// <summary>
+        /// Runs the program's own Main with its settings pointed at the database (and moreSettings), after beforeMain ran in
+        /// its domain; returns the domain's "label" that read sets, once it holds until (or after 60 s).
+        /// </summary>
+        private static string RunProgram(SqlDBConnectionInfo db, string[] moreSettings, CrossAppDomainDelegate beforeMain, CrossAppDomainDelegate read, string until)
+        {
             var user = Environment.GetEnvironmentVariable("SQLSERVER_STANDIN_USER");
             var password = Environment.GetEnvironmentVariable("SQLSERVER_STANDIN_PASSWORD");
 
@@ -119,8 +153,8 @@ namespace Backend.Tests
             var hash = BitConverter.ToString(SHA1.Create().ComputeHash(Encoding.UTF8.GetBytes("file://" + exe))).Replace("-", "").ToLowerInvariant();
             var configFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "VELVATEC", Path.GetFileName(exe) + "_Url_" + hash);
             const string Sys = "System, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b77a5c561934e089";
-            var settings = new[] { "ZENMEDORServer", db.Server, "ZENMEDORDatabase", "ProgramStart", "ZENMEDORUser", user,
-                "ZENMEDORUserPassword", DALRINOR.Common.PCL.Security.Security.ReversableEncrypt(user, password), "PromptToExitZENMEDOR", "False" };
+            var settings = new[] { "ZENMEDORServer", db.Server, "ZENMEDORDatabase", db.Database, "ZENMEDORUser", user,
+                "ZENMEDORUserPassword", DALRINOR.Common.PCL.Security.Security.ReversableEncrypt(user, password), "PromptToExitZENMEDOR", "False" }.Concat(moreSettings).ToArray();
             Directory.CreateDirectory(configFolder);
             File.WriteAllText(Path.Combine(configFolder, "user.config"), "<?xml version=\"1.0\" encoding=\"utf-8\"?><configuration><configSections>" +
                 "<sectionGroup name=\"userSettings\" type=\"System.Configuration.UserSettingsGroup, " + Sys + "\"><section name=\"VELVATEC.ZENMEDOR.Properties.Settings\" " +
@@ -131,18 +165,19 @@ namespace Backend.Tests
 
             // The program's own Main, in a domain of its own where it is the entry assembly (its release version is read from there).
             var domain = AppDomain.CreateDomain(Path.GetFileName(exe), null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = exe + ".config" });
+            domain.DoCallBack(beforeMain);
             var program = new Thread(() => domain.ExecuteAssembly(exe));
             program.SetApartmentState(ApartmentState.STA);
             try
             {
                 program.Start();
                 string label = null;
-                for (var wait = Stopwatch.StartNew(); wait.Elapsed < TimeSpan.FromSeconds(60) && !(label ?? "").Contains("ProgramStart"); Thread.Sleep(200))
+                for (var wait = Stopwatch.StartNew(); wait.Elapsed < TimeSpan.FromSeconds(60) && !(label ?? "").Contains(until); Thread.Sleep(200))
                 {
-                    domain.DoCallBack(ReadConnectionLabel);
+                    domain.DoCallBack(read);
                     label = (string)domain.GetData("label");
                 }
-                Assert.Equal("Connected to [ProgramStart] on [" + db.Server + "] as ", label);
+                return label;
             }
             finally
             {
@@ -151,6 +186,24 @@ namespace Backend.Tests
                 if (program.Join(TimeSpan.FromSeconds(30))) { AppDomain.Unload(domain); }
                 Directory.Delete(configFolder, true);
             }
+        }
+
+        /// <summary>
+        /// A power user signed in (the sign-in itself is not tested here).
+        /// </summary>
+        private static void SignInPowerUser()
+        {
+            typeof(Utils).GetField("_MasterZENMEDORUserInfo", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new ZENMEDORUserInfo(1, "admin", "secret", true, "", ""));
+        }
+
+        /// <summary>
+        /// Read without the window's own thread, which a hang in its Shown would hold.
+        /// </summary>
+        private static void ReadBackupReminder()
+        {
+            var mainForm = Application.OpenForms.OfType<MainForm>().FirstOrDefault();
+            if (mainForm == null) { return; }
+            AppDomain.CurrentDomain.SetData("label", ((ToolStripItem)typeof(MainForm).GetField("_BackupLabel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(mainForm)).Text);
         }
 
         private static void ReadConnectionLabel()
@@ -164,6 +217,72 @@ namespace Backend.Tests
         private static void CloseMainWindow()
         {
             foreach (var mainForm in Application.OpenForms.OfType<MainForm>().ToList()) { mainForm.BeginInvoke(new Action(mainForm.Close)); }
+        }
+
+        [Fact]
+        public void OnlineBackup_RestoresTheContractsItBackedUp()
+        {
+            var db = PluginDatabase.Create("OnlineBackup");
+            DALUtils.Inline.ExecuteNonQuery(db,
+                "INSERT INTO dbo.zlkPayItemCodes (SpecYear, PayItemCode, Description, Units, Obsolete, NoteRequired) VALUES ('2024', 1010, 'Asphalt', 'TON', 0, 0);" +
+                "INSERT INTO dbo.Contract (ContractID, Description, ContractYear, WorkType, Grp) VALUES ('C-200', 'Main Street', 2024, 1, 'A');" +
+                "INSERT INTO dbo.Project (ID, ContractID, ProjectNumber) SELECT 1, ID, 'P-1' FROM dbo.Contract;" +
+                "INSERT INTO dbo.Estimate (ContractID, ProjectID, ID, DateCreated, DateLastEdit, SortCol1, SortCol2, SortCol3, DefaultEstimate) SELECT ID, 1, 1, '2024-01-01', '2024-01-01', 0, 0, 0, 1 FROM dbo.Contract;" +
+                "INSERT INTO dbo.EstimateItem (ContractID, ProjectID, EstimateID, ID, PayItemCode, SpecYear, Quantity, UnitPrice, CategoryID) SELECT ID, 1, 1, 1, 1010, '2024', 100, 85.5, 1 FROM dbo.Contract;" +
+                "INSERT INTO dbo.Job (ContractID) SELECT ID FROM dbo.Contract;" +
+                "INSERT INTO dbo.JobItems (ContractID, ItemID, ProjectID, PayItemCode, SpecYear, Quantity, Price) SELECT ID, 1, 1, 1010, '2024', 100, 80 FROM dbo.Contract;" +
+                "INSERT INTO dbo.JobPosting (ContractID, PostingID, ProjectID, PostingDate) SELECT ID, 1, 1, '2024-03-01' FROM dbo.Contract;" +
+                "INSERT INTO dbo.JobPostingItem (ContractID, PostingID, ProjItemID, Qty) SELECT ID, 1, 1, 5 FROM dbo.Contract;");
+            var key = "backup-" + Guid.NewGuid().ToString("N").Substring(0, 12);
+            var helper = new AzureStorageHelper(AzureStorageHelperTests.ConnectionString());
+            helper.CreateContainer(key, "Agency A", "").GetAwaiter().GetResult();
+            DALUtils.Inline.ExecuteNonQuery(db, "INSERT INTO dbo.zlkCloudKey (CloudKey) VALUES (@Key)", "@Key", key);
+            // The program's state as its start leaves it: the overseer on this database, Azure set up as MainForm_Load does.
+            typeof(Utils).GetField("_MasterConnectionInfo", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, db);
+            Utils.InitializeZENMEDOROverseer(null);
+            Utils.ZENMEDOROverseer.InitializeAzureStuff(AzureStorageHelperTests.ConnectionString());
+            try
+            {
+                using (var form = new OnlineBackupForm())
+                {
+                    form.Show();
+                    var list = ModalDriver.Field<ListBox>(form, "_BackupsListBox");
+                    bool done = false;
+                    using (var driver = new ModalDriver().Then("Online Backup", f => { ModalDriver.Press(f, "OK"); done = true; }))
+                    {
+                        ModalDriver.Press(form, "Backup Now");
+                        ModalDriver.WaitFor(() => done, "the backup");
+                        driver.AssertAllDone();
+                    }
+                    Assert.Equal(1, list.Items.Count);
+
+                    // The contract lost, then loaded back from the backup.
+                    DALUtils.Procs.ExecuteNonQuery(db, "dbo.Contract_DeleteContract", "@ContractNumber", "C-200");
+                    done = false;
+                    Form restoreForm = null;
+                    var parsed = new System.Windows.Forms.Timer { Interval = 100 };
+                    // Load once the backup's contracts are listed (the window parses them after it shows).
+                    parsed.Tick += (s, e) => { if (ModalDriver.Field<DataGridView>(restoreForm, "_ContractsGrid").DataSource != null) { parsed.Stop(); ModalDriver.Press(restoreForm, "Load"); } };
+                    using (var driver = new ModalDriver()
+                        .Then("Restore Backed Up", f => { restoreForm = f; parsed.Start(); })
+                        .ThenPress("Load Selected Contracts", "OK")
+                        .Then("Restore Complete", f => { ModalDriver.Press(f, "OK"); restoreForm.Close(); done = true; }))
+                    {
+                        ModalDriver.Press(form, "Restore...");
+                        ModalDriver.WaitFor(() => done, "the restore");
+                        driver.AssertAllDone();
+                    }
+                }
+                using (var contract = Contract.LoadFromContractNumber("C-200"))
+                {
+                    Assert.Equal(8550m, contract.TotalPrice);
+                    Assert.Equal(5m, Convert.ToDecimal(DALUtils.Inline.GetScalar(db, "SELECT Qty FROM dbo.JobPostingItem WHERE ContractID = @ID", "@ID", contract.ID)));
+                }
+            }
+            finally
+            {
+                helper.DeleteContainer(key);
+            }
         }
 
         [Fact]
