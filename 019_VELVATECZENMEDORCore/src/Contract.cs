@@ -252,11 +252,13 @@ namespace VELVATEC.ZENMEDOR.Core
         }
 
         /// <summary>
-        /// The data of a Road Conductor job for the projects not excluded: a Job table (name,
-        /// description, tracking, dates, contract) and an Items table with the default estimate's
-        /// items of each project.
+        /// The data of a Road Conductor job for the projects not excluded, with the options
+        /// CreateRoadConductorJobOptionsForm.GetOptions gives: a Job table (named and described as
+        /// the contract, the chosen bidder and prime contractor, dates) and an Items table with the
+        /// default estimate's items of each project, or, when the job is not from the estimate, the
+        /// bid items with the chosen bidder's unit prices.
         /// </summary>
-        public static DataSet CreateRoadConductorJob(int contractID, List<int> excludedProjectIDs, bool isTracking, string name, string description, DateTime beginDate, DateTime endDate)
+        public static DataSet CreateRoadConductorJob(int contractID, List<int> excludedProjectIDs, bool fromEstimate, string bidderID, string primeContractor, DateTime beginDate, DateTime endDate)
         {
             using (var contract = Load(contractID))
             {
@@ -264,11 +266,13 @@ namespace VELVATEC.ZENMEDOR.Core
                 var job = dataSet.Tables.Add("Job");
                 job.Columns.Add("Name", typeof(string));
                 job.Columns.Add("Description", typeof(string));
-                job.Columns.Add("IsTracking", typeof(bool));
+                job.Columns.Add("FromEstimate", typeof(bool));
+                job.Columns.Add("BidderID", typeof(string));
+                job.Columns.Add("PrimeContractor", typeof(string));
                 job.Columns.Add("BeginDate", typeof(DateTime));
                 job.Columns.Add("EndDate", typeof(DateTime));
                 job.Columns.Add("ContractNumber", typeof(string));
-                job.Rows.Add(name, description, isTracking, beginDate, endDate, contract.ContractNumber);
+                job.Rows.Add(contract.ContractNumber, contract.Description, fromEstimate, bidderID, primeContractor, beginDate, endDate, contract.ContractNumber);
 
                 var items = dataSet.Tables.Add("Items");
                 items.Columns.Add("ProjectNumber", typeof(string));
@@ -277,11 +281,23 @@ namespace VELVATEC.ZENMEDOR.Core
                 items.Columns.Add("SupplementalDescription", typeof(string));
                 items.Columns.Add("Quantity", typeof(decimal));
                 items.Columns.Add("UnitPrice", typeof(decimal));
-                foreach (var project in contract.Projects.Where(p => !excludedProjectIDs.Contains(p.ID) && p.DefaultEstimate != null))
+                if (fromEstimate)
                 {
-                    foreach (var item in project.DefaultEstimate.Items)
+                    foreach (var project in contract.Projects.Where(p => !excludedProjectIDs.Contains(p.ID) && p.DefaultEstimate != null))
                     {
-                        items.Rows.Add(project.ProjectNumber, item.PayItem.PayItemCode, item.PayItem.SpecYear, item.PayItem.SupplementalDescription, item.Quantity, item.UnitPrice);
+                        foreach (var item in project.DefaultEstimate.Items)
+                        {
+                            items.Rows.Add(project.ProjectNumber, item.PayItem.PayItemCode, item.PayItem.SpecYear, item.PayItem.SupplementalDescription, item.Quantity, item.UnitPrice);
+                        }
+                    }
+                }
+                else
+                {
+                    var bidder = contract.BidProject.BidderByVendorID(bidderID);
+                    foreach (var item in contract.BidProject.BidItems.Values.Where(i => !excludedProjectIDs.Contains(i.ProjectID)))
+                    {
+                        items.Rows.Add(contract.ProjectByID(item.ProjectID).ProjectNumber, item.PayItem.PayItemCode, item.PayItem.SpecYear, item.PayItem.SupplementalDescription,
+                            item.Quantity, bidder.BidForBidItem(item.ID).BidPrice);
                     }
                 }
                 return dataSet;

@@ -64,7 +64,8 @@ namespace VELVATEC.ZENMEDOR.Core
             {
                 foreach (DataRow itemRow in contractDataSet.Tables["EstimateItem"].Select(filter))
                 {
-                    var payItem = new PayItem(itemRow["SpecYear"].ToSafeString(), Convert.ToInt32(itemRow["PayItemCode"]), itemRow["SupplementalDescription"].ToSafeString());
+                    var payItem = new PayItem(itemRow["SpecYear"].ToSafeString(), Convert.ToInt32(itemRow["PayItemCode"]), itemRow["Description"].ToSafeString(),
+                        itemRow["Units"].ToSafeString(), false, false, itemRow["SupplementalDescription"].ToSafeString());
                     _Items.Add(new EstimateItem((int)itemRow["ID"], payItem, Convert.ToDecimal(itemRow["Quantity"]), Convert.ToDecimal(itemRow["UnitPrice"]),
                         Convert.ToInt32(itemRow["CategoryID"]), itemRow["BreakdownID"].ToSafeString(), itemRow["Note"].ToSafeString()));
                 }

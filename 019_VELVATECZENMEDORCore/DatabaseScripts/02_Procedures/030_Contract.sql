@@ -53,7 +53,7 @@ END
 GO
 
 -- Contract.GetContractDataSet: the contract, its projects and estimates, its bid project (items with the
--- pay item's description and units, bidders, bids) and its job (items, postings, pay estimates, contract
+-- pay item's description and units, as the estimate items have them, bidders, bids) and its job (items, postings, pay estimates, contract
 -- modifications and their items), one result set each in the order Contract names them.
 CREATE PROCEDURE [dbo].[Contract_GetContract]
 	@ContractID INT
@@ -76,9 +76,11 @@ BEGIN
 	SELECT [ContractID], [ProjectID], [EstimateID], [ID], [Description1], [Description2], [Section]
 	FROM [dbo].[EstimateCategory] WHERE [ContractID] = @ContractID ORDER BY [ProjectID], [EstimateID], [ID]
 
-	SELECT [ContractID], [ProjectID], [EstimateID], [ID], [PayItemCode], [SpecYear], [SupplementalDescription], [Quantity],
-		[UnitPrice], [CategoryID], [BreakdownID], [Note]
-	FROM [dbo].[EstimateItem] WHERE [ContractID] = @ContractID ORDER BY [ProjectID], [EstimateID], [ID]
+	SELECT ei.[ContractID], ei.[ProjectID], ei.[EstimateID], ei.[ID], ei.[PayItemCode], ei.[SpecYear], pic.[Description], pic.[Units],
+		ei.[SupplementalDescription], ei.[Quantity], ei.[UnitPrice], ei.[CategoryID], ei.[BreakdownID], ei.[Note]
+	FROM [dbo].[EstimateItem] ei
+		LEFT OUTER JOIN [dbo].[zlkPayItemCodes] pic ON pic.[SpecYear] = ei.[SpecYear] AND pic.[PayItemCode] = ei.[PayItemCode]
+	WHERE ei.[ContractID] = @ContractID ORDER BY ei.[ProjectID], ei.[EstimateID], ei.[ID]
 
 	SELECT [ContractID], [GroupBy], [LetDate], [Server_CheckedOut], [Server_User]
 	FROM [dbo].[BidProject] WHERE [ContractID] = @ContractID

@@ -14,8 +14,9 @@ namespace Backend.Tests
 {
     /// <summary>
     /// The project estimator's exports (027 ExportUtils), each writing its file from a contract with
-    /// one project and an estimate of two items, made on the SQL Server stand-in; ModalDriver
-    /// accepts the save dialogs (their suggested name in the last export folder) and the messages.
+    /// one project, an estimate of two items and one bidder's bids on them, made on the SQL Server
+    /// stand-in; ModalDriver accepts the save dialogs (their suggested name in the last export
+    /// folder) and the messages.
     /// </summary>
     public class ExportTests
     {
@@ -37,7 +38,12 @@ namespace Backend.Tests
                 "INSERT INTO dbo.Estimate (ContractID, ProjectID, ID, DateCreated, DateLastEdit, SortCol1, SortCol2, SortCol3, DefaultEstimate) VALUES (7, 1, 1, '2024-01-01', '2024-01-01', 0, 0, 0, 1);" +
                 "INSERT INTO dbo.EstimateCategory (ContractID, ProjectID, EstimateID, ID, Description1) VALUES (7, 1, 1, 1, 'Roadway');" +
                 "INSERT INTO dbo.EstimateItem (ContractID, ProjectID, EstimateID, ID, PayItemCode, SpecYear, Quantity, UnitPrice, CategoryID) VALUES (7, 1, 1, 1, 1010, '2024', 100, 85.5, 1);" +
-                "INSERT INTO dbo.EstimateItem (ContractID, ProjectID, EstimateID, ID, PayItemCode, SpecYear, Quantity, UnitPrice, CategoryID) VALUES (7, 1, 1, 2, 2020, '2024', 400, 1.25, 1);");
+                "INSERT INTO dbo.EstimateItem (ContractID, ProjectID, EstimateID, ID, PayItemCode, SpecYear, Quantity, UnitPrice, CategoryID) VALUES (7, 1, 1, 2, 2020, '2024', 400, 1.25, 1);" +
+                // Bid on by one bidder, who bids 80 and 1.10.
+                "INSERT INTO dbo.Vendor (ID, Name, Inactive) VALUES ('_BOLT', 'Bolt Construction', 0);" +
+                "INSERT INTO dbo.BidProject (ContractID, GroupBy, LetDate) VALUES (7, 'Pay Item Code', '2024-02-01');" +
+                "INSERT INTO dbo.BidItems (ContractID, ID, ProjectID, CategoryID, PayItemCode, SpecYear, Quantity, UnitPrice) VALUES (7, 1, 1, 1, 1010, '2024', 100, 85.5), (7, 2, 1, 1, 2020, '2024', 400, 1.25);" +
+                "INSERT INTO dbo.Bids (ContractID, BidItemID, BidderID, Bid) VALUES (7, 1, '_BOLT', 80), (7, 2, '_BOLT', 1.1);");
             CoreDBUtils.ZENMEDOROverseer = new ZENMEDOROverseer(db, new ZENMEDORUserInfo(), null);
             if (CoreUtils.Settings == null)
                 CoreUtils.Settings = CoreSettings.Load();
@@ -90,11 +96,12 @@ namespace Backend.Tests
                 var lines = File.ReadAllLines(file("C-100.csv"));
                 Assert.Equal(3, lines.Length);
                 var fields = lines[1].Split(',');
-                Assert.Equal(new[] { "C-100", "P-1", "1", "1010", "2024" }, fields.Take(5));
+                Assert.Equal(new[] { "C-100", "P-1", "1", "1010", "2024", "Asphalt", "", "TON" }, fields.Take(8));
                 Assert.Equal(new[] { 100m, 85.5m, 8550m }, fields.Skip(8).Select(f => decimal.Parse(f, System.Globalization.CultureInfo.InvariantCulture)));
 
+                // The job priced from the engineer's estimate (with a prime contractor chosen), then from the bidder's prices.
                 using (var driver = new ModalDriver()
-                    .Then("CreateRoadConductorJobOptionsForm", f => ModalDriver.Press(f, "OK"))
+                    .Then("CreateRoadConductorJobOptionsForm", f => { ModalDriver.SelectRow(ModalDriver.Field<DataGridView>(f, "_BiddersGrid"), "ID", ""); ModalDriver.Press(f, "OK"); })
                     .ThenPress("Select Primary Contractor", "OK")
                     .Then("VendorListForm", f => { ModalDriver.SelectRow(ModalDriver.Field<DataGridView>(f, "_Grid"), "VendorID", "_PAVE"); ModalDriver.Press(f, "Select"); })
                     .Then("DialogForm", Accept).Then("Export", Accept))
@@ -102,10 +109,23 @@ namespace Backend.Tests
                     ExportUtils.ExportRoadConductorJob(contract, settings);
                     driver.AssertAllDone();
                 }
+                var jobFile = file(Contract.ExportContractFileName("C-100", ZENMEDORFileExtension.RoadConductorJob));
                 var job = new DataSet();
-                job.ReadXml(file(Contract.ExportContractFileName("C-100", ZENMEDORFileExtension.RoadConductorJob)));
-                Assert.Equal("C-100", job.Tables["Job"].Rows[0]["ContractNumber"]);
-                Assert.Equal(2, job.Tables["Items"].Rows.Count);
+                job.ReadXml(jobFile);
+                Assert.Equal(new object[] { "C-100", "Main Street", "C-100" }, new[] { "Name", "Description", "ContractNumber" }.Select(c => job.Tables["Job"].Rows[0][c]));
+                Assert.Equal(new[] { 85.5m, 1.25m }, job.Tables["Items"].AsEnumerable().Select(r => (decimal)r["UnitPrice"]));
+
+                File.Delete(jobFile);
+                using (var driver = new ModalDriver()
+                    .Then("CreateRoadConductorJobOptionsForm", f => { ModalDriver.SelectRow(ModalDriver.Field<DataGridView>(f, "_BiddersGrid"), "ID", "_BOLT"); ModalDriver.Press(f, "OK"); })
+                    .Then("DialogForm", Accept).Then("Export", Accept))
+                {
+                    ExportUtils.ExportRoadConductorJob(contract, settings);
+                    driver.AssertAllDone();
+                }
+                job = new DataSet();
+                job.ReadXml(jobFile);
+                Assert.Equal(new[] { 80m, 1.1m }, job.Tables["Items"].AsEnumerable().Select(r => (decimal)r["UnitPrice"]));
             }
             finally
             {
