@@ -25,7 +25,8 @@ using Sec = DALRINOR.Common.PCL.Security.Security;
 namespace Backend.Tests
 {
     /// <summary>
-    /// The program (020): its start-up arguments, its settings, its dock layout, its debug console, its update check and its start.
+    /// The program (020): its start-up arguments, its settings, its dock layout, its debug console, its update check, its start
+    /// (with the backup reminder) and its online backups.
     /// </summary>
     public class ProgramTests
     {
@@ -112,11 +113,7 @@ namespace Backend.Tests
         public void MainWindowLoad_SignsInTheSavedPowerUser_NotWithAWrongPassword()
         {
             var db = CreateDatabase("ProgramStart");
-            // A power user as start.sh makes the first one: the row keeps the password's hash, the settings keep that encrypted.
-            var hash = Sec.CreateHashString("admin", "s3cret");
-            DALUtils.Inline.ExecuteNonQuery(db, "INSERT INTO dbo.UserInfo (UserName, Password, isPowerUser) VALUES (@UserName, @Password, 1)", "@UserName", "admin", "@Password", hash);
-
-            RunProgram(db, Sec.ReversableEncrypt("admin", hash), domain =>
+            RunProgram(db, AddAdmin(db, "s3cret"), domain =>
             {
                 Assert.Equal("Connected to [ProgramStart] on [" + db.Server + "] as admin", domain.GetData("label"));
                 var enabled = (string[])domain.GetData("enabled");
@@ -126,7 +123,7 @@ namespace Backend.Tests
             // The session was written with the user's ID.
             Assert.IsType<DateTime>(DALUtils.Inline.GetScalar(db, "SELECT LastLogin FROM dbo.UserInfo WHERE UserName='admin'"));
 
-            RunProgram(db, Sec.ReversableEncrypt("admin", Sec.CreateHashString("admin", "wrong")), domain =>
+            RunProgram(db, AdminSettings("wrong"), domain =>
             {
                 var enabled = (string[])domain.GetData("enabled");
                 Assert.DoesNotContain("Add/&Edit ZENMEDOR Users...", enabled);
@@ -137,7 +134,7 @@ namespace Backend.Tests
         [Fact]
         public void Start_SetsTheHoldersItsLibrariesCallThrough()
         {
-            RunProgram(CreateDatabase("ProgramHolders"), null, domain =>
+            RunProgram(CreateDatabase("ProgramHolders"), new string[0], domain =>
             {
                 domain.DoCallBack(ReadHolders);
                 Assert.Equal("UserInterfaceHelper UserInterfaceHelperNonAsync CredentialHelper UserInterfaceHelper ZENMEDORCAL", domain.GetData("holders"));
@@ -154,7 +151,7 @@ namespace Backend.Tests
         public void Start_VersionCheckRecordsTheSessionsVersions()
         {
             var db = CreateDatabase("ProgramVersions");
-            RunProgram(db, null, domain =>
+            RunProgram(db, new string[0], domain =>
             {
                 var expected = new System.Data.DataTable();
                 VELVATEC.Common.DB.DBAppVersionOverseer.GetRequiredVersionInfoDataTable(db, expected);
@@ -162,14 +159,52 @@ namespace Backend.Tests
             });
         }
 
+        [Fact]
+        public void Start_WithACloudKeyAndABackupOnStorage_ShowsTheBackupReminder()
+        {
+            var db = CreateDatabase("BackupReminder");
+            var key = "reminder-" + Guid.NewGuid().ToString("N").Substring(0, 12);
+            var helper = new AzureStorageHelper(AzureStorageHelperTests.ConnectionString());
+            helper.CreateContainer(key, "Agency A", "").GetAwaiter().GetResult();
+            var backup = Path.Combine(Path.GetTempPath(), OnlineBackupForm.BACKUP_PREFIX + DateTime.Now.AddDays(-10).AddHours(-1).ToString("yyyy-MM-dd_HH-mm-ss") + ".zip");
+            File.WriteAllText(backup, string.Empty);
+            helper.UploadFileToContainer(key, backup, "").GetAwaiter().GetResult();
+            File.Delete(backup);
+            DALUtils.Inline.ExecuteNonQuery(db, "INSERT INTO dbo.zlkCloudKey (CloudKey) VALUES (@Key)", "@Key", key);
+            try
+            {
+                RunProgram(db, AddAdmin(db, "s3cret").Concat(new[] { "AzureConnectionString", AzureStorageHelperTests.ConnectionString() }).ToArray(),
+                    domain => Assert.Equal("It has been 10 days since your last backup. Click to open the Online Backup Form.", domain.GetData("label")),
+                    ReadBackupReminder, "It has been");
+            }
+            finally
+            {
+                helper.DeleteContainer(key);
+            }
+        }
+
         private static SqlDBConnectionInfo CreateDatabase(string database) =>
             (SqlDBConnectionInfo)typeof(SchemaTests).GetMethod("CreateDatabase", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { database });
 
         /// <summary>
-        /// Runs the program's own Main on db, with admin's saved password when one is given, and the check once its main
-        /// window shows the database.
+        /// A power user admin as start.sh makes the first one (the row keeps the password's hash); the settings that sign
+        /// admin in with savedPassword (kept as its hash, encrypted).
         /// </summary>
-        private static void RunProgram(SqlDBConnectionInfo db, string savedPassword, Action<AppDomain> check)
+        private static string[] AddAdmin(SqlDBConnectionInfo db, string savedPassword)
+        {
+            DALUtils.Inline.ExecuteNonQuery(db, "INSERT INTO dbo.UserInfo (UserName, Password, isPowerUser) VALUES (@UserName, @Password, 1)",
+                "@UserName", "admin", "@Password", Sec.CreateHashString("admin", "s3cret"));
+            return AdminSettings(savedPassword);
+        }
+
+        private static string[] AdminSettings(string savedPassword) =>
+            new[] { "UserName", "admin", "UserPassword", Sec.ReversableEncrypt("admin", Sec.CreateHashString("admin", savedPassword)) };
+
+        /// <summary>
+        /// Runs the program's own Main with its settings pointed at db (and moreSettings), and the check once the domain's
+        /// "label" that read sets (by default the main window's connection label) holds until (by default the database).
+        /// </summary>
+        private static void RunProgram(SqlDBConnectionInfo db, string[] moreSettings, Action<AppDomain> check, CrossAppDomainDelegate read = null, string until = null)
         {
             var user = Environment.GetEnvironmentVariable("SQLSERVER_STANDIN_USER");
             var password = Environment.GetEnvironmentVariable("SQLSERVER_STANDIN_PASSWORD");
@@ -181,8 +216,7 @@ namespace Backend.Tests
             var configFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "VELVATEC", Path.GetFileName(exe) + "_Url_" + hash);
             const string Sys = "System, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b77a5c561934e089";
             var settings = new[] { "ZENMEDORServer", db.Server, "ZENMEDORDatabase", db.Database, "ZENMEDORUser", user,
-                "ZENMEDORUserPassword", Sec.ReversableEncrypt(user, password), "PromptToExitZENMEDOR", "False" }
-                .Concat(savedPassword == null ? new string[0] : new[] { "UserName", "admin", "UserPassword", savedPassword }).ToArray();
+                "ZENMEDORUserPassword", Sec.ReversableEncrypt(user, password), "PromptToExitZENMEDOR", "False" }.Concat(moreSettings).ToArray();
             Directory.CreateDirectory(configFolder);
             File.WriteAllText(Path.Combine(configFolder, "user.config"), "<?xml version=\"1.0\" encoding=\"utf-8\"?><configuration><configSections>" +
                 "<sectionGroup name=\"userSettings\" type=\"System.Configuration.UserSettingsGroup, " + Sys + "\"><section name=\"VELVATEC.ZENMEDOR.Properties.Settings\" " +
@@ -199,9 +233,9 @@ namespace Backend.Tests
             {
                 program.Start();
                 string label = null;
-                for (var wait = Stopwatch.StartNew(); wait.Elapsed < TimeSpan.FromSeconds(60) && !(label ?? "").Contains(db.Database); Thread.Sleep(200))
+                for (var wait = Stopwatch.StartNew(); wait.Elapsed < TimeSpan.FromSeconds(60) && !(label ?? "").Contains(until ?? db.Database); Thread.Sleep(200))
                 {
-                    domain.DoCallBack(ReadConnectionLabel);
+                    domain.DoCallBack(read ?? ReadConnectionLabel);
                     label = (string)domain.GetData("label");
                 }
                 check(domain);
@@ -213,6 +247,16 @@ namespace Backend.Tests
                 if (program.Join(TimeSpan.FromSeconds(30))) { AppDomain.Unload(domain); }
                 Directory.Delete(configFolder, true);
             }
+        }
+
+        /// <summary>
+        /// Read without the window's own thread, which a hang in its Shown would hold.
+        /// </summary>
+        private static void ReadBackupReminder()
+        {
+            var mainForm = Application.OpenForms.OfType<MainForm>().FirstOrDefault();
+            if (mainForm == null) { return; }
+            AppDomain.CurrentDomain.SetData("label", ((ToolStripItem)typeof(MainForm).GetField("_BackupLabel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(mainForm)).Text);
         }
 
         private static void ReadConnectionLabel()
@@ -228,6 +272,72 @@ namespace Backend.Tests
         private static void CloseMainWindow()
         {
             foreach (var mainForm in Application.OpenForms.OfType<MainForm>().ToList()) { mainForm.BeginInvoke(new Action(mainForm.Close)); }
+        }
+
+        [Fact]
+        public void OnlineBackup_RestoresTheContractsItBackedUp()
+        {
+            var db = PluginDatabase.Create("OnlineBackup");
+            DALUtils.Inline.ExecuteNonQuery(db,
+                "INSERT INTO dbo.zlkPayItemCodes (SpecYear, PayItemCode, Description, Units, Obsolete, NoteRequired) VALUES ('2024', 1010, 'Asphalt', 'TON', 0, 0);" +
+                "INSERT INTO dbo.Contract (ContractID, Description, ContractYear, WorkType, Grp) VALUES ('C-200', 'Main Street', 2024, 1, 'A');" +
+                "INSERT INTO dbo.Project (ID, ContractID, ProjectNumber) SELECT 1, ID, 'P-1' FROM dbo.Contract;" +
+                "INSERT INTO dbo.Estimate (ContractID, ProjectID, ID, DateCreated, DateLastEdit, SortCol1, SortCol2, SortCol3, DefaultEstimate) SELECT ID, 1, 1, '2024-01-01', '2024-01-01', 0, 0, 0, 1 FROM dbo.Contract;" +
+                "INSERT INTO dbo.EstimateItem (ContractID, ProjectID, EstimateID, ID, PayItemCode, SpecYear, Quantity, UnitPrice, CategoryID) SELECT ID, 1, 1, 1, 1010, '2024', 100, 85.5, 1 FROM dbo.Contract;" +
+                "INSERT INTO dbo.Job (ContractID) SELECT ID FROM dbo.Contract;" +
+                "INSERT INTO dbo.JobItems (ContractID, ItemID, ProjectID, PayItemCode, SpecYear, Quantity, Price) SELECT ID, 1, 1, 1010, '2024', 100, 80 FROM dbo.Contract;" +
+                "INSERT INTO dbo.JobPosting (ContractID, PostingID, ProjectID, PostingDate) SELECT ID, 1, 1, '2024-03-01' FROM dbo.Contract;" +
+                "INSERT INTO dbo.JobPostingItem (ContractID, PostingID, ProjItemID, Qty) SELECT ID, 1, 1, 5 FROM dbo.Contract;");
+            var key = "backup-" + Guid.NewGuid().ToString("N").Substring(0, 12);
+            var helper = new AzureStorageHelper(AzureStorageHelperTests.ConnectionString());
+            helper.CreateContainer(key, "Agency A", "").GetAwaiter().GetResult();
+            DALUtils.Inline.ExecuteNonQuery(db, "INSERT INTO dbo.zlkCloudKey (CloudKey) VALUES (@Key)", "@Key", key);
+            // The program's state as its start leaves it: the overseer on this database, Azure set up as MainForm_Load does.
+            typeof(Utils).GetField("_MasterConnectionInfo", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, db);
+            Utils.InitializeZENMEDOROverseer(null);
+            Utils.ZENMEDOROverseer.InitializeAzureStuff(AzureStorageHelperTests.ConnectionString());
+            try
+            {
+                using (var form = new OnlineBackupForm())
+                {
+                    form.Show();
+                    var list = ModalDriver.Field<ListBox>(form, "_BackupsListBox");
+                    bool done = false;
+                    using (var driver = new ModalDriver().Then("Online Backup", f => { ModalDriver.Press(f, "OK"); done = true; }))
+                    {
+                        ModalDriver.Press(form, "Backup Now");
+                        ModalDriver.WaitFor(() => done, "the backup");
+                        driver.AssertAllDone();
+                    }
+                    Assert.Equal(1, list.Items.Count);
+
+                    // The contract lost, then loaded back from the backup.
+                    DALUtils.Procs.ExecuteNonQuery(db, "dbo.Contract_DeleteContract", "@ContractNumber", "C-200");
+                    done = false;
+                    Form restoreForm = null;
+                    var parsed = new System.Windows.Forms.Timer { Interval = 100 };
+                    // Load once the backup's contracts are listed (the window parses them after it shows).
+                    parsed.Tick += (s, e) => { if (ModalDriver.Field<DataGridView>(restoreForm, "_ContractsGrid").DataSource != null) { parsed.Stop(); ModalDriver.Press(restoreForm, "Load"); } };
+                    using (var driver = new ModalDriver()
+                        .Then("Restore Backed Up", f => { restoreForm = f; parsed.Start(); })
+                        .ThenPress("Load Selected Contracts", "OK")
+                        .Then("Restore Complete", f => { ModalDriver.Press(f, "OK"); restoreForm.Close(); done = true; }))
+                    {
+                        ModalDriver.Press(form, "Restore...");
+                        ModalDriver.WaitFor(() => done, "the restore");
+                        driver.AssertAllDone();
+                    }
+                }
+                using (var contract = Contract.LoadFromContractNumber("C-200"))
+                {
+                    Assert.Equal(8550m, contract.TotalPrice);
+                    Assert.Equal(5m, Convert.ToDecimal(DALUtils.Inline.GetScalar(db, "SELECT Qty FROM dbo.JobPostingItem WHERE ContractID = @ID", "@ID", contract.ID)));
+                }
+            }
+            finally
+            {
+                helper.DeleteContainer(key);
+            }
         }
 
         [Fact]
