@@ -983,6 +983,9 @@ namespace VELVATEC.ZENMEDOR.Core
 					_YearComboBox.DataBindings.Add(propertyName: "Text", dataSource: _ContractListFormSettings, dataMember: "ContractYear");
 					_YearComboBox.Tag = _YearComboBox.Text;
 
+					// A CheckoutUser never saved is null, and Mono's binding pushes that null as Text,
+					// which leaves no item selected: it takes the selected (blank) entry instead.
+					if (_ContractListFormSettings.CheckoutUser == null) _ContractListFormSettings.CheckoutUser = _CheckedOutByComboBox.Text;
 					_CheckedOutByComboBox.DataBindings.Add(propertyName: "Text", dataSource: _ContractListFormSettings, dataMember: "CheckoutUser");
 					_CheckedOutByComboBox.Tag = _CheckedOutByComboBox.Text;
 				}
