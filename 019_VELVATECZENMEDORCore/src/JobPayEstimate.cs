@@ -85,6 +85,8 @@ namespace VELVATEC.ZENMEDOR.Core
                         "@ContractID", contractID, "@EstimateID", ID, "@ItemID", item.Item.ID,
                         "@QtyPaid", item.QtyPaid, "@QtyWithheld", item.QtyWithheld);
                 }
+                // As Job.DeletePayEstimate does: the job items' paid and withheld quantities follow.
+                Procs.ExecuteNonQuery(ltScope, "dbo.JOB_UpdateJobItemsQtyPaidWithheld", "@ContractID", contractID);
                 ltScope.Complete();
             }
             Imported = false;

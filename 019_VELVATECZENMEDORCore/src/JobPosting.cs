@@ -125,6 +125,8 @@ namespace VELVATEC.ZENMEDOR.Core
                     Procs.ExecuteNonQuery(ltScope, "dbo.JOB_InsertPostingItem",
                         "@ContractID", contractID, "@PostingID", ID, "@ItemID", item.Item.ID, "@Qty", item.Quantity);
                 }
+                // As Job.DeletePosting does: the job items' placed quantities follow their postings.
+                Procs.ExecuteNonQuery(ltScope, "dbo.JOB_UpdateJobItemsQtyPlaced", "@ContractID", contractID);
                 ltScope.Complete();
             }
             Imported = false;
