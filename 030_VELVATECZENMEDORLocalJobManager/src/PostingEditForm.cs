@@ -201,7 +201,9 @@ namespace VELVATEC.ZENMEDOR.LocalJobManager
             try
             {
                 DataRowView row     = _Grid.Rows[ e.RowIndex ].DataBoundItem as DataRowView;
-                string      strQty  = _Grid[ "_colQty", e.RowIndex ].Value.ToString();
+                // Mono's DataGridView raises CellValidated before it stores the edit in Value, so
+                // the edited text is read.
+                string      strQty  = _Grid[ "_colQty", e.RowIndex ].EditedFormattedValue.ToString();
                 // The quantity is truncated, not rounded, to three decimals. For example,
                 // "1.23456" becomes 1.234, and "7" has no '.' so it is kept as is.
                 decimal     qty     = decimal.Parse( strQty );
