@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using C1.Win.C1FlexGrid;
@@ -16,9 +17,27 @@ namespace Backend.Tests
     /// The local job manager's jobs on the SQL Server stand-in, run from its menu items as the
     /// program builds them, with ModalDriver playing the user in the windows they open.
     /// </summary>
-    public class LocalJobTests
+    public class LocalJobTests : IDisposable
     {
         private const int ContractID = 7;
+
+        private readonly string _DataHome = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
+        private readonly string _NoSettings = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+
+        /// <summary>
+        /// The plug-ins start with no saved settings, as on a first use: Mono keeps the user's
+        /// local application data (where they are saved) under XDG_DATA_HOME.
+        /// </summary>
+        public LocalJobTests()
+        {
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", _NoSettings);
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", _DataHome);
+            Directory.Delete(_NoSettings, true);
+        }
 
         private static SqlDBConnectionInfo Seed()
         {
@@ -118,6 +137,23 @@ namespace Backend.Tests
                     driver.AssertAllDone();
                 }
                 Assert.Equal(12.5m, Convert.ToDecimal(Scalar(db, "SELECT SUM(Qty) FROM dbo.JobPostingItem WHERE ContractID=@ID")));
+                Assert.Equal(12.5m, Convert.ToDecimal(Scalar(db, "SELECT QtyPlaced FROM dbo.JobItems WHERE ContractID=@ID AND ItemID=1")));
+
+                // Edit Posting: the quantity typed into the grid is totalled and saved.
+                using (var driver = new ModalDriver().Then("Edit Posting", f =>
+                    {
+                        var grid = ModalDriver.Field<DataGridView>(f, "_Grid");
+                        grid.BeginEdit(true);
+                        grid.EditingControl.Text = "20";
+                        grid.EndEdit();
+                        Assert.EndsWith("1,710.00", ModalDriver.Field<Label>(f, "_StatusLabel").Text);
+                        ModalDriver.Press(f, "Save");
+                    }))
+                {
+                    toolStrip.Items.Cast<ToolStripItem>().First(i => i.Text == "Edit Posting").PerformClick();
+                    driver.AssertAllDone();
+                }
+                Assert.Equal(20m, Convert.ToDecimal(Scalar(db, "SELECT QtyPlaced FROM dbo.JobItems WHERE ContractID=@ID AND ItemID=1")));
                 closeJob();
 
                 // Check in (the new job was checked out to its maker), then check out again.
