@@ -296,11 +296,16 @@ namespace Backend.Tests
             typeof(Utils).GetField("_MasterConnectionInfo", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, db);
             Utils.InitializeZENMEDOROverseer(null);
             Utils.ZENMEDOROverseer.InitializeAzureStuff(AzureStorageHelperTests.ConnectionString());
+            var uiContext = SynchronizationContext.Current;
             try
             {
                 using (var form = new OnlineBackupForm())
                 {
                     form.Show();
+                    // The form's awaits resume on this thread's queue: under the test runner Mono's WinForms context can belong to another
+                    // thread's, and a modal window installs it anew unless told not to.
+                    SynchronizationContext.SetSynchronizationContext(new ControlContext(form));
+                    WindowsFormsSynchronizationContext.AutoInstall = false;
                     var list = ModalDriver.Field<ListBox>(form, "_BackupsListBox");
                     bool done = false;
                     using (var driver = new ModalDriver().Then("Online Backup", f => { ModalDriver.Press(f, "OK"); done = true; }))
@@ -336,6 +341,8 @@ namespace Backend.Tests
             }
             finally
             {
+                SynchronizationContext.SetSynchronizationContext(uiContext);
+                WindowsFormsSynchronizationContext.AutoInstall = true;
                 helper.DeleteContainer(key);
             }
         }
@@ -378,6 +385,16 @@ namespace Backend.Tests
                 Directory.Delete(work, true);
                 helper.DeleteContainer(container);
             }
+        }
+
+        /// <summary>Posts to the queue of a control's thread, as a UI thread's context does.</summary>
+        private sealed class ControlContext : SynchronizationContext
+        {
+            private readonly Control _Control;
+
+            public ControlContext(Control control) { _Control = control; }
+
+            public override void Post(SendOrPostCallback d, object state) => _Control.BeginInvoke(d, state);
         }
     }
 }
