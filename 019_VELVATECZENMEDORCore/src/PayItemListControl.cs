@@ -76,7 +76,7 @@ namespace VELVATEC.ZENMEDOR.Core
             Task.Run(() =>
             {
                 var sql = "SELECT SpecYear, PayItemCode, Description, Units, NoteRequired FROM dbo.zlkPayItemCodes WHERE Obsolete=0"
-                    + (AUPItemsOnly ? " AND PayItemCode IN (SELECT PayItemCode FROM dbo.zlkAUPDetails)" : string.Empty)
+                    + (AUPItemsOnly ? " AND EXISTS (SELECT * FROM dbo.zlkAUPDetails a WHERE a.SpecYear=zlkPayItemCodes.SpecYear AND a.PayItemCode=zlkPayItemCodes.PayItemCode)" : string.Empty)
                     + " ORDER BY SpecYear DESC, PayItemCode";
                 return DAL.Inline.GetDataTable(CoreDBUtils.DBConnectionProvider, sql);
             }).ContinueWith(t =>

@@ -11,7 +11,7 @@ BEGIN
 	SELECT p.[SpecYear], p.[PayItemCode], p.[Description], p.[Units]
 	FROM [dbo].[zlkPayItemCodes] p
 	WHERE p.[Obsolete] = 0
-		AND (@AUPOnly = 0 OR p.[PayItemCode] IN (SELECT a.[PayItemCode] FROM [dbo].[zlkAUPDetails] a))
+		AND (@AUPOnly = 0 OR EXISTS (SELECT * FROM [dbo].[zlkAUPDetails] a WHERE a.[SpecYear] = p.[SpecYear] AND a.[PayItemCode] = p.[PayItemCode]))
 	ORDER BY p.[SpecYear] DESC, p.[PayItemCode]
 END
 GO

@@ -284,6 +284,37 @@ namespace Backend.Tests
                 File.Delete(zipPath);
             }
         }
+
+        [Fact]
+        public void ContractListMarksContractsWithBidsAndJob()
+        {
+            var db = PluginDatabase.Create("CoreContractList");
+            DALUtils.Inline.ExecuteNonQuery(db, "INSERT INTO dbo.Contract (ContractID, Description, ContractYear, WorkType) VALUES ('C-1', 'Bid', 2024, 1), ('C-2', 'None', 2024, 1);" +
+                "INSERT INTO dbo.BidProject (ContractID, GroupBy) SELECT ID, 'Project' FROM dbo.Contract WHERE ContractID='C-1';" +
+                "INSERT INTO dbo.Job (ContractID) SELECT ID FROM dbo.Contract WHERE ContractID='C-1'");
+            CoreDBUtils.ZENMEDOROverseer = new ZENMEDOROverseer(db, new ZENMEDORUserInfo(), SynchronizationContext.Current);
+            try
+            {
+                using (var form = new System.Windows.Forms.Form())
+                {
+                    var list = new ContractListControl();
+                    form.Controls.Add(list);
+                    form.Show();
+                    list.Initialize(VELVATEC.ZENMEDOR.LocalJobManager.JobManagerContractListEngine.GetEngineForCreateNew(), new ContractListFormSettings { ActiveContractsOnly = true });
+                    var grid = ModalDriver.Field<C1.Win.C1FlexGrid.C1FlexGrid>(list, "_ContractsGridTreeview");
+                    ModalDriver.WaitFor(() => grid.Rows.Count > 1, "the contract list");
+                    // The check marks are the images of the Bids and Job cells.
+                    var images = ModalDriver.Field<Dictionary<Tuple<C1.Win.C1FlexGrid.Row, C1.Win.C1FlexGrid.Column>, System.Drawing.Image>>(grid, "_Images");
+                    Func<string, IEnumerable<object>> marked = column => images.Keys.Where(k => k.Item2 == grid.Cols[column]).Select(k => k.Item1["Description"]);
+                    Assert.Equal(new object[] { "C-1: Bid" }, marked(ContractListControl.GridColumns.Bids));
+                    Assert.Equal(new object[] { "C-1: Bid" }, marked(ContractListControl.GridColumns.Job));
+                }
+            }
+            finally
+            {
+                CoreDBUtils.ZENMEDOROverseer = null;
+            }
+        }
     }
 
     [CollectionDefinition(Name, DisableParallelization = true)]

@@ -90,6 +90,30 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void AUPItemListHoldsItemsWithAUPDataForTheirYear()
+        {
+            SqlDBConnectionInfo db;
+            PluginManager manager;
+            var tools = Tools("PluginAUPList", out db, out manager);
+            DALUtils.Inline.ExecuteNonQuery(db,
+                "INSERT INTO dbo.zlkPayItemCodes (SpecYear, PayItemCode, Description, Units, Obsolete, NoteRequired) VALUES ('2020', 10100, 'Clearing', 'LS', 0, 0), ('2024', 10100, 'Clearing', 'LS', 0, 0);" +
+                "INSERT INTO dbo.zlkAUPDetails (SpecYear, PayItemCode) VALUES ('2020', 10100)");
+            var listed = new List<string>();
+            using (manager)
+            using (var driver = new ModalDriver().Then("Average Unit Price Item List", f =>
+            {
+                var grid = f.Controls.OfType<DataGridView>().Single();
+                listed.AddRange(grid.Rows.Cast<DataGridViewRow>().Select(r => ((DataRowView)r.DataBoundItem)["SpecYear"] + "/" + ((DataRowView)r.DataBoundItem)["PayItemCode"]));
+                f.Close();
+            }))
+            {
+                Click(tools.DropDownItems.OfType<ToolStripMenuItem>().First(i => i.Text == "Pay Items"), "&Average Unit Price Item List...");
+                driver.AssertAllDone();
+            }
+            Assert.Equal(new[] { "2020/10100" }, listed);
+        }
+
+        [Fact]
         public void UserPayItemCodesAreAddedAndEdited()
         {
             SqlDBConnectionInfo db;
