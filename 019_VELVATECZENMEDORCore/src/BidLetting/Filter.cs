@@ -85,7 +85,10 @@ namespace VELVATEC.ZENMEDOR.Core.BidLetting
 
         public void CriteriaAdd(FilterField field, string op, List<string> values, List<string> displayValues)
         {
-            _CriteriaList.Add(new FilterCriteria(field, op, values, displayValues));
+            var criteria = new FilterCriteria(field, op, values, displayValues);
+            // Refused before it is added, so it is never saved with the filter.
+            CheckValueCount(criteria);
+            _CriteriaList.Add(criteria);
         }
 
         public void CriteriaRemove(FilterCriteria criteria)
@@ -110,6 +113,15 @@ namespace VELVATEC.ZENMEDOR.Core.BidLetting
         internal static bool IsBetween(string op)
         {
             return op.ToSafeString().Trim().Equals("Between", StringComparison.OrdinalIgnoreCase);
+        }
+
+        /// <summary>
+        /// A Between criteria needs two values.
+        /// </summary>
+        private static void CheckValueCount(FilterCriteria criteria)
+        {
+            if (IsBetween(criteria.Operator) && criteria.Values.Count < 2)
+                throw new CoreException("The Between criteria on " + criteria.FieldName + " needs two values.");
         }
 
         private static bool IsLike(string op)
@@ -156,8 +168,7 @@ namespace VELVATEC.ZENMEDOR.Core.BidLetting
 
             if (IsBetween(op))
             {
-                if (values.Count < 2)
-                    throw new CoreException("The Between criteria on " + criteria.FieldName + " needs two values.");
+                CheckValueCount(criteria);
                 return string.Format("{0} BETWEEN {1} AND {2}", column, param(values[0]), param(values[1]));
             }
             if (IsLike(op))

@@ -74,11 +74,24 @@ namespace Backend.Tests
                 Assert.True(filter.HasCriteria);
                 Assert.StartsWith("(VendorID desc = Acme or Bolt OR VendorID desc Like Paving)", filter.CriteriaString);
 
-                // A range needs both ends.
+                // A range needs both ends (also one restored from the saved settings, added to the list as is).
                 filter.Clear();
                 Assert.False(filter.HasCriteria);
-                filter.CriteriaAdd(letting, "Between", new List<string> { "2020-01-01" }, null);
+                filter.CriteriaList.Add(new FilterCriteria(letting, "Between", new List<string> { "2020-01-01" }, null));
                 Assert.Throws<CoreException>(() => filter.BuildSQL(out parameters));
+            }
+        }
+
+        [Fact]
+        public void BidLettingFilterRefusesOneValueBetweenBeforeAdding()
+        {
+            var letting = Field(2, "LettingDate", FilterFieldFormat.Date, "Between,>,<");
+            using (var filter = new Filter())
+            {
+                // As the filter form adds a typed letting date: one value, shown as entered.
+                var ex = Assert.Throws<CoreException>(() => filter.CriteriaAdd(letting, "Between", new List<string> { "2020-01-01" }, new List<string> { "2020-01-01" }));
+                Assert.Equal("The Between criteria on LettingDate desc needs two values.", ex.Message);
+                Assert.False(filter.HasCriteria);
             }
         }
 
