@@ -57,6 +57,9 @@ namespace VELVATEC.ZENMEDOR
             }
             while (mainForm.ReloadMe && !mainForm.FullRestart);
 
+            // The plugins save their settings, then the overseer ends the user's session and saves the core settings.
+            Utils.Plugins.Dispose();
+            Utils.ZENMEDOROverseer.Dispose();
             // Kept for the next start also when the window did not save on closing (a docking reset clears the layout).
             Properties.Settings.Default.Save();
             if (mainForm.FullRestart) { Application.Restart(); }

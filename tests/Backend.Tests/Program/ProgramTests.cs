@@ -132,6 +132,29 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void Exit_EndsTheSessionAndSavesTheCoreAndPluginSettings()
+        {
+            var db = CreateDatabase("ProgramExit");
+            // Mono keeps the user's local application data (where the settings are saved) under XDG_DATA_HOME.
+            var dataHome = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
+            var saved = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", saved);
+            try
+            {
+                RunProgram(db, AddAdmin(db, "s3cret"), domain => Assert.Equal(1, Convert.ToInt32(DALUtils.Inline.GetScalar(db, "SELECT COUNT(*) FROM dbo.UserSessions"))));
+                Assert.Equal(0, Convert.ToInt32(DALUtils.Inline.GetScalar(db, "SELECT COUNT(*) FROM dbo.UserSessions")));
+                var files = Directory.GetFiles(saved, "*", SearchOption.AllDirectories).Select(Path.GetFileName).ToArray();
+                Assert.Contains("CoreSettings.bin", files);
+                Assert.Contains("Job Manager Plugin.settings", files);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("XDG_DATA_HOME", dataHome);
+                Directory.Delete(saved, true);
+            }
+        }
+
+        [Fact]
         public void Start_SetsTheHoldersItsLibrariesCallThrough()
         {
             RunProgram(CreateDatabase("ProgramHolders"), new string[0], domain =>
