@@ -20,6 +20,8 @@ namespace VELVATEC.ZENMEDOR
         {
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
+            // An exception on the UI thread is shown and the program goes on (with no handler, Mono's Application.Exit ends it).
+            Application.ThreadException += (sender, e) => Utils.StaticDisplayException(e.Exception);
             // The parts without WinForms show exceptions and progress through the WinForms ones.
             DALRINOR.Common.Utils.CommonUtils.Initialize();
             DALRINOR.Common.PCL.Gui.ProgressHelper.Creator = new DALRINOR.Common.WinForms.ProgressHelperCreator();
