@@ -23,6 +23,8 @@ namespace VELVATEC.ZENMEDOR.Core
 
         private readonly List<IMERLPlugin> _Plugins = new List<IMERLPlugin>();
 
+        private ZENMEDOROverseer _ZENMEDOROverseer;
+
         public event PluginFormOpenedEventHandler PluginFormOpened;
 
         public event MainFormRestartRequestedEventHandler MainFormRestartRequested;
@@ -113,7 +115,8 @@ namespace VELVATEC.ZENMEDOR.Core
         #endregion
 
         /// <summary>
-        /// Creates each plugin found, initializes it with the overseer and passes its events on.
+        /// Creates each plugin found, initializes it with the overseer and passes its events on,
+        /// and the overseer's requests to close contracts to each plugin.
         /// </summary>
         public void InitializePlugins(ZENMEDOROverseer zenmedorOverseer)
         {
@@ -137,6 +140,9 @@ namespace VELVATEC.ZENMEDOR.Core
                     Trace.WriteLine("Plugin loaded: " + plugin.Name, typeof(PluginManager).Name);
                 }
             }
+            _ZENMEDOROverseer = zenmedorOverseer;
+            _ZENMEDOROverseer.CloseContractRequested += ZENMEDOROverseer_CloseContractRequested;
+            _ZENMEDOROverseer.CloseAllContractsRequested += ZENMEDOROverseer_CloseAllContractsRequested;
         }
 
         /// <summary>
@@ -201,12 +207,31 @@ namespace VELVATEC.ZENMEDOR.Core
         }
 
         /// <summary>
+        /// The overseer's sender is the contract ID. The first plugin that refuses (sets Cancel)
+        /// stops the rest.
+        /// </summary>
+        private void ZENMEDOROverseer_CloseContractRequested(object contractID, CancelEventArgs e)
+        {
+            foreach (var plugin in _Plugins.TakeWhile(p => !e.Cancel)) plugin.CloseContract((int)contractID, e);
+        }
+
+        private void ZENMEDOROverseer_CloseAllContractsRequested(object sender, CancelEventArgs e)
+        {
+            foreach (var plugin in _Plugins.TakeWhile(p => !e.Cancel)) plugin.CloseAllContracts(e);
+        }
+
+        /// <summary>
         /// Saves each plugin's settings and disposes the plugins.
         /// </summary>
         protected override void Dispose(bool disposing)
         {
             if (disposing)
             {
+                if (_ZENMEDOROverseer != null)
+                {
+                    _ZENMEDOROverseer.CloseContractRequested -= ZENMEDOROverseer_CloseContractRequested;
+                    _ZENMEDOROverseer.CloseAllContractsRequested -= ZENMEDOROverseer_CloseAllContractsRequested;
+                }
                 foreach (var plugin in _Plugins)
                 {
                     try

@@ -768,6 +768,8 @@ namespace VELVATEC.ZENMEDOR.LocalJobManager
             // harmless.
             foreach (var pef in _JobManagerForms.Where(pef => { return pef.CurrentContract.ID == contractID; }).ToList())
             {
+                // Mono ignores Close on a window that a modal dialog (Check In, Delete...) has disabled.
+                pef.Enabled = true;
                 pef.Close();
 
                 // form is open still...prompt was cancelled, so return

@@ -98,7 +98,6 @@ namespace Backend.Tests
                 var jobMenu = new ToolStripMenuItem();
                 manager.BootstrapPluginMenus(new Dictionary<MenuType, ToolStripItemCollection> { { MenuType.JobManager, jobMenu.DropDownItems } });
                 Action<string> click = text => jobMenu.DropDownItems.Cast<ToolStripItem>().First(i => i.Text == text).PerformClick();
-                Action closeJob = () => plugin.CloseContract(ContractID, new CancelEventArgs());
 
                 // New: the contract, the Engineer's Estimate prices, then the awarded vendor.
                 using (var driver = new ModalDriver()
@@ -113,7 +112,9 @@ namespace Backend.Tests
                 Assert.Equal("_PAVE", Scalar(db, "SELECT VendorID FROM dbo.Job WHERE ContractID=@ID"));
                 Assert.Equal(2, Convert.ToInt32(Scalar(db, "SELECT COUNT(*) FROM dbo.JobItems WHERE ContractID=@ID")));
                 Assert.True(plugin.IsPluginOpen());
-                closeJob();
+                // As the main window's closing asks: the plug-ins close their windows.
+                overseer.RequestCloseAllContracts(new CancelEventArgs());
+                Assert.False(plugin.IsPluginOpen());
 
                 // Open.
                 using (var driver = new ModalDriver().Then("Open Local Job", f => PickJob(f, "Open")))
@@ -154,15 +155,15 @@ namespace Backend.Tests
                     driver.AssertAllDone();
                 }
                 Assert.Equal(20m, Convert.ToDecimal(Scalar(db, "SELECT QtyPlaced FROM dbo.JobItems WHERE ContractID=@ID AND ItemID=1")));
-                closeJob();
 
-                // Check in (the new job was checked out to its maker), then check out again.
+                // Check in (the new job was checked out to its maker; its open window is closed first), then check out again.
                 using (var driver = new ModalDriver().Then("Check In Local Job", f => PickJob(f, "Check In")).ThenPress("Check In Local Job", "OK"))
                 {
                     click("Check In Local Job...");
                     driver.AssertAllDone();
                 }
                 Assert.False(Convert.ToBoolean(Scalar(db, "SELECT Server_CheckedOut FROM dbo.Job WHERE ContractID=@ID")));
+                Assert.False(plugin.IsPluginOpen());
 
                 using (var driver = new ModalDriver().Then("Check Out Local Job", f => PickJob(f, "Check Out")))
                 {
@@ -171,14 +172,14 @@ namespace Backend.Tests
                 }
                 Assert.True(Convert.ToBoolean(Scalar(db, "SELECT Server_CheckedOut FROM dbo.Job WHERE ContractID=@ID")));
                 Assert.Equal(3, Convert.ToInt32(Scalar(db, "SELECT Server_User FROM dbo.Job WHERE ContractID=@ID")));
-                closeJob();
 
-                // Delete: the job, its items and postings go, the contract stays.
+                // Delete: the job's window closes, the job, its items and postings go, the contract stays.
                 using (var driver = new ModalDriver().Then("Delete Local Job", f => PickJob(f, "Delete")).ThenPress("Delete Local Job", "Yes"))
                 {
                     click("&Delete Local Job...");
                     driver.AssertAllDone();
                 }
+                Assert.False(plugin.IsPluginOpen());
                 Assert.Equal(0, Convert.ToInt32(Scalar(db, "SELECT COUNT(*) FROM dbo.Job WHERE ContractID=@ID")));
                 Assert.Equal(0, Convert.ToInt32(Scalar(db, "SELECT COUNT(*) FROM dbo.JobItems WHERE ContractID=@ID")));
                 Assert.Equal(0, Convert.ToInt32(Scalar(db, "SELECT COUNT(*) FROM dbo.JobPostingItem WHERE ContractID=@ID")));
