@@ -20,6 +20,8 @@ namespace VELVATEC.ZENMEDOR
         {
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
+            // An exception on the UI thread is shown and the program goes on (with no handler, Mono's Application.Exit ends it).
+            Application.ThreadException += (sender, e) => Utils.StaticDisplayException(e.Exception);
             // The parts without WinForms show exceptions and progress through the WinForms ones.
             DALRINOR.Common.Utils.CommonUtils.Initialize();
             DALRINOR.Common.PCL.Gui.ProgressHelper.Creator = new DALRINOR.Common.WinForms.ProgressHelperCreator();
@@ -57,6 +59,9 @@ namespace VELVATEC.ZENMEDOR
             }
             while (mainForm.ReloadMe && !mainForm.FullRestart);
 
+            // The plugins save their settings, then the overseer ends the user's session and saves the core settings.
+            Utils.Plugins.Dispose();
+            Utils.ZENMEDOROverseer.Dispose();
             // Kept for the next start also when the window did not save on closing (a docking reset clears the layout).
             Properties.Settings.Default.Save();
             if (mainForm.FullRestart) { Application.Restart(); }
