@@ -112,7 +112,7 @@ namespace VELVATEC.ZENMEDOR.Core
 
                     return;
                 }
-                if (password.Equals(_userInfo.Password, StringComparison.OrdinalIgnoreCase))
+                if (Security.CreateHashString(_userInfo.UserName, password).Equals(_userInfo.Password, StringComparison.OrdinalIgnoreCase))
                 {
                     MessageBox.Show(this, "Password must be different from the current password.", "Change Password", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     _NewPasswordTextBox.Focus();

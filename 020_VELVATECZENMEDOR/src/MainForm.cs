@@ -772,9 +772,9 @@ namespace VELVATEC.ZENMEDOR
 				this._DidTheFrigginThingActuallyShow = true;
 				try
 				{
-					// This compares the current password with the user name without regard to
-					// case. Any error here only loses the tip.
-					if (Utils.UserInfo.Password.Equals(Utils.UserInfo.UserName, StringComparison.OrdinalIgnoreCase))
+					// The row keeps the password's hash: a user still on the default password (the
+					// user name) has the hash of its name. Any error here only loses the tip.
+					if (Utils.UserInfo.Password.Equals(DALRINOR.Common.PCL.Security.Security.CreateHashString(Utils.UserInfo.UserName, Utils.UserInfo.UserName), StringComparison.OrdinalIgnoreCase))
 					{
 						// The super tooltip renders HTML, so the <br> tags produce line breaks.
 						var tip = "You should change your password." + @"<br><br>" +

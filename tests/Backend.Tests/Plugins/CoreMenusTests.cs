@@ -66,6 +66,30 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void ChangeMyPassword_RefusesTheCurrentPassword()
+        {
+            SqlDBConnectionInfo db;
+            PluginManager manager;
+            var tools = Tools("PluginPasswordChange", out db, out manager);
+            // The user's password as the row keeps it: its hash.
+            CoreDBUtils.ZENMEDOROverseer.UserInfo.Password = DALRINOR.Common.PCL.Security.Security.CreateHashString("admin", "s3cret");
+            using (manager)
+            using (var driver = new ModalDriver()
+                .Then("UserPasswordChangeForm", f =>
+                {
+                    ModalDriver.Field<TextBox>(f, "_NewPasswordTextBox").Text = "s3cret";
+                    ModalDriver.Field<TextBox>(f, "_PasswordConfirmTextBox").Text = "s3cret";
+                    ModalDriver.Press(f, "OK");
+                    ModalDriver.Press(f, "Cancel");
+                })
+                .ThenPress("Change Password", "OK"))
+            {
+                Click(tools, "&Change My Password...");
+                driver.AssertAllDone();
+            }
+        }
+
+        [Fact]
         public void VendorsAreListed()
         {
             SqlDBConnectionInfo db;

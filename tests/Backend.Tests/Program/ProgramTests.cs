@@ -132,6 +132,30 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void Start_TipsAUserOnTheDefaultPasswordToChangeIt_NotAnother()
+        {
+            var db = CreateDatabase("PasswordTip");
+            var admin = AddAdmin(db, "s3cret");
+            // A user added under Tools: its password is its name until changed.
+            var hash = Sec.CreateHashString("bsmith", "bsmith");
+            DALUtils.Inline.ExecuteNonQuery(db, "INSERT INTO dbo.UserInfo (UserName, Password, isPowerUser) VALUES ('bsmith', @Password, 0)", "@Password", hash);
+            RunProgram(db, new[] { "UserName", "bsmith", "UserPassword", Sec.ReversableEncrypt("bsmith", hash) },
+                domain => Assert.StartsWith("shown: You should change your password.", (string)domain.GetData("label")), ReadPasswordTip, "shown");
+            RunProgram(db, admin, domain => Assert.Equal("shown: ", domain.GetData("label")), ReadPasswordTip, "shown");
+        }
+
+        /// <summary>
+        /// Once the window's Shown has run: the text of the tip its tooltip last showed (Mono's ToolTip keeps it in its window).
+        /// </summary>
+        private static void ReadPasswordTip()
+        {
+            var mainForm = Application.OpenForms.OfType<MainForm>().FirstOrDefault();
+            if (mainForm == null || !(bool)typeof(MainForm).GetField("_DidTheFrigginThingActuallyShow", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(mainForm)) { return; }
+            var tips = ModalDriver.Field<ToolTip>(ModalDriver.Field<object>(mainForm, "_BalloonKnotTips"), "_ShownTips");
+            AppDomain.CurrentDomain.SetData("label", mainForm.Invoke(new Func<string>(() => "shown: " + ModalDriver.Field<Control>(tips, "tooltip_window").Text)));
+        }
+
+        [Fact]
         public void Start_SetsTheHoldersItsLibrariesCallThrough()
         {
             RunProgram(CreateDatabase("ProgramHolders"), new string[0], domain =>
