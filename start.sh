@@ -32,6 +32,7 @@ FIRST=0; [ -f "$RUN/sqlserver/$DB.sqlite" ] || FIRST=1
 dotnet stubs/SqlServer/bin/Debug/SqlServer.dll --port "$PORT" --data "$RUN/sqlserver" --user "$LOGIN" --password "$PW" \
   > "$RUN/sqlserver.log" 2>&1 &
 SQLPID=$!
+AZURITE_DATA=$RUN/azurite-data; mkdir -p "$AZURITE_DATA"  # the online backups and cloud files kept across starts
 . stubs/start-azurite.sh
 trap 'kill $SQLPID 2>/dev/null; stop_azurite' EXIT INT TERM
 for _ in $(seq 1 150); do (exec 3<>"/dev/tcp/127.0.0.1/$PORT") 2>/dev/null && break; sleep 0.2; done

@@ -20,7 +20,8 @@ if (exec 3<>"/dev/tcp/127.0.0.1/$AZURITE_BLOB_PORT") 2>/dev/null; then
 fi
 export AZURITE_BLOB_PORT
 
-_AZURITE_DATA="$(mktemp -d)"
+# Its data: in AZURITE_DATA when set (start.sh keeps it under .run across starts), else a temporary folder removed at the stop.
+_AZURITE_DATA="${AZURITE_DATA:-$(mktemp -d)}"
 "$_AZURITE_DIR/node_modules/.bin/azurite-blob" --blobHost 127.0.0.1 --blobPort "$AZURITE_BLOB_PORT" \
 	-l "$_AZURITE_DATA" --skipApiVersionCheck --loose --silent >"$_AZURITE_DATA.log" 2>&1 &
 AZURITE_PID=$!
@@ -38,5 +39,5 @@ stop_azurite() {
 	for _i in $(seq 1 50); do kill -0 "$AZURITE_PID" 2>/dev/null || break; sleep 0.1; done
 	kill -9 "$AZURITE_PID" 2>/dev/null
 	wait "$AZURITE_PID" 2>/dev/null
-	rm -rf "$_AZURITE_DATA" "$_AZURITE_DATA.log"
+	[ -n "${AZURITE_DATA:-}" ] || rm -rf "$_AZURITE_DATA" "$_AZURITE_DATA.log"
 }
