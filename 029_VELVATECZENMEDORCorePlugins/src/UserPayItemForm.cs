@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Linq;
 using System.Windows.Forms;
 
 using DALRINOR.Common.DB.PCL;
@@ -16,6 +17,8 @@ namespace VELVATEC.ZENMEDOR.Core.Plugins
 		private DataTable _Table;
 
 		private DataGridView _Grid;
+		private Button _AddButton;
+		private Button _DeleteButton;
 		private Button _SaveButton;
 		private Button _CloseButton;
 
@@ -54,6 +57,44 @@ namespace VELVATEC.ZENMEDOR.Core.Plugins
 			}
 		}
 
+		// Rows are added and deleted here, through the table and its binding, not through the grid's own
+		// new-row line: under Mono each entry into that line commits a blank row.
+		private void _AddButton_Click(object sender, EventArgs e)
+		{
+			try
+			{
+				// Mono's grid opens an edit on Alt+A as on any key; one it cannot store (an empty number) would hold the current cell.
+				if (!_Grid.EndEdit())
+					_Grid.CancelEdit();
+				_Table.Rows.Add();
+				_Grid.CurrentCell = _Grid.Rows[_Grid.Rows.Count - 1].Cells["CodeGroup"];
+				_Grid.Focus();
+			}
+			catch (Exception ex)
+			{
+				CommonUtils.DisplayException(ex, this);
+			}
+		}
+
+		private void _DeleteButton_Click(object sender, EventArgs e)
+		{
+			try
+			{
+				// An edit left open would be stored by row index, so into the row after a deleted one.
+				if (!_Grid.EndEdit())
+					_Grid.CancelEdit();
+				// Under Mono a row header click selects its row without making it the current one.
+				var rows = _Grid.SelectedRows.Count > 0 ? _Grid.SelectedRows.Cast<DataGridViewRow>() : new[] { _Grid.CurrentRow }.Where(r => r != null);
+				foreach (var view in rows.Select(r => (DataRowView)r.DataBoundItem).ToList())
+					view.Delete();
+				_Grid.Focus();
+			}
+			catch (Exception ex)
+			{
+				CommonUtils.DisplayException(ex, this);
+			}
+		}
+
 		private void _SaveButton_Click(object sender, EventArgs e)
 		{
 			try
@@ -61,6 +102,14 @@ namespace VELVATEC.ZENMEDOR.Core.Plugins
 				_Grid.EndEdit();
 				// The current row's edit stays pending in its DataRowView until the row is left.
 				_Grid.BindingContext[_Table].EndCurrentEdit();
+				// Added rows left blank (but for the ID the table numbers) are dropped; every other new or
+				// changed row is checked before any is written.
+				foreach (DataRow row in _Table.Select(null, null, DataViewRowState.Added))
+					if (row.ItemArray.Skip(1).All(v => v.ToString().Trim().Length == 0))
+						row.Delete();
+				foreach (DataRow row in _Table.Select(null, null, DataViewRowState.Added | DataViewRowState.ModifiedCurrent))
+					if (row["PayItemCode"] == DBNull.Value || row["Units"].ToString().Trim().Length == 0)
+						throw new CorePluginsException("Each user-defined pay item code needs a code and units.");
 				foreach (DataRow row in _Table.Rows)
 				{
 					if (row.RowState == DataRowState.Deleted)
@@ -69,9 +118,6 @@ namespace VELVATEC.ZENMEDOR.Core.Plugins
 					}
 					else if (row.RowState == DataRowState.Added || row.RowState == DataRowState.Modified)
 					{
-						if (row["PayItemCode"] == DBNull.Value || row["Units"].ToString().Trim().Length == 0)
-							throw new CorePluginsException("Each user-defined pay item code needs a code and units.");
-
 						DALUtils.Procs.ExecuteNonQuery(CoreDBUtils.DBConnectionProvider, "dbo.UserPayItemCodes_Save",
 							"@ID", row.RowState == DataRowState.Added || row["ID"] == DBNull.Value ? 0 : row["ID"],
 							"@CodeGroup", row["CodeGroup"].ToString(),
@@ -88,6 +134,8 @@ namespace VELVATEC.ZENMEDOR.Core.Plugins
 			{
 				CommonUtils.DisplayException(ex, this);
 			}
+			// Under Mono, once a button has taken the focus from a cell edit, a click back into the grid does not take it back.
+			_Grid.Focus();
 		}
 
 		private void LoadCodes()
@@ -100,13 +148,19 @@ namespace VELVATEC.ZENMEDOR.Core.Plugins
 
 		private void InitializeComponent()
 		{
-			_Grid = new DataGridView { Dock = DockStyle.Fill };
+			_Grid = new DataGridView { Dock = DockStyle.Fill, AllowUserToAddRows = false };
+			_AddButton = new Button { Text = "&Add", AutoSize = true };
+			_DeleteButton = new Button { Text = "&Delete", AutoSize = true };
 			_SaveButton = new Button { Text = "&Save", AutoSize = true };
 			_CloseButton = new Button { Text = "&Close", AutoSize = true, DialogResult = DialogResult.Cancel };
 			_SaveButton.Click += _SaveButton_Click;
+			_AddButton.Click += _AddButton_Click;
+			_DeleteButton.Click += _DeleteButton_Click;
 			var buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, FlowDirection = FlowDirection.RightToLeft, AutoSize = true };
 			buttons.Controls.Add(_CloseButton);
 			buttons.Controls.Add(_SaveButton);
+			buttons.Controls.Add(_DeleteButton);
+			buttons.Controls.Add(_AddButton);
 
 			SuspendLayout();
 			CancelButton = _CloseButton;

@@ -90,7 +90,7 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void UserPayItemCodesAreAddedAndEdited()
+        public void UserPayItemCodesAreAddedEditedAndDeleted()
         {
             SqlDBConnectionInfo db;
             PluginManager manager;
@@ -103,6 +103,14 @@ namespace Backend.Tests
                 var table = (DataTable)grid.DataSource;
                 table.Rows.Add(null, "MISC", 200, "First", "LF", 2m, false);
                 table.Rows.Add(null, "MISC", 300, "Second", "SY", 3m, false);
+                table.Rows.Add(null, "MISC", 400, "Gone", "EA", 4m, false);
+                // A row added and left blank does not stop the Save.
+                ModalDriver.Press(f, "Add");
+                // A row deleted while a cell of it is being typed in, the typing not landing in the next row.
+                grid.CurrentCell = grid.Rows[3].Cells["Description"];
+                grid.BeginEdit(true);
+                grid.EditingControl.Text = "Typed";
+                ModalDriver.Press(f, "Delete");
                 // The edit is typed into the grid and its row stays the current one.
                 grid.CurrentCell = grid.Rows[0].Cells["Description"];
                 grid.BeginEdit(true);
@@ -117,6 +125,31 @@ namespace Backend.Tests
             var codes = DALUtils.Inline.GetDataTable(db, "SELECT PayItemCode, Description FROM dbo.UserPayItemCodes ORDER BY PayItemCode").Rows.Cast<DataRow>()
                 .Select(r => r[0] + ":" + r[1]);
             Assert.Equal(new[] { "100:Edited", "200:First", "300:Second" }, codes);
+        }
+
+        [Fact]
+        public void UserPayItemCodeSaveStoppedByMissingUnitsWritesNothing()
+        {
+            SqlDBConnectionInfo db;
+            PluginManager manager;
+            var tools = Tools("PluginUserCodesStopped", out db, out manager);
+            using (manager)
+            using (var driver = new ModalDriver()
+                .Then("User Defined Pay Item Codes", f =>
+                {
+                    var table = (DataTable)ModalDriver.Field<DataGridView>(f, "_Grid").DataSource;
+                    table.Rows.Add(null, "MISC", 200, "First", "LF", 2m, false);
+                    table.Rows.Add(null, "MISC", 300, "No units", null, 3m, false);
+                    ModalDriver.Press(f, "Save");
+                    f.Close();
+                })
+                .ThenPress("CorePluginsException", "OK")
+                .ThenPress("User Defined Pay Item Codes", "Yes"))
+            {
+                Click(tools.DropDownItems.OfType<ToolStripMenuItem>().First(i => i.Text == "Pay Items"), "&User Defined Pay Item Codes...");
+                driver.AssertAllDone();
+            }
+            Assert.Equal(0, DALUtils.Inline.GetDataTable(db, "SELECT ID FROM dbo.UserPayItemCodes").Rows.Count);
         }
 
         [Fact]
