@@ -170,6 +170,11 @@ namespace DALRINOR.DockPanelSuite
 
         private void Form_Shown(object sender, EventArgs e)
         {
+            // A form disposed by an earlier Shown handler is unbound already: nothing to follow.
+            if (_Form == null)
+            {
+                return;
+            }
             _Recording = true;
             Record(_Form);
         }
