@@ -403,12 +403,13 @@ namespace VELVATEC.ZENMEDOR.Core
         }
 
         /// <summary>
-        /// Marks the contract (and its job, when it has one) checked out by the user and loads it.
+        /// Marks the contract's local job checked out by the user, as New Local Job does, and loads
+        /// the contract. The contract's own mark (the estimator's check-out) is left alone: Check In,
+        /// Undo Check Out and Delete clear the job's mark only.
         /// </summary>
         public static Contract CheckOutContract(int contractID, int userID)
         {
             DAL.Inline.ExecuteNonQuery(CoreDBUtils.DBConnectionProvider,
-                "UPDATE dbo.Contract SET Server_CheckedOut=1, Server_User=@UserID WHERE ID=@ID;\r\n" +
                 "UPDATE dbo.Job SET Server_CheckedOut=1, Server_User=@UserID WHERE ContractID=@ID", "@UserID", userID, "@ID", contractID);
             return Load(contractID);
         }

@@ -172,6 +172,8 @@ namespace Backend.Tests
                 }
                 Assert.True(Convert.ToBoolean(Scalar(db, "SELECT Server_CheckedOut FROM dbo.Job WHERE ContractID=@ID")));
                 Assert.Equal(3, Convert.ToInt32(Scalar(db, "SELECT Server_User FROM dbo.Job WHERE ContractID=@ID")));
+                // The job alone is marked: the contract's own mark is the estimator's check-out, which nothing here clears.
+                Assert.Equal(0, Convert.ToInt32(Scalar(db, "SELECT COUNT(*) FROM dbo.Contract WHERE ID=@ID AND Server_CheckedOut=1")));
 
                 // Delete: the job's window closes, the job, its items and postings go, the contract stays.
                 using (var driver = new ModalDriver().Then("Delete Local Job", f => PickJob(f, "Delete")).ThenPress("Delete Local Job", "Yes"))
