@@ -277,9 +277,8 @@ namespace C1.Document
 
       set
       {
-        // The check reads the stored spacing, not the incoming value, so a zero or negative value
-        // is accepted while the current spacing is positive.
-        if (m_supplementSpacing <= 0.0)
+        // Supplement spacing must be strictly positive; zero is rejected.
+        if (value <= 0.0)
         {
           throw new ArgumentOutOfRangeException("value",
             Strings.BarCodeSupplementSpacingOutOfRange);
