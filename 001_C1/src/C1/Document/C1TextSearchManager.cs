@@ -529,9 +529,9 @@ namespace C1.Document
                 return;
 
             SearchOperation taskInfo = _workingTaskInfo;
-            // The field is cleared before the event fires. This ends the wait in CancelAsync, and
-            // it lets a FindActionCompleted handler start a new search without CheckState
-            // throwing. The null check above makes completion report only once.
+            // The field is cleared before the event fires. This lets a FindActionCompleted
+            // handler start a new search without CheckState throwing. The null check above
+            // makes completion report only once.
             _workingTaskInfo = null;
 
             if (error == null)
@@ -1075,15 +1075,32 @@ namespace C1.Document
         public void CancelAsync()
         {
             // Cancellation is requested under the lock, but the wait happens outside it. The
-            // caller then spins until the running task's OnFindActionCompleted sets
-            // _workingTaskInfo to null. Returns at once when no async operation exists.
+            // caller then waits for the task to end; if it was cancelled before its body ran,
+            // _workingTaskInfo is cleared here. Returns at once when no async operation exists.
+            SearchOperation op;
             lock (this)
             {
-                _workingTaskInfo?.Cancel();
+                op = _workingTaskInfo;
+                op?.Cancel();
             }
 
             // wait for false
-            while (_workingTaskInfo != null) ;
+            if (op != null)
+            {
+                try
+                {
+                    op.task.Wait();
+                }
+                catch (AggregateException)
+                {
+                }
+
+                lock (this)
+                {
+                    if (_workingTaskInfo == op)
+                        _workingTaskInfo = null;
+                }
+            }
         }
 
         /// <summary>
