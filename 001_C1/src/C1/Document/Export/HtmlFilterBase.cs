@@ -88,7 +88,7 @@ namespace C1.Document.Export
         case C1LinkTargetPage ctp:
           // PageIndex counts from 0, while page ids and Range count from 1.
           var pageIndex = ctp.PageIndex + 1;
-          if (Range.Contains(pageIndex) && (!MaxPageNumber.HasValue || pageIndex <= MaxPageNumber.Value))
+          if ((Range == null || Range.Contains(pageIndex)) && (!MaxPageNumber.HasValue || pageIndex <= MaxPageNumber.Value))
           {
             target = "page" + pageIndex;
           }
@@ -100,7 +100,7 @@ namespace C1.Document.Export
           if (m_bookmarks.ContainsKey(bookmarkName))
           {
             var bmPageIndex = m_bookmarks[bookmarkName];
-            if (Range.Contains(bmPageIndex) && (!MaxPageNumber.HasValue || bmPageIndex <= MaxPageNumber.Value))
+            if ((Range == null || Range.Contains(bmPageIndex)) && (!MaxPageNumber.HasValue || bmPageIndex <= MaxPageNumber.Value))
             {
               target = bookmarkName;
             }
