@@ -461,7 +461,7 @@ namespace C1.Document.Export
                                 // Only the first child falls back to the grid that comes before
                                 // its parent, and only when that grid has the same kind and style
                                 // as the parent.
-                                if (i == 0)
+                                if (i == 0 && t.Parent != null)
                                 {
                                     int index = t.Parent.Children.IndexOf(t);
                                     if (index > 0)
