@@ -55,7 +55,7 @@ namespace C1.Document
             // The layout's text position is turned into a content item so that the item's own
             // hyperlink and tooltip win. The paragraph-level values are used only when the item
             // has none.
-            FromChatToParaObjectIndex(tlht.TextPosition, out idx, out localIdx);
+            FromChatToParaObjectIndex(FirstCharIndex + tlht.TextPosition, out idx, out localIdx);
             if (idx >= 0)
             {
                 var paraObject = RenderObject.Content[idx];
