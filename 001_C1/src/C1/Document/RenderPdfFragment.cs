@@ -109,7 +109,7 @@ namespace C1.Document
                             caretCoords.Offset(contentBounds.X, contentBounds.Y);
                             hti.TextPosition = new PdfTextPosition { Fragment = this, MapPosition = hhti.Pos, CaretCoords = caretCoords };
                         }
-                        hti.Hyperlink = Links.HitTestLink(ptCont);
+                        hti.Hyperlink = Links.HitTestLink(new Point(ptCont.X - contentInUnits.X, ptCont.Y - contentInUnits.Y));
                         hti.Fragment = this;
                         return;
                     }
@@ -384,6 +384,9 @@ namespace C1.Document
                     },
                     CaretCoords = _PixelsToUnits((Point)lq.C.ToPointF(), (Point)lq.D.ToPointF(), unit)
                 };
+
+                fpos.CaretCoords.Offset(ptOffs.X, ptOffs.Y);
+                lpos.CaretCoords.Offset(ptOffs.X, ptOffs.Y);
 
                 var pos = new PdfFoundPosition(Page, fpos, lpos, fp.NearText, fp.PositionInNearText, fp.TextMapFragment);
                 fc(pos);
