@@ -34,8 +34,9 @@ namespace C1.Document.Util
 
         public override void WriteBookmark(string bookmark, Rect bounds)
         {
-            // Dictionary.Add throws on a bookmark name written twice.
-            this.BookmarkDestinations.Add(bookmark, (this.PdfPage, (Rect)this.m_gcRect(bounds)));
+            // A bookmark name written twice keeps its first destination.
+            if (!this.BookmarkDestinations.ContainsKey(bookmark))
+                this.BookmarkDestinations.Add(bookmark, (this.PdfPage, (Rect)this.m_gcRect(bounds)));
 
             if (m_hyperlinksBuffer.Count > 0)
             {
