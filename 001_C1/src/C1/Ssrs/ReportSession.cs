@@ -163,7 +163,7 @@ namespace C1.Ssrs
                                         "<MarginRight>{7}in</MarginRight>" +
                                         "<MarginBottom>{8}in</MarginBottom>" +
                                         "<Columns>{9}</Columns>" +
-                                        "<ColumnSpacing>{10}</ColumnSpacing>" +
+                                        "<ColumnSpacing>{10}in</ColumnSpacing>" +
                                         "<Toolbar>False</Toolbar>{11}" +
                                         "<ErrorResponsiveAsXml>true</ErrorResponsiveAsXml>" +
                                         "<AllowNewSessions>false</AllowNewSessions>" +
