@@ -54,12 +54,12 @@ namespace C1.Ssrs.RplReader.Recs
 				PageLayoutStart.RecType = recType;
 				PageLayoutStart.ReadRec(rr);
 				Children.Add(PageLayoutStart);
+				recType = rr.ReadByte();
 			}
 			// Stops at the first byte that is not a section. That byte is kept in recType and
 			// checked by the steps below.
 			while (!rr.Eof)
 			{
-				recType = rr.ReadByte();
 				if (recType != Section.c_Section)
 					break;
 				Section s = new Section();
@@ -67,6 +67,7 @@ namespace C1.Ssrs.RplReader.Recs
 				s.ReadRec(rr);
 				Sections.Add(s);
 				Children.Add(s);
+				recType = rr.ReadByte();
 			};
             //Continue for Measurements(255+16)
 			if (recType == c_End || recType == Measurements.c_Measurements)
