@@ -160,8 +160,8 @@ namespace C1.Ssrs.RplReader.Recs
             m_Table.Add(c_BackgroundRepeat, () => new EnumRec<BackgroundRepeatType>(), BackgroundRepeatType.Repeat);
             m_Table.Add(c_NumeralLanguage, () => new StringRec(), "");
             m_Table.Add(c_NumeralVariant, () => new EnumRec<NumeralVariantType>(), NumeralVariantType.Default);
-            // The default calendar is Julian, so a missing calendar record yields Julian.
-            m_Table.Add(c_Calendar, () => new EnumRec<CalendarType>(), CalendarType.Julian);
+            // The default calendar is Gregorian, so a missing calendar record yields Gregorian.
+            m_Table.Add(c_Calendar, () => new EnumRec<CalendarType>(), CalendarType.Gregorian);
 
             // Record type 42 follows directly after 38 in this table.
             m_Table.Add(c_ImageDataProperties, () => new ImageDataProperties(), null);
