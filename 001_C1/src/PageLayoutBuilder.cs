@@ -187,6 +187,7 @@ internal partial class PageLayoutBuilder
             {
                 MoveChild(node.Children[second], 0, group);
             }
+            node.Children.RemoveAt(second);
         }
         else
         {
@@ -528,9 +529,9 @@ internal partial class PageLayoutBuilder
         {
             return;
         }
-        // Works from the bottom up, so each child is moved against its predecessor's original
-        // bottom.
-        for (int i = node.Children.Count - 1; i > 0; i--)
+        // Works from the top down, so each child is moved against its predecessor's already
+        // moved bottom.
+        for (int i = 1; i < node.Children.Count; i++)
         {
             C1.Interop.Rect previous = node.Children[i - 1].Bounds;
             C1.Interop.Rect current = node.Children[i].Bounds;
