@@ -77,12 +77,16 @@ internal partial class PageLayoutBuilder
                 int lastRow = this.LastRow(node.Bounds);
                 int cellIndex = firstRow * columnCount + firstColumn;
                 SpannedCell cell = grid.Children[cellIndex] as SpannedCell;
-                // Before the new spans are set, the cells covered by the old span of this anchor
+                // Before the new spans are set, the cells covered by the new span of this anchor
                 // get negative offsets that point back to it.
-                for (int row = 0; row < cell.Fragment; row++)
+                for (int row = 0; row <= lastRow - firstRow; row++)
                 {
-                    for (int column = 0; column < cell.Render; column++)
+                    for (int column = 0; column <= lastColumn - firstColumn; column++)
                     {
+                        if (row == 0 && column == 0)
+                        {
+                            continue;
+                        }
                         SpannedCell covered = grid.Children[cellIndex + row * columnCount + column] as SpannedCell;
                         covered.Fragment = -row;
                         covered.Render = -column;
