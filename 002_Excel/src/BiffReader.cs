@@ -189,6 +189,8 @@ internal class BiffReader
 				if (n <= 0 || !acrossRecords)
 					break;
 				this.ReadRecord();
+				if (this.Size < 0)
+					break;
 			}
 			return ms.ToArray();
 		}
@@ -301,6 +303,8 @@ internal class BiffReader
 			flds.o = text;
 			text = flds.n;
 		}
+		else if (runCount > 0)
+			this.ReadBytes(4 * runCount);
 		if (extLength > 0)
 			this.ReadBytes(extLength);
 		return text;
