@@ -254,13 +254,19 @@ internal class CellReference
         if (ParseRC(addr.Substring(ind + 1), out var c))
             c += _lastCol;
         else
+        {
+            c -= 1;
             sb.Append('$');
+        }
         sb.Append(ColumnLetters(c));
 
         if (ParseRC(addr.Substring(1, ind - 1), out var r))
             r = r + _lastRow;
         else
+        {
+            r -= 1;
             sb.Append('$');
+        }
         sb.Append(r + 1);
 
         return sb.ToString();
@@ -274,7 +280,7 @@ internal class CellReference
         {
             sb.Append('[');
             // Relative parts print the distance from the given cell; zero prints as "[]".
-            int dir = row - _rows;
+            int dir = _rows - row;
             if (dir != 0)
                 sb.Append(dir);
             sb.Append(']');
@@ -287,7 +293,7 @@ internal class CellReference
         if (_colInd == XLReferenceType.Relative)
         {
             sb.Append('[');
-            int dir = column - _cols;
+            int dir = _cols - column;
             if (dir != 0)
                 sb.Append(dir);
             sb.Append(']');
@@ -434,8 +440,8 @@ internal class CellReference
         int len = row.Length;
         for (int j = len - 1; j > -1; j--)
         {
-            int i = (int)Convert.ToChar(row[j]);
-            // Expects upper-case letters only; "AB" gives 1*26 + 2 - 1 = 27, the inverse of
+            int i = (int)char.ToUpperInvariant(row[j]);
+            // Letters are read as upper case; "AB" gives 1*26 + 2 - 1 = 27, the inverse of
             // ColumnLetters.
             result += (i - 64) * pr;
             pr *= 26;
