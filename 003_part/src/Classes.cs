@@ -197,6 +197,7 @@ internal partial class DocxWriter {
                         if (documentPart != null) {
                             this.Owner.ark[this.Owner.arp].Add(documentPart);
                         }
+                        this.contentTypes.Add(entryName);
                         pending = DocxWriter.bc(this.Archive, this.stream, entryName, 3).GetAwaiter();
                         if (!pending.IsCompleted) {
                             // Saving the step in State lets the next MoveNext call skip every
