@@ -633,8 +633,8 @@ internal abstract class VisualElement : ElementBase
 		if (HasChildren)
 		{
 			ContainerElement container = obj as ContainerElement;
-			container.q.Clear();
-			foreach (VisualElement item in container.q)
+			container.q = new List<VisualElement>();
+			foreach (VisualElement item in ((ContainerElement)this).q)
 			{
 				container.h(item?.Clone());
 			}
@@ -1878,7 +1878,7 @@ internal abstract class VisualElement : ElementBase
 	private static GrapeCity.Documents.Drawing.Image LoadImageFromBytes(byte[] data)
 	{
 		int offset = 0;
-		if (data[0] == 21 && data[1] == 28 && data.Length >= 80)
+		if (data.Length >= 80 && data[0] == 21 && data[1] == 28)
 		{
 			offset = 78;
 			if (data[offset] != 66 || data[offset + 1] != 77)
@@ -1889,7 +1889,7 @@ internal abstract class VisualElement : ElementBase
 					offset++;
 				}
 			}
-			if (data[offset] != 66 || data[offset + 1] != 77)
+			if (offset >= data.Length - 1 || data[offset] != 66 || data[offset + 1] != 77)
 			{
 				return null;
 			}
