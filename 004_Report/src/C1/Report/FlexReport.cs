@@ -137,7 +137,7 @@ namespace C1.Report
             _recordsPerPage = Utils.ReadInt(node, "RecordsPerPage", 0);
 
             // Read right to left before importing compatibility options.
-            _strRightToLeft = Utils.ReadNullableBool(node2, "RightToLeft", null);
+            _strRightToLeft = Utils.ReadNullableBool(node, "RightToLeft", null);
 
             BehaviorOptions.EnableAggregatesOnReportFields = true; // Backward compatibility.
 
