@@ -159,7 +159,7 @@ namespace C1.Xaml.Pdf
                 // midpoint.
                 rc = new Rect(
                     rc.Left + rc.Width / 2 - rc.Height / 2, 
-                    rc.Top - rc.Height / 2,
+                    rc.Top + rc.Height / 2 - rc.Width / 2,
                     rc.Height,
                     rc.Width);
             }
@@ -213,10 +213,14 @@ namespace C1.Xaml.Pdf
             {
                 // skip very small borders
                 var ee = e as Border;
-                // A Border returns here before the closing "Q" is written. That only matters when
-                // a transform was pushed above.
+                // A Border returns here, so the closing "Q" is written first when a transform was
+                // pushed above.
                 if (rc.Width < 2 && rc.Height < 2)
+                {
+                    if (!transform.IsIdentity)
+                        pdf.Write("Q\r\n");
                     return;
+                }
 
                 // calculate corner rx/ry values
                 var sc = GetScaleTransform(ee, root);
@@ -323,7 +327,7 @@ namespace C1.Xaml.Pdf
                             var outline = g.GetOutlinedPathGeometry();
                             var xf = GetScaleTransform(e, root);
                             var gdraw = draw.Drawing as GeometryDrawing;
-                            DrawPathGeometry(outline, pdf, xf.X, xf.Y, rc, GetColor(gdraw.Brush), GetPen(gdraw.Pen));
+                            DrawPathGeometry(outline, pdf, xf.X, xf.Y, rc, GetColor(gdraw.Brush), gdraw.Pen != null ? GetPen(gdraw.Pen) : null);
                         }
                     }
                 }
@@ -530,6 +534,8 @@ namespace C1.Xaml.Pdf
             };
             foreach (PathFigure figure in geometry.Figures)
             {
+                points.Clear();
+                types.Clear();
                 PointF start = add(figure.StartPoint, 0);
                 bool close = figure.IsClosed;
                 bool fill = figure.IsFilled;
@@ -602,8 +608,8 @@ namespace C1.Xaml.Pdf
                     }
                 }
 
-                // points and types are never cleared between figures. Each figure's output
-                // therefore contains every earlier figure's points as well.
+                // points and types are cleared at the start of each figure, so each figure's
+                // output contains only its own points.
                 var pts = points.ToArray();
                 var tps = types.ToArray();
                 if (pts.Length > 1)
@@ -626,7 +632,8 @@ namespace C1.Xaml.Pdf
                         }
 
                         // render it
-                        pdf.DrawPath(pen, pts, tps, close);
+                        if (pen != null)
+                            pdf.DrawPath(pen, pts, tps, close);
                     }
                 }
             }
