@@ -1251,7 +1251,7 @@ namespace DALRINOR.Common.DB.PCL
                                     }
                                     else
                                     {
-                                        row[j] = Activator.CreateInstance(table.Columns[j].DataType);
+                                        row[j] = table.Columns[j].DataType == typeof(string) ? (object)string.Empty : Activator.CreateInstance(table.Columns[j].DataType);
                                     }
                                 }
                             }
@@ -2305,7 +2305,7 @@ namespace DALRINOR.Common.DB.PCL
             private IEnumerable<PropertyInfo> GetPropertyCollection()
             {
                 // Properties are taken from the runtime type of the first element only. An empty
-                // collection gives null.
+                // collection gives no properties.
                 if (_Collection.Count > 0)
                 {
                     var item = _Collection;
@@ -2313,7 +2313,7 @@ namespace DALRINOR.Common.DB.PCL
                     enumerator.MoveNext();
                     return enumerator.Current.GetType().GetRuntimeProperties();
                 }
-                return null;
+                return Enumerable.Empty<PropertyInfo>();
             }
             #endregion
 
