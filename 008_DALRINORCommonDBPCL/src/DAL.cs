@@ -273,14 +273,14 @@ namespace DALRINOR.Common.DB.PCL
       // neither commits, rolls back nor disposes, so the caller that owns the transaction decides
       // what happens to it.
       DbTransaction transaction;
+      DbConnection outerConnection = null;
 
       if (outerTransaction != null)
         transaction = outerTransaction;
       else
       {
-        // This connection is created here, but nothing in this method closes or disposes it
-        // directly. Only the transaction is disposed.
-        var outerConnection = connectionProvider.CreateConnection();
+        // This connection is created here and is disposed right after the transaction.
+        outerConnection = connectionProvider.CreateConnection();
         outerConnection.Open();
         transaction = outerConnection.BeginTransaction();
       } 
@@ -300,6 +300,7 @@ namespace DALRINOR.Common.DB.PCL
         {
           transaction.Rollback();
           transaction.Dispose();
+          outerConnection.Dispose();
         }
         throw;
       }
@@ -309,6 +310,7 @@ namespace DALRINOR.Common.DB.PCL
       {
         transaction.Commit();
         transaction.Dispose();
+        outerConnection.Dispose();
       }
     }
 
