@@ -41,6 +41,8 @@ namespace DALRINOR.Common.DB.PCL.DAL
 						return System.DateTime.Parse( "1/1/1900" );
 				case SqlDbType.DateTime:
 					System.DateTime dt;
+					if (value is System.DateTime)
+						return value;
 					if (System.DateTime.TryParse(value.ToString(), out dt))
 						return dt;
 					else
@@ -62,7 +64,11 @@ namespace DALRINOR.Common.DB.PCL.DAL
 						return bool.Parse((string) value);
 					return bool.Parse(value.ToString());
 				case SqlDbType.SmallInt:
-					return short.Parse(value.ToString());
+					short sh;
+					if (short.TryParse(value.ToString(), out sh))
+						return sh;
+					else
+						return (short)0;
 				case SqlDbType.Decimal:
 					// piPropertyType is consulted only here. A decimal property gets a decimal;
 					// any other property type gets a double.
@@ -76,7 +82,11 @@ namespace DALRINOR.Common.DB.PCL.DAL
 				case SqlDbType.VarBinary:
 					return value;
 				case SqlDbType.Float:
-					return double.Parse(value.ToString());
+					double f;
+					if (double.TryParse(value.ToString(), out f))
+						return f;
+					else
+						return 0d;
 				// These types are listed but not converted; they throw just like unknown types.
 				case SqlDbType.BigInt:
 				case SqlDbType.Char:
