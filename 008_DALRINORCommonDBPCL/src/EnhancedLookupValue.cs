@@ -378,12 +378,13 @@ namespace DALRINOR.Common.DB.PCL
     /// <returns>false if another value with a different ID has the same description</returns>  
     public virtual bool IsValid()
     {
-      // lkpValue is typed LookupValue, so its Description is the inherited one (which follows
-      // Name), while this.Description is the long description declared here. A value is skipped by
+      // lkpValue is typed LookupValue, so it is viewed as EnhancedLookupValue to compare the long
+      // description declared here on both sides. A value is skipped by
       // ID, so it never conflicts with itself.
       foreach (LookupValue lkpValue in Lookup.ToArray())
       {
-        if ((this.ID != lkpValue.ID) && (lkpValue.Description == this.Description))
+        EnhancedLookupValue enhValue = lkpValue as EnhancedLookupValue;
+        if ((this.ID != lkpValue.ID) && (enhValue != null) && (enhValue.Description == this.Description))
           return false;
       }
 
