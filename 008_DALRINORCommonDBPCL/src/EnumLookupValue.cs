@@ -49,7 +49,7 @@ namespace DALRINOR.Common.DB.PCL
 		/// <summary>
 		/// Creates an instance of EnumLookupValue
 		/// </summary>
-		public EnumLookupValue() : this(EMPTYID, EMPTYDESCRIPTION)
+		public EnumLookupValue() : base(EMPTYID, EMPTYDESCRIPTION)
 		{
 		}
 
@@ -58,7 +58,7 @@ namespace DALRINOR.Common.DB.PCL
 		/// </summary>
 		public EnumLookupValue( int id, string description ) : base( id, description )
 		{
-			// Every constructor ends here, so every instance is locked. The ID and Description
+			// Instances created with an explicit id and description are locked. The ID and Description
 			// setters below then never change what the base constructor stored.
 			_LookupLocked = true;
 		}
@@ -74,9 +74,9 @@ namespace DALRINOR.Common.DB.PCL
 			get { return base.ID; }
 			set
 			{
-				// Once locked, assignments are silently dropped rather than throwing. Values
-				// written back during deserialization or binding leave the constructed ID in
-				// place.
+				// Once locked, assignments are silently dropped rather than throwing. Instances
+				// from the parameterless constructor stay unlocked so deserialization can set
+				// the ID.
 				if( _LookupLocked == false )
 					base.ID = value;
 			}
