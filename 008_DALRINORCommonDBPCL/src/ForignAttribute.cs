@@ -577,13 +577,13 @@ namespace DALRINOR.Common.DB.PCL
                 //In case, we are dealing with a temporary named table
                 if (tableName.StartsWith("#"))
                 {
-                    // Temp tables live in tempdb under a padded, suffixed name, hence the prefix
-                    // LIKE. The batch then switches back to the transaction's database, with ]
+                    // Temp tables live in tempdb under a padded, suffixed name, hence the lookup
+                    // of this session's name through OBJECT_ID. The batch then switches back to the transaction's database, with ]
                     // doubled for the bracketed identifier.
-                    defaultQuery = string.Format("USE tempdb; select COLUMN_NAME, COLUMN_DEFAULT from INFORMATION_SCHEMA.COLUMNS where TABLE_NAME  LIKE '{0}%' and COLUMN_DEFAULT is not null; USE [{1}]", tableName.Replace("'", "''"), transaction.Connection.Database.Replace("]", "]]"));
+                    defaultQuery = string.Format("USE tempdb; select COLUMN_NAME, COLUMN_DEFAULT from INFORMATION_SCHEMA.COLUMNS where TABLE_NAME = OBJECT_NAME(OBJECT_ID('tempdb..' + @tableName)) and COLUMN_DEFAULT is not null; USE [{0}]", transaction.Connection.Database.Replace("]", "]]"));
                 }
 
-                using (DataTable defaultTable = DALUtils.Inline.GetDataTable(transaction, defaultQuery, null))
+                using (DataTable defaultTable = DALUtils.Inline.GetDataTable(transaction, defaultQuery, "@tableName", tableName))
                 {
                     foreach (DataRow row in defaultTable.Rows)
                     {
