@@ -111,7 +111,7 @@ namespace DALRINOR.Common.DB.PCL
             tempparams.Add("@PrimaryID");
             tempparams.Add(item.ID);
             var paramCount = 0;
-            // An empty sequence leaves paramCount at zero and the script empty.
+            // An empty sequence leaves paramCount at zero and the script holding only the DELETE.
             foreach (IDatabaseEntity foreignEntity in en)
             {
                 if (IsDefaultJunctionTable)
@@ -141,7 +141,7 @@ namespace DALRINOR.Common.DB.PCL
             }
             else
             {
-                script = "";
+                script = tempScript;
                 args = tempparams.ToArray();
             }
         }
