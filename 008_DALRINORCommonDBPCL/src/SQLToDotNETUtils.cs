@@ -20,7 +20,7 @@ namespace DALRINOR.Common.DB.PCL
 			{SqlDbType.BigInt,           typeof (long)           },
 			{SqlDbType.Binary,           typeof (string)         },
 			{SqlDbType.Bit,              typeof (bool)           },
-			{SqlDbType.Char,             typeof (char)           },
+			{SqlDbType.Char,             typeof (string)         },
 			{SqlDbType.Date,             typeof (DateTime)       },
 			{SqlDbType.DateTime,         typeof (DateTime)       },
 			{SqlDbType.DateTime2,        typeof (DateTime)       },
