@@ -28,6 +28,11 @@ namespace DALRINOR.Common.DB.PCL
                 }
             }
 
+            if (!string.IsNullOrWhiteSpace(stmtBuilder.ToString()))
+            {
+                statements.Add(stmtBuilder.ToString());
+            }
+
             return statements;
         }
 
