@@ -100,7 +100,7 @@ namespace DALRINOR.Entity.Storage
         [Dependency("ShowDeleteCommand", PropertyDependency.Visible)]
         public ICTTCommand DeleteCommand { get; }
 
-        [Browsable(false)]
+        [Browsable(true)]
         [DisplayName("Archive")]
         [View(ViewType.Button, PropertyGridAppendRule.Current, 3)]
         [Display(Order = 1)]
@@ -160,7 +160,9 @@ namespace DALRINOR.Entity.Storage
                 if (IsNew)
                 {
                     //like getting the "Name" filled on the same page as the "Display Name"
-                    Name = _DisplayName.ToDatabaseSafeName() + (DateTime.Now.Ticks).ToString();    
+                    var safeName = _DisplayName.ToDatabaseSafeName();
+                    var ticks = (DateTime.Now.Ticks).ToString();
+                    Name = safeName.Substring(0, Math.Min(safeName.Length, Math.Max(0, 50 - ticks.Length))) + ticks;
                 }
                 OnPropertyChanged("DisplayName");
             }
