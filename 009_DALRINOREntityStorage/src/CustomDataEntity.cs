@@ -39,8 +39,7 @@ namespace DALRINOR.Entity.Storage
         protected CustomDataEntity(IStorageContext storageContext, IDBSet dbSet) : base(storageContext, dbSet)
         {
             // The helper's event holds a reference to this entity, so the entity stays reachable
-            // and keeps receiving definition changes for as long as the DBSet's helper lives;
-            // nothing shown unsubscribes it.
+            // and keeps receiving definition changes until Dispose unsubscribes it.
             DBSet = dbSet;
             DBSet.CustomFieldHelper.CustomFieldsDefinitionChanged += OnCustomFieldsOnCustomFieldsDefinitionChanged;
 
@@ -52,6 +51,16 @@ namespace DALRINOR.Entity.Storage
                 }, (o) => true);
         }
 
+
+        /// <summary>
+        /// Leaves the helper's event, which would otherwise keep this entity reachable.
+        /// </summary>
+        public override void Dispose()
+        {
+            if (DBSet != null)
+                DBSet.CustomFieldHelper.CustomFieldsDefinitionChanged -= OnCustomFieldsOnCustomFieldsDefinitionChanged;
+            base.Dispose();
+        }
 
         private void OnCustomFieldsOnCustomFieldsDefinitionChanged(object sender, 
             CustomFieldsDefinitionChangedEventArgs args)
