@@ -91,7 +91,7 @@ namespace DALRINOR.Entity.Storage
     {
       public Type Type
       {
-        get { return typeof(CustomEntityRelationship); }
+        get { return typeof(CustomEntity); }
       }
 
       public string PropertyName => "Category";
