@@ -86,17 +86,17 @@ namespace DALRINOR.Entity.Storage
             {
                 connection.Open();
 
-                // A failing ALTER, for example because the column already exists, is swallowed,
-                // and the version row is still recorded below.
+                // The ALTER is skipped when the column already exists; any other failure
+                // propagates, so no version row is recorded below.
                 try
                 {
                     using (var transaction = connection.BeginTransaction())
                     {
-                        DALUtils.Inline.ExecuteNonQuery(transaction, @"ALTER TABLE CustomFields.CustomColumn ADD [PropertyName] VARCHAR(100) NOT NULL DEFAULT ''");
+                        DALUtils.Inline.ExecuteNonQuery(transaction, @"IF COL_LENGTH('CustomFields.CustomColumn', 'PropertyName') IS NULL ALTER TABLE CustomFields.CustomColumn ADD [PropertyName] VARCHAR(100) NOT NULL DEFAULT ''");
                         transaction.Commit();
                     }
                 }
-                catch (Exception e) { }
+                catch (Exception e) { throw; }
             }
 
             dbContext.CustomToolVersion.Create(new CustomToolsVersion { VersionString = "2020.10.0" });
@@ -133,18 +133,20 @@ namespace DALRINOR.Entity.Storage
                         // The UPDATE goes through sp_executesql so DisplayName is resolved when it
                         // runs, not when the batch is compiled; Description must be copied before
                         // it is dropped.
-                        DALUtils.Inline.ExecuteNonQuery(transaction, @"EXECUTE sp_executesql N'UPDATE CustomFields.CustomColumnTypeLookup SET DisplayName=Description' 
+                        DALUtils.Inline.ExecuteNonQuery(transaction, @"IF COL_LENGTH('CustomFields.CustomColumnTypeLookup', 'Description') IS NOT NULL BEGIN
+                              EXECUTE sp_executesql N'UPDATE CustomFields.CustomColumnTypeLookup SET DisplayName=Description' 
                               ALTER TABLE CustomFields.CustomColumnTypeLookup DROP COLUMN Description
                               ALTER TABLE CustomFields.CustomColumnTypeLookup DROP COLUMN DefaultValue
 
                               ALTER TABLE CustomFields.CustomColumn ADD [IsNew] [bit] NOT NULL DEFAULT 0
                               ALTER TABLE CustomFields.CustomColumn ADD [IsUpdated] [bit] NOT NULL DEFAULT 0
                               ALTER TABLE CustomFields.CustomColumn ADD [IsDeleted] [bit] NOT NULL DEFAULT 0
-                              ALTER TABLE CustomFields.CustomColumn ADD [Guid] [varchar](36) NOT NULL DEFAULT ''");
+                              ALTER TABLE CustomFields.CustomColumn ADD [Guid] [varchar](36) NOT NULL DEFAULT ''
+                              END");
                         transaction.Commit();
                     }
                 }
-                catch (Exception ane) { }
+                catch (Exception ane) { throw; }
 
                 ((GenericDAL<CustomType>)dbContext.CustomType).Update(CustomType.DefaultCustomTypes.Boolean);
                 ((GenericDAL<CustomType>)dbContext.CustomType).Update(CustomType.DefaultCustomTypes.LookupType);
