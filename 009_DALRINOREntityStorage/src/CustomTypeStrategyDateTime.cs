@@ -88,7 +88,7 @@ namespace DALRINOR.Entity.Storage
         {
             // The range follows the SQL datetime minimum year of 1753. The string bounds are
             // parsed with the current culture.
-            yield return new RangeAttribute(typeof(DateTime), "1/1/1753", "12/31/9999");
+            yield return new RangeAttribute(typeof(DateTime), "1753-01-01", "9999-12-31");
         }
 
         public override object Random(IEnumerable<ICustomColumnValidation> validations)
