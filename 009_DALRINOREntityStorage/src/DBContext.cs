@@ -56,7 +56,7 @@ namespace DALRINOR.Entity.Storage
         {
             // Registered before the DBSet properties are created, so the context is visible in the
             // registry even if setup then throws.
-            _InstantiatedDBContexts.Add(this);
+            lock (_InstantiatedDBContexts) _InstantiatedDBContexts.Add(this);
             _LanguageService = (ISQLLanguageService)connectionProvider.LanguageService;
             // DBSet properties must be created here because InitializeSetDictionary later reads
             // their values.
@@ -71,7 +71,7 @@ namespace DALRINOR.Entity.Storage
         protected DBContext(IDBConnectionProvider connectionProvider, ISQLLanguageService languageService) : base(connectionProvider)
         {
             _LanguageService = languageService;
-            _InstantiatedDBContexts.Add(this);
+            lock (_InstantiatedDBContexts) _InstantiatedDBContexts.Add(this);
             InitializeDBSetProperties();
         }
 
@@ -341,7 +341,7 @@ namespace DALRINOR.Entity.Storage
                 {
                     // The set type must have a constructor taking the connection provider and
                     // language service, or CreateInstance throws.
-                    var dbSetInstance = (IDBSet)Activator.CreateInstance(genType, ConnectionProvider, ConnectionProvider.LanguageService);
+                    var dbSetInstance = (IDBSet)Activator.CreateInstance(genType, ConnectionProvider, _LanguageService);
                     pi.SetValue(this, dbSetInstance);
                     dbSetInstance.DBContext = this;
                 }
@@ -428,7 +428,7 @@ namespace DALRINOR.Entity.Storage
         {
             // Removes the context from the global registry only; no connections or sets are
             // released here.
-            _InstantiatedDBContexts.Remove(this);
+            lock (_InstantiatedDBContexts) _InstantiatedDBContexts.Remove(this);
         }
     }
 }
