@@ -97,13 +97,12 @@ namespace DALRINOR.Entity.Storage
                         updates.Add(update);
                     }
 
-                    // Property-level updates are added without the version check the type-level
-                    // branch uses, so every attributed column is included whenever an upgrade runs
-                    // at all.
+                    // Property-level updates use the same version check as the type-level
+                    // branch, so columns from older updates are not replayed.
                     foreach (PropertyInfo prop in initializer.ColumnAttributes.Keys)
                     {
                         updateAttribute = prop.GetCustomAttribute<DBContextUpdateAttribute>();
-                        if (updateAttribute != null)
+                        if (updateAttribute != null && (entityMirrorDBVersion < new Version(updateAttribute.Version)))
                         {
                             var update = new DBContextUpdate(updateAttribute, initializer, prop);
                             updates.Add(update);
@@ -114,7 +113,7 @@ namespace DALRINOR.Entity.Storage
 
             // Updates run in order of the attribute's Version value, and all of them share the
             // caller's transaction, so any throw leaves the rollback to the caller.
-            foreach (var dbcUpdate in updates.OrderBy(dbc => dbc.UpdateAttribute.Version))
+            foreach (var dbcUpdate in updates.OrderBy(dbc => new Version(dbc.UpdateAttribute.Version)))
             {
                 if (dbcUpdate.PropInfo == null)
                 {
@@ -137,8 +136,7 @@ namespace DALRINOR.Entity.Storage
 
         /// <summary>
         /// Runs the type's create or drop script, then its foreign keys and relationships on the
-        /// same transaction. Foreign keys and relationships are added after a drop as well as after
-        /// a create.
+        /// same transaction. Foreign keys and relationships are added only after a create.
         /// </summary>
         private void UpdateType(DBContextUpdate update, DbTransaction transaction)
         {
@@ -156,6 +154,10 @@ namespace DALRINOR.Entity.Storage
                     throw new ArgumentOutOfRangeException();
             }
             Inline.ExecuteNonQuery(transaction, refSql);
+            if (update.UpdateAttribute.Type == DBContextUpdateAttribute.UpdateType.Drop)
+            {
+                return;
+            }
             foreach (var foundForeignKey in update.Initer.FoundForeignKeys)
             {
                 Trace.WriteLine(foundForeignKey.Value.CreateSqlScript);
