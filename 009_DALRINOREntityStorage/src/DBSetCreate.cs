@@ -245,7 +245,7 @@ namespace DALRINOR.Entity.Storage
                 string paramName = "@" + fcol.Name;
                 // vars holds name and value in turn, so this compares against the names; a value
                 // equal to the name string would also count as a match.
-                if (vars.Any(parm => parm.Equals(paramName)))
+                if (vars.Any(parm => paramName.Equals(parm)))
                     continue;
                 vars.Add(paramName);
                 vars.Add(DBNull.Value);
@@ -412,7 +412,7 @@ namespace DALRINOR.Entity.Storage
                 {
                     if (item is IDatabaseEntity)
                     {
-                        ((IDatabaseEntity)item).Save();
+                        ((IDatabaseEntity)item).Save(transaction);
                     }else if (item.ID == -1)
                     {
                         ((IDBSetInternal)dbset).Create(transaction, item);
@@ -596,7 +596,7 @@ namespace DALRINOR.Entity.Storage
             string result =  Inline.GetScalar(conn,
                                     "SELECT sql FROM sqlite_master WHERE [type]='table' and name like @tableName and sql like @columnPattern",
                                     "@tableName", check,
-                                    "@columnPattern", "%" + columnName + "% ").ToSafeString();
+                                    "@columnPattern", "%" + columnName + " %").ToSafeString();
             return !result.IsNullOrEmpty();
         }
 
