@@ -37,7 +37,7 @@ namespace DALRINOR.Entity.Storage
         {
             // Junction links go first, so relationship tables are cleared before the record they
             // refer to.
-            this.RemoveForeignJunctions(item);
+            this.RemoveForeignJunctions(item, transaction);
             string Query = "";
             try
             {
@@ -103,7 +103,7 @@ namespace DALRINOR.Entity.Storage
             // at records that no longer exist.
             foreach (TEntity result in entities)
             {
-                this.RemoveForeignJunctions(result);
+                this.RemoveForeignJunctions(result, transaction);
             } 
             try
             {
