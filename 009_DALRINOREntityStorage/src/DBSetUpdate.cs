@@ -124,7 +124,7 @@ namespace DALRINOR.Entity.Storage
                      {
                         // Lookup values are saved only when their ID is negative, that is, not yet
                         // stored. Stored lookups keep their existing ID.
-                        if (!CrudHelper.IsLookupValue(dbSet.EntityInitializer.Type) || (relationshipEntity.ID < 0))
+                        if (relationshipEntity != null && (!CrudHelper.IsLookupValue(dbSet.EntityInitializer.Type) || (relationshipEntity.ID < 0)))
                         {
                            if (relationship.InputData.ForeignAttribute.Actions.HasFlag(ForeignAttribute.RelationalAction.UpdateForeign))
                            {
@@ -148,7 +148,7 @@ namespace DALRINOR.Entity.Storage
                      // The foreign key is sent even when the related record is read-only, so the
                      // host row still points at it.
                      hostColumnLinks.Add($"@{hostColumn.Name}");
-                     hostColumnLinks.Add(relationshipEntity.ID);
+                     hostColumnLinks.Add(relationshipEntity?.ID ?? 0);
                   }
                }
                else
