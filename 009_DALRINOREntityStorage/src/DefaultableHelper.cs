@@ -37,7 +37,7 @@ namespace DALRINOR.Entity.Storage
                 // Only the first relationship column is used, so a composite foreign key stores
                 // just one part.
                 var at = fr.RelData.RelationshipColumns.First();
-                settings.SetValue("Default" + at.Name, fv.ID);
+                settings.SetValue("Default" + at.Name, fv?.ID ?? 0);
             }
 
             // Custom fields are stored under the same "Default" prefix; foreign-entity custom
@@ -78,7 +78,7 @@ namespace DALRINOR.Entity.Storage
 
                     // Settings may come back as strings or other types; enums and bools go through
                     // int because Convert.ChangeType cannot produce them directly.
-                    if (defaultValue.GetType() != kvp.Key.PropertyType)
+                    if (defaultValue != null && defaultValue.GetType() != kvp.Key.PropertyType)
                     {
                         if (kvp.Key.PropertyType.GetTypeInfo().IsEnum)
                         {
@@ -113,7 +113,7 @@ namespace DALRINOR.Entity.Storage
 
                 // Falls back to the current related ID; zero or negative means no default and
                 // nothing is changed.
-                var id = (int)Convert.ChangeType(settings.GetValue("Default" + at.Name, fv.ID), typeof(int));
+                var id = (int)Convert.ChangeType(settings.GetValue("Default" + at.Name, fv?.ID ?? 0), typeof(int));
 
                 if (id > 0)
                 {
