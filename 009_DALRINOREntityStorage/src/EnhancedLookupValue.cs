@@ -325,7 +325,7 @@ namespace DALRINOR.Entity.Storage
             // equality, and the value's own ID is skipped so it never clashes with itself.
             foreach (LookupValue lookup in Lookup.ToArray())
             {
-                if ((ID != lookup.ID) && (Description == lookup.Description))
+                if ((ID != lookup.ID) && (Description == (lookup is EnhancedLookupValue ? ((EnhancedLookupValue)lookup).Description : lookup.Description)))
                     return false;
             }
             return true;
