@@ -594,13 +594,17 @@ namespace DALRINOR.Entity.Storage
 
         /// <summary>
         /// Visits this and its bases, recursing into each relationship's foreign initializer with
-        /// that resolver. Each recursive call starts with its own visited list and def, and its
+        /// that resolver. Recursive calls share one visited list but start with def, and their
         /// result is not folded into ret.
         /// </summary>
         public void ForInheritanceChainAndForeignRelationships<T>(Func<IEntityDBInitializer, IRelationshipResolver, T, T> action, T def, IRelationshipResolver relationship = null)
         {
+            ForInheritanceChainAndForeignRelationships(action, def, relationship, new List<IEntityDBInitializer>());
+        }
+
+        private void ForInheritanceChainAndForeignRelationships<T>(Func<IEntityDBInitializer, IRelationshipResolver, T, T> action, T def, IRelationshipResolver relationship, List<IEntityDBInitializer> initializerSet)
+        {
             IEntityDBInitializer initializer = this;
-            var initializerSet = new List<IEntityDBInitializer>();
 
             T ret = def;
             while (initializer != null)
@@ -613,12 +617,20 @@ namespace DALRINOR.Entity.Storage
                     {
                         if (!initializerSet.Contains(res.ForeignInitializer))
                         {
-                            res.ForeignInitializer.ForInheritanceChainAndForeignRelationships(action, def, res);
+                            var foreign = res.ForeignInitializer as EntityDBInitializer;
+                            if (foreign != null)
+                            {
+                                foreign.ForInheritanceChainAndForeignRelationships(action, def, res, initializerSet);
+                            }
+                            else
+                            {
+                                res.ForeignInitializer.ForInheritanceChainAndForeignRelationships(action, def, res);
+                            }
                         }
                     }
-
-                    initializer = initializer.BaseInitializer;
                 }
+
+                initializer = initializer.BaseInitializer;
             }
         }
 
@@ -661,6 +673,10 @@ namespace DALRINOR.Entity.Storage
             if (SettingsInitializer != null)
             {
                 _DecodedTypes.Add(() => SettingsInitializer);
+            }
+
+            if (SettingsInitializer != null && CustomFieldsInitializer != null)
+            {
                 _DecodedTypes.Add(() => CustomFieldsInitializer);
             }
 
@@ -957,9 +973,11 @@ namespace DALRINOR.Entity.Storage
                 }
 
                 // Check for a relationship, get the foreign name as the column.
-                foreach (IRelationshipResolver res in RelationshipResolvers.Where(rr => rr.RelData.HasForeignColumnsInHostTable))
+                var foreignAttr = propInfo.GetCustomAttribute<ForeignAttribute>();
+                foreach (IRelationshipResolver res in RelationshipResolvers.Where(rr => rr.RelData.HasForeignColumnsInHostTable
+                    && (rr.InputData.RelationshipName == propInfo.Name || (foreignAttr != null && rr.InputData.RelationshipName == foreignAttr.RelationshipName))))
                 {
-                    // Falls back to the first column of the first relationship that keeps foreign
+                    // Uses the first column of this property's relationship when it keeps foreign
                     // columns in this table.
                     if (res.ForeignInitializer.IsCompositeKey)
                     {
