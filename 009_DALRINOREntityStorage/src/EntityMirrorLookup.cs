@@ -280,7 +280,7 @@ namespace DALRINOR.Entity.Storage
         {
             unchecked
             {
-                var hashCode = base.GetHashCode();
+                var hashCode = 0;
                 hashCode = (hashCode * 397) ^ (DBSet != null ? DBSet.GetHashCode() : 0);
                 hashCode = (hashCode * 397) ^ (Table != null ? Table.GetHashCode() : 0);
                 return hashCode;
