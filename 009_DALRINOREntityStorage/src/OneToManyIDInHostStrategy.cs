@@ -317,11 +317,11 @@ namespace DALRINOR.Entity.Storage
       {
          string foreignColName = relationshipResolver.RelData.RelationshipColumns.First().Name;
 
-         // Convert.ToInt32 throws on a DBNull column value, and First throws when no loaded
-         // foreign object has that ID.
-         int foreignID = Convert.ToInt32(hostEntityDataRow[foreignColName]);
+         // A DBNull column value or an ID with no loaded foreign object leaves the relationship
+         // value empty.
+         int foreignID = hostEntityDataRow.IsNull(foreignColName) ? 0 : Convert.ToInt32(hostEntityDataRow[foreignColName]);
 
-         var foreignObject = foreignObjects.First(obj => ((IEntityModel) obj).ID == foreignID);
+         var foreignObject = foreignObjects.FirstOrDefault(obj => ((IEntityModel) obj).ID == foreignID);
 
          relationshipResolver.SetRelationshipValue(hostEntity, foreignObject);
       }
@@ -337,9 +337,9 @@ namespace DALRINOR.Entity.Storage
          }
 
          var column = resolver.RelData.RelationshipColumns.First();
-         // The cast assumes the relationship value is set; a null value fails when ID is read.
+         // An unset relationship value stores the column type's default value.
          var value = (IDatabaseEntity)resolver.GetRelationshipValue(model);
-         var valueParam = value.ID;
+         object valueParam = value == null ? CustomTypeHelper.GetDefaultValue(column.Type) : value.ID;
 
          // Appending the running paramCount to the column name keeps parameter names unique across
          // appended columns, e.g. "OwnerID3".
