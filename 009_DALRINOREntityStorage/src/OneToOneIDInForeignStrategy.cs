@@ -249,9 +249,13 @@ namespace DALRINOR.Entity.Storage
             var leafKeyName = relationshipResolver.InputData.ForeignAttribute.LeafKeyPropertyName;
             var leafKeyProp = relationshipResolver.InputData.ForeignRelationshipPropertyType.GetRuntimeProperty(leafKeyName);
 
-            // First() throws when no loaded foreign object carries this host's ID. The leaf
-            // property must hold an int, or the cast fails.
-            var foreignObject = foreignObjects.First(obj => (int)leafKeyProp.GetValue(obj) == hostEntity.ID);
+            // When no loaded foreign object carries this host's ID the relationship is left
+            // empty. The leaf property must hold an int, or the cast fails.
+            var foreignObject = foreignObjects.FirstOrDefault(obj => (int)leafKeyProp.GetValue(obj) == hostEntity.ID);
+            if (foreignObject == null)
+            {
+                return;
+            }
 
             relationshipResolver.SetRelationshipValue(hostEntity, foreignObject);
         }
