@@ -108,8 +108,8 @@ namespace DALRINOR.Entity.Storage.Core
 				paramCount++;
 			}
 
-			// With no related items the script is empty, so old links are not deleted, yet args
-			// still holds @PrimaryID.
+			// With no related items the script holds only the DELETE, so old links are still
+			// removed, and args holds @PrimaryID.
 			if (paramCount != 0)
 			{
 				script = moreScript;
@@ -117,7 +117,7 @@ namespace DALRINOR.Entity.Storage.Core
 			}
 			else
 			{
-				script = "";
+				script = moreScript;
 				args = tempParms.ToArray();
 			}
 		}
