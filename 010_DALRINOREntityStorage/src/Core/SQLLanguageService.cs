@@ -68,7 +68,7 @@ namespace DALRINOR.Entity.Storage.Core
 				{System.Data.SqlDbType.BigInt, typeof(Int64)},
 				{System.Data.SqlDbType.Binary, typeof(String)}, //byte[]
 				{System.Data.SqlDbType.Bit, typeof(Boolean)},
-				{System.Data.SqlDbType.Char, typeof(Char)},
+				{System.Data.SqlDbType.Char, typeof(String)}, //char[]
 				{System.Data.SqlDbType.Date, typeof(DateTime)},
 				{System.Data.SqlDbType.DateTime, typeof(DateTime)},
 				{System.Data.SqlDbType.DateTime2, typeof(DateTime)},
@@ -117,6 +117,8 @@ namespace DALRINOR.Entity.Storage.Core
 				case System.Data.SqlDbType.VarBinary:
 				case System.Data.SqlDbType.Binary:
 				case System.Data.SqlDbType.Image:
+				case System.Data.SqlDbType.Timestamp:
+				case System.Data.SqlDbType.UniqueIdentifier:
 					return obj;
 
 				default:
