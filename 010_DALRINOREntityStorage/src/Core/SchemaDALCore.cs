@@ -19,7 +19,7 @@ namespace DALRINOR.Entity.Storage.Core
 			while ((line = scriptFileReader.ReadLine()) != null)
 			{
 				// Only an exact "GO" line splits; lowercase or indented forms stay in the
-				// statement. Text after the last GO is never returned.
+				// statement. Text after the last GO is returned as the final statement.
 				if (line == "GO")
 				{
 					statements.Add(sqlStatement.ToString());
@@ -29,6 +29,11 @@ namespace DALRINOR.Entity.Storage.Core
 				{
 					sqlStatement.AppendLine(line);
 				}
+			}
+
+			if (!string.IsNullOrWhiteSpace(sqlStatement.ToString()))
+			{
+				statements.Add(sqlStatement.ToString());
 			}
 
 			return statements;
