@@ -17,27 +17,31 @@ namespace DALRINOR.Entity.View.WinForms
     {
         public SynchronizationContext SynchronizationContext => SynchronizationContext.Current;
 
+        private SynchronizationContext _uiContext = SynchronizationContext.Current;
+
+        private SynchronizationContext UIContext => _uiContext ?? (_uiContext = SynchronizationContext.Current);
+
         public void BeginInvokeOnMainThread(Action action)
         {
             // Send runs the action synchronously and blocks until it finishes, despite the method
-            // name; it uses the calling thread's context, so calling from a thread without one
-            // fails.
-            SynchronizationContext.Current.Send(nul => action(), null);
+            // name; it uses the context captured on the UI thread, so it can be called from
+            // worker threads.
+            UIContext.Send(nul => action(), null);
         }
 
         public void BeginInvokeOnMainThread<TParam>(Action<TParam> action, TParam iv)
         {
-            SynchronizationContext.Current.Send(inv => action((TParam) inv), iv);
+            UIContext.Send(inv => action((TParam) inv), iv);
         }
 
         public void DoOnUIThread(Action action)
         {
-            SynchronizationContext.Current.Send(nul => action(), null);
+            UIContext.Send(nul => action(), null);
         }
 
         public void DoOnUIThread<TParam>(Action<TParam> action, TParam iv)
         {
-            SynchronizationContext.Current.Send(inv => action((TParam) inv), iv);
+            UIContext.Send(inv => action((TParam) inv), iv);
         }
 
         /// <summary>
