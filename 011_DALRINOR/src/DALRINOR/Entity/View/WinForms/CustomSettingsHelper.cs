@@ -51,7 +51,11 @@ namespace DALRINOR.Entity.View.WinForms
             if (customSettings.TryGetValue(key, out valueType))
             {
                 // After a round trip through OnDeserialized every stored value is a string, so
-                // this cast succeeds only when T is string or object.
+                // a string is converted to T when T is not itself string or object.
+                if (valueType is string && !(valueType is T))
+                {
+                    return (T)Convert.ChangeType(valueType, Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T));
+                }
                 return (T)valueType;
             }
 
