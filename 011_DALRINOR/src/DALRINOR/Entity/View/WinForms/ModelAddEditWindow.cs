@@ -43,8 +43,8 @@ namespace DALRINOR.Entity.View.WinForms
 			AutoSize = true;
 
 			// The edit control is built here rather than in the constructor because it is
-			// initialized from BindingContext, which is set after construction; each change adds
-			// another control.
+			// initialized from BindingContext, which is set after construction; each change replaces
+			// the previous control.
 			BindingContextChanged += (sender, args) =>
 			{
 				try
@@ -62,6 +62,7 @@ namespace DALRINOR.Entity.View.WinForms
 					control.Saved += Save_Click;
 					control.Canceled += Cancel_Click;
 
+					RemoveEditControls();
 					Controls.Add(control);
 					control.AdjustLabels();
 
@@ -167,6 +168,7 @@ namespace DALRINOR.Entity.View.WinForms
 			control.Saved += Save_Click;
 			control.Canceled += Cancel_Click;
 
+			RemoveEditControls();
 			Controls.Add(control);
 			control.AdjustLabels();
 		}
@@ -174,6 +176,15 @@ namespace DALRINOR.Entity.View.WinForms
 
 		#region private methods
 
+
+		private void RemoveEditControls()
+		{
+			foreach (ModelEditControl old in Controls.OfType<ModelEditControl>().ToList())
+			{
+				Controls.Remove(old);
+				old.Dispose();
+			}
+		}
 
 		private void Cancel_Click(object sender, EventArgs e)
 		{
