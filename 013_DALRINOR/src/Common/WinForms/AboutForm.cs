@@ -49,12 +49,12 @@ namespace DALRINOR.Common.WinForms
 		}
 
 		public AboutForm( Image logoImage )
-			: this( new SimpleVersionProvider( Assembly.GetExecutingAssembly() ), logoImage, string.Empty )
+			: this( new SimpleVersionProvider( Assembly.GetEntryAssembly() ), logoImage, string.Empty )
 		{
 		}
 
 		public AboutForm( Image logoImage, string additionalText )
-			: this( new SimpleVersionProvider( Assembly.GetExecutingAssembly() ), logoImage, additionalText )
+			: this( new SimpleVersionProvider( Assembly.GetEntryAssembly() ), logoImage, additionalText )
 		{
 		}
 
