@@ -64,6 +64,16 @@ namespace DALRINOR.Common.WinForms.BindingLists
 			get { return _IsSorted; }
 		}
 
+		protected override PropertyDescriptor SortPropertyCore
+		{
+			get { return _SortProperty; }
+		}
+
+		protected override ListSortDirection SortDirectionCore
+		{
+			get { return _SortDirection; }
+		}
+
 
 
 		public bool SortColumns
@@ -93,6 +103,8 @@ namespace DALRINOR.Common.WinForms.BindingLists
 		{
 			var items = Items as List<T>;
 			this._IsSorted = false;
+			this._SortProperty = property;
+			this._SortDirection = direction;
 			// Sorting happens only when the backing store is a List<T> and a property was given.
 			// Otherwise the order is left as is and IsSorted reports false.
 			if (items != null && property != null)
@@ -101,6 +113,7 @@ namespace DALRINOR.Common.WinForms.BindingLists
 				var comparer = new PropertyComparer<T>(property, direction);
 				items.Sort(comparer);
 				this._IsSorted = true;
+				OnListChanged(new ListChangedEventArgs(ListChangedType.Reset, -1));
 			}
 		}
 
@@ -108,10 +121,12 @@ namespace DALRINOR.Common.WinForms.BindingLists
 		{
 			// We'll use TypeDescriptor over reflection to account for string's custom property accessors
 			PropertyDescriptor pd = null;
+			if (_PublicProperties == null)
+				_PublicProperties = GetPublicBrowsableProperties();
 			if (_PublicProperties != null)
 			{
-				// The lookup ignores case. A name that matches no property, or an unset cache,
-				// yields null, and then no sort is applied.
+				// The lookup ignores case. A name that matches no property yields null, and
+				// then no sort is applied.
 				pd = _PublicProperties.Find(property, true);
 			}
 			return pd;
@@ -163,6 +178,8 @@ namespace DALRINOR.Common.WinForms.BindingLists
 			PropertyDescriptorCollection properties = null;
 			if (listAccessors == null)
 			{
+				if (_PublicProperties == null)
+					_PublicProperties = GetPublicBrowsableProperties();
 				properties = _PublicProperties;
 			}
 			else
