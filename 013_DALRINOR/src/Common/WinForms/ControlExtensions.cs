@@ -127,6 +127,7 @@ namespace DALRINOR.Common.WinForms
             };
             
             command.CanExecuteChanged += canExecuteChanged;
+            canExecuteChanged(command, EventArgs.Empty);
             // Unsubscribing on dispose stops the command from holding the control alive.
             control.Disposed += (sender, args) =>
             {
