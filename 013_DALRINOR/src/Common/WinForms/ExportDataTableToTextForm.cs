@@ -161,7 +161,7 @@ namespace DALRINOR.Common.WinForms
 
                     for (var fieldIndex = 0; fieldIndex < _FieldsCheckedListBox.CheckedItems.Count; fieldIndex++)
                     {
-                        if (!line.IsNullOrEmpty())
+                        if (fieldIndex > 0)
                         {
                             line += delimiter;
                         }
