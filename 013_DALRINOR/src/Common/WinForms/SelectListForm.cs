@@ -569,7 +569,7 @@ namespace DALRINOR.Common.WinForms
                     String row = String.Empty;
                     for (int i = 0; i < dataGridViewRow.Cells.Count; i++)
                     {
-                        if (!row.IsNullOrEmpty()) { row += DELIMITER; };
+                        if (i > 0) { row += DELIMITER; };
                         row += dataGridViewRow.Cells[i].Value.ToSafeString();
                     }
                     // Each row, including the last, ends with Environment.NewLine.
