@@ -38,7 +38,9 @@ namespace DALRINOR.Common.WinForms
             if (oldSettingsDirectory.IsNullOrEmpty())
                 return;
 
-            var settingsPath = Directory.EnumerateDirectories(oldSettingsDirectory).Last();
+            var settingsPath = Directory.EnumerateDirectories(oldSettingsDirectory).LastOrDefault();
+            if (settingsPath == null)
+                return;
             string strongNameSettings = Path.Combine(settingsPath, "user.config");
 
             var possibleSettingsFile = Directory.EnumerateFiles(settingsPath);
