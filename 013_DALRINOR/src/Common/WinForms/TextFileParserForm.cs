@@ -257,15 +257,31 @@ namespace DALRINOR.Common.WinForms
             catch (Exception ex)
             {
                 ex.DisplayException(this);
+                return;
             }
 
             // The final parse passes 0 as MaxRows instead of the 15-row preview limit.
             _MaxRowsToParse = 0;
             // A callback is passed so this parse keeps the user's mappings instead of resetting
-            // them. The dialog is closed with OK only once the new table is bound, and
-            // ParseTextFile then returns that table.
+            // them. The dialog is closed with OK only once the new table is bound and its values
+            // pass validation, and ParseTextFile then returns that table.
             ParseDataFile(delegate
             {
+                try
+                {
+                    if (!ValidateImport_MappedItemTypes() || !ValidateImport_StringLength())
+                    {
+                        _MaxRowsToParse = 15;
+                        return;
+                    }
+                }
+                catch (Exception ex)
+                {
+                    ex.DisplayException(this);
+                    _MaxRowsToParse = 15;
+                    return;
+                }
+
                 DialogResult = DialogResult.OK;
                 Close();
             });
@@ -525,6 +541,8 @@ namespace DALRINOR.Common.WinForms
                     Cursor = enabled ? Cursors.Default : Cursors.WaitCursor;
                     _LoadMappingButton.Enabled = enabled;
                     _SaveMappingButton.Enabled = enabled;
+                    _FileFormatComboBox.Enabled = enabled;
+                    _FirstRowHeaderCheckBox.Enabled = enabled;
                     _ColumnMappingGrid.Enabled = enabled;
                     _PreviewGrid.Enabled = enabled;
                     _CancelButton.Enabled = enabled;
