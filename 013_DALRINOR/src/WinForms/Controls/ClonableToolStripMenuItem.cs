@@ -115,7 +115,7 @@ namespace DALRINOR.WinForms.Controls
             {
                 if (item.GetType() != typeof(ToolStripSeparator))
                 {
-                    ((ToolStripDropDownItem)item).Font = this.Font;
+                    ((ToolStripItem)item).Font = this.Font;
                 }
             }
         }
