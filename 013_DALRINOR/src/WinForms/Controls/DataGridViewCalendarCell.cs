@@ -62,13 +62,14 @@ namespace DALRINOR.WinForms.Controls
             // DateTime, not the base class's formatted value.
             base.InitializeEditingControl(rowIndex, initialFormattedValue, dataGridViewCellStyle);
 
-            // The cell's Value must be a DateTime when editing starts; a null or DBNull value
-            // makes the unboxing below throw.
+            // The cell's Value is expected to be a DateTime when editing starts; a null or DBNull
+            // value falls back to the default new-row date.
             var control = this.DataGridView.EditingControl as CalendarEditingControl;
 
             // Set the value of the editing control
             // to the current column value.
-            control.Value = (DateTime)this.Value;
+            var value = this.Value;
+            control.Value = (value == null || value == DBNull.Value) ? (DateTime)this.DefaultNewRowValue : (DateTime)value;
         }
     }
 }
