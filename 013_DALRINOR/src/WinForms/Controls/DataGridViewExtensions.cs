@@ -35,9 +35,9 @@ namespace DALRINOR.WinForms.Controls
             }
 
             // The search starts on the row after the current one. From the last row it restarts at
-            // row 0, so the whole grid is scanned, current row included.
+            // row 0 unless wrapping is turned off, so the whole grid is scanned, current row included.
             int index = grid.CurrentRow.Index + 1;
-            if (index >= grid.Rows.Count) index = 0;
+            if (index >= grid.Rows.Count && !dontWrapAround) index = 0;
 
             for (int rowIndex = index; rowIndex < grid.Rows.Count; rowIndex++)
             {
