@@ -316,7 +316,7 @@ namespace DALRINOR.WinForms.Controls
 					// first item is at view index 4 and the new item is at list index 6, it goes
 					// in at 2. An empty group ignores the index.
 					if (_Groups[group].Key.Items.Count > 0)
-						indexInGroup = index - _Groups[group].Key.Items[0].Index;
+						indexInGroup = Math.Max(0, Math.Min(index - _Groups[group].Key.Items[0].Index, _Groups[group].Key.Items.Count));
 					AddItemToGroupAtIndex(lvi, _Groups[group].Key, indexInGroup);
 				}
 			}
