@@ -143,7 +143,7 @@ namespace DALRINOR.WinForms.Controls
 						BuildTree(root, pathParts);
 					}
 				}
-			else if (_PathProvider.Paths.Count() > 0)
+			else if ((_PathProvider.Paths != null) && (_PathProvider.Paths.Count() > 0))
 			{
 				var firstPart = DALRINOR.Common.Extensions.StringExtensions.PathStringToQueue(_PathProvider.Paths.ElementAt(0)).Dequeue();
 				int rowIndex = _TreeViewGrid.Rows.Count;
