@@ -70,13 +70,13 @@ namespace DALRINOR.WinForms.Controls
     {
       if (e.KeyCode == Keys.Escape)
       {
-        // Escape and Tab are marked as input keys, so the text box receives them instead of
+        // Escape is marked as an input key, so the text box receives it instead of
         // dialog-key processing such as a form's CancelButton.
         e.IsInputKey = true;
       }
       else if (e.KeyCode == Keys.Tab)
       {
-        e.IsInputKey = true;
+        e.IsInputKey = false;
       }
       this.OnPreviewKeyDown(e);
     }
