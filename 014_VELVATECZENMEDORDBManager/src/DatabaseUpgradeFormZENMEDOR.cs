@@ -221,6 +221,12 @@ namespace VELVATEC.ZENMEDOR.DBManager
                 catch (Exception ex)
                 {
                     CommonUtils.DisplayException(ex, this);
+                    this.DoOnUIThread((MethodInvoker)
+                            delegate
+                            {
+                                ToggleBusy(false);
+                                ToggleControlsForConnection(false);
+                            });
                 }
             });
 
