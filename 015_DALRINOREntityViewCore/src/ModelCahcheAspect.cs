@@ -19,10 +19,6 @@ namespace DALRINOR.Entity.View.Core
         {
             _ModelService = model;
 
-            EditEnded += (sender, args) =>
-                {
-                    Save();
-                };
             // Every IsDirty assignment is passed on to the model service. If that raises
             // PropertyChanged named IsDirty on the model, Model_OnPropertyChanged ignores the
             // name, so there is no loop.
