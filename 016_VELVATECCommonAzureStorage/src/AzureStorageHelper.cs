@@ -20,10 +20,11 @@ namespace VELVATEC.Common.AzureStorage
     {
         private string _ConnectionString;
         /// <summary>
-        /// Holds blobs of whichever container was listed last; delete and download reuse it without
-        /// checking the container key, so list the target container first.
+        /// Holds blobs of whichever container was listed last; delete and download reuse it only
+        /// when it was listed for the same container key.
         /// </summary>
         private Dictionary<string, CloudBlockBlob> _CloudBlockBlobList;
+        private string _CloudBlockBlobListKey;
         /// <summary>
         /// Stays null until RetrieveContainerInfoList runs; create and update only touch it once it
         /// exists.
@@ -83,10 +84,10 @@ namespace VELVATEC.Common.AzureStorage
             // Throws if the container already exists, so no metadata is written in that case.
             container.Create();
 
-            container.Metadata.Add("Agency", agency);
-            // A null agency or URL goes to the metadata as given; the cached ContainerInfo maps
+            if (!agency.IsNullOrEmpty()) container.Metadata.Add("Agency", agency);
+            // A null or empty agency or URL is left out of the metadata; the cached ContainerInfo maps
             // null or empty to UNKNOWN.
-            container.Metadata.Add("sf_url", salesforceURL);
+            if (!salesforceURL.IsNullOrEmpty()) container.Metadata.Add("sf_url", salesforceURL);
 
             container.SetMetadata();
 
@@ -138,8 +139,8 @@ namespace VELVATEC.Common.AzureStorage
 
         public void DeleteFileFromContainer(string containerKey, string fileName)
         {
-            // Lists only when nothing is cached; a cache from another container is used as is.
-            if (_CloudBlockBlobList == null)
+            // Lists only when nothing is cached for this container.
+            if (_CloudBlockBlobList == null || _CloudBlockBlobListKey != containerKey)
                 GetBlobList(containerKey);
 
             if (!_CloudBlockBlobList.ContainsKey(fileName)) throw new ArgumentException("Invalid file name");
@@ -149,7 +150,7 @@ namespace VELVATEC.Common.AzureStorage
 
         public void DownloadFileFromContainer(string containerKey, string fileName, string destinationPath)
         {
-            if (_CloudBlockBlobList == null)
+            if (_CloudBlockBlobList == null || _CloudBlockBlobListKey != containerKey)
                 GetBlobList(containerKey);
 
             if (!_CloudBlockBlobList.ContainsKey(fileName)) throw new ArgumentException("Invalid file name");
@@ -164,9 +165,9 @@ namespace VELVATEC.Common.AzureStorage
             var basePrefix = basePath.EndsWith(Path.DirectorySeparatorChar.ToString()) ? basePath : basePath + Path.DirectorySeparatorChar;
             if (!toFilePath.StartsWith(basePrefix, StringComparison.OrdinalIgnoreCase)) throw new ArgumentException("Invalid file name");
 
-            if (!Directory.Exists(destinationPath))
+            if (!Directory.Exists(Path.GetDirectoryName(toFilePath)))
             {
-                Directory.CreateDirectory(destinationPath);
+                Directory.CreateDirectory(Path.GetDirectoryName(toFilePath));
             }
             var blob = _CloudBlockBlobList[fileName];
             // Deletes first because OpenWrite does not truncate; a shorter download would keep the
@@ -213,6 +214,7 @@ namespace VELVATEC.Common.AzureStorage
             // Replaces the cache on every call, so a filtered list also limits what delete and
             // download can find.
             _CloudBlockBlobList = new Dictionary<string, CloudBlockBlob>();
+            _CloudBlockBlobListKey = containerKey;
             var container = GetBlobClient().GetContainerReference(containerKey);
             // Flat listing returns blobs in virtual folders with their full names, e.g. "a/b.txt".
             var items = container.ListBlobs(null, true);
