@@ -366,9 +366,13 @@ namespace VELVATEC.ZENMEDOR.Core.BidLetting
             var dict = new Dictionary<BidRankingInfo, decimal>();
             foreach (DataRow r in _BidRankData.Rows)
             {
+                if (r["Rank"].ToSafeString().IsNullOrEmpty())
+                {
+                    continue;
+                }
                 var rank = int.Parse(r["Rank"].ToString());
-                // Rows with rank 0 are skipped. int.Parse throws on an empty Rank, unlike the
-                // ranking step, which skips such rows.
+                // Rows with rank 0 are skipped. Rows with an empty Rank are skipped above, as the
+                // ranking step does.
                 if (rank > 0) //bid ranking info table also has eng estimate info, so skip it
                 {
                     var vendorID = r["ID"].ToString();
