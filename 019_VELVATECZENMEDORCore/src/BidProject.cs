@@ -626,22 +626,25 @@ namespace VELVATEC.ZENMEDOR.Core
             newRow["Units"] = payItem.Units;
             newRow["Quantity"] = quantity;
             newRow["EstPrice"] = unitPrice;
-            // Max, Min and Average throw on an empty sequence, so any row reaching here needs at
-            // least one bidder.
-            newRow["HighBid"] = bidderBids.Max(b => b.BidPrice);
-            newRow["LowBid"] = bidderBids.Min(b => b.BidPrice);
-            var avg = bidderBids.Average(b => b.BidPrice);
-            newRow["AvgBid"] = avg;
-            var std = bidderBids.Select(b => (double)b.BidPrice).ToList().StandardDeviation();
-            newRow["StandardDev"] = std;
-            // PctDev is the standard deviation relative to the average bid. With an average of 100
-            // and a deviation of 15 it is 0.15. An average of zero or less leaves 0.
-            var pctDev = 0.0;
-            if (avg > 0)
+            // Max, Min and Average throw on an empty sequence, so the bid statistics are filled
+            // only when there is at least one bidder.
+            if (bidderBids.Count > 0)
             {
-                pctDev = std / (double)avg;
+                newRow["HighBid"] = bidderBids.Max(b => b.BidPrice);
+                newRow["LowBid"] = bidderBids.Min(b => b.BidPrice);
+                var avg = bidderBids.Average(b => b.BidPrice);
+                newRow["AvgBid"] = avg;
+                var std = bidderBids.Select(b => (double)b.BidPrice).ToList().StandardDeviation();
+                newRow["StandardDev"] = std;
+                // PctDev is the standard deviation relative to the average bid. With an average of 100
+                // and a deviation of 15 it is 0.15. An average of zero or less leaves 0.
+                var pctDev = 0.0;
+                if (avg > 0)
+                {
+                    pctDev = std / (double)avg;
+                }
+                newRow["PctDev"] = pctDev;
             }
-            newRow["PctDev"] = pctDev;
             newRow["BidItemID"] = bidItemID;
             newRow["IsMiscCode"] = payItem.IsJALLETECMiscCode;
         }
@@ -1096,7 +1099,7 @@ namespace VELVATEC.ZENMEDOR.Core
                 var phone = columns[ExportFileBidderColumn.Phone];
                 var extension = columns[ExportFileBidderColumn.Extension];
                 var fax = columns[ExportFileBidderColumn.Fax];
-                var email = columns[ExportFileBidderColumn.Extension];
+                var email = columns[ExportFileBidderColumn.Email];
                 var vendor = new Vendor(ID, name, address, city, state, zip, contact, phone, extension, fax, email,
                     false, string.Empty, string.Empty);
 
