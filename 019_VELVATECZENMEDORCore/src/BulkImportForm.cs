@@ -208,7 +208,7 @@ namespace VELVATEC.ZENMEDOR.Core
 						_BulkImporter.ProgressChanged += (s, ea) => { statusForm.UpdateProgress(ea.ProgressPercentage); statusForm.SetSubStatus(ea.UserState.ToString()); };
 
 						this.DoOnUIThread(() => { statusForm.Text = "Status: Loading Selected Contracts"; });
-						_BulkImporter.LoadSelectedContracts(_GroupTextBox.Text, true);
+						_BulkImporter.LoadSelectedContracts(_GroupTextBox.Text, _OverwriteCheckBox.Checked);
 						allGood = true;
 
 						// The folder is remembered only after a load that did not throw.
@@ -239,9 +239,9 @@ namespace VELVATEC.ZENMEDOR.Core
 
 						using (DataView view = new DataView(_ContractDataTable))
 						{
-							// Boolean column compared with 1 selects the failed rows. ToTable
+							// Boolean column compared with true selects the failed rows. ToTable
 							// hands the failure dialog a separate copy of them.
-							view.RowFilter = "Failed=1";
+							view.RowFilter = "Failed=true";
 							using (BulkImportFailureForm form = new BulkImportFailureForm(view.ToTable()))
 								form.ShowDialog(this);
 						}
