@@ -166,7 +166,7 @@ namespace VELVATEC.ZENMEDOR.Core
             }
 
             // Validate ID.
-            List<int> existingIDs = _ExistingCategories.Select(c => c.ID).ToList();
+            List<int> existingIDs = _ExistingCategories.Where(c => !ReferenceEquals(c, _Category)).Select(c => c.ID).ToList();
             // A new category may not reuse any existing ID. An edited one may keep its own ID but
             // not take another's: editing 12 and keeping 12 passes, while changing to 7 fails when
             // 7 exists.
@@ -180,7 +180,7 @@ namespace VELVATEC.ZENMEDOR.Core
             }
 
             // Validate Description.
-            List<string> existingDescriptions = _ExistingCategories.Select(c => c.Description1.ToLower()).ToList();
+            List<string> existingDescriptions = _ExistingCategories.Where(c => !ReferenceEquals(c, _Category)).Select(c => c.Description1.ToLower()).ToList();
             if ((_IsNew && existingDescriptions.Contains(_Category.Description1.ToLower()))
                 || (!_IsNew && existingDescriptions.Contains(_Category.Description1.ToLower())
                     && !_Category.Description1.EqualsIgnoreCase(_OriginalCategoryDescription)))
