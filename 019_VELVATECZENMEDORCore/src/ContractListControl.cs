@@ -1155,9 +1155,14 @@ namespace VELVATEC.ZENMEDOR.Core
 			_YearComboBox.Enabled = enabled;
 			_GroupComboBox.Enabled = enabled;
 			_ProjectTypeComboBox.Enabled = enabled;
+			_CheckedOutByComboBox.Enabled = enabled;
 
 			_ActiveOnlyRadioButton.Enabled = enabled;
 			_InactiveOnlyRadioButton.Enabled = enabled;
+
+			_JALLETECOnlyRadioButton.Enabled = enabled;
+			_LocalOnlyRadioButton.Enabled = enabled;
+			_BothRadioButton.Enabled = enabled;
 
 			_SearchTextBox.Enabled = enabled;
 
