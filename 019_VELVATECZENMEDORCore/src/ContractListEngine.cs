@@ -28,9 +28,9 @@ namespace VELVATEC.ZENMEDOR.Core {
 		}
 
 		/// <summary>
-		/// This overload ignores its argument and always builds an admin list.
+		/// This overload builds an admin list when asked, otherwise a plain list.
 		/// </summary>
-		protected ContractListEngine(bool adminCheckoutList) : this(true, -1) { }
+		protected ContractListEngine(bool adminCheckoutList) : this(adminCheckoutList, 0) { }
 		protected ContractListEngine() : this(false, 0) { }
 
 		internal List<string> GetCheckedOutByData(bool inactiveOnly) {
