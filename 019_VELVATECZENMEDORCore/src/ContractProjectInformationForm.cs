@@ -391,14 +391,14 @@ namespace VELVATEC.ZENMEDOR.Core
 		/// </summary>
 		public void UpdateReadOnlyStatus()
 		{
-			bool readOnly = _Contract.IsReadOnly(ZENMEDOROverseer.UserInfo.ID);
+			bool readOnly = _Contract.IsReadOnly(ZENMEDOROverseer.UserInfo.ID) || _ReadOnly;
 
 			UpdateContractReadOnlyStatus(readOnly);
 
 			_ContractPropertyGrid.Refresh();
 			_AddProjectButton.Enabled = !readOnly;
 
-			readOnly = _CurrentProject.IsReadOnly(ZENMEDOROverseer.UserInfo.ID);
+			readOnly = _CurrentProject.IsReadOnly(ZENMEDOROverseer.UserInfo.ID) || _ReadOnly;
 
 			UpdateProjectReadOnlyStatus(readOnly);
 			_ProjectPropertyGrid.Refresh();
