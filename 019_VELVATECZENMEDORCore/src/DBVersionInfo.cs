@@ -154,7 +154,7 @@ namespace VELVATEC.ZENMEDOR.Core
                 {
                     needToReBootstrap = true;
 
-                    CommonDBUtils.DropStoredProcedure(connectionInfo, Resources.DBVersionInfo_GetMinAppVersion_FunctionName);
+                    CommonDBUtils.DropFunction(connectionInfo, Resources.DBVersionInfo_GetMinAppVersion_FunctionName);
                 }
 
                 existingProcedure = CommonDBUtils.GetProcedureScript(connectionInfo, Resources.DBVersionInfo_DBVersionInfo_UpdateDBVersion_ProcName).Replace(" ", string.Empty).ToLower();
