@@ -228,7 +228,7 @@ namespace VELVATEC.ZENMEDOR.Core
         }
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return ID.GetHashCode();
         }
         #endregion Equality functions
 
