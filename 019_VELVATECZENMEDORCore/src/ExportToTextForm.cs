@@ -226,7 +226,7 @@ namespace VELVATEC.ZENMEDOR.Core
 
           for (int i = 0; i < _FieldsCheckedListBox.CheckedItems.Count; i++)
           {
-            if (!line.IsNullOrEmpty())
+            if (i > 0)
               line += delimiter;
 			  
             // Checked item text is used as the column name to look up, so list items must stay
