@@ -1483,7 +1483,7 @@ namespace VELVATEC.ZENMEDOR.Core
                     }
                 }
 
-                _JobSummary.Update(JobItemList);
+                _JobSummary?.Update(JobItemList);
             }
             else if (updateType == JobSummaryUpdateType.PayEstimate)
             {
@@ -1529,11 +1529,11 @@ namespace VELVATEC.ZENMEDOR.Core
                     }
                 }
                 
-                _JobSummary.Update(JobItemList, _Estimates);
+                _JobSummary?.Update(JobItemList, _Estimates);
             }
             else if (updateType == JobSummaryUpdateType.ContractMod)
             {
-                _JobSummary.Update(JobItemList, true);
+                _JobSummary?.Update(JobItemList, true);
             }
         }
 
