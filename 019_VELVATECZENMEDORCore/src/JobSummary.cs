@@ -198,7 +198,7 @@ namespace VELVATEC.ZENMEDOR.Core
 
             /////// Adjust the Paid amount by subtracting the Retained amount ///////
 
-            _Paid -= _Retained;
+            this.Paid = _Paid - _Retained;
             // Paid shown in the table is net of retainage. For example, gross paid of 1,000 with
             // 50 retained gives 950.
             row = _SummaryTable.AsEnumerable().Where(r => r["Caption"].ToString() == CAPTION_PAID).First();
@@ -238,7 +238,8 @@ namespace VELVATEC.ZENMEDOR.Core
 
                 _Placed += ji.Price * ji.QtyPlaced;
 
-                _Withheld += ji.Price * ji.QtyWithheld;
+                if (ji.QtyWithheld > 0.0M)
+                    _Withheld += ji.Price * ji.QtyWithheld;
             }
 
             // The Paid adjustment below depends on Retained being fully summed first.
@@ -352,6 +353,10 @@ namespace VELVATEC.ZENMEDOR.Core
             // ContractTotal has no setter, so the change is announced here by hand. Existing Pct
             // values were already recomputed above.
             OnPropertyChanged("ContractTotal");
+            OnPropertyChanged("PaidPct");
+            OnPropertyChanged("PlacedPct");
+            OnPropertyChanged("RetainedPct");
+            OnPropertyChanged("WithheldPct");
         }
 
         #endregion
@@ -441,10 +446,10 @@ namespace VELVATEC.ZENMEDOR.Core
             // A Disposing handler that calls Dispose again reenters here while _Disposed is still
             // false. This flag keeps Disposing from being raised twice.
             if (_OnDisposingRaised) return; // protect against re-entrancy
+            _OnDisposingRaised = true;
             EventHandler handler = Disposing;
             if (null != handler)
                 handler(this, EventArgs.Empty);
-            _OnDisposingRaised = true;
         }
         #endregion IDisposable Members
     }
