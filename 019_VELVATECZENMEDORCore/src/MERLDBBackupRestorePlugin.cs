@@ -84,6 +84,7 @@ namespace VELVATEC.ZENMEDOR.Core
 							{
 								var dbVer = DBVersionInfo.Load(dbConn);
 								_dbVer = dbVer.CurrentDBVersion.ToString();
+								_dbVerInfo = null;
 							}
 							_connStr = dbConn.ADONETConnectionString;
 						}
@@ -121,6 +122,7 @@ namespace VELVATEC.ZENMEDOR.Core
                         {
                             var dbVer = DBVersionInfo.Load(dbConn);
                             _dbVer = dbVer.CurrentDBVersion.ToString();
+                            _dbVerInfo = null;
                         }
                         _connStr = dbConn.ADONETConnectionString;
 
