@@ -487,7 +487,7 @@ namespace VELVATEC.ZENMEDOR.Core.Reports
         /// Get Hashcode
         /// </summary>
         public override int GetHashCode() {
-            return base.GetHashCode();
+            return (_ID == null) ? 0 : _ID.GetHashCode();
         }
 
         /// <summary>
