@@ -231,7 +231,8 @@ namespace VELVATEC.ZENMEDOR.Core
       bool needToUpdateUserPerms = false;
       _UserInfo.Save();
 
-      if (!_OriginalFirstName.EqualsIgnoreCase(_UserInfo.FirstName) || !_OriginalLastName.EqualsIgnoreCase(_UserInfo.LastName))
+      if (!_OriginalFirstName.EqualsIgnoreCase(_UserInfo.FirstName) || !_OriginalLastName.EqualsIgnoreCase(_UserInfo.LastName)
+          || !_OriginalUserName.EqualsIgnoreCase(_UserInfo.UserName) || _OriginalIsPowerUser != _UserInfo.IsPowerUser)
         needToUpdateUserPerms = true;
       else if (!_AddingNewUser)
       { // Determine differences in Perms
