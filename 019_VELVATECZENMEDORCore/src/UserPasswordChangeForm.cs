@@ -127,7 +127,7 @@ namespace VELVATEC.ZENMEDOR.Core
                     return;
                 }
                 // Checked after the new-password rules, so those warnings come first.
-                if (_RequireCurrentPassword && !currentPassword.Equals(_userInfo.Password, StringComparison.OrdinalIgnoreCase))
+                if (_RequireCurrentPassword && !Security.CreateHashString(_userInfo.UserName, currentPassword).Equals(_userInfo.Password, StringComparison.OrdinalIgnoreCase))
                 {
                     MessageBox.Show(this, "Incorrect Current Password entered.", "Change Password", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     _CurrentPasswordTextBox.Focus();
