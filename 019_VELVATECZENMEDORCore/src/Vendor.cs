@@ -733,7 +733,11 @@ namespace VELVATEC.ZENMEDOR.Core
         /// </returns>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            unchecked
+            {
+                return ((this._ID == null ? 0 : this._ID.GetHashCode()) * 397) ^
+                       (this._Name == null ? 0 : this._Name.GetHashCode());
+            }
         }
 
         #endregion
