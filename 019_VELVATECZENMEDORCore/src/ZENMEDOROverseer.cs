@@ -45,18 +45,19 @@ namespace VELVATEC.ZENMEDOR.Core
 			{
 				if( _AzureContainerKey != value )
 				{
-					// The field changes before the save. If the save fails, the failure is only
-					// traced, so the new key stays in memory while the table keeps the old one.
-					_AzureContainerKey = value;
+					// The field changes only after the save succeeds. If the save fails, the failure is
+					// traced and rethrown, so memory and the table keep the same key.
 					try
 					{
 						// TRUNCATE before INSERT keeps dbo.zlkCloudKey at a single row, which the
 						// single-value SELECT in InitializeAzureStuff reads back.
-						DAL.Inline.ExecuteNonQuery(_DBConnectionProvider,  "TRUNCATE TABLE dbo.zlkCloudKey;INSERT INTO dbo.zlkCloudKey SELECT @key", "@key", _AzureContainerKey );
+						DAL.Inline.ExecuteNonQuery(_DBConnectionProvider,  "TRUNCATE TABLE dbo.zlkCloudKey;INSERT INTO dbo.zlkCloudKey SELECT @key", "@key", value );
+						_AzureContainerKey = value;
 					}
 					catch( Exception exc )
 					{
 						System.Diagnostics.Trace.WriteLine(String.Format("Swallowed exception ({0}) Saving AzureContainerKey to db: {1}", exc.GetType().Name, exc.ToHumanReadableString() ), typeof(ZENMEDOROverseer).Name);	
+						throw;
 					}
 				}
 			}
