@@ -244,9 +244,14 @@ namespace VELVATEC.ZENMEDOR
                 Properties.Settings.Default.ZENMEDORDatabase = _MasterConnectionInfo.Database;
             }
 
+            if (Properties.Settings.Default.ZENMEDORUser != _MasterConnectionInfo.Username)
+            {
+                Properties.Settings.Default.ZENMEDORUser = _MasterConnectionInfo.Username;
+            }
+
             // This is encrypted with the stored ZENMEDORUser, the same value the decrypt in
             // ConnectionInfo uses. The two must stay paired, or the stored password will not
-            // decrypt. The connection's own user name is never written back here.
+            // decrypt. The connection's own user name is written back just above.
             string encryptedPassword = Security.ReversableEncrypt(Properties.Settings.Default.ZENMEDORUser, _MasterConnectionInfo.Password);
 
             if (Properties.Settings.Default.ZENMEDORUserPassword != encryptedPassword)
