@@ -16,7 +16,7 @@ namespace DALRINOR.Common.Extensions.PCL
 
 		public static string To3DigitString(this Version version)
 		{
-			return string.Format("{0}.{1}.{2}", version.Major, version.Minor, version.Revision);
+			return string.Format("{0}.{1}.{2}", version.Major, version.Minor, version.Build);
 		}
 
 		/// <summary>
