@@ -60,6 +60,8 @@ namespace DALRINOR.Common.Extensions.PCL
             // GetRuntimeField finds a field only when ToString yields a single declared member
             // name.
             var fieldInfo = enumType.GetRuntimeField(enumString);
+            if (fieldInfo == null)
+                return enumString;
 
             var descr =Description(fieldInfo);
             // An empty description is treated like a missing one, so the raw enum name is shown.
@@ -92,7 +94,7 @@ namespace DALRINOR.Common.Extensions.PCL
 			// instead, which in turn falls back to the split camel-case name. For example,
 			// "FirstName" becomes "First Name" via SplitCamelCase.
 			if (descr == info.Name)
-				descr = info.DisplayName();
+				descr = propInfo.DisplayName();
 			return descr;
 		}
 
