@@ -10,7 +10,7 @@ namespace DALRINOR.Common.Extensions.PCL
         private static readonly Regex _GuidPatternRegex;
         static StringExtensions()
         {
-            var pattern = @"[a-fA-F0-9]{8}(-[a-fA-F0-9]{4}){3}-[a-fA-F0-9]{12}";
+            var pattern = @"^[a-fA-F0-9]{8}(-[a-fA-F0-9]{4}){3}-[a-fA-F0-9]{12}$";
             _GuidPatternRegex = new Regex(pattern);
         }
 
