@@ -27,6 +27,11 @@ namespace DALRINOR.Common.AzureStorage {
 		/// </summary>
 		private Dictionary<string, BlobClient> _BlobClientList;
 		/// <summary>
+		/// Container key of an unfiltered listing held in _BlobClientList; null after a filtered
+		/// listing.
+		/// </summary>
+		private string _BlobClientListContainerKey;
+		/// <summary>
 		/// Stays null until RetrieveContainerInfoList runs; the create and update methods change it
 		/// only after that.
 		/// </summary>
@@ -96,18 +101,18 @@ namespace DALRINOR.Common.AzureStorage {
 		}
 
 		public void CreateContainer(ContainerInfo info) {
-			// The returned task is not awaited, so this returns before the container exists and
-			// its errors are not seen by the caller.
-			CreateContainer(info.Key, info.Agency, info.URL);
+			// The task is waited on off the caller's context, so this returns after the container
+			// exists, its errors reach the caller, and a UI thread caller does not deadlock.
+			Task.Run(() => CreateContainer(info.Key, info.Agency, info.URL)).GetAwaiter().GetResult();
 		}
 
 		public void CreateContainer(string key, string agency) {
-			CreateContainer(key, agency, string.Empty);
+			Task.Run(() => CreateContainer(key, agency, string.Empty)).GetAwaiter().GetResult();
 		}
 
 		public void CreateContainer(string key) {
 			// With no agency given, the container is tagged "DALRINOR" rather than UNKNOWN.
-			CreateContainer(key, "DALRINOR", string.Empty);
+			Task.Run(() => CreateContainer(key, "DALRINOR", string.Empty)).GetAwaiter().GetResult();
 		}
 
 		public bool ContainerKeyIsValid(string key) {
@@ -124,9 +129,8 @@ namespace DALRINOR.Common.AzureStorage {
 			var container = blobClient.GetBlobContainerClient(key);
 
 			if(container.ExistsAsync().Result) {
-				// The delete is started but not awaited, so the container may still exist when
-				// this returns.
-				container.DeleteAsync();
+				// The delete is waited on, so its errors reach the caller.
+				container.DeleteAsync().GetAwaiter().GetResult();
 			}
 		}
 
@@ -149,9 +153,9 @@ namespace DALRINOR.Common.AzureStorage {
 		/// <param name="fileName"></param>
 		/// <param name="destinationPath"></param>
 		public async Task DownloadFileFromContainer(string containerKey, string fileName, string destinationPath) {
-			// The cached list is built only when it is null. A list from a different container is
-			// reused, and a file missing from it gives "Invalid file name".
-			if(_BlobClientList == null) {
+			// The cached list is rebuilt when it is null or does not hold an unfiltered listing of
+			// this container, and a file missing from it gives "Invalid file name".
+			if(_BlobClientList == null || _BlobClientListContainerKey != containerKey) {
 				await GetBlobList(containerKey);
 			}
 
@@ -205,6 +209,7 @@ namespace DALRINOR.Common.AzureStorage {
 			// The shared cache is replaced on every call, even when an extension filter leaves
 			// only some of the blobs in it.
 			_BlobClientList = new Dictionary<string, BlobClient>();
+			_BlobClientListContainerKey = null;
 
 			var blobClient = GetBlobClient();
 			var container = blobClient.GetBlobContainerClient(containerKey);
@@ -214,6 +219,8 @@ namespace DALRINOR.Common.AzureStorage {
 					_BlobClientList.Add(item.Name, item);
 				}
 			}
+
+			_BlobClientListContainerKey = extension.IsNullOrEmpty() ? containerKey : null;
 
 			return _BlobClientList.Keys.ToList();
 		}
@@ -385,7 +392,7 @@ namespace DALRINOR.Common.AzureStorage {
 		}
 
 		public async Task DownloadFileFromContainer(Stream dataStream, string containerKey, string fileName, string destinationPath, string blobPathToFile) {
-			if(_BlobClientList == null) {
+			if(_BlobClientList == null || _BlobClientListContainerKey != containerKey) {
 				await GetBlobList(containerKey);
 			}
 
