@@ -2761,8 +2761,11 @@ namespace DALRINOR.Entity.Storage.TSQL
                 //Perform the restore
                 appSql.PercentComplete += new PercentCompleteEventHandler(Restore_PercentComplete);
                 // The restore runs on a new connection that uses the supplied username and
-                // password, so it does not reuse the server object created above.
-                ServerConnection sc = new ServerConnection(connectionInfo.Server, connectionInfo.Username, connectionInfo.Password);
+                // password, or Windows authentication when that is selected, so it does not reuse
+                // the server object created above.
+                ServerConnection sc = connectionInfo.UseWindowsAuthentication
+                    ? new ServerConnection(connectionInfo.Server)
+                    : new ServerConnection(connectionInfo.Server, connectionInfo.Username, connectionInfo.Password);
                 //Default command timeout is 30 seconds, set it to 20 minutes for this operation.
                 sc.StatementTimeout = 1200;
                 // From this point on, server refers to the connection with the extended timeout.
@@ -2872,8 +2875,10 @@ namespace DALRINOR.Entity.Storage.TSQL
             }
 
             Server server = SMO.GetSMOServer(connectionInfo);
-            // The new folder is assigned to the object without calling Alter here.
+            // Alter writes the new folder to the server, and Refresh reloads the cached properties.
             server.BackupDirectory = folder;
+            server.Alter();
+            server.Refresh();
         }
 
         /// <summary>
