@@ -91,14 +91,15 @@ namespace DALRINOR.Entity.Storage.TSQL.ScriptEngine
 
                 // in memory store of all default values, used for NOT NULL cols
                 var defaultValues = new Dictionary<string, string>();
+                var functionDefaults = new Dictionary<string, string>();
 
                 using (var cmd = (SqlCommand)transaction.CreateCommand())
                 {
                     cmd.CommandType = CommandType.Text;
-                    // Only the dbo schema is searched, and the name comes from the raw tableName.
-                    // A bracketed or schema-qualified name finds no defaults.
-                    cmd.CommandText = "select COLUMN_NAME, COLUMN_DEFAULT from INFORMATION_SCHEMA.COLUMNS where TABLE_SCHEMA = 'dbo' and TABLE_NAME = @tableName and COLUMN_DEFAULT is not null";
-                    cmd.Parameters.AddWithValue("@tableName", tableName);
+                    // The schema and name are resolved from the quoted table name, the same way
+                    // the table itself is selected.
+                    cmd.CommandText = "select COLUMN_NAME, COLUMN_DEFAULT from INFORMATION_SCHEMA.COLUMNS where TABLE_SCHEMA = OBJECT_SCHEMA_NAME(OBJECT_ID(@tableName)) and TABLE_NAME = OBJECT_NAME(OBJECT_ID(@tableName)) and COLUMN_DEFAULT is not null";
+                    cmd.Parameters.AddWithValue("@tableName", quotedTableName);
                     using (var reader = cmd.ExecuteReader())
                     {
                         if (reader.HasRows)
@@ -106,6 +107,7 @@ namespace DALRINOR.Entity.Storage.TSQL.ScriptEngine
                             while (reader.Read())
                             {
                                 var defVal = reader["COLUMN_DEFAULT"].ToString();
+                                if (Regex.IsMatch(defVal, @"\w\s*\(")) functionDefaults.Add(reader["COLUMN_NAME"].ToString(), defVal);
                                 // SQL Server stores defaults in wrapped form. For example,
                                 // "(('abc'))" becomes "abc" and "((0))" becomes "0". Any
                                 // parentheses or quotes inside the value are also removed.
@@ -113,6 +115,14 @@ namespace DALRINOR.Entity.Storage.TSQL.ScriptEngine
                                 defaultValues.Add(reader["COLUMN_NAME"].ToString(), defVal);
                             }
                         }
+                    }
+
+                    // Defaults that call a function are evaluated on the server.
+                    foreach (var fn in functionDefaults)
+                    {
+                        cmd.Parameters.Clear();
+                        cmd.CommandText = "select " + fn.Value;
+                        defaultValues[fn.Key] = Convert.ToString(cmd.ExecuteScalar());
                     }
                 }
 
@@ -241,8 +251,7 @@ namespace DALRINOR.Entity.Storage.TSQL.ScriptEngine
                             {
                                 // Trailing columns missing from the line get their default. If a
                                 // NOT NULL column has no default, it gets the CLR default for its
-                                // type, such as 0 or false. For a string column this call throws,
-                                // because string has no parameterless constructor.
+                                // type, such as 0 or false. A string column gets an empty string.
                                 var col = dt.Columns[j];
                                 if (!col.AllowDBNull)
                                 {
@@ -251,7 +260,7 @@ namespace DALRINOR.Entity.Storage.TSQL.ScriptEngine
                                         if (dt.Columns[j].DataType == typeof(bool)) row[j] = defaultValues[col.ColumnName] == "1";
                                         else row[j] = Convert.ChangeType(defaultValues[col.ColumnName], dt.Columns[j].DataType);
                                     }
-                                    else row[j] = Activator.CreateInstance(dt.Columns[j].DataType);
+                                    else row[j] = dt.Columns[j].DataType == typeof(string) ? string.Empty : Activator.CreateInstance(dt.Columns[j].DataType);
                                 }
                             }
 
