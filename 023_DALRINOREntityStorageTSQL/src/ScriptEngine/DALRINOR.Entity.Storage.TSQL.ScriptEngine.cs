@@ -55,7 +55,7 @@ namespace DALRINOR.Entity.Storage.TSQL.ScriptEngine
 			var handlers = AsyncException;
 			if (handlers != null)
 			{
-				SynchronizationContext sc = _SyncContext != null ? _SyncContext : SynchronizationContext.Current;
+				SynchronizationContext sc = _SyncContext != null ? _SyncContext : (SynchronizationContext.Current ?? new SynchronizationContext());
 				sc.Send(delegate
 				{
 					handlers(this, ex);
@@ -78,9 +78,9 @@ namespace DALRINOR.Entity.Storage.TSQL.ScriptEngine
 			{
 				try
 				{
-					// Post needs a non-null _SyncContext here. Exceptions thrown by Post are
-					// reported through OnAsyncException.
-					_SyncContext.Post(delegate
+					// Post falls back to the default context when _SyncContext is null. Exceptions
+					// thrown by Post are reported through OnAsyncException.
+					(_SyncContext ?? new SynchronizationContext()).Post(delegate
 					{
 						if (finished != null)
 						{
@@ -119,7 +119,7 @@ namespace DALRINOR.Entity.Storage.TSQL.ScriptEngine
 			if (handlers != null)
 			{
 				e = new ProgressChangedEventArgs(progressPercentage, filename);
-				SynchronizationContext sc = _SyncContext != null ? _SyncContext : SynchronizationContext.Current;
+				SynchronizationContext sc = _SyncContext != null ? _SyncContext : (SynchronizationContext.Current ?? new SynchronizationContext());
 				sc.Send(delegate
 				{
 					handlers(this, e);
