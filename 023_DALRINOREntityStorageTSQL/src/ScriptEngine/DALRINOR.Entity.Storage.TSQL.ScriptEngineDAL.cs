@@ -132,9 +132,9 @@ namespace DALRINOR.Entity.Storage.TSQL.ScriptEngine
 					if (!transactionHadIssues)
 					{
 						scriptEngine.OnProgressChanged("DBVersionInfo Update", 100, 100);
-						// The stored version becomes the first script's version. GetScriptsToRun
-						// yields scripts in ascending order, so that is the lowest pending one.
-						scriptEngine.DBVersionProvider.SetVersion(scripts.First().DBVersion);
+						// The stored version becomes the last script's version. GetScriptsToRun
+						// yields scripts in ascending order, so that is the highest one run.
+						scriptEngine.DBVersionProvider.SetVersion(scripts.Last().DBVersion);
 					}
 				}
 			}
