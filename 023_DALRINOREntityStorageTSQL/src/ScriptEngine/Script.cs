@@ -25,7 +25,7 @@ namespace DALRINOR.Entity.Storage.TSQL.ScriptEngine
         /// <summary>
         /// USE [schema]
         /// </summary>
-        private static readonly Regex UseStatementRegex = new Regex(@"^\s*use\s+\[?\w+\]?\s*;?", RegexOptions.CultureInvariant | RegexOptions.IgnoreCase);
+        private static readonly Regex UseStatementRegex = new Regex(@"^\s*use\s+\[?\w+\]?\s*;?", RegexOptions.CultureInvariant | RegexOptions.IgnoreCase | RegexOptions.Multiline);
 
 
         #region managed by the ScriptEngine library - interface methods are specialised in subclasses
@@ -137,9 +137,8 @@ namespace DALRINOR.Entity.Storage.TSQL.ScriptEngine
 
         public override int GetHashCode()
         {
-            // Uses reference identity, not the path. Two scripts that are Equal can have different
-            // hash codes, so hashed collections may treat them as distinct.
-            return base.GetHashCode();
+            // Uses the relative path, consistent with Equals.
+            return this._RelativePath.GetHashCode();
         }
         /// <summary>
         /// gets contents
@@ -170,8 +169,8 @@ namespace DALRINOR.Entity.Storage.TSQL.ScriptEngine
         /// <returns></returns>
         public static string RemoveUseStatements(string scriptContents)
         {
-            // The pattern is anchored with ^ and has no Multiline option, so only a USE at the
-            // very start of the script is removed, along with any leading whitespace.
+            // The pattern is anchored with ^ and uses the Multiline option, so a USE at the
+            // start of any line is removed, along with any leading whitespace.
             string result = UseStatementRegex.Replace(scriptContents, string.Empty);
             return result;
         }
