@@ -184,7 +184,7 @@ namespace DALRINOR.Entity.Storage.TSQL
 
          foreach (var kv in colData)
          {
-            if (!useIdentityInsert && keyIdentityAttributes.Any() && keyIdentityAttributes.First().IsIdentity && kv.Key.Name == keyPair.Key.Name &&
+            if (!useIdentityInsert && (!keyIdentityAttributes.Any() || keyIdentityAttributes.First().IsIdentity) && kv.Key.Name == keyPair.Key.Name &&
                 baseType == null)
             {
                continue;
@@ -270,10 +270,10 @@ namespace DALRINOR.Entity.Storage.TSQL
          }
 
          var insertStatement = "";
-         // IDENTITY_INSERT is switched on before the inserts and off at the end. Only one table
-         // per session can have it ON, so the base-type recursion turns it on and off for its own
-         // table before this table's statement runs.
-         if (useIdentityInsert && keyIdentityIsIdentity)
+         // IDENTITY_INSERT is switched on before the inserts and off at the end, only for the
+         // table with no base type, which holds the identity column. Only one table per session
+         // can have it ON, so the base-type recursion turns it on and off for that table.
+         if (useIdentityInsert && keyIdentityIsIdentity && !typeInitializer.HasBaseTypeTables)
             insertStatement = "SET IDENTITY_INSERT [" + (tableData.Schema ?? DBO) + "].[" + tableData.Name + "] ON " + Environment.NewLine;
 
          if (!typeInitializer.HasBaseTypeTables)
@@ -324,7 +324,7 @@ namespace DALRINOR.Entity.Storage.TSQL
             insertStatement += "INSERT INTO [" + (tableData.Schema ?? DBO) + "].[" + tableData.Name + "] (" + columnNameList + ") VALUES(" + paramsList + "); " + Environment.NewLine;
          }
 
-         if (useIdentityInsert && keyIdentityIsIdentity)
+         if (useIdentityInsert && keyIdentityIsIdentity && !typeInitializer.HasBaseTypeTables)
             insertStatement += "SET IDENTITY_INSERT [" + (tableData.Schema ?? DBO) + "].[" + tableData.Name + "] OFF";
 
          return insertStatement;
@@ -584,9 +584,9 @@ namespace DALRINOR.Entity.Storage.TSQL
          if (entityInitializer.HasBaseTypeTables)
          {
             // One INNER JOIN is added for each level of the inheritance chain.
-            for (var bt = entityInitializer.BaseInitializer; bt != null; bt = bt.BaseInitializer)
+            for (IEntityDBInitializer bt = entityInitializer; bt.BaseInitializer != null; bt = bt.BaseInitializer)
             {
-               fromAndJoins += JoinWithBaseType(entityInitializer) + Environment.NewLine;
+               fromAndJoins += JoinWithBaseType(bt) + Environment.NewLine;
             }
 
          }
@@ -957,9 +957,9 @@ namespace DALRINOR.Entity.Storage.TSQL
          var fromAndJoinList = "FROM [" + (tableData.Schema ?? DBO) + "].[" + tableData.Name + "]" + Environment.NewLine;
          if (entityInitializer.HasBaseTypeTables)
          {
-            for (var bt = entityInitializer.BaseInitializer; bt != null; bt = bt.BaseInitializer)
+            for (IEntityDBInitializer bt = entityInitializer; bt.BaseInitializer != null; bt = bt.BaseInitializer)
             {
-               fromAndJoinList += JoinWithBaseType(entityInitializer) + Environment.NewLine;
+               fromAndJoinList += JoinWithBaseType(bt) + Environment.NewLine;
             }
          }
          fromAndJoinList += "INNER JOIN [" + (junction.Table.Schema ?? DBO) + "].[" + junction.Table.Name + "] ON [" + (junction.Table.Schema ?? DBO) + "].[" + junction.Table.Name + "].[" + junction.ForeignColumn.Name + "] = [" + (tableData.Schema ?? DBO) + "].[" + tableData.Name + "].[" + entityInitializer.KeyPair.Value.Name + "]";
