@@ -510,10 +510,10 @@ namespace DALRINOR.Entity.Storage.TSQL
             string fromAndJoins = "FROM [" + (t.Schema ?? DBO) + "].[" + t.Name + "]" + Environment.NewLine;
             if (entityInitializer.HasBaseTypeTables)
             {
-                IEntityDBInitializer currentType = entityInitializer.BaseInitializer;
-                while (currentType != null)
+                IEntityDBInitializer currentType = entityInitializer;
+                while (currentType.BaseInitializer != null)
                 {
-                    fromAndJoins += JoinWithBaseType(entityInitializer) + Environment.NewLine;
+                    fromAndJoins += JoinWithBaseType(currentType) + Environment.NewLine;
                     currentType = currentType.BaseInitializer;
                 }
             }
@@ -849,10 +849,10 @@ namespace DALRINOR.Entity.Storage.TSQL
             string fromAndInners = "FROM [" + (t.Schema ?? DBO) + "].[" + t.Name + "]" + Environment.NewLine;
             if (entityInitializer.HasBaseTypeTables)
             {
-                IEntityDBInitializer currentType = entityInitializer.BaseInitializer;
-                while (currentType != null)
+                IEntityDBInitializer currentType = entityInitializer;
+                while (currentType.BaseInitializer != null)
                 {
-                    fromAndInners += JoinWithBaseType(entityInitializer) + Environment.NewLine;
+                    fromAndInners += JoinWithBaseType(currentType) + Environment.NewLine;
                     currentType = currentType.BaseInitializer;
                 }
             }
@@ -970,7 +970,7 @@ namespace DALRINOR.Entity.Storage.TSQL
 
         public static string CreateAlterTableAddColumn(TableAttribute ta, ColumnAttribute ca, string defaultValue)
         {
-            string tableName = "[" + ta.Schema + "].[" + ta.Name + "]";
+            string tableName = "[" + (ta.Schema ?? DBO) + "].[" + ta.Name + "]";
             if (ca.Type == SqlDbType.Decimal)
             {
                 ca.Precision = 19;
@@ -991,7 +991,7 @@ namespace DALRINOR.Entity.Storage.TSQL
             TableAttribute t = entityInitializer.Table;
             string sqlAlter = "";
 
-            string tableName = "[" + t.Schema + "].[" + t.Name + "]";
+            string tableName = "[" + (t.Schema ?? DBO) + "].[" + t.Name + "]";
 
             foreach (var ccUpdate in cols)
             {
@@ -1033,7 +1033,7 @@ namespace DALRINOR.Entity.Storage.TSQL
 
         public static string TableKey(TableAttribute table)
         {
-            return "[" + table.Schema + "].[" + table.Name + "]";
+            return "[" + (table.Schema ?? DBO) + "].[" + table.Name + "]";
         }
 
         public static string Count(TableAttribute entityInitializerTable)
