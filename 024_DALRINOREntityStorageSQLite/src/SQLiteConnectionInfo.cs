@@ -138,7 +138,7 @@ namespace DALRINOR.Entity.Storage.SQLite
             string dir = Path.GetDirectoryName(_DatabaseFile);
             // File.Create fails on a missing directory, so the directory has to exist before the
             // file is made.
-            if (!Directory.Exists(dir))
+            if (!string.IsNullOrEmpty(dir) && !Directory.Exists(dir))
             {
                 Directory.CreateDirectory(dir);
             }
@@ -185,9 +185,7 @@ namespace DALRINOR.Entity.Storage.SQLite
             get
             {
                 string connectionString = ADONETConnectionString;
-                // The base string always ends in ';', so appending keeps the separators valid.
-                // Enlist=False asks that the connection stay out of any ambient transaction.
-                connectionString += "Enlist=False;";
+                // The provider accepts no Enlist keyword, so the base string is used as is.
                 return connectionString;
             }
         }
@@ -403,7 +401,15 @@ namespace DALRINOR.Entity.Storage.SQLite
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            unchecked
+            {
+                int hash = _DatabaseFile == null ? 0 : StringComparer.OrdinalIgnoreCase.GetHashCode(_DatabaseFile);
+                hash = hash * 31 + (_Password == null ? 0 : StringComparer.OrdinalIgnoreCase.GetHashCode(_Password));
+                hash = hash * 31 + _FailConnectionIfMissing.GetHashCode();
+                hash = hash * 31 + _ConnectionPooling.GetHashCode();
+                hash = hash * 31 + _DefaultCommandTimeout.GetHashCode();
+                return hash;
+            }
         }
 
         #endregion //IEquatable Overrides
