@@ -553,7 +553,7 @@ namespace DALRINOR.Entity.Storage.SQLite
                 // exists before the subtype row that shares its key.
                 createStatement +=
                     CreateEntity(tiBaseInitializer, useIdentityInsert) + Environment.NewLine;
-                string declarer = "DECLARE @" + tiKeyPair.Value.Name + " [int]" + Environment.NewLine + "SET @" + tiKeyPair.Value.Name + " = MAX(ID) FROM " + TableKey(typeInitializer.Table) + Environment.NewLine;
+                string declarer = "DECLARE @" + tiKeyPair.Value.Name + " [int]" + Environment.NewLine + "SET @" + tiKeyPair.Value.Name + " = (SELECT MAX(ID) FROM " + TableKey(typeInitializer.Table) + ")" + Environment.NewLine;
                 // In deep chains the recursive insert may already contain the same declaration.
                 // Skipping the repeat keeps the variable declared once.
                 if (!createStatement.Contains(declarer)) // avoid redeclarations of lower level inserts
@@ -779,9 +779,9 @@ namespace DALRINOR.Entity.Storage.SQLite
             {
                 // One join is appended for each ancestor level found by walking BaseInitializer
                 // until null.
-                for (IEntityDBInitializer tmpInitializer = entityInitializer.BaseInitializer; tmpInitializer != null; tmpInitializer = tmpInitializer.BaseInitializer)
+                for (IEntityDBInitializer tmpInitializer = entityInitializer; tmpInitializer.BaseInitializer != null; tmpInitializer = tmpInitializer.BaseInitializer)
                 {
-                    from += JoinWithBaseType(entityInitializer) + Environment.NewLine;
+                    from += JoinWithBaseType(tmpInitializer) + Environment.NewLine;
                 }
             }
 
@@ -980,8 +980,8 @@ namespace DALRINOR.Entity.Storage.SQLite
         /// <returns>An SQL string to Delete an entity</returns>
         public string DeleteEntity(IEntityDBInitializer entityInitializer, IEnumerable<ICustomColumn> cols = null)
         {
-            // Read-only tables produce no delete SQL. TableInitAttribute must not be null here.
-            if (entityInitializer.TableInitAttribute.ReadDataOnly)
+            // Read-only tables produce no delete SQL.
+            if (entityInitializer.TableInitAttribute != null && entityInitializer.TableInitAttribute.ReadDataOnly)
                 return String.Empty;
 
             string sql = "";
@@ -1008,7 +1008,7 @@ namespace DALRINOR.Entity.Storage.SQLite
         {
             // This bracketed "schema.name" form matches the single identifier that TableKey
             // creates when a schema is set.
-            string sql = "DROP TABLE IF EXISTS [" + tableAttribute.Schema + "." + tableAttribute.Name + "]";
+            string sql = "DROP TABLE IF EXISTS " + TableKey(tableAttribute);
             return sql;
         }
 
