@@ -142,7 +142,7 @@ namespace DALRINOR.Entity.Storage.SQLite
                 var insert = "CASE WHEN (SELECT COUNT(*) FROM [" + TableKey(typeInitializer.Table) + "]) = 0 THEN 1 ELSE (SELECT MAX(ID)+1 FROM [" + TableKey(typeInitializer.Table) + "]) END";
                 // Only the text "@ID" is replaced, so this takes effect only when the key column's
                 // parameter is named ID; a differently named key keeps its plain parameter.
-                values = values.Replace("@ID", "(" + insert + ")");
+                values = (values + ", ").Replace("@ID, ", "(" + insert + "), ").Trim(',', ' ');
             }
             var script = "";
             // A type without base tables gets one INSERT followed by a SELECT that returns a key
@@ -325,9 +325,11 @@ namespace DALRINOR.Entity.Storage.SQLite
             if (entityInitializer.HasBaseTypeTables)
             {
                 var baseInitializer = entityInitializer.BaseInitializer;
+                var derivedInitializer = entityInitializer;
                 while (baseInitializer != null)
                 {
-                    from += JoinWithBaseType(entityInitializer) + System.Environment.NewLine;
+                    from += JoinWithBaseType(derivedInitializer) + System.Environment.NewLine;
+                    derivedInitializer = baseInitializer;
                     baseInitializer = baseInitializer.BaseInitializer;
                 }
             }
@@ -413,7 +415,7 @@ namespace DALRINOR.Entity.Storage.SQLite
             var ida = entityInitializer.KeyPair.Value;
             var baseIda = entityInitializer.BaseInitializer.KeyPair.Value;
             var inject =
-                $"INNER JOIN [{TableKey(baseTa)}] ON [{TableKey(baseTa)}].[{ida.Name}].[{baseIda.Name}] = [{TableKey(ta)}].[{ida.Name}]";
+                $"INNER JOIN [{TableKey(baseTa)}] ON [{TableKey(baseTa)}].[{baseIda.Name}] = [{TableKey(ta)}].[{ida.Name}]";
             return inject;
         }
 
@@ -470,7 +472,7 @@ namespace DALRINOR.Entity.Storage.SQLite
         public static string DeleteEntity(IEntityDBInitializer entityInitializer, IEnumerable<ICustomColumn> cols = null)
         {
             // Read-only tables produce an empty script, so nothing is deleted.
-            if (entityInitializer.TableInitAttribute.ReadDataOnly)
+            if (entityInitializer.TableInitAttribute != null && entityInitializer.TableInitAttribute.ReadDataOnly)
             {
                 return string.Empty;
             }
@@ -492,8 +494,7 @@ namespace DALRINOR.Entity.Storage.SQLite
 
         public static string DropTable(TableAttribute tableAttribute)
         {
-            return @"IF OBJECT_ID(N'" + TableKey(tableAttribute) + @"', N'U') IS NOT NULL   
-                           DROP TABLE [" + TableKey(tableAttribute) + "];";
+            return "DROP TABLE IF EXISTS [" + TableKey(tableAttribute) + "];";
         }
 
         public static string CreateForeignKey(TableAttribute referencingTable, ColumnAttribute constrainedColumn,
@@ -584,9 +585,11 @@ namespace DALRINOR.Entity.Storage.SQLite
             if (entityInitializer.HasBaseTypeTables)
             {
                 var baseInitializer = entityInitializer.BaseInitializer;
+                var derivedInitializer = entityInitializer;
                 while (baseInitializer != null)
                 {
-                    from += JoinWithBaseType(entityInitializer) + System.Environment.NewLine;
+                    from += JoinWithBaseType(derivedInitializer) + System.Environment.NewLine;
+                    derivedInitializer = baseInitializer;
                     baseInitializer = baseInitializer.BaseInitializer;
                 }
             }
