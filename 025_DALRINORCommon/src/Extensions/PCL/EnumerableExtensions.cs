@@ -207,7 +207,7 @@ namespace DALRINOR.Common.Extensions.PCL
                     // A null property value falls back to the [DefaultValue] of the property, if
                     // it has one.
                     object _DefaultValue =
-                        _Property.GetValue(_Item) ?? _Property.GetCustomAttribute<DefaultValueAttribute>()?.Value ?? null;
+                        _Property.GetValue(_Item) ?? _Property.GetCustomAttribute<DefaultValueAttribute>()?.Value ?? DBNull.Value;
 
                     // DataRow does not accept null, so a value that is still null here is stored
                     // as DBNull.
@@ -232,7 +232,7 @@ namespace DALRINOR.Common.Extensions.PCL
             // Only properties marked with [Sort] take part in the ordering.
             var sortableProperties = typeof (T).GetRuntimeProperties()
                                                .Where(prop => prop.HasAttribute<SortAttribute>())
-                                               .OrderBy(prop => prop.GetCustomAttribute<SortAttribute>().Sorting);
+                                               .OrderBy(prop => prop.GetCustomAttribute<SortAttribute>().Priority);
 
             if (!sortableProperties.Any())
             {
