@@ -101,11 +101,11 @@ namespace DALRINOR.Common.PCL
 		/// <returns></returns>
 		public bool Equals(ApplicationReleaseVersionAttribute other)
 		{
-			// Equality is decided only by other being non-null; Version and description are not
-			// compared.
+			// Equality is decided by the Version and the additional description.
 			if((object)other != null)
 			{
-				return true;
+				return this._Version == other._Version
+					&& this._AdditionalVersionDescription == other._AdditionalVersionDescription;
 			}
 
 			return false;
@@ -148,8 +148,8 @@ namespace DALRINOR.Common.PCL
 		[DebuggerStepThrough]
 		public override int GetHashCode()
 		{
-			// This hash is per instance while Equals matches any non-null instance, so equal
-			// attributes can hash differently.
+			// This hash comes from the base class and may not follow the fields Equals compares,
+			// so equal attributes can hash differently.
 			return base.GetHashCode();
 		}
 
