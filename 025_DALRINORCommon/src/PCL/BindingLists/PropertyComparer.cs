@@ -19,9 +19,17 @@ namespace DALRINOR.Common.PCL.BindingLists
         private int CompareAscending(object xValue, object yValue)
         {
             int result;
-            if (xValue is IComparable)
+            if (xValue == null)
+            {
+                result = yValue == null ? 0 : -1;
+            }
+            else if (xValue is IComparable)
             {
                 result = ((IComparable)xValue).CompareTo(yValue);
+            }
+            else if (yValue == null)
+            {
+                result = 1;
             }
             else if (xValue.Equals(yValue))
             {
