@@ -200,6 +200,7 @@ namespace DALRINOR.Common.PCL.BindingLists
                 if (e.ListChangedType == ListChangedType.ItemAdded && Count > _MaxSize)
                 {
                     RemoveAt(0);
+                    e = new ListChangedEventArgs(ListChangedType.Reset, -1);
                 }
             }
             catch (Exception ex)
@@ -213,7 +214,7 @@ namespace DALRINOR.Common.PCL.BindingLists
                 _HushYou = false;
             }
 
-            // Subscribers see only the ItemAdded, never the matching removal made by trimming.
+            // After a trim, subscribers see a Reset in place of the ItemAdded, so bound views refresh.
             base.OnListChanged(e);
         }
 
