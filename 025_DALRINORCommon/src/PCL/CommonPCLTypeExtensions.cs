@@ -74,7 +74,7 @@ namespace DALRINOR.Common.PCL
                 foreach (var prop in propertyInfos)
                 {
                     var subCategoryAttribute = prop.GetCustomAttribute<SubCategoryModelAttribute>();
-                    if (subCategoryAttribute != null)
+                    if (subCategoryAttribute != null && !subCategoryProps.ContainsKey(prop))
                     {
                         if (subCategoryAttribute.IsTabbed)
                         {
@@ -84,8 +84,8 @@ namespace DALRINOR.Common.PCL
                             model.TabbedAttributes.Add(subCategoryAttribute);
                         }
                         subCategoryAttribute.ParentPath = parent;
-                        // Dictionary.Add throws if the same PropertyInfo is reached twice, for
-                        // example when the same type's property is found again through recursion.
+                        // A PropertyInfo reached a second time, for example when the same type's
+                        // property is found again through recursion, is skipped above.
                         subCategoryProps.Add(prop, subCategoryAttribute);
 
                         var nested = prop.PropertyType.GetRuntimeProperties();
@@ -131,14 +131,13 @@ namespace DALRINOR.Common.PCL
 				{
 					var child = pmdChildDependancy.Key;
 					var dependencies = pmdChildDependancy.Value;
-					//Assume structure being categorised is only 1 level deep
+					//Parents are resolved within this subcategory's full path
 					foreach (var dependant in dependencies)
 					{
-						// Sub-property parents are looked up as depth plus the subcategory
-						// property name plus the parent name. This finds parents only one
-						// subcategory level below the root, so a missing key throws rather than
-						// being skipped.
-						string searchFor = depth + prop.Name + "." + dependant.Parent;
+						// Sub-property parents are looked up as depth plus the subcategory's
+						// parent path and property name plus the parent name. A missing key
+						// throws rather than being skipped.
+						string searchFor = depth + (attr.ParentPath.Length > 0 ? attr.ParentPath + "." : "") + prop.Name + "." + dependant.Parent;
 						if (!model.PropDict.TryGetValue(searchFor, out PropertyMetaData parentPmd))
 						{
 							throw new Exception("Property meta data parent not found in property list: " +dependant.Parent);
@@ -407,8 +406,7 @@ namespace DALRINOR.Common.PCL
                     }
                     else
                     {
-                        sourceModel = model;
-                        propProp = model.GetType().GetRuntimeProperty(prop.Property);
+                        sourceModel = GetPathOwner(model, prop.Property, out propProp);
                     }
                     var context = new ValidationContext(sourceModel) {MemberName = propProp.Name};
                     var result = validator.GetValidationResult(propProp.GetValue(sourceModel), context);
@@ -510,6 +508,18 @@ namespace DALRINOR.Common.PCL
             return error;
         }
 
+        private static object GetPathOwner(object source, string path, out PropertyInfo info)
+        {
+            var parts = path.Split('.');
+            info = source.GetType().GetRuntimeProperty(parts[0]);
+            for (int i = 1; i < parts.Length; i++)
+            {
+                source = info.GetValue(source);
+                info = source.GetType().GetRuntimeProperty(parts[i]);
+            }
+            return source;
+        }
+
         #endregion
 	}
 
@@ -553,8 +563,8 @@ namespace DALRINOR.Common.PCL
                     foreach (var validator in prop.Validators)
                     {
                         var context = new ValidationContext(validForGridView);
-                        var propProp = validForGridView.GetType().GetRuntimeProperty(prop.Property);
-                        var result = validator.GetValidationResult(propProp.GetValue(validForGridView), context);
+                        var owner = GetPathOwner(validForGridView, prop.Property, out PropertyInfo propProp);
+                        var result = validator.GetValidationResult(propProp.GetValue(owner), context);
                         bool valid = ValidationResult.Success == result;
                         if (!valid)
                         {
@@ -572,6 +582,18 @@ namespace DALRINOR.Common.PCL
                 }
             }
             return GetValidationResult(anyInvalid, anyValid);
+        }
+
+        private static object GetPathOwner(object source, string path, out PropertyInfo info)
+        {
+            var parts = path.Split('.');
+            info = source.GetType().GetRuntimeProperty(parts[0]);
+            for (int i = 1; i < parts.Length; i++)
+            {
+                source = info.GetValue(source);
+                info = source.GetType().GetRuntimeProperty(parts[i]);
+            }
+            return source;
         }
 
         ValidationResult GetValidationResult(bool anyPropertyInvalid, bool anyPropertyValid)
