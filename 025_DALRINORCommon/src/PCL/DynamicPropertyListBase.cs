@@ -189,6 +189,8 @@ namespace DALRINOR.Common.PCL
             {
                 PropertyMetaData newChild = newList.GetCreatePMD(pmd.Property, pmd.Label, pmd.Description, pmd.Editor, pmd.Order, pmd.Validators, pmd.HeightMultiplier);
                 ClonePMD(newList, pmd, newChild);
+                if (!newPmd.ChildNodes.Contains(newChild))
+                    newPmd.ChildNodes.Add(newChild);
             }
         }
 
