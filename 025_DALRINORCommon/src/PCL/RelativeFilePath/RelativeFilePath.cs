@@ -434,6 +434,7 @@ namespace DALRINOR.Common.PCL.RelativeFilePath
         {
             [DebuggerStepThrough]
             get { return _RelativePath; }
+            private set { _RelativePath = value; }
         }
 
         #region Public Methods
@@ -448,7 +449,7 @@ namespace DALRINOR.Common.PCL.RelativeFilePath
 
         public void Repath(string basePath, string otherPath, PathType otherPathType)
         {
-            _BasePath = basePath;
+            BasePath = basePath;
             if (otherPathType == PathType.Absolute)
             {
                 AbsolutePath = otherPath;
@@ -466,12 +467,12 @@ namespace DALRINOR.Common.PCL.RelativeFilePath
 
         public bool Equals(RelativeFilePath relativePathFile)
         {
-            return relativePathFile is RelativeFilePath && _AbsolutePath.ToLower().Equals(relativePathFile._AbsolutePath.ToLower());
+            return relativePathFile is RelativeFilePath && string.Equals(_AbsolutePath, relativePathFile._AbsolutePath, StringComparison.OrdinalIgnoreCase);
         }
 
         public override int GetHashCode()
         {
-            return _AbsolutePath.GetHashCode();
+            return _AbsolutePath == null ? 0 : StringComparer.OrdinalIgnoreCase.GetHashCode(_AbsolutePath);
         }
 
         public override string ToString()
