@@ -15,7 +15,7 @@ namespace DALRINOR.Common.PCL
         public bool IsSelected
         {
             get { return _IsSelected; }
-            set { _IsSelected = value; }
+            set { _IsSelected = value; OnPropertyChanged(); }
         }
 
 
@@ -164,13 +164,13 @@ namespace DALRINOR.Common.PCL
         public bool Visible
         {
             get { return RemodelableObject.Visible; }
-            set { RemodelableObject.Visible = value; }
+            set { RemodelableObject.Visible = value; OnPropertyChanged(); }
         }
 
         public int Index
         {
             get { return RemodelableObject.Index; }
-            set { RemodelableObject.Index = value; }
+            set { RemodelableObject.Index = value; OnPropertyChanged(); }
         }
 
         public string Name
@@ -179,6 +179,12 @@ namespace DALRINOR.Common.PCL
         }
 
         public event PropertyChangedEventHandler PropertyChanged;
+
+        private void OnPropertyChanged([CallerMemberName] string propertyName = null)
+        {
+            PropertyChangedEventHandler handler = PropertyChanged;
+            handler?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
     }
 
 }
