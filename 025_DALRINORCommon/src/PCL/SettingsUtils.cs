@@ -47,9 +47,9 @@ namespace DALRINOR.Common.PCL
 				}
 				else
 				{
-					// Without a converter the value's own ToString is stored, so a null value
-					// throws here.
-					converted = obj.ToString();
+					// Without a converter the value's own ToString is stored, and a null value
+					// is stored as empty text.
+					converted = obj?.ToString() ?? "";
 				}
 
 				// Each entry is written as Name$$$value$:@#, for example "Size$$$12$:@#Mode$$$On".
