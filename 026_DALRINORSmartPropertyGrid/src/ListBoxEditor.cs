@@ -18,6 +18,7 @@ namespace DALRINOR.SmartPropertyGrid
         private ListBox _ListBoxControl;
         private IWindowsFormsEditorService _Service;
         private bool _IgnoredSelectedIndexChanged;
+        private bool _ItemChosen;
 
         public ListBoxEditor()
         {
@@ -41,6 +42,7 @@ namespace DALRINOR.SmartPropertyGrid
 
             if (_Service != null)
             {
+                _ItemChosen = true;
                 _Service.CloseDropDown();
                 // Cleared so a later selection change outside an edit session has no service to
                 // close.
@@ -60,9 +62,10 @@ namespace DALRINOR.SmartPropertyGrid
             }
 
             // Blocks until the drop-down closes, by selection or by the user dismissing it.
+            _ItemChosen = false;
             _Service.DropDownControl(_ListBoxControl);
 
-            if (_ListBoxControl.SelectedItem != null)
+            if (_ItemChosen && _ListBoxControl.SelectedItem != null)
             {
                 return _ListBoxControl.SelectedItem;
             }
