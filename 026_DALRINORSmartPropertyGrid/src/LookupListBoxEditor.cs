@@ -102,6 +102,7 @@ namespace DALRINOR.SmartPropertyGrid
                 }
 
                 IgnoredSelectedIndexChanged = true;
+                ListBoxControl.SelectedItem = value;
                 IgnoredSelectedIndexChanged = false;
             }
 
@@ -118,7 +119,7 @@ namespace DALRINOR.SmartPropertyGrid
                 PropertyEnumerator pe;
                 PropertyValue.ValueValidationResult result = PropertyValue.ValueValidationResult.Ok;
                 // Validation runs before the write so the grid is told of a failure; the write
-                // below still happens either way.
+                // below happens only when validation succeeds.
                 if (!context2.OwnerPropertyEnumerator.Property.Value.ValidateValue(lookup, out pe))
                 {
                     result = PropertyValue.ValueValidationResult.PropertyUpdateFail;
@@ -129,7 +130,7 @@ namespace DALRINOR.SmartPropertyGrid
 
                 // Reference comparison: the property is set, and the new lookup returned, only
                 // when a different object was picked.
-                if (lookup != null && (ILookupValue)correctInstanceInfo.GetValue(instance) != lookup)
+                if (result == PropertyValue.ValueValidationResult.Ok && lookup != null && (ILookupValue)correctInstanceInfo.GetValue(instance) != lookup)
                 {
                     correctInstanceInfo.SetValue(instance, lookup);
                     return lookup;
