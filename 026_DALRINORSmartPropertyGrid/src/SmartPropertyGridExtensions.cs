@@ -70,9 +70,9 @@ namespace DALRINOR.SmartPropertyGrid
             }
 
             // The horizontal path always leaves prop null, so this line and the required colour
-            // below throw a NullReferenceException for every horizontal row. Only vertical rows
-            // reach the validator and enable steps safely.
-            if (md.Validators.Any() && prop.Property.Value != null)
+            // below are skipped for every horizontal row. Only vertical rows reach the validator
+            // and enable steps.
+            if (md.Validators.Any() && prop != null && prop.Property.Value != null)
             {
                 // A PropertyInstanceBase is given to the validator together with the validators,
                 // so the validator has the instance to work from; plain metadata gets the
@@ -107,7 +107,7 @@ namespace DALRINOR.SmartPropertyGrid
             // straight away and its result must win over the default.
             UseDependencyBinding(prop, grid, md.RowPropertyBindings, bindContext);
 
-            if (md.IsRequired)
+            if (md.IsRequired && prop != null)
             {
                 prop.Property.BackColor = RequiredBackColor;
             }
@@ -179,9 +179,9 @@ namespace DALRINOR.SmartPropertyGrid
                     prop = null;
                     break;
                 case ViewType.LookupComboBox:
-                    // Reads md.Property, not nestedProperty, so for a dotted path the full name is
-                    // looked up on the owner object and returns null.
-                    var er = (EnhancedLookupValue)bindingContext.GetType().GetRuntimeProperty(md.Property).GetValue(bindingContext, null);
+                    // Reads nestedProperty, so for a dotted path the last segment is looked up on
+                    // the owner object.
+                    var er = (EnhancedLookupValue)bindingContext.GetType().GetRuntimeProperty(nestedProperty).GetValue(bindingContext, null);
                     var vals = er.Values;
                     var mdValues = vals.ToArray();
                     // The picker list is taken from the full Values, or from the filtered subset
@@ -265,7 +265,7 @@ namespace DALRINOR.SmartPropertyGrid
                             md.Property, bindingContext.GetType().Name, md.Editor));
             }
 
-            if (md.IsRequired)
+            if (md.IsRequired && prop != null)
             {
                 prop.Property.BackColor = RequiredBackColor;
             }
