@@ -185,11 +185,11 @@ namespace VELVATEC.Common.DB
                                             {
                                                 if (DateTime.Compare((DateTime)Convert.ChangeType(colData, table.Columns[i].DataType), timeMin) < 0)
                                                 {
-                                                    dataRow[i] = timeMin.ToShortTimeString();
+                                                    dataRow[i] = timeMin;
                                                 }
                                                 else if(DateTime.Compare((DateTime)Convert.ChangeType(colData, table.Columns[i].DataType), timeMax) > 0)
                                                 {
-                                                    dataRow[i] = timeMax.ToShortTimeString();
+                                                    dataRow[i] = timeMax;
                                                 }
                                                 else
                                                 {
