@@ -417,7 +417,7 @@ namespace VELVATEC.Common.DB {
 			string sql = string.Format("SELECT  ',[' + COLUMN_NAME + ']' FROM INFORMATION_SCHEMA.COLUMNS "
 									   + "WHERE TABLE_NAME = @tableName{0} FOR XML PATH('')", identityExclusionClause);
 
-			csvFields = (string) DAL.Inline.GetScalar(cmd, sql, "@tableName", tableName);
+			csvFields = DAL.Inline.GetScalar(cmd, sql, "@tableName", tableName) as string ?? string.Empty;
 		 }
 
 		 // FOR XML PATH('') concatenates ",[A],[B]". Removing the first character gives "[A],[B]".
