@@ -1094,6 +1094,8 @@ namespace VELVATEC.Common.DB
 				// the timer cannot be replaced or torn down while a check is in progress.
 				lock (_TimerLock)
 					{
+					if (_CheckTimer == null)
+						return;
 					try
 						{
 						// Pause timer while checking.
@@ -1121,7 +1123,14 @@ namespace VELVATEC.Common.DB
 			AsyncCallback callback = ar =>
 			{
 			// We're done processing.
-			doCheck.EndInvoke(ar);  // Required!
+			try
+				{
+				doCheck.EndInvoke(ar);  // Required!
+				}
+			catch (Exception exc)
+				{
+				Trace.WriteLine("Swallowed exception (" + exc.GetType().Name + ") during the intermittent version check: " + exc.ToHumanReadableString(), typeof(DBAppVersionOverseer).Name);
+				}
 			};
 			// Delegate BeginInvoke runs doCheck on a thread pool thread, so the database call in
 			// Attest does not block the UI thread. This form of asynchronous delegate call works
