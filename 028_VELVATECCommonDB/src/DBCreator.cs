@@ -162,6 +162,7 @@ namespace VELVATEC.Common.DB
 			try
 			{
 				_Success = false;
+				_ExceptionOccurred = false;
 				_ScriptsPath = scriptsPath;
 				OnProgressUpdated("Bootstrapping Database...", -1);
 				bool allGood = false;
@@ -198,8 +199,8 @@ namespace VELVATEC.Common.DB
 						bootit.EndInvoke(ar);
 
 						// allGood stays false when BootstrapDB returned null, for example when the
-						// user declined to drop. In that case no scripts run and Finished is not
-						// raised here.
+						// user declined to drop. In that case no scripts run and Finished is
+						// raised right away.
 						if (allGood)
 						{
 							RunScripts(delegate
@@ -207,6 +208,8 @@ namespace VELVATEC.Common.DB
 								OnFinished();
 							});
 						}
+						else
+							OnFinished();
 					}
 					catch (Exception ex)
 					{
