@@ -103,14 +103,12 @@ namespace VELVATEC.Common.DB
             _Grid.AutoGenerateColumns = false;
 
             // The grid edits a copy, so Cancel leaves the caller's table untouched. Clone copies
-            // only the schema. Only the first two columns are copied per row, and any other column
-            // keeps its default.
+            // only the schema. Every column is copied per row.
             _Table = table.Clone();
             foreach (DataRow row in table.Rows)
             {
                 DataRow newRow = _Table.NewRow();
-                newRow[0] = row[0];
-                newRow[1] = row[1];
+                newRow.ItemArray = row.ItemArray;
 
                 _Table.Rows.Add(newRow);
             }
