@@ -565,6 +565,8 @@ namespace VELVATEC.Common.DB
                 {
                     this.DoOnUIThread(delegate
                     {
+                        ToggleBusy(false);
+                        ToggleControlsForConnection(false);
                         CommonUtils.DisplayException(ex, this);
                     }, true);
                 }
