@@ -313,6 +313,10 @@ namespace VELVATEC.Common.DB {
 				}
 				catch (Exception ex) {
 					CommonUtils.DisplayException(ex, this);
+					this.DoOnUIThread(delegate {
+						ToggleBusy(false);
+						ToggleControlsForConnection(false);
+					}, false);
 				}
 			};
 
