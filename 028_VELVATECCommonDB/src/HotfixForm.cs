@@ -611,6 +611,11 @@ namespace VELVATEC.Common.DB
                                      catch (Exception ex)
                                      {
                                        ex.DisplayException(this);
+                                       this.DoOnUIThread(() =>
+                                                           {
+                                                             ToggleBusy(false);
+                                                             ToggleControlsForConnection(false);
+                                                           });
                                      }
                                    };
         _ProgressSpinner.Text = "Testing Server Connection...";
