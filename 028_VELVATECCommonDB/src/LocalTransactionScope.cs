@@ -68,11 +68,14 @@ namespace VELVATEC.Common.DB
         public const string LTSTraceCategory = "LTS";
 
         /// <summary>
-        /// Connection, nest level and start time are static, so every scope in the process shares
-        /// them.
+        /// Connection, nest level and start time are thread-static, so every scope on the same
+        /// thread shares them.
         /// </summary>
+        [ThreadStatic]
         static DbConnection _Connection;
+        [ThreadStatic]
         static int _NestLevel;
+        [ThreadStatic]
         static DateTime _TransStarted;
 
         public static readonly TimeSpan DEFAULT_TIMEOUT = TimeSpan.Zero;
@@ -303,7 +306,22 @@ namespace VELVATEC.Common.DB
                 this.Connection = connectionProvider.CreateConnection(false);
                 this.Connection.StateChange += new StateChangeEventHandler(Connection_StateChange);
                 this.Connection.Disposed += new EventHandler(Connection_Disposed);
-                this.Connection.Open();
+                try
+                {
+                    this.Connection.Open();
+                }
+                catch
+                {
+                    _Connection.StateChange -= new StateChangeEventHandler(Connection_StateChange);
+                    _Connection.Disposed -= new EventHandler(Connection_Disposed);
+                    _Connection.Dispose();
+                    _Connection = null;
+                    _NestLevel--;
+                    RootTimeout = LocalTransactionScope.DEFAULT_TIMEOUT;
+                    this._TransactionScope.Dispose();
+                    this._TransactionScope = null;
+                    throw;
+                }
                 OnOpened();
                 DALUtils.RunInCurrentScope = RunInScope;
 
@@ -392,6 +410,16 @@ namespace VELVATEC.Common.DB
         /// </summary>
         static object RunInScope(IDBConnectionProvider connectionProvider, Func<DbConnection, object> call)
         {
+            // The hook is shared by all threads; a thread with no scope of its own runs the call on
+            // a connection of its own, as DALUtils does when no scope is defined.
+            if (_Connection == null)
+            {
+                using (DbConnection connection = connectionProvider.CreateConnection(false))
+                {
+                    connection.Open();
+                    return call(connection);
+                }
+            }
             using (LocalTransactionScope lts = new LocalTransactionScope(connectionProvider))
             {
                 object retVal = call(lts.Connection);
@@ -520,7 +548,6 @@ namespace VELVATEC.Common.DB
 
                             _TransactionScope = null;
                             _Connection = null;
-                            DALUtils.RunInCurrentScope = null;
                             _TransEnded = DateTime.Now;
                             _TransTime = string.Empty;
                             try
