@@ -17,11 +17,12 @@ namespace VELVATEC.Common.DB
       private string           _Contents;
 
       /// <summary>
-      /// Without Multiline, ^ anchors only to the start of the text, so at most one use statement,
-      /// the first one in the file, is removed.
+      /// With Multiline, ^ anchors to the start of every line, so every use statement that starts
+      /// a line is removed.
       /// </summary>
       private static readonly Regex UseStatementRegex = new Regex(@"^\s*use\s+\[?\w+\]?\s*;?"
                                                                  ,RegexOptions.IgnoreCase
+                                                                     | RegexOptions.Multiline
                                                                      | RegexOptions.CultureInvariant);
       #endregion Members
 
@@ -167,7 +168,7 @@ namespace VELVATEC.Common.DB
       [DebuggerStepThrough]
       public override int GetHashCode()
       {
-         return base.GetHashCode();
+         return _RelativePath.GetHashCode();
       }
 
       [DebuggerStepThrough]
