@@ -238,12 +238,10 @@ namespace VELVATEC.Common.DB
             var itemsBase = new Dictionary<string, IEnumerable<string>>();
 
             // A version gets a folder if any script of the current mode has it, and that folder
-            // then lists every script stored for the version in _ScriptVersions. The lookup relies
-            // on each version here being a key, which holds while the mode's scripts come from the
-            // engine's script list.
+            // then lists the scripts of the current mode that have the version.
             foreach (var ver in DistinctVersions(scriptsForView).OrderBy(item => item))
             {
-                itemsBase.Add(ver.ToString(), _ScriptVersions[ver].Select(script => script.RelativePath.RelativePath));
+                itemsBase.Add(ver.ToString(), scriptsForView.Where(script => Equals(script.DBVersion, ver)).Select(script => script.RelativePath.RelativePath));
             }
             var provider = itemsBase.ToPathProvider();
             _PathTreeView.PathProvider = provider;
