@@ -24,7 +24,14 @@ namespace VELVATEC.Common.DB
 		public ScriptVersioningForm(string assemblyPath, string scriptsPath)
 		{
 			InitializeComponent();
-			AssemblyPath = assemblyPath;
+			if (File.Exists(assemblyPath))
+			{
+				AssemblyPath = assemblyPath;
+			}
+			else
+			{
+				_AssemblyPath = assemblyPath;
+			}
 			_ScriptsPath = scriptsPath;
 		}
 
