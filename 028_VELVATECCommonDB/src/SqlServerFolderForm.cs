@@ -275,7 +275,7 @@ namespace VELVATEC.Common.DB
 			{
 				foreach(string fname in _BackupFiles)
 				{
-					if(System.IO.Path.GetDirectoryName(fname) == node.Name)
+					if(string.Equals(System.IO.Path.GetDirectoryName(fname), node.Name, StringComparison.OrdinalIgnoreCase))
 					{
 						fileList.Add(System.IO.Path.GetFileName(fname), System.IO.Path.GetFileName(fname));
 					}
