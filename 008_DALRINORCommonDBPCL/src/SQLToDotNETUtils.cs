@@ -71,13 +71,15 @@ namespace DALRINOR.Common.DB.PCL
 
 			if ((type == SqlDbType.VarBinary) ||
 				(type == SqlDbType.Binary) ||
-				(type == SqlDbType.Image))
+				(type == SqlDbType.Image) ||
+				(type == SqlDbType.Timestamp) ||
+				(type == SqlDbType.UniqueIdentifier))
 			{
 				// Byte arrays are not IConvertible. For binary types they come back unchanged.
 				return obj;
 			}
 
-			// Other non-IConvertible values end here, for example a Guid or a DateTimeOffset.
+			// Other non-IConvertible values end here, for example a DateTimeOffset.
 			throw new InvalidCastException("This object wasn't convertable; you'll need to handle it manually.");
 		}
 		#endregion
