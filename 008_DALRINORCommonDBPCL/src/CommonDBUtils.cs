@@ -295,7 +295,7 @@ namespace DALRINOR.Common.DB.PCL
                     string columns = String.Empty;
                     for (int index = 0; index < colCount; index++)
                     {
-                        if (!columns.IsNullOrEmpty())
+                        if (index > 0)
                             columns += delimiter.ToString();
 
                         string rowValueStr = dr[index].ToString();
@@ -539,7 +539,7 @@ namespace DALRINOR.Common.DB.PCL
                 // give ",[A],[B]". Table names are matched in any schema.
                 string sql = String.Format(@"SELECT  ',[' + COLUMN_NAME + ']' FROM INFORMATION_SCHEMA.COLUMNS WHERE TABLE_NAME = @tableName{0} FOR XML PATH('')", excludeField);
 
-                csv = (string)Inline.GetScalar(cmd, sql, "@tableName", tableName);
+                csv = Inline.GetScalar(cmd, sql, "@tableName", tableName) as string ?? string.Empty;
             }
             // The leading comma is removed. For example, ",[A],[B]" becomes "[A],[B]". A
             // zero-length result is returned as is.
@@ -1033,13 +1033,14 @@ namespace DALRINOR.Common.DB.PCL
 
                 // Capture information about columns with default values
                 var columnsWithDefaults = new Dictionary<string, string>();
-                // Only columns in the dbo schema are looked up here, matched by table name. If
-                // tableName includes a schema or brackets, no defaults are found.
+                var functionDefaults = new Dictionary<string, string>();
+                // The schema and name are resolved from the table name, the same way the table
+                // itself is selected.
                 using (Microsoft.Data.SqlClient.SqlCommand defaultCommand = (Microsoft.Data.SqlClient.SqlCommand)transaction.CreateCommand())
                 {
                     defaultCommand.CommandType = CommandType.Text;
-                    defaultCommand.CommandText = "select COLUMN_NAME, COLUMN_DEFAULT from INFORMATION_SCHEMA.COLUMNS where TABLE_SCHEMA = 'dbo' " +
-                                    "and TABLE_NAME = @tableName and COLUMN_DEFAULT is not null";
+                    defaultCommand.CommandText = "select COLUMN_NAME, COLUMN_DEFAULT from INFORMATION_SCHEMA.COLUMNS where TABLE_SCHEMA = OBJECT_SCHEMA_NAME(OBJECT_ID(@tableName)) " +
+                                    "and TABLE_NAME = OBJECT_NAME(OBJECT_ID(@tableName)) and COLUMN_DEFAULT is not null";
                     defaultCommand.Parameters.AddWithValue("@tableName", tableName);
                     using (Microsoft.Data.SqlClient.SqlDataReader defaultReader = defaultCommand.ExecuteReader())
                     {
@@ -1048,14 +1049,22 @@ namespace DALRINOR.Common.DB.PCL
                             while (defaultReader.Read())
                             {
                                 var value = defaultReader["COLUMN_DEFAULT"].ToString();
+                                if (Regex.IsMatch(value, @"\w\s*\(")) functionDefaults.Add(defaultReader["COLUMN_NAME"].ToString(), value);
                                 // Parentheses and single quotes are removed from the stored
                                 // default expression. For example "((0))" becomes "0" and "('N')"
-                                // becomes "N". Only simple literal defaults convert cleanly in
-                                // Convert.ChangeType below.
+                                // becomes "N". A default that calls a function, such as
+                                // "(getdate())", is evaluated on the server below.
                                 value = value.Replace("(", string.Empty).Replace(")", string.Empty).Replace("'", string.Empty);
                                 columnsWithDefaults.Add(defaultReader["COLUMN_NAME"].ToString(), value);
                             }
                         }
+                    }
+
+                    foreach (var fn in functionDefaults)
+                    {
+                        defaultCommand.Parameters.Clear();
+                        defaultCommand.CommandText = "select " + fn.Value;
+                        columnsWithDefaults[fn.Key] = Convert.ToString(defaultCommand.ExecuteScalar());
                     }
                 }
 
