@@ -171,6 +171,7 @@ namespace DALRINOR.Common.AzureStorage {
 
 			var blob = _BlobClientList[fileName];
 			var localFileName = Path.Combine(destinationPath, fileName);
+			Directory.CreateDirectory(Path.GetDirectoryName(localFileName));
 
 			// Any existing local file is removed first, so the download replaces it completely.
 			if(File.Exists(localFileName)) {
