@@ -28,6 +28,16 @@ namespace Backend.Tests
             public int Hours { get; set; }
         }
 
+        [Table("Badge", "field")]
+        public class Badge
+        {
+            [Key, Identity(true), Column("BadgeID", SqlDbType.Int)]
+            public int ID { get; set; }
+
+            [Column("Token", SqlDbType.UniqueIdentifier)]
+            public Guid Token { get; set; }
+        }
+
         /// <summary>A new database on the stand-in, reached with its login.</summary>
         private static SqlDBConnectionInfo NewDatabase()
         {
@@ -62,6 +72,17 @@ namespace Backend.Tests
             CrewMember left = dal.Retrieve().Single();
             Assert.Equal(second, left.ID);
             Assert.Equal(10, left.Hours);
+        }
+
+        [Fact]
+        public void GenericTSQLDALReadsUniqueIdentifierColumns()
+        {
+            var dal = new GenericTSQLDAL<Badge>(NewDatabase());
+            dal.InitializeTable();
+            var token = Guid.NewGuid();
+            dal.Create(new Badge { Token = token });
+
+            Assert.Equal(token, dal.Retrieve().Single().Token);
         }
     }
 }
