@@ -53,5 +53,29 @@ namespace Backend.Tests
                 Directory.Delete(work, true);
             }
         }
+
+        [Fact]
+        public async Task DownloadKeepsTheBlobsVirtualFolder()
+        {
+            var helper = new AzureStorageHelper(ConnectionString());
+            var key = "test-" + Guid.NewGuid().ToString("N").Substring(0, 12);
+            var work = Path.Combine(Path.GetTempPath(), key);
+            Directory.CreateDirectory(work);
+            try
+            {
+                await helper.CreateContainer(key, "Agency A", "");
+                var file = Path.Combine(work, "posting.xml");
+                File.WriteAllText(file, "<JobPosting/>");
+                await helper.UploadFileToContainer(key, file, "postings/");
+
+                var target = Path.Combine(work, "down");
+                await helper.DownloadFileFromContainer(key, "postings/posting.xml", target);
+                Assert.Equal("<JobPosting/>", File.ReadAllText(Path.Combine(target, "postings", "posting.xml")));
+            }
+            finally
+            {
+                Directory.Delete(work, true);
+            }
+        }
     }
 }
