@@ -62,6 +62,8 @@ namespace DALRINOR.Common.DB.PCL.DAL
 						return (int)value == 1;
 					if (value is string)
 						return bool.Parse((string) value);
+					if (value is DBNull)
+						return false;
 					return bool.Parse(value.ToString());
 				case SqlDbType.SmallInt:
 					short sh;
@@ -72,6 +74,8 @@ namespace DALRINOR.Common.DB.PCL.DAL
 				case SqlDbType.Decimal:
 					// piPropertyType is consulted only here. A decimal property gets a decimal;
 					// any other property type gets a double.
+					if( value is DBNull )
+						return piPropertyType == typeof( decimal ) ? (object)0m : 0d;
 					if( piPropertyType == typeof( decimal ) )
 						return decimal.Parse( value.ToString() );
 					else
