@@ -223,10 +223,9 @@ namespace DALRINOR.Entity.Storage
             else
             {
                 var col = resolver.RelData.RelationshipColumns.First();
-                // The related object must be set before insert. A null relationship value fails on
-                // .ID, so the host cannot be saved without its link.
+                // An unset relationship value stores the column type's default value.
                 var otherModel = (IDatabaseEntity)resolver.GetRelationshipValue(model);
-                var val = otherModel.ID;
+                object val = otherModel == null ? CustomTypeHelper.GetDefaultValue(col.Type) : otherModel.ID;
             
                 // The parameter name is the column name plus the running counter, for example
                 // InvoiceID3, which keeps it unique among the other columns in the same insert.
@@ -249,11 +248,11 @@ namespace DALRINOR.Entity.Storage
         public override void AssignDataFromDataSet(RelationshipResolver relationshipResolver, IEntityModel hostEntity, DataRow hostEntityDataRow, DataSet dataSet, IEnumerable<object> foreignObjects)
         {
             string colName = relationshipResolver.RelData.RelationshipColumns.First().Name;
-            // Convert.ToInt32 throws on DBNull, so a host row with an empty link column cannot be
-            // assigned.
-            int foreignID = Convert.ToInt32(hostEntityDataRow[colName]);
+            // A DBNull column value or an ID with no loaded foreign object leaves the relationship
+            // value empty.
+            int foreignID = hostEntityDataRow.IsNull(colName) ? 0 : Convert.ToInt32(hostEntityDataRow[colName]);
 
-            var foreignObject = foreignObjects.First(obj => ((IEntityModel)obj).ID == foreignID);
+            var foreignObject = foreignObjects.FirstOrDefault(obj => ((IEntityModel)obj).ID == foreignID);
 
             relationshipResolver.SetRelationshipValue(hostEntity, foreignObject);
         }
