@@ -163,10 +163,10 @@ namespace DALRINOR.Entity.Storage
 
                      var relationshipEntity = relationship.GetRelationshipValue(item) as IEntityModel;
 
-                     if (relationshipEntity.ID >= 0)
+                     if (relationshipEntity == null || relationshipEntity.ID >= 0)
                      {
                         hostColumnLinks.Add($"@{hostColumn.Name}");
-                        hostColumnLinks.Add(relationshipEntity.ID);
+                        hostColumnLinks.Add(relationshipEntity?.ID ?? 0);
                      }
                   }
                }
