@@ -53,6 +53,19 @@ namespace Backend.Tests
             public string Item { get; set; } = "";
         }
 
+        [Table("Crew", IncludeSettingsTable = false, IncludeCustomFieldsTable = false)]
+        public class Crew : DatabaseEntity
+        {
+            [Column("Name", SqlDbType.VarChar, 50)]
+            public string Name { get; set; } = "";
+
+            [Foreign(OneToManyJunctionTableStrategy.ATTRIBUTE_TAG, "Members")]
+            public ObservableCollection<Job> Members { get; set; } = new ObservableCollection<Job>();
+
+            [Foreign(OneToManyIDInHostStrategy.ATTRIBUTE_TAG, "Foreman", CreateForeignKey = false)]
+            public Job Foreman { get; set; }
+        }
+
         /// <summary>
         /// Keeps user-defined fields in a SiteCustomFields table.
         /// </summary>
@@ -180,6 +193,56 @@ namespace Backend.Tests
             Assert.Equal("North yard", stored.Name);
             Assert.Equal("Red", stored.CustomData["Color"]);
             Assert.Equal(site.ID, stored.CustomData.ID);
+        }
+
+        public class CrewContext : DBContext
+        {
+            public CrewContext(IDBConnectionProvider connectionProvider) : base(connectionProvider, TsqlLanguageService.Current)
+            {
+            }
+
+            public DBSet<Job> Jobs { get; set; }
+
+            public DBSet<Crew> Crews { get; set; }
+        }
+
+        /// <summary>
+        /// A crew of two saved through a context on the SQL Server stand-in, whose junction table
+        /// keeps the crew's members.
+        /// </summary>
+        private static CrewContext SavedCrew(out Crew crew)
+        {
+            var port = Environment.GetEnvironmentVariable("SQLSERVER_STANDIN_PORT");
+            Assert.False(string.IsNullOrEmpty(port), "SQLSERVER_STANDIN_PORT is not set: source stubs/start-services.sh first");
+            var server = new SqlServerConnectionInfo("127.0.0.1," + port, Environment.GetEnvironmentVariable("SQLSERVER_STANDIN_USER"), Environment.GetEnvironmentVariable("SQLSERVER_STANDIN_PASSWORD"));
+            DALUtils.Inline.ExecuteNonQuery(server, "IF DB_ID('EntityStorageCrew') IS NULL CREATE DATABASE [EntityStorageCrew]");
+            var context = new CrewContext(new SqlDBConnectionInfo(server, "EntityStorageCrew"));
+            new DBContextManager(context, TsqlLanguageService.Current).EnsureDBContextExists();
+
+            crew = (Crew)context.Crews.Default();
+            crew.Name = "Paving";
+            foreach (var name in new[] { "Survey", "Grade" })
+            {
+                var job = (Job)context.Jobs.Default();
+                job.Name = name;
+                crew.Members.Add(job);
+            }
+            crew.Save();
+            Assert.Equal(2, context.Crews.Retrieve(crew.ID).Members.Count);
+            return context;
+        }
+
+        [Fact]
+        public void CrewSavedWithNoMembersOrForemanKeepsNone()
+        {
+            var context = SavedCrew(out var crew);
+            // Emptying the collection removes the junction rows; an unset foreman is stored empty.
+            var stored = context.Crews.Retrieve(crew.ID);
+            stored.Members.Clear();
+            stored.Save();
+            var saved = context.Crews.Retrieve(crew.ID);
+            Assert.Empty(saved.Members);
+            Assert.Null(saved.Foreman);
         }
 
         [Fact]
