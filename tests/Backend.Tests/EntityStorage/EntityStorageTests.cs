@@ -246,6 +246,22 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void RolledBackCrewDeleteKeepsItsMembers()
+        {
+            var context = SavedCrew(out var crew);
+            using (var connection = context.ConnectionProvider.CreateConnection())
+            {
+                connection.Open();
+                using (var transaction = connection.BeginTransaction())
+                {
+                    context.Crews.Delete(crew, transaction);
+                    transaction.Rollback();
+                }
+                Assert.Equal(2, context.Crews.Retrieve(crew.ID).Members.Count);
+            }
+        }
+
+        [Fact]
         public void RelationshipStrategyBuildsGuardedTsqlForTheLeafColumn()
         {
             var initializer = EntityDBInitializer.GetOrCreate(typeof(Invoice), TsqlLanguageService.Current);
