@@ -195,6 +195,33 @@ namespace Backend.Tests
             Assert.Equal(site.ID, stored.CustomData.ID);
         }
 
+        [Fact]
+        public void SiteSavedBeforeANumberFieldWasAddedStillLoads()
+        {
+            var customFields = (CustomFieldsDBSet)_Context.Sites.CustomFieldHelper.CustomFieldsDBSet;
+            var color = new CustomColumn(true) { DisplayName = "Color", AbbreviatedName = "Col", CustomType = CustomType.DefaultCustomTypes.String };
+            var area = new CustomColumn(true) { DisplayName = "Area", AbbreviatedName = "Area", CustomType = CustomType.DefaultCustomTypes.RealNumber };
+            var language = SQLiteLanguageService.Current;
+            var table = customFields.EntityInitializer;
+            DALUtils.Inline.ExecuteNonQuery(_Connection, language.CreateTable(table.Table, table.ColumnAttributes, table.KeyPair, null));
+            DALUtils.Inline.ExecuteNonQuery(_Connection, language.CreateAlterTableAddColumn(table.Table, color.Attribute, color.CustomType.DefaultValue));
+            customFields.DisableInitialize = true;
+            customFields.ReInitialize(new ICustomColumn[] { color });
+
+            var site = (Site)_Context.Sites.Default();
+            site.Name = "North yard";
+            site.CustomData["Color"] = "Red";
+            site.Save();
+
+            // The added column is empty (NULL) in the row saved before it.
+            DALUtils.Inline.ExecuteNonQuery(_Connection, language.CreateAlterTableAddColumn(table.Table, area.Attribute, area.CustomType.DefaultValue));
+            customFields.ReInitialize(new ICustomColumn[] { color, area });
+
+            var stored = _Context.Sites.Retrieve(site.ID);
+            Assert.Equal("Red", stored.CustomData["Color"]);
+            Assert.Equal(0d, stored.CustomData["Area"]);
+        }
+
         public class CrewContext : DBContext
         {
             public CrewContext(IDBConnectionProvider connectionProvider) : base(connectionProvider, TsqlLanguageService.Current)
