@@ -348,7 +348,7 @@ namespace DALRINOR.SmartPropertyGrid
                     break;
                 case ViewType.LookupComboBox:
 
-                    var lv = (IEnhancedLookupValue)bindingContext.GetType().GetRuntimeProperty(md.Property).GetValue(bindingContext, null);
+                    var lv = (IEnhancedLookupValue)bindingContext.GetType().GetRuntimeProperty(nestedProperty).GetValue(bindingContext, null);
                     var propValueDisplayAttribute = new PropertyValueDisplayedAsAttribute(false, lv.Values.ToArray());
                     var viewAttr = new EditorAttribute(typeof(LookupListBoxEditor), typeof(UITypeEditor));
                     prop = grid.AppendProperty(parentProp, md.Order, md.Label, bindingContext, nestedProperty, md.Description,
