@@ -98,6 +98,15 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void SortableBindingList_SortsABidWithNoBidder()
+        {
+            var bids = new SortableBindingList<Bid>(new List<Bid> { new Bid("1", "Crane Co", 300m, 1), new Bid("2", null, 100m, 1), new Bid("3", "Acme", 200m, 1) });
+
+            bids.Sort("Vendor", ListSortDirection.Ascending);
+            Assert.Equal(new[] { null, "Acme", "Crane Co" }, bids.Select(b => b.Vendor));
+        }
+
+        [Fact]
         public void ListViewBinder_KeepsTheListViewInStepWithTheList()
         {
             var bids = new BindingList<Bid> { new Bid("1", "Acme", 100m, 1), new Bid("2", "Baker", 200m, 2), new Bid("3", "Crane Co", 300m, 7) };
