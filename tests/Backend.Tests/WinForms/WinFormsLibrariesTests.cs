@@ -142,6 +142,26 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void ListViewBinder_PutsABidInsertedAtTheTopIntoItsGroup()
+        {
+            var bids = new BindingList<Bid> { new Bid("1", "Acme", 100m, 1), new Bid("2", "Baker", 200m, 2) };
+            using (var form = new Form())
+            using (var listView = new ListView { Dock = DockStyle.Fill, View = View.Details })
+            {
+                listView.Columns.Add("Bidder");
+                form.Controls.Add(listView);
+                form.Show();
+                using (new ListViewBinder<int, Bid>(listView, new Dictionary<int, string> { { 1, "Low" }, { 2, "High" } }, bids, "Group", "Key", "Vendor", "Awarded"))
+                {
+                    bids.Insert(0, new Bid("3", "Crane Co", 300m, 2));
+
+                    Assert.Equal("High", listView.Items["3"].Group.Header);
+                    Assert.Equal(new[] { "Crane Co", "Baker" }, listView.Groups.Cast<ListViewGroup>().Single(g => g.Header == "High").Items.Cast<ListViewItem>().Select(i => i.Text));
+                }
+            }
+        }
+
+        [Fact]
         public void Utilities_ReadDisplayAttributesAndSpreadFontsOverAForm()
         {
             var bid = new Bid("1", "Acme", 1m, 1);
