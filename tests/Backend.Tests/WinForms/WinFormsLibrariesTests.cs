@@ -8,6 +8,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
+using DALRINOR.Common.Extensions.PCL;
 using DALRINOR.Common.PCL;
 using DALRINOR.Common.WinForms;
 using DALRINOR.Common.WinForms.BindingLists;
@@ -295,6 +296,31 @@ namespace Backend.Tests
                 Assert.True(validator.Check(number, "C-200", false));
                 Assert.False(validator.Check(number, "C-1234567", false));
                 Assert.Equal("Contract Number must be between 2 and 8 characters.", validator.ErrorMessage);
+            }
+        }
+
+        public enum LengthUnit { Feet, Meters }
+
+        public class MeasuredModel
+        {
+            public double Length { get; set; } = 10;
+
+            [Parent(nameof(Length))]
+            [Required]
+            [View(ViewType.EnumLookup, PropertyGridAppendRule.Horizontally, 1)]
+            public LengthUnit Unit { get; set; } = LengthUnit.Meters;
+        }
+
+        [Fact]
+        public void SmartPropertyGridExtensions_ShowARequiredUnitBesideItsValue()
+        {
+            using (var form = new Form())
+            using (var grid = new SpgPropertyGrid())
+            {
+                form.Controls.Add(grid);
+                grid.BuildFromModel(typeof(MeasuredModel).BuildModelForView(), new MeasuredModel());
+
+                Assert.IsType<VisualHint.SmartPropertyGrid.PropertyUnitLook>(grid.GetPropertyByName("Length").Property.Look);
             }
         }
 
