@@ -55,21 +55,24 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public async Task DownloadKeepsTheBlobsVirtualFolder()
+        public async Task DownloadsABlobInAVirtualFolderFromAnotherContainerThanTheOneListed()
         {
             var helper = new AzureStorageHelper(ConnectionString());
-            var key = "test-" + Guid.NewGuid().ToString("N").Substring(0, 12);
-            var work = Path.Combine(Path.GetTempPath(), key);
+            var listed = "test-" + Guid.NewGuid().ToString("N").Substring(0, 12);
+            var other = "test-" + Guid.NewGuid().ToString("N").Substring(0, 12);
+            var work = Path.Combine(Path.GetTempPath(), other);
             Directory.CreateDirectory(work);
             try
             {
-                await helper.CreateContainer(key, "Agency A", "");
+                await helper.CreateContainer(listed, "Agency A", "");
+                await helper.CreateContainer(other, "Agency B", "");
                 var file = Path.Combine(work, "posting.xml");
                 File.WriteAllText(file, "<JobPosting/>");
-                await helper.UploadFileToContainer(key, file, "postings/");
+                await helper.UploadFileToContainer(other, file, "postings/");
 
+                Assert.Empty(await helper.GetBlobList(listed));
                 var target = Path.Combine(work, "down");
-                await helper.DownloadFileFromContainer(key, "postings/posting.xml", target);
+                await helper.DownloadFileFromContainer(other, "postings/posting.xml", target);
                 Assert.Equal("<JobPosting/>", File.ReadAllText(Path.Combine(target, "postings", "posting.xml")));
             }
             finally
