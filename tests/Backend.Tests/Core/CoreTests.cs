@@ -133,6 +133,42 @@ namespace Backend.Tests
             Assert.NotNull(engine.ReportDataSet);
         }
 
+        [Fact]
+        public void BidComparisonLeavesOutABidderWithNoRank()
+        {
+            // As dbo.BL_SelectContract returns a letting: the ranking (BL_Bidders.Rank may be NULL) and the unit prices.
+            var ranking = new DataTable();
+            ranking.Columns.Add("Rank", typeof(int));
+            ranking.Columns.Add("ID", typeof(string));
+            ranking.Columns.Add("Name", typeof(string));
+            ranking.Columns.Add("TotalBid", typeof(decimal));
+            ranking.Rows.Add(0, "-EST-", "Estimate", 1000m);
+            ranking.Rows.Add(1, "V1", "Acme Paving", 900m);
+            ranking.Rows.Add(DBNull.Value, "V2", "Bolt Paving", 950m);
+            var bids = new DataTable();
+            bids.Columns.Add("VendorID", typeof(string));
+            bids.Columns.Add("LineNumber", typeof(int));
+            bids.Columns.Add("PayItemCode", typeof(int));
+            bids.Columns.Add("Description", typeof(string));
+            bids.Columns.Add("Units", typeof(string));
+            bids.Columns.Add("Quantity", typeof(decimal));
+            bids.Columns.Add("Category", typeof(string));
+            bids.Columns.Add("UnitPrice", typeof(decimal));
+            foreach (var bid in new[] { Tuple.Create("-EST-", 10m), Tuple.Create("V1", 9m), Tuple.Create("V2", 9.5m) })
+                bids.Rows.Add(bid.Item1, 1, 2010000, "Asphalt", "TON", 100m, "0001: Roadway", bid.Item2);
+
+            var type = typeof(Filter).Assembly.GetType("VELVATEC.ZENMEDOR.Core.BidLetting.BidLetContract");
+            var contract = type.GetConstructors(BindingFlags.NonPublic | BindingFlags.Instance).Single()
+                .Invoke(new object[] { "C-1", "Overlay", "Main St", "P-1", "2024-05-01", ranking, bids });
+            var comparison = (DataTable)type.GetMethod("BidComparisonDataForReports").Invoke(contract, null);
+
+            var line = comparison.Rows.Cast<DataRow>().Single();
+            Assert.Equal("ENGINEER'S ESTIMATE", line["BidderName1"]);
+            Assert.Equal("Acme Paving", line["BidderName2"]);
+            Assert.Equal(9m, line["Bid2"]);
+            Assert.Equal(DBNull.Value, line["BidderName3"]);
+        }
+
         /// <summary>
         /// A database of that name on the SQL Server stand-in (stubs/SqlServer), which the test
         /// script runs on 127.0.0.1 and names through SQLSERVER_STANDIN_PORT/_USER/_PASSWORD.
