@@ -66,6 +66,29 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void UserWhoseLoginIDAloneIsEditedIsSavedAsAChange()
+        {
+            SqlDBConnectionInfo db;
+            PluginManager manager;
+            Tools("PluginUserEdit", out db, out manager);
+            DALUtils.Inline.ExecuteNonQuery(db, "INSERT INTO dbo.UserInfo (UserName, Password, isPowerUser, FirstName, LastName) VALUES ('bsmith', 'x', 0, 'Bob', 'Smith')");
+            var id = Convert.ToInt32(DALUtils.Inline.GetScalar(db, "SELECT ID FROM dbo.UserInfo WHERE UserName='bsmith'"));
+            // As the users list's Edit User opens it; the list is reloaded only when it answers OK.
+            using (manager)
+            using (var driver = new ModalDriver().Then("UserAddEditForm", f =>
+            {
+                ModalDriver.Field<TextBox>(f, "_LoginIDTextBox").Text = "rsmith";
+                ModalDriver.Press(f, "Save");
+            }))
+            using (var form = new UserAddEditForm(new ZENMEDORUserInfo(id, "bsmith", "x", false, "Bob", "Smith")))
+            {
+                Assert.Equal(DialogResult.OK, form.ShowDialog());
+                driver.AssertAllDone();
+            }
+            Assert.Equal("rsmith", DALUtils.Inline.GetScalar(db, "SELECT UserName FROM dbo.UserInfo WHERE ID=@ID", "@ID", id));
+        }
+
+        [Fact]
         public void ChangeMyPassword_RefusesTheCurrentPassword()
         {
             SqlDBConnectionInfo db;
