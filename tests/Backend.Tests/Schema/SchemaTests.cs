@@ -62,6 +62,18 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void VersionCheckOnAnOlderDatabaseReplacesAnOutdatedMinAppVersionFunction()
+        {
+            var db = CreateDatabase("SchemaMinAppFunction");
+            DALUtils.Inline.ExecuteNonQuery(db, "DROP FUNCTION dbo.GetMinAppVersion");
+            DALUtils.Inline.ExecuteNonQuery(db, "CREATE FUNCTION dbo.GetMinAppVersion() RETURNS TABLE AS RETURN (SELECT 1 AS major, 0 AS minor, 0 AS build, 0 AS revision)");
+
+            DBVersionInfo.Load(db, new Version(5, 0));
+
+            Assert.Contains("PARSENAME", CommonDBUtils.GetFunctionScript(db, "GetMinAppVersion"));
+        }
+
+        [Fact]
         public void UserSessionIsWrittenListedForOtherUsersAndRemoved()
         {
             var db = CreateDatabase("SchemaSessions");
