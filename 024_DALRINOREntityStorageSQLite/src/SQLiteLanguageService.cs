@@ -519,13 +519,13 @@ namespace DALRINOR.Entity.Storage.SQLite
             insertCols = insertCols.Trim(new[] { ',', ' ' });
 
             // Without identity insert, the next ID is computed in SQL. An empty table gives 1, and
-            // IDs 3 and 7 give MAX+1 = 8. Only the literal text "@ID" is replaced, so this relies
+            // IDs 3 and 7 give MAX+1 = 8. Only the whole parameter "@ID" is replaced, so this relies
             // on the key parameter being named ID.
             if (!useIdentityInsert)
             {
                 // Get next available ID
                 string count = "CASE WHEN (SELECT COUNT(*) FROM " + TableKey(typeInitializer.Table) + ") = 0 THEN 1 ELSE (SELECT MAX(ID)+1 FROM " + TableKey(typeInitializer.Table) + ") END";
-                insertVars = insertVars.Replace("@ID", "(" + count + ")");
+                insertVars = (insertVars + ", ").Replace("@ID, ", "(" + count + "), ").Trim(',', ' ');
             }
 
             string createStatement = "";
@@ -1122,9 +1122,9 @@ namespace DALRINOR.Entity.Storage.SQLite
 
             if (entityInitializer.HasBaseTypeTables)
             {
-                for (IEntityDBInitializer tmpInitializer = entityInitializer.BaseInitializer; tmpInitializer != null; tmpInitializer = tmpInitializer.BaseInitializer)
+                for (IEntityDBInitializer tmpInitializer = entityInitializer; tmpInitializer.BaseInitializer != null; tmpInitializer = tmpInitializer.BaseInitializer)
                 {
-                    from += JoinWithBaseType(entityInitializer) + Environment.NewLine;
+                    from += JoinWithBaseType(tmpInitializer) + Environment.NewLine;
                 }
             }
 
