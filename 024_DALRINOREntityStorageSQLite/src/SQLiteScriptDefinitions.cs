@@ -177,7 +177,7 @@ namespace DALRINOR.Entity.Storage.SQLite
                 // statements for the deepest base table come before those of each derived table.
                 script += CreateEntity(baseType, useIdentityInsert) + System.Environment.NewLine;
                 var baseKeyDeclaration = "DECLARE @" + keyPair.Value.Name + " [int]" + System.Environment.NewLine +
-                                         "SET @" + keyPair.Value.Name + " = MAX(ID) FROM [" + TableKey(typeInitializer.Table) + "]" + System.Environment.NewLine;
+                                         "SET @" + keyPair.Value.Name + " = (SELECT MAX(ID) FROM [" + TableKey(typeInitializer.Table) + "])" + System.Environment.NewLine;
                 // The key declaration is appended only when the exact same text is not already in
                 // the script.
                 if (!script.Contains(baseKeyDeclaration))
