@@ -788,7 +788,7 @@ namespace DALRINOR.Entity.Storage.TSQL
       public string DeleteEntity(IEntityDBInitializer entityInitializer, IEnumerable<ICustomColumn> cols=null)
       {
          // For read-only tables no delete script is produced, and an empty string is returned.
-         if (entityInitializer.TableInitAttribute.ReadDataOnly)
+         if (entityInitializer.TableInitAttribute != null && entityInitializer.TableInitAttribute.ReadDataOnly)
          {
             return string.Empty;
          }
@@ -1083,7 +1083,7 @@ namespace DALRINOR.Entity.Storage.TSQL
          var ta = update.Initer.Table;
 
          string alterTableStatements = "";
-         string tableName = "[" + ta.Schema + "].[" + ta.Name + "]";
+         string tableName = "[" + (ta.Schema ?? DBO) + "].[" + ta.Name + "]";
 
          ColumnAttribute ca = update.PropInfo.GetCustomAttribute<ColumnAttribute>();
 
@@ -1106,7 +1106,7 @@ namespace DALRINOR.Entity.Storage.TSQL
 
       public string CreateAlterTableAddColumn(TableAttribute ta, ColumnAttribute ca, string defaultValue, bool applyDefault = false)
       {
-         string tableName = "[" + ta.Schema + "].[" + ta.Name + "]";
+         string tableName = "[" + (ta.Schema ?? DBO) + "].[" + ta.Name + "]";
 
          // This changes the caller's ColumnAttribute, so any decimal column passed in comes back
          // with precision 19 and scale 4, whatever it held before.
@@ -1126,12 +1126,12 @@ namespace DALRINOR.Entity.Storage.TSQL
          {
             // The INFORMATION_SCHEMA check lets the script be run more than once. The column is
             // added only if it is not already there.
-            return "IF NOT EXISTS (SELECT Column_Name FROM INFORMATION_SCHEMA.COLUMNS WHERE Table_Schema='" + ta.Schema + "' AND Table_Name='" + ta.Name + "' AND Column_Name='" + ca.Name + "')\r\n" +
+            return "IF NOT EXISTS (SELECT Column_Name FROM INFORMATION_SCHEMA.COLUMNS WHERE Table_Schema='" + (ta.Schema ?? DBO) + "' AND Table_Name='" + ta.Name + "' AND Column_Name='" + ca.Name + "')\r\n" +
             "   ALTER TABLE " + tableName + " ADD " + colDefinition + " NOT NULL DEFAULT (" + defaultValue + "); " + Environment.NewLine;
          }
          else
          {
-            return "IF NOT EXISTS (SELECT Column_Name FROM INFORMATION_SCHEMA.COLUMNS WHERE Table_Schema='" + ta.Schema + "' AND Table_Name='" + ta.Name + "' AND Column_Name='" + ca.Name + "')\r\n" +
+            return "IF NOT EXISTS (SELECT Column_Name FROM INFORMATION_SCHEMA.COLUMNS WHERE Table_Schema='" + (ta.Schema ?? DBO) + "' AND Table_Name='" + ta.Name + "' AND Column_Name='" + ca.Name + "')\r\n" +
             "   ALTER TABLE " + tableName + " ADD " + colDefinition + "; " + Environment.NewLine;
          }
       }
@@ -1173,7 +1173,7 @@ namespace DALRINOR.Entity.Storage.TSQL
       {
          string alterTableCommand = "DECLARE @ConstraintName varchar(200)" + Environment.NewLine;
 
-         string tableName = "[" + ta.Schema + "].[" + ta.Name + "]";
+         string tableName = "[" + (ta.Schema ?? DBO) + "].[" + ta.Name + "]";
 
 
          alterTableCommand += @"
@@ -1199,7 +1199,7 @@ namespace DALRINOR.Entity.Storage.TSQL
          var ta = entityInitializer.Table;
 
          string alterTableStatements = "";
-         string tableName = "[" + ta.Schema + "].[" + ta.Name + "]";
+         string tableName = "[" + (ta.Schema ?? DBO) + "].[" + ta.Name + "]";
 
          foreach (var col in cols)
          {
@@ -1249,8 +1249,8 @@ namespace DALRINOR.Entity.Storage.TSQL
       /// <returns></returns>
       public string TableKey(TableAttribute table)
       {
-         // Unlike the scripts that fall back to dbo, this uses the schema as it stands.
-         return "[" + table.Schema + "].[" + table.Name + "]";
+         // A null schema falls back to dbo, as in the other scripts.
+         return "[" + (table.Schema ?? DBO) + "].[" + table.Name + "]";
       }
 
       /// <summary>
@@ -1325,7 +1325,7 @@ namespace DALRINOR.Entity.Storage.TSQL
 
       public string RemoveColumn(TableAttribute ta, ColumnAttribute ca)
       {
-         string tableName = "[" + ta.Schema + "].[" + ta.Name + "]";
+         string tableName = "[" + (ta.Schema ?? DBO) + "].[" + ta.Name + "]";
          return @"
             IF EXISTS(SELECT * FROM sys.columns WHERE Name=N'" + ca.Name + "' AND Object_ID = Object_ID(N'" + ta.Schema + "." + ta.Name + @"'))
                BEGIN
