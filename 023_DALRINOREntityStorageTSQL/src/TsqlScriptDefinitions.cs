@@ -162,7 +162,7 @@ namespace DALRINOR.Entity.Storage.TSQL
             var identityAttributes = keyPair.Key.GetCustomAttributes<IdentityAttribute>();
             foreach (var kvp in columnAttributes)
             {
-                if (useIdentityInsert || !identityAttributes.Any() || !identityAttributes.First().IsIdentity || kvp.Key.Name != keyPair.Key.Name || baseType != null)
+                if (useIdentityInsert || (identityAttributes.Any() && !identityAttributes.First().IsIdentity) || kvp.Key.Name != keyPair.Key.Name || baseType != null)
                 {
                     var columnPi = kvp.Key;
                     var colAtt = kvp.Value;
@@ -205,7 +205,7 @@ namespace DALRINOR.Entity.Storage.TSQL
 
             string result = "";
 
-            if (useIdentityInsert && keyIdentity)
+            if (useIdentityInsert && keyIdentity && !typeInitializer.HasBaseTypeTables)
             {
                 result += "SET IDENTITY_INSERT [" + (ta.Schema ?? DBO) + "].[" + ta.Name + "] ON " + Environment.NewLine;
             }
@@ -251,7 +251,7 @@ namespace DALRINOR.Entity.Storage.TSQL
                     Environment.NewLine;
             }
 
-            if (useIdentityInsert && keyIdentity)
+            if (useIdentityInsert && keyIdentity && !typeInitializer.HasBaseTypeTables)
             {
                 result += "SET IDENTITY_INSERT [" + (ta.Schema ?? DBO) + "].[" + ta.Name + "] OFF";
             }
@@ -707,7 +707,7 @@ namespace DALRINOR.Entity.Storage.TSQL
         /// <returns></returns>
         public static string DeleteEntity(IEntityDBInitializer entityInitializer, IEnumerable<ICustomColumn> cols = null)
         {
-            if (entityInitializer.TableInitAttribute.ReadDataOnly)
+            if (entityInitializer.TableInitAttribute != null && entityInitializer.TableInitAttribute.ReadDataOnly)
             {
                 return string.Empty;
             }
@@ -957,7 +957,7 @@ namespace DALRINOR.Entity.Storage.TSQL
             string sqlDropConstraint = @"DECLARE @ConstraintName varchar(200)"+Environment.NewLine;
             TableAttribute t = update.Initer.Table;
             string sqlAlter = "";
-            string tableName = "[" + t.Schema + "].[" + t.Name + "]";
+            string tableName = "[" + (t.Schema ?? DBO) + "].[" + t.Name + "]";
 
             ColumnAttribute ca = update.PropInfo.GetCustomAttribute<ColumnAttribute>();
             if (update.UpdateAttribute.Type == DBContextUpdateAttribute.UpdateType.Add)
