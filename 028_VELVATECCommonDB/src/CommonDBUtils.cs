@@ -285,7 +285,7 @@ namespace VELVATEC.Common.DB {
 			   string dataLine = string.Empty;
 
 			   for(int colIdx = 0; colIdx < columnCount; colIdx++) {
-				  if(!dataLine.IsNullOrEmpty())
+				  if(colIdx > 0)
 					 dataLine += delimiter.ToString();
 
 				  string fieldData = row[colIdx].ToSafeString();
@@ -785,26 +785,34 @@ namespace VELVATEC.Common.DB {
 
 			//Fill the default dictionary
 			Dictionary<string, string> defaults = new Dictionary<string, string>();
+			Dictionary<string, string> functionDefaults = new Dictionary<string, string>();
 			using(SqlCommand cmd = transaction.Connection.CreateCommand()) {
 			   cmd.CommandType = CommandType.Text;
 			   cmd.Transaction = transaction;
-			   // Defaults are read only for the dbo schema and only for columns that have a
-			   // default.
-			   cmd.CommandText = "select COLUMN_NAME, COLUMN_DEFAULT from INFORMATION_SCHEMA.COLUMNS where TABLE_SCHEMA = 'dbo' and TABLE_NAME = @tableName and COLUMN_DEFAULT is not null";
+			   // Defaults are read only for columns that have a default. The schema and name are
+			   // resolved from the table name, the same way the table itself is selected.
+			   cmd.CommandText = "select COLUMN_NAME, COLUMN_DEFAULT from INFORMATION_SCHEMA.COLUMNS where TABLE_SCHEMA = OBJECT_SCHEMA_NAME(OBJECT_ID(@tableName)) and TABLE_NAME = OBJECT_NAME(OBJECT_ID(@tableName)) and COLUMN_DEFAULT is not null";
 			   cmd.Parameters.AddWithValue("@tableName", tableName);
 			   using(var rdr = cmd.ExecuteReader()) {
 				  if(rdr.HasRows) {
 					 while(rdr.Read()) {
 						// COLUMN_DEFAULT comes back wrapped, for example "((0))" or "('N')".
 						// Stripping every parenthesis and quote turns these into "0" and "N". A
-						// default that is an expression, such as "(getdate())", becomes "getdate"
-						// and will fail Convert.ChangeType if it is used.
+						// default that calls a function, such as "(getdate())", is evaluated on the
+						// server below.
 						string rawDefaultValue = rdr["COLUMN_DEFAULT"].ToString();
+						if(Regex.IsMatch(rawDefaultValue, @"\w\s*\(")) functionDefaults.Add(rdr["COLUMN_NAME"].ToString(), rawDefaultValue);
 						//These are in the database ((number)), so we need to strip the parentheses
 						rawDefaultValue = rawDefaultValue.Replace("(", string.Empty).Replace(")", string.Empty).Replace("'", string.Empty);
 						defaults.Add(rdr["COLUMN_NAME"].ToString(), rawDefaultValue);
 					 }
 				  }
+			   }
+
+			   foreach(var fn in functionDefaults) {
+				  cmd.Parameters.Clear();
+				  cmd.CommandText = "select " + fn.Value;
+				  defaults[fn.Key] = Convert.ToString(cmd.ExecuteScalar());
 			   }
 			}
 
@@ -941,7 +949,7 @@ namespace VELVATEC.Common.DB {
 
 					 // Columns past the end of a short line are filled the same way. A
 					 // non-nullable column with no default gets the type's default instance, for
-					 // example 0 for int.
+					 // example 0 for int, or an empty string for a string column.
 					 for(int itemIdx = lineItems.Length; itemIdx < dataTable.Columns.Count; itemIdx++) {
 						DataColumn column = dataTable.Columns[itemIdx];
 						if(!(column.AllowDBNull)) {
@@ -953,7 +961,7 @@ namespace VELVATEC.Common.DB {
 								 row[itemIdx] = Convert.ChangeType(defaults[column.ColumnName], dataTable.Columns[itemIdx].DataType);
 							  }
 						   } else {
-							  row[itemIdx] = Activator.CreateInstance(dataTable.Columns[itemIdx].DataType);
+							  row[itemIdx] = dataTable.Columns[itemIdx].DataType == typeof(string) ? string.Empty : Activator.CreateInstance(dataTable.Columns[itemIdx].DataType);
 						   }
 						}
 					 }
@@ -1676,14 +1684,14 @@ namespace VELVATEC.Common.DB {
 
 		 private System.Reflection.PropertyInfo[] GetPropertyCollection() {
 			// The property list comes from the first element only. Later elements must share its
-			// type, or at least have properties of those names. An empty collection returns null
-			// here.
+			// type, or at least have properties of those names. An empty collection returns no
+			// properties here.
 			if(_collection.Count > 0) {
 			   var enumerator = _collection.GetEnumerator();
 			   enumerator.MoveNext();
 			   return enumerator.Current.GetType().GetProperties();
 			} else
-			   return null;
+			   return new System.Reflection.PropertyInfo[0];
 		 }
 
 		 public DataSet CreateDataSet() {
@@ -1712,8 +1720,7 @@ namespace VELVATEC.Common.DB {
 
 		 private DataTable CreateDataTable() {
 			DataTable myDataTable = new DataTable("GridDataTable");
-			// An empty collection leaves PropertyCollection null, so this foreach throws. Check
-			// Count before calling CreateDataSet.
+			// An empty collection has no properties, so the table gets no columns.
 			foreach(System.Reflection.PropertyInfo _property in PropertyCollection) {
 			   myDataTable.Columns.Add(_property.Name.ToString());
 			}
