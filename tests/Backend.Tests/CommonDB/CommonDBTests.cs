@@ -111,6 +111,23 @@ namespace Backend.Tests
             Assert.Equal(new[] { "inner-complete", "outer-complete", "outer-none" }, names);
         }
 
+        [Fact]
+        public void LocalTransactionScopeOpensAfterAScopeWhoseConnectionFailed()
+        {
+            var db = Database("CommonDBScopeRetry");
+            DALUtils.Inline.ExecuteNonQuery(db, "IF OBJECT_ID('dbo.Posting') IS NOT NULL DROP TABLE dbo.Posting");
+            DALUtils.Inline.ExecuteNonQuery(db, "CREATE TABLE dbo.Posting (Name varchar(20) NOT NULL)");
+
+            Assert.ThrowsAny<Exception>(() => new LocalTransactionScope(new SqlDBConnectionInfo(db, "CommonDBScopeMissing")));
+            using (var scope = new LocalTransactionScope(db))
+            {
+                DALUtils.Inline.ExecuteNonQuery(scope, "INSERT INTO dbo.Posting VALUES (@Name)", "@Name", "after-failure");
+                scope.Complete();
+            }
+
+            Assert.Equal("after-failure", DALUtils.Inline.GetScalar(db, "SELECT Name FROM dbo.Posting"));
+        }
+
         private sealed class User : IUserInfo
         {
             public string UserName { get; set; }
