@@ -49,5 +49,35 @@ namespace Backend.Tests
             Assert.Equal(toRun, Convert.ToInt32(DALUtils.Inline.GetScalar(db, "SELECT COUNT(*) FROM [dbo].[ScriptEngineHistory] WHERE [Version] = '5.0'")));
             Assert.IsType<int>(DALUtils.Inline.GetScalar(db, "SELECT OBJECT_ID('dbo.BL_Filter')"));
         }
+
+        [Fact]
+        public void ScriptsOfSeveralVersionsLeaveTheNewestVersionAndNothingToRun()
+        {
+            string port = Environment.GetEnvironmentVariable("SQLSERVER_STANDIN_PORT");
+            string user = Environment.GetEnvironmentVariable("SQLSERVER_STANDIN_USER"), password = Environment.GetEnvironmentVariable("SQLSERVER_STANDIN_PASSWORD");
+            var master = new SqlDBConnectionInfo("127.0.0.1," + port, "master", user, password, false);
+            string database = "Versions_" + Guid.NewGuid().ToString("N");
+            DALUtils.Inline.ExecuteNonQuery(master, "CREATE DATABASE [" + database + "]");
+            var db = new SqlDBConnectionInfo(master.Server, database, user, password, false);
+            DbDAL.Common = new CommonDbDAL(db);
+            string root = Path.Combine(Path.GetTempPath(), "versions_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(root);
+            File.WriteAllText(Path.Combine(root, "a_crew.sql"), "-- DBVersion: 1.0\nCREATE TABLE dbo.Crew (ID int NOT NULL)");
+            File.WriteAllText(Path.Combine(root, "b_shift.sql"), "-- DBVersion: 2.0\nCREATE TABLE dbo.Shift (ID int NOT NULL)");
+            var versionInfo = new VersionInfo { CurrentDBVersion = new Version(0, 0, 0, 1), ExpectedVersion = new Version(2, 0) };
+            try
+            {
+                var engine = new ScriptEngine<VELVATEC.ZENMEDOR.Core.Script>(versionInfo, db, root, null);
+                engine.ExecuteScripts();
+
+                // The next start finds the database at the newest version run and runs nothing again.
+                Assert.Equal(new Version(2, 0), versionInfo.CurrentDBVersion);
+                Assert.Empty(engine.GetScriptsToRun());
+            }
+            finally
+            {
+                Directory.Delete(root, true);
+            }
+        }
     }
 }
