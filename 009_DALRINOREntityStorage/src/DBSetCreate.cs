@@ -264,9 +264,9 @@ namespace DALRINOR.Entity.Storage
                 // otherwise MAX(ID)+1, so a table holding IDs 3 and 7 gives the new row 8.
                 var s = "CASE WHEN (SELECT COUNT(*) FROM " + this._LanguageService.TableKey(this.EntityInitializer.Table) + ") = 0 THEN 1 ELSE (SELECT MAX(ID)+1 FROM "
                         + this._LanguageService.TableKey(this.EntityInitializer.Table) + ") END";
-                // Every occurrence of @ID in the text is replaced, so the ID parameter from
+                // Every whole @ID parameter in the text is replaced, so the ID parameter from
                 // ToParams is passed but not read by the SQL.
-                q = q.Replace("@ID", "(" + s + ")");
+                q = System.Text.RegularExpressions.Regex.Replace(q, @"@ID\b", "(" + s + ")");
             }
 
             List<IRelationshipResolver> junctions = null;
