@@ -33,6 +33,13 @@ namespace Backend.Tests
             public int Hours { get; set; }
         }
 
+        [Table("Permit", IncludeSettingsTable = false, IncludeCustomFieldsTable = false)]
+        public class Permit : DatabaseEntity
+        {
+            [Column("IDNumber", SqlDbType.VarChar, 20)]
+            public string IDNumber { get; set; } = "";
+        }
+
         [Table("Invoice", IncludeSettingsTable = false, IncludeCustomFieldsTable = false)]
         public class Invoice : DatabaseEntity
         {
@@ -83,6 +90,8 @@ namespace Backend.Tests
             }
 
             public DBSet<Job> Jobs { get; set; }
+
+            public DBSet<Permit> Permits { get; set; }
 
             public DBSet<Invoice> Invoices { get; set; }
 
@@ -136,6 +145,16 @@ namespace Backend.Tests
             stored.Delete();
             Assert.Empty(_Context.Jobs.Retrieve());
             Assert.Equal(0, _Context.Jobs.Count());
+        }
+
+        [Fact]
+        public void EntityWithAColumnNamedLikeIDSavesItsValue()
+        {
+            // Only the key parameter @ID takes the computed key, not @IDNumber.
+            var permit = (Permit)_Context.Permits.Default();
+            permit.IDNumber = "P-12";
+            permit.Save();
+            Assert.Equal("P-12", _Context.Permits.Retrieve(permit.ID).IDNumber);
         }
 
         [Fact]
