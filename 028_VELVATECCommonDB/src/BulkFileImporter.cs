@@ -106,18 +106,17 @@ namespace VELVATEC.Common.DB
 							 "from INFORMATION_SCHEMA.COLUMNS " +
 							 "where TABLE_SCHEMA = 'dbo' and TABLE_NAME = '" + tableName.Replace("dbo.", string.Empty).Replace("'", "''") + "' and COLUMN_DEFAULT is not null";
 
-				// Temp tables are listed in tempdb under a padded, suffixed name, hence the LIKE
-				// prefix match and the switch back to the current database afterwards.
+				// Temp tables are listed in tempdb under a padded, suffixed name, hence the lookup of this
+				// session's name through OBJECT_ID and the switch back to the current database afterwards.
 				if (tableName.StartsWith("#"))
 				{
 					strSel = string.Format("USE tempdb; select COLUMN_NAME, COLUMN_DEFAULT " +
 												 "from INFORMATION_SCHEMA.COLUMNS " +
-												 "where TABLE_NAME  LIKE '{0}%' and COLUMN_DEFAULT is not null; USE [{1}]",
-												  tableName.Replace("'", "''"),
+												 "where TABLE_NAME = OBJECT_NAME(OBJECT_ID('tempdb..' + @tableName)) and COLUMN_DEFAULT is not null; USE [{0}]",
 												  transaction.Connection.Database.Replace("]", "]]"));
 				}
 
-				using (DataTable tableColumns = transaction.GetDataTable(strSel, null))
+				using (DataTable tableColumns = transaction.GetDataTable(strSel, "@tableName", tableName))
 				{
 					foreach (DataRow dr in tableColumns.Rows)
 					{
