@@ -20,7 +20,7 @@ namespace DALRINOR.Common.DB.PCL
 			{SqlDbType.BigInt,           typeof (long)           },
 			{SqlDbType.Binary,           typeof (string)         },
 			{SqlDbType.Bit,              typeof (bool)           },
-			{SqlDbType.Char,             typeof (char)           },
+			{SqlDbType.Char,             typeof (string)         },
 			{SqlDbType.Date,             typeof (DateTime)       },
 			{SqlDbType.DateTime,         typeof (DateTime)       },
 			{SqlDbType.DateTime2,        typeof (DateTime)       },
@@ -71,13 +71,15 @@ namespace DALRINOR.Common.DB.PCL
 
 			if ((type == SqlDbType.VarBinary) ||
 				(type == SqlDbType.Binary) ||
-				(type == SqlDbType.Image))
+				(type == SqlDbType.Image) ||
+				(type == SqlDbType.Timestamp) ||
+				(type == SqlDbType.UniqueIdentifier))
 			{
 				// Byte arrays are not IConvertible. For binary types they come back unchanged.
 				return obj;
 			}
 
-			// Other non-IConvertible values end here, for example a Guid or a DateTimeOffset.
+			// Other non-IConvertible values end here, for example a DateTimeOffset.
 			throw new InvalidCastException("This object wasn't convertable; you'll need to handle it manually.");
 		}
 		#endregion

@@ -245,7 +245,7 @@ namespace DALRINOR.Entity.Storage
                 string paramName = "@" + fcol.Name;
                 // vars holds name and value in turn, so this compares against the names; a value
                 // equal to the name string would also count as a match.
-                if (vars.Any(parm => parm.Equals(paramName)))
+                if (vars.Any(parm => paramName.Equals(parm)))
                     continue;
                 vars.Add(paramName);
                 vars.Add(DBNull.Value);
@@ -264,9 +264,9 @@ namespace DALRINOR.Entity.Storage
                 // otherwise MAX(ID)+1, so a table holding IDs 3 and 7 gives the new row 8.
                 var s = "CASE WHEN (SELECT COUNT(*) FROM " + this._LanguageService.TableKey(this.EntityInitializer.Table) + ") = 0 THEN 1 ELSE (SELECT MAX(ID)+1 FROM "
                         + this._LanguageService.TableKey(this.EntityInitializer.Table) + ") END";
-                // Every occurrence of @ID in the text is replaced, so the ID parameter from
+                // Every whole @ID parameter in the text is replaced, so the ID parameter from
                 // ToParams is passed but not read by the SQL.
-                q = q.Replace("@ID", "(" + s + ")");
+                q = System.Text.RegularExpressions.Regex.Replace(q, @"@ID\b", "(" + s + ")");
             }
 
             List<IRelationshipResolver> junctions = null;
@@ -412,7 +412,7 @@ namespace DALRINOR.Entity.Storage
                 {
                     if (item is IDatabaseEntity)
                     {
-                        ((IDatabaseEntity)item).Save();
+                        ((IDatabaseEntity)item).Save(transaction);
                     }else if (item.ID == -1)
                     {
                         ((IDBSetInternal)dbset).Create(transaction, item);
@@ -596,7 +596,7 @@ namespace DALRINOR.Entity.Storage
             string result =  Inline.GetScalar(conn,
                                     "SELECT sql FROM sqlite_master WHERE [type]='table' and name like @tableName and sql like @columnPattern",
                                     "@tableName", check,
-                                    "@columnPattern", "%" + columnName + "% ").ToSafeString();
+                                    "@columnPattern", "%" + columnName + " %").ToSafeString();
             return !result.IsNullOrEmpty();
         }
 

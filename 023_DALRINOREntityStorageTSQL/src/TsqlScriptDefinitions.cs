@@ -162,7 +162,7 @@ namespace DALRINOR.Entity.Storage.TSQL
             var identityAttributes = keyPair.Key.GetCustomAttributes<IdentityAttribute>();
             foreach (var kvp in columnAttributes)
             {
-                if (useIdentityInsert || !identityAttributes.Any() || !identityAttributes.First().IsIdentity || kvp.Key.Name != keyPair.Key.Name || baseType != null)
+                if (useIdentityInsert || (identityAttributes.Any() && !identityAttributes.First().IsIdentity) || kvp.Key.Name != keyPair.Key.Name || baseType != null)
                 {
                     var columnPi = kvp.Key;
                     var colAtt = kvp.Value;
@@ -205,7 +205,7 @@ namespace DALRINOR.Entity.Storage.TSQL
 
             string result = "";
 
-            if (useIdentityInsert && keyIdentity)
+            if (useIdentityInsert && keyIdentity && !typeInitializer.HasBaseTypeTables)
             {
                 result += "SET IDENTITY_INSERT [" + (ta.Schema ?? DBO) + "].[" + ta.Name + "] ON " + Environment.NewLine;
             }
@@ -251,7 +251,7 @@ namespace DALRINOR.Entity.Storage.TSQL
                     Environment.NewLine;
             }
 
-            if (useIdentityInsert && keyIdentity)
+            if (useIdentityInsert && keyIdentity && !typeInitializer.HasBaseTypeTables)
             {
                 result += "SET IDENTITY_INSERT [" + (ta.Schema ?? DBO) + "].[" + ta.Name + "] OFF";
             }
@@ -510,10 +510,10 @@ namespace DALRINOR.Entity.Storage.TSQL
             string fromAndJoins = "FROM [" + (t.Schema ?? DBO) + "].[" + t.Name + "]" + Environment.NewLine;
             if (entityInitializer.HasBaseTypeTables)
             {
-                IEntityDBInitializer currentType = entityInitializer.BaseInitializer;
-                while (currentType != null)
+                IEntityDBInitializer currentType = entityInitializer;
+                while (currentType.BaseInitializer != null)
                 {
-                    fromAndJoins += JoinWithBaseType(entityInitializer) + Environment.NewLine;
+                    fromAndJoins += JoinWithBaseType(currentType) + Environment.NewLine;
                     currentType = currentType.BaseInitializer;
                 }
             }
@@ -707,7 +707,7 @@ namespace DALRINOR.Entity.Storage.TSQL
         /// <returns></returns>
         public static string DeleteEntity(IEntityDBInitializer entityInitializer, IEnumerable<ICustomColumn> cols = null)
         {
-            if (entityInitializer.TableInitAttribute.ReadDataOnly)
+            if (entityInitializer.TableInitAttribute != null && entityInitializer.TableInitAttribute.ReadDataOnly)
             {
                 return string.Empty;
             }
@@ -849,10 +849,10 @@ namespace DALRINOR.Entity.Storage.TSQL
             string fromAndInners = "FROM [" + (t.Schema ?? DBO) + "].[" + t.Name + "]" + Environment.NewLine;
             if (entityInitializer.HasBaseTypeTables)
             {
-                IEntityDBInitializer currentType = entityInitializer.BaseInitializer;
-                while (currentType != null)
+                IEntityDBInitializer currentType = entityInitializer;
+                while (currentType.BaseInitializer != null)
                 {
-                    fromAndInners += JoinWithBaseType(entityInitializer) + Environment.NewLine;
+                    fromAndInners += JoinWithBaseType(currentType) + Environment.NewLine;
                     currentType = currentType.BaseInitializer;
                 }
             }
@@ -957,7 +957,7 @@ namespace DALRINOR.Entity.Storage.TSQL
             string sqlDropConstraint = @"DECLARE @ConstraintName varchar(200)"+Environment.NewLine;
             TableAttribute t = update.Initer.Table;
             string sqlAlter = "";
-            string tableName = "[" + t.Schema + "].[" + t.Name + "]";
+            string tableName = "[" + (t.Schema ?? DBO) + "].[" + t.Name + "]";
 
             ColumnAttribute ca = update.PropInfo.GetCustomAttribute<ColumnAttribute>();
             if (update.UpdateAttribute.Type == DBContextUpdateAttribute.UpdateType.Add)
@@ -970,7 +970,7 @@ namespace DALRINOR.Entity.Storage.TSQL
 
         public static string CreateAlterTableAddColumn(TableAttribute ta, ColumnAttribute ca, string defaultValue)
         {
-            string tableName = "[" + ta.Schema + "].[" + ta.Name + "]";
+            string tableName = "[" + (ta.Schema ?? DBO) + "].[" + ta.Name + "]";
             if (ca.Type == SqlDbType.Decimal)
             {
                 ca.Precision = 19;
@@ -991,7 +991,7 @@ namespace DALRINOR.Entity.Storage.TSQL
             TableAttribute t = entityInitializer.Table;
             string sqlAlter = "";
 
-            string tableName = "[" + t.Schema + "].[" + t.Name + "]";
+            string tableName = "[" + (t.Schema ?? DBO) + "].[" + t.Name + "]";
 
             foreach (var ccUpdate in cols)
             {
@@ -1033,7 +1033,7 @@ namespace DALRINOR.Entity.Storage.TSQL
 
         public static string TableKey(TableAttribute table)
         {
-            return "[" + table.Schema + "].[" + table.Name + "]";
+            return "[" + (table.Schema ?? DBO) + "].[" + table.Name + "]";
         }
 
         public static string Count(TableAttribute entityInitializerTable)

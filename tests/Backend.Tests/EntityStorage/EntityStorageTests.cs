@@ -33,6 +33,13 @@ namespace Backend.Tests
             public int Hours { get; set; }
         }
 
+        [Table("Permit", IncludeSettingsTable = false, IncludeCustomFieldsTable = false)]
+        public class Permit : DatabaseEntity
+        {
+            [Column("IDNumber", SqlDbType.VarChar, 20)]
+            public string IDNumber { get; set; } = "";
+        }
+
         [Table("Invoice", IncludeSettingsTable = false, IncludeCustomFieldsTable = false)]
         public class Invoice : DatabaseEntity
         {
@@ -53,6 +60,19 @@ namespace Backend.Tests
             public string Item { get; set; } = "";
         }
 
+        [Table("Crew", IncludeSettingsTable = false, IncludeCustomFieldsTable = false)]
+        public class Crew : DatabaseEntity
+        {
+            [Column("Name", SqlDbType.VarChar, 50)]
+            public string Name { get; set; } = "";
+
+            [Foreign(OneToManyJunctionTableStrategy.ATTRIBUTE_TAG, "Members")]
+            public ObservableCollection<Job> Members { get; set; } = new ObservableCollection<Job>();
+
+            [Foreign(OneToManyIDInHostStrategy.ATTRIBUTE_TAG, "Foreman", CreateForeignKey = false)]
+            public Job Foreman { get; set; }
+        }
+
         /// <summary>
         /// Keeps user-defined fields in a SiteCustomFields table.
         /// </summary>
@@ -70,6 +90,8 @@ namespace Backend.Tests
             }
 
             public DBSet<Job> Jobs { get; set; }
+
+            public DBSet<Permit> Permits { get; set; }
 
             public DBSet<Invoice> Invoices { get; set; }
 
@@ -123,6 +145,16 @@ namespace Backend.Tests
             stored.Delete();
             Assert.Empty(_Context.Jobs.Retrieve());
             Assert.Equal(0, _Context.Jobs.Count());
+        }
+
+        [Fact]
+        public void EntityWithAColumnNamedLikeIDSavesItsValue()
+        {
+            // Only the key parameter @ID takes the computed key, not @IDNumber.
+            var permit = (Permit)_Context.Permits.Default();
+            permit.IDNumber = "P-12";
+            permit.Save();
+            Assert.Equal("P-12", _Context.Permits.Retrieve(permit.ID).IDNumber);
         }
 
         [Fact]
@@ -180,6 +212,99 @@ namespace Backend.Tests
             Assert.Equal("North yard", stored.Name);
             Assert.Equal("Red", stored.CustomData["Color"]);
             Assert.Equal(site.ID, stored.CustomData.ID);
+        }
+
+        [Fact]
+        public void SiteSavedBeforeANumberFieldWasAddedStillLoads()
+        {
+            var customFields = (CustomFieldsDBSet)_Context.Sites.CustomFieldHelper.CustomFieldsDBSet;
+            var color = new CustomColumn(true) { DisplayName = "Color", AbbreviatedName = "Col", CustomType = CustomType.DefaultCustomTypes.String };
+            var area = new CustomColumn(true) { DisplayName = "Area", AbbreviatedName = "Area", CustomType = CustomType.DefaultCustomTypes.RealNumber };
+            var language = SQLiteLanguageService.Current;
+            var table = customFields.EntityInitializer;
+            DALUtils.Inline.ExecuteNonQuery(_Connection, language.CreateTable(table.Table, table.ColumnAttributes, table.KeyPair, null));
+            DALUtils.Inline.ExecuteNonQuery(_Connection, language.CreateAlterTableAddColumn(table.Table, color.Attribute, color.CustomType.DefaultValue));
+            customFields.DisableInitialize = true;
+            customFields.ReInitialize(new ICustomColumn[] { color });
+
+            var site = (Site)_Context.Sites.Default();
+            site.Name = "North yard";
+            site.CustomData["Color"] = "Red";
+            site.Save();
+
+            // The added column is empty (NULL) in the row saved before it.
+            DALUtils.Inline.ExecuteNonQuery(_Connection, language.CreateAlterTableAddColumn(table.Table, area.Attribute, area.CustomType.DefaultValue));
+            customFields.ReInitialize(new ICustomColumn[] { color, area });
+
+            var stored = _Context.Sites.Retrieve(site.ID);
+            Assert.Equal("Red", stored.CustomData["Color"]);
+            Assert.Equal(0d, stored.CustomData["Area"]);
+        }
+
+        public class CrewContext : DBContext
+        {
+            public CrewContext(IDBConnectionProvider connectionProvider) : base(connectionProvider, TsqlLanguageService.Current)
+            {
+            }
+
+            public DBSet<Job> Jobs { get; set; }
+
+            public DBSet<Crew> Crews { get; set; }
+        }
+
+        /// <summary>
+        /// A crew of two saved through a context on the SQL Server stand-in, whose junction table
+        /// keeps the crew's members.
+        /// </summary>
+        private static CrewContext SavedCrew(out Crew crew)
+        {
+            var port = Environment.GetEnvironmentVariable("SQLSERVER_STANDIN_PORT");
+            Assert.False(string.IsNullOrEmpty(port), "SQLSERVER_STANDIN_PORT is not set: source stubs/start-services.sh first");
+            var server = new SqlServerConnectionInfo("127.0.0.1," + port, Environment.GetEnvironmentVariable("SQLSERVER_STANDIN_USER"), Environment.GetEnvironmentVariable("SQLSERVER_STANDIN_PASSWORD"));
+            DALUtils.Inline.ExecuteNonQuery(server, "IF DB_ID('EntityStorageCrew') IS NULL CREATE DATABASE [EntityStorageCrew]");
+            var context = new CrewContext(new SqlDBConnectionInfo(server, "EntityStorageCrew"));
+            new DBContextManager(context, TsqlLanguageService.Current).EnsureDBContextExists();
+
+            crew = (Crew)context.Crews.Default();
+            crew.Name = "Paving";
+            foreach (var name in new[] { "Survey", "Grade" })
+            {
+                var job = (Job)context.Jobs.Default();
+                job.Name = name;
+                crew.Members.Add(job);
+            }
+            crew.Save();
+            Assert.Equal(2, context.Crews.Retrieve(crew.ID).Members.Count);
+            return context;
+        }
+
+        [Fact]
+        public void CrewSavedWithNoMembersOrForemanKeepsNone()
+        {
+            var context = SavedCrew(out var crew);
+            // Emptying the collection removes the junction rows; an unset foreman is stored empty.
+            var stored = context.Crews.Retrieve(crew.ID);
+            stored.Members.Clear();
+            stored.Save();
+            var saved = context.Crews.Retrieve(crew.ID);
+            Assert.Empty(saved.Members);
+            Assert.Null(saved.Foreman);
+        }
+
+        [Fact]
+        public void RolledBackCrewDeleteKeepsItsMembers()
+        {
+            var context = SavedCrew(out var crew);
+            using (var connection = context.ConnectionProvider.CreateConnection())
+            {
+                connection.Open();
+                using (var transaction = connection.BeginTransaction())
+                {
+                    context.Crews.Delete(crew, transaction);
+                    transaction.Rollback();
+                }
+                Assert.Equal(2, context.Crews.Retrieve(crew.ID).Members.Count);
+            }
         }
 
         [Fact]

@@ -8,6 +8,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
+using DALRINOR.Common.Extensions.PCL;
 using DALRINOR.Common.PCL;
 using DALRINOR.Common.WinForms;
 using DALRINOR.Common.WinForms.BindingLists;
@@ -98,6 +99,15 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void SortableBindingList_SortsABidWithNoBidder()
+        {
+            var bids = new SortableBindingList<Bid>(new List<Bid> { new Bid("1", "Crane Co", 300m, 1), new Bid("2", null, 100m, 1), new Bid("3", "Acme", 200m, 1) });
+
+            bids.Sort("Vendor", ListSortDirection.Ascending);
+            Assert.Equal(new[] { null, "Acme", "Crane Co" }, bids.Select(b => b.Vendor));
+        }
+
+        [Fact]
         public void ListViewBinder_KeepsTheListViewInStepWithTheList()
         {
             var bids = new BindingList<Bid> { new Bid("1", "Acme", 100m, 1), new Bid("2", "Baker", 200m, 2), new Bid("3", "Crane Co", 300m, 7) };
@@ -128,6 +138,26 @@ namespace Backend.Tests
                     bids.RemoveAt(0);
                     Assert.Null(listView.Items["1"]);
                     Assert.Equal(3, listView.Items.Count);
+                }
+            }
+        }
+
+        [Fact]
+        public void ListViewBinder_PutsABidInsertedAtTheTopIntoItsGroup()
+        {
+            var bids = new BindingList<Bid> { new Bid("1", "Acme", 100m, 1), new Bid("2", "Baker", 200m, 2) };
+            using (var form = new Form())
+            using (var listView = new ListView { Dock = DockStyle.Fill, View = View.Details })
+            {
+                listView.Columns.Add("Bidder");
+                form.Controls.Add(listView);
+                form.Show();
+                using (new ListViewBinder<int, Bid>(listView, new Dictionary<int, string> { { 1, "Low" }, { 2, "High" } }, bids, "Group", "Key", "Vendor", "Awarded"))
+                {
+                    bids.Insert(0, new Bid("3", "Crane Co", 300m, 2));
+
+                    Assert.Equal("High", listView.Items["3"].Group.Header);
+                    Assert.Equal(new[] { "Crane Co", "Baker" }, listView.Groups.Cast<ListViewGroup>().Single(g => g.Header == "High").Items.Cast<ListViewItem>().Select(i => i.Text));
                 }
             }
         }
@@ -266,6 +296,31 @@ namespace Backend.Tests
                 Assert.True(validator.Check(number, "C-200", false));
                 Assert.False(validator.Check(number, "C-1234567", false));
                 Assert.Equal("Contract Number must be between 2 and 8 characters.", validator.ErrorMessage);
+            }
+        }
+
+        public enum LengthUnit { Feet, Meters }
+
+        public class MeasuredModel
+        {
+            public double Length { get; set; } = 10;
+
+            [Parent(nameof(Length))]
+            [Required]
+            [View(ViewType.EnumLookup, PropertyGridAppendRule.Horizontally, 1)]
+            public LengthUnit Unit { get; set; } = LengthUnit.Meters;
+        }
+
+        [Fact]
+        public void SmartPropertyGridExtensions_ShowARequiredUnitBesideItsValue()
+        {
+            using (var form = new Form())
+            using (var grid = new SpgPropertyGrid())
+            {
+                form.Controls.Add(grid);
+                grid.BuildFromModel(typeof(MeasuredModel).BuildModelForView(), new MeasuredModel());
+
+                Assert.IsType<VisualHint.SmartPropertyGrid.PropertyUnitLook>(grid.GetPropertyByName("Length").Property.Look);
             }
         }
 
