@@ -27,7 +27,7 @@ namespace DALRINOR.Entity.Storage
         /// Sets keyed by entity type and then by table, so one type can map to several tables;
         /// _DBSets keeps only one set per type.
         /// </summary>
-        private Dictionary<Type, Dictionary<TableAttribute, IDBSetInternal>> _DBSetss;
+        private Dictionary<Type, Dictionary<TableAttribute, IDBSetInternal>> _DBSetsByTable;
 
         /// <summary>
         /// Dynamically-created DBSets (not in the DBContext).
@@ -183,9 +183,9 @@ namespace DALRINOR.Entity.Storage
             {
                 // Also adds sets discovered from initializers and custom sets; dynamic sets are
                 // appended after them.
-                if (_DBSetss == null) InitializeSetDictionary();
+                if (_DBSetsByTable == null) InitializeSetDictionary();
                 var lst = new List<IDBSet>();
-                foreach (var kvp in _DBSetss.Values)
+                foreach (var kvp in _DBSetsByTable.Values)
                 {
                      lst.AddRange(kvp.Values);
                 }
@@ -213,10 +213,10 @@ namespace DALRINOR.Entity.Storage
         
         public void AddCustomDBSet<T>(DBSet<T> dbSet) where T : IDatabaseEntity, new()
         {
-            if (_DBSetss == null) InitializeSetDictionary();
+            if (_DBSetsByTable == null) InitializeSetDictionary();
             // Creates the per-type table dictionary on first use.
-            if (!_DBSetss.TryGetValue(typeof(T), out var dd))
-                _DBSetss.Add(typeof(T), dd = new Dictionary<TableAttribute, IDBSetInternal>());
+            if (!_DBSetsByTable.TryGetValue(typeof(T), out var dd))
+                _DBSetsByTable.Add(typeof(T), dd = new Dictionary<TableAttribute, IDBSetInternal>());
             // A second set for a type and table already registered is ignored silently; the first
             // one wins.
             if (!dd.ContainsKey(dbSet.EntityInitializer.Table))
@@ -231,14 +231,14 @@ namespace DALRINOR.Entity.Storage
         /// <returns></returns>
         public IDBSetInternal GetDBSetInternal(Type t, IEntityDBInitializer init)
         {
-            // Checks _DBSets but reads _DBSetss; both are built together in
+            // Checks _DBSets but reads _DBSetsByTable; both are built together in
             // InitializeSetDictionary, so either being set means both are.
             if (_DBSets == null) InitializeSetDictionary();
 
             IDBSetInternal val = null;
             // Dynamic sets are searched only when the type has no entry at all, and only by type,
             // ignoring the table.
-            if (_DBSetss.TryGetValue(t, out var dd)) dd.TryGetValue(init.Table, out val);
+            if (_DBSetsByTable.TryGetValue(t, out var dd)) dd.TryGetValue(init.Table, out val);
             else val = (IDBSetInternal)_DynamicDBSets.FirstOrDefault(db => db.EntityInitializer.Type == t);
             return val;
         }
@@ -249,7 +249,7 @@ namespace DALRINOR.Entity.Storage
         private void InitializeSetDictionary()
         {
             _DBSets = new Dictionary<Type, IDBSetInternal>();
-            _DBSetss = new Dictionary<Type, Dictionary<TableAttribute, IDBSetInternal>>();
+            _DBSetsByTable = new Dictionary<Type, Dictionary<TableAttribute, IDBSetInternal>>();
             // Each DBSet property adds to both dictionaries; two properties of the same entity
             // type make Dictionary.Add throw, wrapped with the property and context names.
             foreach (var pi in GetType().GetRuntimeProperties())
@@ -261,7 +261,7 @@ namespace DALRINOR.Entity.Storage
                     {
                         var dbSetInternal = (IDBSetInternal)pi.GetValue(this);
                         _DBSets.Add(genTypeArg, dbSetInternal);
-                        _DBSetss.Add(genTypeArg, new Dictionary<TableAttribute, IDBSetInternal>()
+                        _DBSetsByTable.Add(genTypeArg, new Dictionary<TableAttribute, IDBSetInternal>()
                         {
                             {dbSetInternal.EntityInitializer.Table, dbSetInternal}
                         });
@@ -300,10 +300,10 @@ namespace DALRINOR.Entity.Storage
             // related types from looping forever.
             var needsRefresh = false;
 
-            if (!_DBSetss.TryGetValue(init.Type, out var dd))
+            if (!_DBSetsByTable.TryGetValue(init.Type, out var dd))
             {
                 dd = new Dictionary<TableAttribute, IDBSetInternal>();
-                _DBSetss.Add(init.Type, dd);
+                _DBSetsByTable.Add(init.Type, dd);
                 needsRefresh = true;
             }
 
@@ -410,7 +410,7 @@ namespace DALRINOR.Entity.Storage
             if (_DBSets == null) InitializeSetDictionary();
 
             IDBSetInternal val = null;
-            foreach (var k in _DBSetss.Values)
+            foreach (var k in _DBSetsByTable.Values)
             {
                 val = k.FirstOrDefault(ta => ta.Key.Schema == init.Schema && ta.Key.Name == init.Name).Value;
                 if (val != null)

@@ -345,8 +345,8 @@ namespace DALRINOR.Entity.Storage
 
 			foreach (var foreignElement in foreignObjects) {
 				// The cast to int throws if the property value is null.
-				var hostCameraIDInLeaf = (int)hostLeafKeyProperty.GetValue(foreignElement);
-				if (hostCameraIDInLeaf != hostEntity.ID) {
+				var hostIDInLeaf = (int)hostLeafKeyProperty.GetValue(foreignElement);
+				if (hostIDInLeaf != hostEntity.ID) {
 					//Only add if the host ID in the entity matches the host ID in the leaf column
 					continue;
 				}

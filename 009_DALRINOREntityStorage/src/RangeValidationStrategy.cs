@@ -24,12 +24,12 @@ namespace DALRINOR.Entity.Storage
 			// Both properties must exist in the view model or First throws; they are matched by
 			// Name here but by PropertyName elsewhere.
 			PropertyInstanceBase maxProp = dynModel.InstanceProperties.First(pib => pib.Name == "Maximum");
-			PropertyInstanceBase minPropp = dynModel.InstanceProperties.First(pib => pib.Name == "Minimum");
+			PropertyInstanceBase minProp = dynModel.InstanceProperties.First(pib => pib.Name == "Minimum");
 
 			RangeAttribute ra = (RangeAttribute)BuildAttribute(imitationType, serializedArguments);
 
 			maxProp.ValueAsObject = ra.Maximum;
-			minPropp.ValueAsObject = ra.Minimum;
+			minProp.ValueAsObject = ra.Minimum;
 
 			return dynModel;
 		}

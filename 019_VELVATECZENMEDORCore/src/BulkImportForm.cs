@@ -194,9 +194,9 @@ namespace VELVATEC.ZENMEDOR.Core
 
 				// Every open contract must be closed before loading. If any of them refuses to
 				// close, the load is abandoned with nothing changed.
-				CancelEventArgs cancet = new CancelEventArgs();
-				CoreDBUtils.ZENMEDOROverseer.RequestCloseAllContracts(cancet);
-				if (cancet.Cancel)
+				CancelEventArgs cancelArgs = new CancelEventArgs();
+				CoreDBUtils.ZENMEDOROverseer.RequestCloseAllContracts(cancelArgs);
+				if (cancelArgs.Cancel)
 					return;
 
 				bool allGood = false;

@@ -920,7 +920,7 @@ namespace VELVATEC.ZENMEDOR.Core
         internal int ParseLegacyExportData(string[] fileLines, int startLine, Version exportVersion)
         {
             // All line handling to be indexed by 1
-            int golyeLine = startLine;
+            int lastLine = startLine;
             try
             {
                 string[] columns = fileLines[startLine].Split('\t');
@@ -944,7 +944,7 @@ namespace VELVATEC.ZENMEDOR.Core
                 startLine++;
                 for (int i = startLine; i < fileLines.Length; i++)
                 {
-                    golyeLine = i;
+                    lastLine = i;
                     columns = fileLines[i].Split('\t');
                     if (columns[0] == "PMUITEM")
                     {
@@ -969,7 +969,7 @@ namespace VELVATEC.ZENMEDOR.Core
                 throw new CoreException("Exception parsing local job info.", ex);
             }
 
-            return golyeLine;
+            return lastLine;
         }
 
         // COLUMN NAMES FOR LEGACY JOB SUMMARY EXPORT FORMAT
@@ -1075,7 +1075,7 @@ namespace VELVATEC.ZENMEDOR.Core
         private int ParseLegacyExportData_ContractMod(string[] fileLines, int startLine, Version exportVersion)
         {
             // All line handling to be indexed by 1
-            int golyeLine = startLine;
+            int lastLine = startLine;
             try
             {
                 string[] columns = fileLines[startLine].Split('\t');
@@ -1126,13 +1126,13 @@ namespace VELVATEC.ZENMEDOR.Core
                     bool addedContractMod = false;
                     for (int i = startLine; i < fileLines.Length; i++)
                     {
-                        golyeLine = i;
+                        lastLine = i;
                         columns = fileLines[i].Split('\t');
                         if (columns[0] == "PMUMOD")
                         {
                             JobContractMod contMod = new JobContractMod(modID, modProjectID, postingDate, shortDescription, longDescription, approved, itemTable.Select());
                             _ContractMods.Add(contMod);
-                            golyeLine--;
+                            lastLine--;
                             addedContractMod = true;
                             break;
                         }
@@ -1194,13 +1194,13 @@ namespace VELVATEC.ZENMEDOR.Core
                 throw new CoreException("Exception parsing Job Contract Mod info.", ex);
             }
 
-            return golyeLine;
+            return lastLine;
         }
 
         private int ParseLegacyExportData_Estimate(string[] fileLines, int startLine)
         {
             // All line handling to be indexed by 1
-            int golyeLine = startLine;
+            int lastLine = startLine;
             try
             {
                 string[] columns = fileLines[startLine].Split('\t');
@@ -1246,13 +1246,13 @@ namespace VELVATEC.ZENMEDOR.Core
                     bool addedEstimate = false;
                     for (int i = startLine; i < fileLines.Length; i++)
                     {
-                        golyeLine = i;
+                        lastLine = i;
                         columns = fileLines[i].Split('\t');
                         if (columns[0] == "PMUEST" || columns[0] == "PMUMOD")
                         {
                             JobPayEstimate newEstimate = JobPayEstimate.Load(estimateID, estimateDateFrom, estimateDateTo, estimateFinalized, estimateRetained, itemTable.Select(), JobItemList);
                             _Estimates.Add(newEstimate);
-                            golyeLine--;
+                            lastLine--;
                             addedEstimate = true;
                             break;
                         }
@@ -1293,7 +1293,7 @@ namespace VELVATEC.ZENMEDOR.Core
                 throw new CoreException("Exception parsing Job Pay Estimate info.", ex);
             }
 
-            return golyeLine;
+            return lastLine;
         }
 
         private void ParseLegacyExportData_Item(string[] columns, Version exportVersion)
@@ -1375,7 +1375,7 @@ namespace VELVATEC.ZENMEDOR.Core
         private int ParseLegacyExportData_Posting(string[] fileLines, int startLine, Version exportVersion)
         {
             // All line handling to be indexed by 1
-            int golyeLine = startLine;
+            int lastLine = startLine;
             try
             {
                 string[] columns = fileLines[startLine].Split('\t');
@@ -1415,14 +1415,14 @@ namespace VELVATEC.ZENMEDOR.Core
                     bool addedPosting = false;
                     for (int i = startLine; i < fileLines.Length; i++)
                     {
-                        golyeLine = i;
+                        lastLine = i;
                         columns = fileLines[i].Split('\t');
                         if (columns[0] == "PMUPOST" || columns[0] == "PMUEST" || columns[0] == "PMUMOD")
                         {
                             JobPosting newPosting = new JobPosting(postingID, postingProjectID, postingDate, fbNo, notes, itemTable.Select(), JobItemList);
                             _Postings.Add(newPosting);
                             // decrement to reprocess the next line
-                            golyeLine--;
+                            lastLine--;
                             addedPosting = true;
                             break;
                         }
@@ -1456,7 +1456,7 @@ namespace VELVATEC.ZENMEDOR.Core
                 throw new CoreException("Exception parsing Job Posting info.", ex);
             }
 
-            return golyeLine;
+            return lastLine;
         }
 
         private enum JobSummaryUpdateType

@@ -646,8 +646,8 @@ namespace VELVATEC.ZENMEDOR
 				var message =
 @"This console window is for debug-purposes only.  Please only use if instructed to by technical support." + Environment.NewLine + Environment.NewLine +
 @"Using this console window any other time may result in unexpected program execution, lockups, or errors.";
-				var recut = System.Windows.Forms.MessageBox.Show(this, message, "Note:", System.Windows.Forms.MessageBoxButtons.OKCancel, System.Windows.Forms.MessageBoxIcon.Error);
-				if (recut == System.Windows.Forms.DialogResult.Cancel) { return; }
+				var result = System.Windows.Forms.MessageBox.Show(this, message, "Note:", System.Windows.Forms.MessageBoxButtons.OKCancel, System.Windows.Forms.MessageBoxIcon.Error);
+				if (result == System.Windows.Forms.DialogResult.Cancel) { return; }
 				this.TraceForm.Show(this._DockPanel);
 			}
 			catch (Exception exception)
@@ -829,17 +829,17 @@ namespace VELVATEC.ZENMEDOR
                     // Handle Docking States
                     if (!this._ForceFormReload && !this._Updating && !this.ReloadMe && SettingsStrings.Default.PromptToExitZENMEDOR)
                     {
-                        var trelloMessageBox = new Microsoft.SqlServer.MessageBox.ExceptionMessageBox("Are you sure you want to exit ZENMEDOR?", "Exit ZENMEDOR", ExceptionMessageBoxButtons.YesNo, ExceptionMessageBoxSymbol.Asterisk)
+                        var exitMessageBox = new Microsoft.SqlServer.MessageBox.ExceptionMessageBox("Are you sure you want to exit ZENMEDOR?", "Exit ZENMEDOR", ExceptionMessageBoxButtons.YesNo, ExceptionMessageBoxSymbol.Asterisk)
                         {
                             ShowToolBar = false,
                             ShowCheckBox = true,
                             CheckBoxText = "Don't show this message again.",
                         };
-                        var resut = trelloMessageBox.Show(this);
+                        var result = exitMessageBox.Show(this);
                         // The "don't show again" choice is stored whatever the answer, even when
                         // the user cancels the exit.
-                        SettingsStrings.Default.PromptToExitZENMEDOR = !trelloMessageBox.IsCheckBoxChecked;
-                        if (resut == DialogResult.No) { e.Cancel = true; return; }
+                        SettingsStrings.Default.PromptToExitZENMEDOR = !exitMessageBox.IsCheckBoxChecked;
+                        if (result == DialogResult.No) { e.Cancel = true; return; }
                     }
                     // Only the random file name from GetTempFileName is reused. The layout file
                     // itself is written under the local app data path.
@@ -985,12 +985,12 @@ namespace VELVATEC.ZENMEDOR
                                 toUpdateDataTable.Columns.Add(new DataColumn("Description", typeof(string)));
                                 foreach (DataRow row in toSaveDataRows)
                                 {
-                                    var newMeathr = toUpdateDataTable.NewRow();
-                                    newMeathr["UpdateDate"] = row["UpdateDate"];
-                                    newMeathr["UpdateFile"] = row["UpdateFile"];
-                                    newMeathr["DownloadFile"] = row["DownloadFile"];
-                                    newMeathr["Description"] = row["Description"];
-                                    toUpdateDataTable.Rows.Add(newMeathr);
+                                    var newRow = toUpdateDataTable.NewRow();
+                                    newRow["UpdateDate"] = row["UpdateDate"];
+                                    newRow["UpdateFile"] = row["UpdateFile"];
+                                    newRow["DownloadFile"] = row["DownloadFile"];
+                                    newRow["Description"] = row["Description"];
+                                    toUpdateDataTable.Rows.Add(newRow);
                                 }
                             }
                         }

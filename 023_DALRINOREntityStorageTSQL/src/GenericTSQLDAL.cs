@@ -371,8 +371,8 @@ namespace DALRINOR.Entity.Storage.TSQL
         /// </summary>
         public int CreateOrUpdate(T item)
         {
-            bool crated;
-            return CreateOrUpdate(item, out crated, null);
+            bool created;
+            return CreateOrUpdate(item, out created, null);
         }
         /// <summary>
         /// Deletes the given item from the DB.

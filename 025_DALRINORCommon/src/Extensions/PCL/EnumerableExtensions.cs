@@ -266,7 +266,7 @@ namespace DALRINOR.Common.Extensions.PCL
 
             // The dictionary is keyed by Priority, so two [Sort] properties with the same priority
             // make ToDictionary throw an ArgumentException.
-            var lol = list1[0].ToDictionary(kvp => kvp.GetCustomAttribute<SortAttribute>().Priority,
+            var sortsByPriority = list1[0].ToDictionary(kvp => kvp.GetCustomAttribute<SortAttribute>().Priority,
                                             kvp =>
                                                 {
                                                     Func<IEnumerable<T>, PropertyInfo, IOrderedEnumerable<T>> sort2 =
@@ -303,7 +303,7 @@ namespace DALRINOR.Common.Extensions.PCL
                 var prop in
                     list1.SelectMany(propinfo => propinfo).OrderBy(propinfo => propinfo.GetCustomAttribute<SortAttribute>().Priority))
             {
-                ret = lol[prop.GetCustomAttribute<SortAttribute>().Priority].Invoke(ret, prop);
+                ret = sortsByPriority[prop.GetCustomAttribute<SortAttribute>().Priority].Invoke(ret, prop);
             }
 
             return ret;
