@@ -96,7 +96,7 @@ namespace DALRINOR.Entity.Storage
                         transaction.Commit();
                     }
                 }
-                catch (Exception e) { throw; }
+                catch (Exception) { throw; }
             }
 
             dbContext.CustomToolVersion.Create(new CustomToolsVersion { VersionString = "2020.10.0" });
@@ -124,7 +124,7 @@ namespace DALRINOR.Entity.Storage
                         transaction.Commit();
                     }
                 }
-                catch (Exception ane) { }
+                catch (Exception) { }
 
                 try
                 {
@@ -146,7 +146,7 @@ namespace DALRINOR.Entity.Storage
                         transaction.Commit();
                     }
                 }
-                catch (Exception ane) { throw; }
+                catch (Exception) { throw; }
 
                 ((GenericDAL<CustomType>)dbContext.CustomType).Update(CustomType.DefaultCustomTypes.Boolean);
                 ((GenericDAL<CustomType>)dbContext.CustomType).Update(CustomType.DefaultCustomTypes.LookupType);

@@ -220,7 +220,7 @@ namespace DALRINOR.Common.WinForms
                 {
                     _ProgressHelperForm.Visible = false;
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                     //Suppress this exception because if we are just trying to suppress the UI display, that means we are not caring about the UI right now.
                 }

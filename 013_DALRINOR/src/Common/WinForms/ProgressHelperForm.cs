@@ -126,7 +126,7 @@ namespace DALRINOR.Common.WinForms
                     }
                     SetMainStatus(statusLabel, percent);
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
                     //Suppress this exception because if we are just trying to update the UI, that means we are not caring about the UI right now.
                 }
@@ -171,7 +171,7 @@ namespace DALRINOR.Common.WinForms
                     // Forces an immediate repaint instead of waiting for a paint message.
                     this.Refresh();
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
                     //Suppress this exception because if we are just trying to update the UI, that means we are not caring about the UI right now.
                 }
@@ -195,7 +195,7 @@ namespace DALRINOR.Common.WinForms
                     }
                     SetSubStatus(statusLabel, percent);
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                     //Suppress this exception because if we are just trying to update the UI, that means we are not caring about the UI right now.
                 }
@@ -243,7 +243,7 @@ namespace DALRINOR.Common.WinForms
                     }
                     this.Refresh();
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                     //Suppress this exception because if we are just trying to update the UI, that means we are not caring about the UI right now.
                 }
