@@ -1260,7 +1260,7 @@ namespace DALRINOR.Common.DB.PCL
                                     }
                                     else
                                     {
-                                        row[j] = table.Columns[j].DataType == typeof(string) ? (object)string.Empty : Activator.CreateInstance(table.Columns[j].DataType);
+                                        row[j] = table.Columns[j].DataType == typeof(string) ? string.Empty : Activator.CreateInstance(table.Columns[j].DataType);
                                     }
                                 }
                             }
@@ -1467,7 +1467,7 @@ namespace DALRINOR.Common.DB.PCL
         public static void RebuildDatabaseIndexes<TF>(IDBConnectionProvider connectionInfo, TF invokerForm, int timoutSeconds)
             where TF : ILongProcessNotifier
         {
-            RebuildDatabaseIndexes(connectionInfo, (object)invokerForm, false);
+            RebuildDatabaseIndexes(connectionInfo, invokerForm, false);
         }
 
         /// <summary>
@@ -1928,7 +1928,7 @@ namespace DALRINOR.Common.DB.PCL
                 
                 // Convert.ToInt64 is used because the scalar can come back as Int32 from SQL
                 // Server or Int64 from SQLite. A missing row counts as 0.
-                result = System.Convert.ToInt64(res ?? (object)0);
+                result = System.Convert.ToInt64(res ?? 0);
             }
 
             return result > 0;

@@ -98,7 +98,7 @@ namespace DALRINOR.Entity.Storage
                         var lookup = (EntityMirrorLookup<CustomLookupValue>)(object)customFieldArgs.Lookup;
                         value = lookup.GetByID(fKey);
                         objProp.PickerOptions = "ValueOptions";
-                        objProp.ValueOptions = (System.Collections.IEnumerable)customFieldArgs.Lookup;
+                        objProp.ValueOptions = customFieldArgs.Lookup;
                         if (value == null)
                         {
                             // An unknown key becomes the lookup's Undefined value instead of null,

@@ -48,7 +48,7 @@ namespace DALRINOR.Entity.Storage
                 return;
             }
 
-            var executedVersions = ((GenericDAL<CustomToolsVersion>)dbContext.CustomToolVersion).Retrieve();
+            var executedVersions = dbContext.CustomToolVersion.Retrieve();
             // Copies the registry so removing executed versions leaves the shared Upgrades
             // dictionary unchanged.
             var upgradesToApply = Upgrades.ToDictionary(pair => pair.Key, pr => pr.Value);
@@ -75,7 +75,7 @@ namespace DALRINOR.Entity.Storage
         /// </summary>
         private static void CustomFieldUpgrade202010(CustomFieldDBContext dbContext)
         {
-            var verExists = ((DBSetInternal<CustomToolsVersion>)dbContext.CustomToolVersion)
+            var verExists = dbContext.CustomToolVersion
                 .Where(ctv => ctv.VersionString == "2020.10.0").FirstOrDefault();
             if (verExists != null)
             {
@@ -148,13 +148,13 @@ namespace DALRINOR.Entity.Storage
                 }
                 catch (Exception) { throw; }
 
-                ((GenericDAL<CustomType>)dbContext.CustomType).Update(CustomType.DefaultCustomTypes.Boolean);
-                ((GenericDAL<CustomType>)dbContext.CustomType).Update(CustomType.DefaultCustomTypes.LookupType);
-                ((GenericDAL<CustomType>)dbContext.CustomType).Update(CustomType.DefaultCustomTypes.DateTime);
-                ((GenericDAL<CustomType>)dbContext.CustomType).Update(CustomType.DefaultCustomTypes.Integer);
-                ((GenericDAL<CustomType>)dbContext.CustomType).Update(CustomType.DefaultCustomTypes.RealNumber);
-                ((GenericDAL<CustomType>)dbContext.CustomType).Update(CustomType.DefaultCustomTypes.LongNote);
-                ((GenericDAL<CustomType>)dbContext.CustomType).Update(CustomType.DefaultCustomTypes.String);
+                dbContext.CustomType.Update(CustomType.DefaultCustomTypes.Boolean);
+                dbContext.CustomType.Update(CustomType.DefaultCustomTypes.LookupType);
+                dbContext.CustomType.Update(CustomType.DefaultCustomTypes.DateTime);
+                dbContext.CustomType.Update(CustomType.DefaultCustomTypes.Integer);
+                dbContext.CustomType.Update(CustomType.DefaultCustomTypes.RealNumber);
+                dbContext.CustomType.Update(CustomType.DefaultCustomTypes.LongNote);
+                dbContext.CustomType.Update(CustomType.DefaultCustomTypes.String);
             }
 
             // Makes sure the context's tables exist before the version row is written, since the

@@ -164,7 +164,7 @@ namespace DALRINOR.Entity.Storage {
                                               return true;
                                           });
                 var clvm = new ModelListViewModel<CustomColumn>(cols, cmd0);
-                var res = await UIHelper.EditModelList("Edit " + _OwnerDBSet.EntityInitializer.Type.DisplayName() + " Custom Fields", (IModelList<CustomColumn>)clvm);
+                var res = await UIHelper.EditModelList("Edit " + _OwnerDBSet.EntityInitializer.Type.DisplayName() + " Custom Fields", clvm);
             }
             catch (Exception ex) {
                 PortableUtils.DisplayException(ex);

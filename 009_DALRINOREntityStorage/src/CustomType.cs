@@ -95,7 +95,7 @@ namespace DALRINOR.Entity.Storage
 		{
 			// The current value's ID is passed as the fallback, so with no saved default the ID is
 			// unchanged; the saved setting must convert to int.
-			int a = (int)Convert.ChangeType(settings.GetValue("Default" + item.Name, (Object)((LookupValue)propInst.ValueAsObject).ID), typeof(int));
+			int a = (int)Convert.ChangeType(settings.GetValue("Default" + item.Name, ((LookupValue)propInst.ValueAsObject).ID), typeof(int));
 
 			// An ID of 0 or below keeps the current value untouched, which matches DefaultValue
 			// "0" meaning no selection.

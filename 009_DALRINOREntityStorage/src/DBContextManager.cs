@@ -48,7 +48,7 @@ namespace DALRINOR.Entity.Storage
         public DBContextManager(string name, ISQLLanguageService languageService, params IDBSetInternal[] dbSets)
         {
             _LanguageService = languageService;
-            foreach (EntityDBInitializer table in dbSets.Select(dbSet => ((IDBSet) dbSet).EntityInitializer))
+            foreach (EntityDBInitializer table in dbSets.Select(dbSet => dbSet.EntityInitializer))
             {
                 EnsureSchemaInModel(table.Table);
                 _Tables.Add(table.TableKey, table);
@@ -63,7 +63,7 @@ namespace DALRINOR.Entity.Storage
         public DBContextManager(string name, params IDBSetInternal[] dbSets)
         {
             _LanguageService = (ISQLLanguageService)dbSets.First().ConnectionProvider.LanguageService;
-            foreach (EntityDBInitializer table in dbSets.Select(dbSet => ((IDBSet)dbSet).EntityInitializer))
+            foreach (EntityDBInitializer table in dbSets.Select(dbSet => dbSet.EntityInitializer))
             {
                 EnsureSchemaInModel(table.Table);
                 _Tables.Add(table.TableKey, table);

@@ -38,13 +38,13 @@ namespace DALRINOR.Entity.Storage
         }
 
         public DBSetInternal(IDBConnectionProvider connectionProvider, ISQLLanguageService languageService)
-            : this(connectionProvider, languageService, (IEntityDBInitializer)null)
+            : this(connectionProvider, languageService, null)
         {
         }
 
         [Obsolete("Use LanguageService implementation")]
         public DBSetInternal(IDBConnectionProvider connectionProvider)
-            : this(connectionProvider, (ISQLLanguageService)connectionProvider.LanguageService, (IEntityDBInitializer)null)
+            : this(connectionProvider, (ISQLLanguageService)connectionProvider.LanguageService, null)
         {
         }
 
@@ -195,7 +195,7 @@ namespace DALRINOR.Entity.Storage
         /// </summary>
         public override List<TEntity> Retrieve()
         {
-            return Retrieve((DbTransaction)null);
+            return Retrieve(null);
         }
 
         public override List<TEntity> Retrieve(DbTransaction transaction = null)

@@ -730,7 +730,7 @@ namespace DALRINOR.Entity.Storage
                     }
                     else
                     {
-                        data = (ICustomFieldTableInstance)((IDBSet)CustomFields.CustomFieldsDBSet).Retrieve(item.ID);
+                        data = (ICustomFieldTableInstance)CustomFields.CustomFieldsDBSet.Retrieve(item.ID);
                     }
 
                     if (data != null)

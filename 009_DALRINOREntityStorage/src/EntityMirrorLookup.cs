@@ -189,7 +189,7 @@ namespace DALRINOR.Entity.Storage
             Refresh();
             foreach(var lookupValue in this)
             {
-                ((EntityMirrorLookupValue<T>)lookupValue).DBSet = DBSet;
+                lookupValue.DBSet = DBSet;
             }
         }
 

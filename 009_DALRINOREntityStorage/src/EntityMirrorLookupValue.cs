@@ -129,7 +129,7 @@ namespace DALRINOR.Entity.Storage
         public override string Table => DBSet?.EntityInitializer.TableKey;
 
         [Browsable(false)]
-        public override IEnhancedLookup Lookup => (IEnhancedLookup)LookupHookup;
+        public override IEnhancedLookup Lookup => LookupHookup;
 
         /// <summary>
         /// True when a host row of any loaded context refers to this value through a relationship

@@ -322,7 +322,7 @@ namespace DALRINOR.Entity.Storage
 			}
 			// The id is an int, so it is written into the filter unquoted, for example "HostID=5".
 			var query = $"{rel.RelData.RelationshipColumns.First().Name}={id}";
-			var results = (List<object>)dbSetInternal.Retrieve(query, new List<object>(), transaction);
+			var results = dbSetInternal.Retrieve(query, new List<object>(), transaction);
 			var items = new List<object>();
 			foreach (object item in results) {
 				items.Add(item);

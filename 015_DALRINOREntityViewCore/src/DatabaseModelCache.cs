@@ -27,13 +27,13 @@ namespace DALRINOR.Entity.View.Core
 
         private void Model_OnDirtyChanged(object sender, EventArgs args)
         {
-            ((IDatabaseModelService)_ModelService).FireIsDirtyPropertyChanged();
+            _ModelService.FireIsDirtyPropertyChanged();
         }
         
 
         public override void Create()
         {
-            ((IDatabaseModelService)_ModelService).Create();
+            _ModelService.Create();
         }
 
         public override TModel DefaultModel(int assetID)
@@ -50,12 +50,12 @@ namespace DALRINOR.Entity.View.Core
 
         public override void Delete()
         {
-            ((IDatabaseModelService)_ModelService).Delete();
+            _ModelService.Delete();
         }
 
         public override void Save()
         {
-            ((IDatabaseModelService)_ModelService).Save();
+            _ModelService.Save();
         }
     }
 

@@ -863,7 +863,7 @@ namespace VELVATEC.ZENMEDOR.Core
             fileString.AppendLine(columnString);
 
             using (var prcTable = DALUtils.Procs.GetDataSet(CoreDBUtils.DBConnectionProvider, "dbo.REPORT_BlankBidSheet",
-                (byte)2, "@ContractID", contractID))
+                2, "@ContractID", contractID))
             {
                 using (var prcfTable = prcTable.Tables[0])
                 {

@@ -294,21 +294,21 @@ namespace VELVATEC.ZENMEDOR.Core
 
 				PropertyEnumerator cat = _ContractPropertyGrid.AppendRootCategory(0, "Contract Information");
 
-				_ContractPropertyGrid.AppendProperty(cat, (int)ContractGridPropertyID.ContractNumber, "Contract Number", _Contract, "ContractNumber", "The unique identifier for this contract (may be any combo of alpha-numeric and special characters) [required].");
-				_ContractPropertyGrid.AppendProperty(cat, (int)ContractGridPropertyID.Location1, "Location 1", _Contract, "Location1", "The location where the work will be done (i.e. county, city, township, street)." ).Property.Value.Validator = new PropertyValidatorStringLength(60);
-				_ContractPropertyGrid.AppendProperty(cat, (int)ContractGridPropertyID.Location2, "Location 2", _Contract, "Location2", "The 2nd line of the location where the work will be done (if needed).").Property.Value.Validator = new PropertyValidatorStringLength(60);
-				var pes = _ContractPropertyGrid.AppendProperty(cat, (int)ContractGridPropertyID.Description, "Description", _Contract, "Description", "The description of the type of work being performed.",
+				_ContractPropertyGrid.AppendProperty(cat, ContractGridPropertyID.ContractNumber, "Contract Number", _Contract, "ContractNumber", "The unique identifier for this contract (may be any combo of alpha-numeric and special characters) [required].");
+				_ContractPropertyGrid.AppendProperty(cat, ContractGridPropertyID.Location1, "Location 1", _Contract, "Location1", "The location where the work will be done (i.e. county, city, township, street)." ).Property.Value.Validator = new PropertyValidatorStringLength(60);
+				_ContractPropertyGrid.AppendProperty(cat, ContractGridPropertyID.Location2, "Location 2", _Contract, "Location2", "The 2nd line of the location where the work will be done (if needed).").Property.Value.Validator = new PropertyValidatorStringLength(60);
+				var pes = _ContractPropertyGrid.AppendProperty(cat, ContractGridPropertyID.Description, "Description", _Contract, "Description", "The description of the type of work being performed.",
 					new Attribute[] { new EditorAttribute(typeof(TextBoxEditor), typeof(UITypeEditor)) });
 				pes.Property.Look = new PropertyMultilineEditLook();
 				pes.Property.HeightMultiplier = 3;
 
-				_ContractPropertyGrid.AppendProperty(cat, (int)ContractGridPropertyID.Inactive, "Active/Archived", _Contract, "Inactive", "Whether this Contract is archived or active (used to filter the contract list).").Property.Value.ResetDisplayedValues(new string[] { "Archived", "Active" });
-				_ContractPropertyGrid.AppendProperty(cat, (int)ContractGridPropertyID.ContractYear, "Contract Year", _Contract, "ContractYear", "The calendar year that this Contract's Project(s) will begin (used to filter the contract list).");
+				_ContractPropertyGrid.AppendProperty(cat, ContractGridPropertyID.Inactive, "Active/Archived", _Contract, "Inactive", "Whether this Contract is archived or active (used to filter the contract list).").Property.Value.ResetDisplayedValues(new string[] { "Archived", "Active" });
+				_ContractPropertyGrid.AppendProperty(cat, ContractGridPropertyID.ContractYear, "Contract Year", _Contract, "ContractYear", "The calendar year that this Contract's Project(s) will begin (used to filter the contract list).");
 
 				var groupsList = Contract.GetGroupsList();
-				_ContractPropertyGrid.AppendProperty(cat, (int)ContractGridPropertyID.ContractGroup, "Contract Group", _Contract, "Group", "The group this contract belongs to (used to filter the contract list).", new Attribute[] { new PropertyValueDisplayedAsAttribute(groupsList) });
+				_ContractPropertyGrid.AppendProperty(cat, ContractGridPropertyID.ContractGroup, "Contract Group", _Contract, "Group", "The group this contract belongs to (used to filter the contract list).", new Attribute[] { new PropertyValueDisplayedAsAttribute(groupsList) });
 
-				_ContractPropertyGrid.AppendProperty(cat, (int)ContractGridPropertyID.JALLETECContract, "Contract Type", _Contract, "JALLETEC", "The type of contract (JALLETEC or Local)." ).Property.Value.ResetDisplayedValues(new string[] { "JALLETEC", "Local" });
+				_ContractPropertyGrid.AppendProperty(cat, ContractGridPropertyID.JALLETECContract, "Contract Type", _Contract, "JALLETEC", "The type of contract (JALLETEC or Local)." ).Property.Value.ResetDisplayedValues(new string[] { "JALLETEC", "Local" });
 
 				//  Display the contract total as Currency
 				var sysBinding = new Binding("Text", _Contract, "TotalPrice", true, DataSourceUpdateMode.OnPropertyChanged);
@@ -355,19 +355,19 @@ namespace VELVATEC.ZENMEDOR.Core
 
 				PropertyEnumerator cat = _ProjectPropertyGrid.AppendRootCategory(0, "Project Information");
 
-				_ProjectPropertyGrid.AppendProperty(cat, (int)ProjectGridPropertyID.ProjectNumber, "Project Number", _CurrentProject, "ProjectNumber", "The unique identifier for this Project (may be any combo of alpha-numeric and special characters) [required].");
-				_ProjectPropertyGrid.AppendProperty(cat, (int)ProjectGridPropertyID.Location1, "Location 1", _CurrentProject, "Location1", "The location where the work will be done (i.e. county, city, township, street) [required].");
-				_ProjectPropertyGrid.AppendProperty(cat, (int)ProjectGridPropertyID.Location2, "Location 2", _CurrentProject, "Location2", "The 2nd line of the location where the work will be done (if needed).").Property.Value.Validator = new PropertyValidatorStringLength(60);
-				var pes = _ProjectPropertyGrid.AppendProperty(cat, (int)ProjectGridPropertyID.Description, "Description", _CurrentProject, "Description", "The description of the type of work being performed.",
+				_ProjectPropertyGrid.AppendProperty(cat, ProjectGridPropertyID.ProjectNumber, "Project Number", _CurrentProject, "ProjectNumber", "The unique identifier for this Project (may be any combo of alpha-numeric and special characters) [required].");
+				_ProjectPropertyGrid.AppendProperty(cat, ProjectGridPropertyID.Location1, "Location 1", _CurrentProject, "Location1", "The location where the work will be done (i.e. county, city, township, street) [required].");
+				_ProjectPropertyGrid.AppendProperty(cat, ProjectGridPropertyID.Location2, "Location 2", _CurrentProject, "Location2", "The 2nd line of the location where the work will be done (if needed).").Property.Value.Validator = new PropertyValidatorStringLength(60);
+				var pes = _ProjectPropertyGrid.AppendProperty(cat, ProjectGridPropertyID.Description, "Description", _CurrentProject, "Description", "The description of the type of work being performed.",
 					new Attribute[] { new EditorAttribute(typeof(TextBoxEditor), typeof(UITypeEditor)) });
 				pes.Property.Look = new PropertyMultilineEditLook();
 				pes.Property.HeightMultiplier = 3;
 				pes.Property.Value.Validator = new PropertyValidatorStringLength(255);
 
-				_ProjectPropertyGrid.AppendProperty(cat, (int)ProjectGridPropertyID.ProjectType, "Project Type", _CurrentProject, "Type", "The type of work that will be done.");
-				_ProjectPropertyGrid.AppendProperty(cat, (int)ProjectGridPropertyID.FedStateNumber, "Federal/State Number", _CurrentProject, "FedStateNumber", "The Federal or State Project number if this is a Federal or State job.").Property.Value.Validator = new PropertyValidatorStringLength(50);
-				_ProjectPropertyGrid.AppendProperty(cat, (int)ProjectGridPropertyID.FedItemNumber, "Federal Item Number", _CurrentProject, "FedItemNumber", "The Federal Item Number if this is a Federal job.").Property.Value.Validator = new PropertyValidatorStringLength(50);
-				_ProjectPropertyGrid.AppendProperty(cat, (int)ProjectGridPropertyID.ControlSection, "Control Section", _CurrentProject, "ControlSection", "Control Section if applicable").Property.Value.Validator = new PropertyValidatorStringLength(50);
+				_ProjectPropertyGrid.AppendProperty(cat, ProjectGridPropertyID.ProjectType, "Project Type", _CurrentProject, "Type", "The type of work that will be done.");
+				_ProjectPropertyGrid.AppendProperty(cat, ProjectGridPropertyID.FedStateNumber, "Federal/State Number", _CurrentProject, "FedStateNumber", "The Federal or State Project number if this is a Federal or State job.").Property.Value.Validator = new PropertyValidatorStringLength(50);
+				_ProjectPropertyGrid.AppendProperty(cat, ProjectGridPropertyID.FedItemNumber, "Federal Item Number", _CurrentProject, "FedItemNumber", "The Federal Item Number if this is a Federal job.").Property.Value.Validator = new PropertyValidatorStringLength(50);
+				_ProjectPropertyGrid.AppendProperty(cat, ProjectGridPropertyID.ControlSection, "Control Section", _CurrentProject, "ControlSection", "Control Section if applicable").Property.Value.Validator = new PropertyValidatorStringLength(50);
 
 				_ProjectPropertyGrid.AppendProperty(cat, 0, "Spec Year", _CurrentProject, "SpecYear", "The Spec Year(s) used for Pay Item Codes in the DefaultEstimate");
 				_ProjectPropertyGrid.AdjustLabelColumn();

@@ -360,7 +360,7 @@ namespace VELVATEC.ZENMEDOR.Core
             using (var cmd = transaction.Connection.CreateCommand())
             {
                 cmd.Transaction = transaction;
-                return Load(connectionInfo, (DbCommand)cmd, expectedZENMEDORDbVersion);
+                return Load(connectionInfo, cmd, expectedZENMEDORDbVersion);
             }
         }
 

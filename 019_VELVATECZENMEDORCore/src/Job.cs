@@ -1543,7 +1543,7 @@ namespace VELVATEC.ZENMEDOR.Core
 
             using (DataSet postingsDataSet = Inline.GetDataSet(CoreDBUtils.DBConnectionProvider,
                 "EXEC dbo.JOB_ListJobPostings @ContractID;\r\n" +
-                "EXEC dbo.JOB_ListJobPostingItems @ContractID", (byte)2, "@ContractID", contractID))
+                "EXEC dbo.JOB_ListJobPostingItems @ContractID", 2, "@ContractID", contractID))
             {
                 postingsDataSet.Tables[0].TableName = "JobPostings";
                 postingsDataSet.Tables[1].TableName = "JobPostingItems";

@@ -100,7 +100,7 @@ namespace VELVATEC.ZENMEDOR.Core
                     // The procedure reports its outcome through the return value. 0 means deleted,
                     // 1 means the vendor is still referenced, and anything else becomes an error
                     // message.
-                    int.TryParse(((object) retValParam.Value).ToSafeString(), out resultCode);
+                    int.TryParse(retValParam.Value.ToSafeString(), out resultCode);
 
                     switch (resultCode)
                     {
@@ -614,7 +614,7 @@ namespace VELVATEC.ZENMEDOR.Core
                     // The return value is read after the transaction scope has been completed and
                     // disposed. A nonzero code only selects the message; it does not stop Complete
                     // from being called.
-                    int.TryParse(((object) retValParam.Value).ToSafeString(), out resultCode);
+                    int.TryParse(retValParam.Value.ToSafeString(), out resultCode);
 
                     switch (resultCode)
                     {

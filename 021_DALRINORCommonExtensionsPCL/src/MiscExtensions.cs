@@ -38,7 +38,7 @@ namespace DALRINOR.Common.Extensions.PCL
 			var sb = new StringBuilder();
 			var depth = 1;
 			
-			var currentExceptionContext = (Exception)ex;
+			var currentExceptionContext = ex;
 			while (currentExceptionContext != null)
 			{
 				sb.Append(BuildExceptionMessage(currentExceptionContext, depth));

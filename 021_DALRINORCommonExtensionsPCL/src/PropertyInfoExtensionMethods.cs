@@ -134,12 +134,12 @@ namespace DALRINOR.Common.Extensions.PCL
 		public static bool ShowCollectionForm(this PropertyInfo propInfo)
 		{
 			ViewFormAttribute[] viewFormAttributeArray = Attribute.GetCustomAttributes(propInfo, typeof(ViewFormAttribute), false) as ViewFormAttribute[];
-			if (viewFormAttributeArray != null && (int)viewFormAttributeArray.Length != 0)
+			if (viewFormAttributeArray != null && viewFormAttributeArray.Length != 0)
 			{
 				return viewFormAttributeArray[0].Show;
 			}
 			ViewFormAttribute[] viewFormAttributeArray1 = Attribute.GetCustomAttributes(propInfo, typeof(ViewFormAttribute), true) as ViewFormAttribute[];
-			if (viewFormAttributeArray1 != null && (int)viewFormAttributeArray1.Length != 0)
+			if (viewFormAttributeArray1 != null && viewFormAttributeArray1.Length != 0)
 			{
 				return viewFormAttributeArray1[0].Show;
 			}
@@ -150,12 +150,12 @@ namespace DALRINOR.Common.Extensions.PCL
 		public static int Order(this PropertyInfo propInfo)
 		{
 			DisplayAttribute[] displayAttributeArray = Attribute.GetCustomAttributes(propInfo, typeof(DisplayAttribute), false) as DisplayAttribute[];
-			if (displayAttributeArray != null && (int)displayAttributeArray.Length != 0)
+			if (displayAttributeArray != null && displayAttributeArray.Length != 0)
 			{
 				return displayAttributeArray[0].Order;
 			}
 			DisplayAttribute[] displayAttributeArray1 = Attribute.GetCustomAttributes(propInfo, typeof(DisplayAttribute), true) as DisplayAttribute[];
-			if (displayAttributeArray1 != null && (int)displayAttributeArray1.Length != 0)
+			if (displayAttributeArray1 != null && displayAttributeArray1.Length != 0)
 			{
 				return displayAttributeArray1[0].Order;
 			}
@@ -210,7 +210,7 @@ namespace DALRINOR.Common.Extensions.PCL
 		public static bool HasUnitsProperty(this PropertyInfo propInfo, Type type, out PropertyInfo lookupProperty)
 		{
 			PropertyInfo[] runtimeProperty = type.GetRuntimeProperties().ToArray<PropertyInfo>();
-			for (int i = 0; i < (int)runtimeProperty.Length; i++)
+			for (int i = 0; i < runtimeProperty.Length; i++)
 			{
 				PropertyInfo propertyInfo = runtimeProperty[i];
 				LookupPropertyAttribute lookupPropertyAttribute = null;
@@ -479,7 +479,7 @@ namespace DALRINOR.Common.Extensions.PCL
 				where pi.GetMethod.IsPublic
 				select pi)
 			{
-				if (runtimeProperty.IsBrowsable() && (int)runtimeProperty.GetIndexParameters().Length == 0)
+				if (runtimeProperty.IsBrowsable() && runtimeProperty.GetIndexParameters().Length == 0)
 				{
 					yield return runtimeProperty;
 				}

@@ -564,7 +564,7 @@ namespace DALRINOR.Entity.Storage.TSQL
         /// Retrieves all the records for the object.
         /// </summary>
         /// <returns></returns>
-        public override List<T> Retrieve() => Retrieve((DbTransaction)null);
+        public override List<T> Retrieve() => Retrieve(null);
 
         public override List<T> Retrieve(DbTransaction transaction = null)
         {

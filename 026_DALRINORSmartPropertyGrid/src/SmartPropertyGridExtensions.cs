@@ -988,7 +988,7 @@ namespace DALRINOR.SmartPropertyGrid
 
                 foreach (var item in items)
                 {
-                    var label = ((IDynamicLabel)item).DisplayLabel;
+                    var label = item.DisplayLabel;
                     var itemProp = grid.AppendProperty(listProp, 0, label, item, "IsIncluded", label);
                     var displayStrings = item.GetType().GetProperty("IsIncluded").GetCustomAttribute<BooleanDisplayStrings>();
                     // Without BooleanDisplayStrings the row shows Yes/No and keeps any feel

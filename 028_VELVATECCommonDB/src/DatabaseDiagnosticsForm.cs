@@ -386,7 +386,7 @@ namespace VELVATEC.Common.DB
                   // Progress is scaled to 0..1000 to match the progress bar's Maximum. It uses the
                   // index before incrementing, so the first table reports 0, and table 5 of 20
                   // reports (int)(5 / 20.0 * 1000) = 250.
-                  _updateStatisticsBW.ReportProgress( (int) ( (double) i / (double) identifiers.Rows.Count * 1000 ) );
+                  _updateStatisticsBW.ReportProgress( (int) ( (double) i / identifiers.Rows.Count * 1000 ) );
                }
             }
          }

@@ -511,7 +511,7 @@ namespace VELVATEC.ZENMEDOR.Core.Plugins
         /// </summary>
         public void Show()
         {
-            Show((Contract)null);
+            Show(null);
         }
 
         /// <summary>

@@ -125,7 +125,7 @@ namespace VELVATEC.ZENMEDOR.LocalJobManager
             ClonableToolStripMenuItem resetDockPanelSettingsMenuItem = new ClonableToolStripMenuItem("Reset Local Job Manager Dock Window Layout", Properties.Resources.arrow_refresh, _ResetDockPanelSettingsMenuItem_Click);
             // The reset item sits in this submenu. A ToolStripItem can have only one owner, so the
             // Settings menu gets a clone rather than the same item.
-            ClonableToolStripMenuItem settingsMenuItem = new ClonableToolStripMenuItem("Settings", (Image)null, new ToolStripItem[] { resetDockPanelSettingsMenuItem });
+            ClonableToolStripMenuItem settingsMenuItem = new ClonableToolStripMenuItem("Settings", null, new ToolStripItem[] { resetDockPanelSettingsMenuItem });
             menuTasks.Add(new ToolStripSeparator());
             menuTasks.Add(settingsMenuItem);
 

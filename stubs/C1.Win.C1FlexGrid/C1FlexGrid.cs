@@ -283,7 +283,7 @@ namespace C1.Win.C1FlexGrid
                 return;
             _RefreshPending = true;
             if (IsHandleCreated && _UpdateCount == 0)
-                BeginInvoke((Action)(() => { if (_UpdateCount == 0) RebuildNow(); }));
+                BeginInvoke(() => { if (_UpdateCount == 0) RebuildNow(); });
         }
 
         protected override void OnHandleCreated(EventArgs e)

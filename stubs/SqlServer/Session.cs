@@ -614,7 +614,7 @@ namespace SqlServerStandIn
       {
          var name = EvalConstant(e, em) as string;
          long id = name == null ? 0 : DatabaseId(name);
-         return id == 0 ? null : (object)id;
+         return id == 0 ? null : id;
       }
 
       public object DatabaseNameOf(ScalarExpression e, Emitter em)

@@ -577,7 +577,7 @@ namespace SqlServerStandIn
                   {
                      object v = p.ParameterValue is ColumnReferenceExpression cr && cr.ColumnType == ColumnType.Regular && cr.MultiPartIdentifier.Count == 1
                         ? cr.MultiPartIdentifier.Identifiers[0].Value   // EXEC p @x = bareword
-                        : p.ParameterValue is DefaultLiteral ? (object)DefaultMarker : Evaluate(p.ParameterValue, scope);
+                        : p.ParameterValue is DefaultLiteral ? DefaultMarker : Evaluate(p.ParameterValue, scope);
                      args.Add(new Arg { Name = p.Variable?.Name, Value = v, Output = p.IsOutput });
                   }
                   var inner = new Scope { InProc = true, ProcName = name };

@@ -415,7 +415,7 @@ namespace VisualHint.SmartPropertyGrid
                 return;
             _RebuildPending = true;
             if (IsHandleCreated && _InitCount == 0)
-                BeginInvoke((Action)RebuildNow);
+                BeginInvoke(RebuildNow);
         }
 
         protected override void OnHandleCreated(EventArgs e)
@@ -827,7 +827,7 @@ namespace VisualHint.SmartPropertyGrid
         public void EndInit()
         {
             if (_InitCount > 0 && --_InitCount == 0 && _RebuildPending && IsHandleCreated)
-                BeginInvoke((Action)RebuildNow);
+                BeginInvoke(RebuildNow);
         }
 
         #endregion

@@ -19,7 +19,7 @@ namespace VELVATEC.ZENMEDOR.Core.BidLetting
             // The procedure must return three tables: the contract row, the bid ranking rows, and
             // the raw bid rows for every vendor, including '-EST-'.
             using (var ds = DALUtils.Procs.GetDataSet(CoreDBUtils.DBConnectionProvider, "dbo.BL_SelectContract",
-                (byte)3,
+                3,
                 new object[] { "@contractid", contractID }))
             {
                 // A contract with no row fails here rather than being returned as null.

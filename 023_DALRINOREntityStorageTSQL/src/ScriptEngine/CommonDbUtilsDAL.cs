@@ -145,7 +145,7 @@ namespace DALRINOR.Entity.Storage.TSQL.ScriptEngine
                 {
                     // Cloned so the insert command stays usable after the builder is disposed. The
                     // true argument asks the builder for named parameters such as @ColumnName.
-                    insertCommand = (SqlCommand)cb1.GetInsertCommand(true).Clone();
+                    insertCommand = cb1.GetInsertCommand(true).Clone();
                 }
 
                 // The builder leaves identity columns out of the INSERT. To keep the file's
@@ -470,7 +470,7 @@ namespace DALRINOR.Entity.Storage.TSQL.ScriptEngine
             sql = $"SELECT 1 WHERE EXISTS ({sql})";
 
             long count = 0;
-            using (var cmdCheckTableExists = (DbCommand)emptyCommand.Clone()) /*Clone because we will add parameters used for no other reason*/
+            using (var cmdCheckTableExists = emptyCommand.Clone()) /*Clone because we will add parameters used for no other reason*/
             {
                 cmdCheckTableExists.CommandText = sql;
                 cmdCheckTableExists.AddParameterWithValue("@layername", parameterValue);

@@ -216,7 +216,7 @@ namespace DALRINOR.Entity.Storage.TSQL.ScriptEngine
 
 		public DataTable GetHistoryTable(IDBConnectionProvider connectionStringProvider)
 		{
-			return ((DALUtils.DAL)DALUtils.Procs).GetDataTable(connectionStringProvider, true, DbScripts.ScriptEngine_CRUProcName);
+			return DALUtils.Procs.GetDataTable(connectionStringProvider, true, DbScripts.ScriptEngine_CRUProcName);
 		}
 		#endregion
 	}

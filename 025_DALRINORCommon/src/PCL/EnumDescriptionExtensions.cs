@@ -24,7 +24,7 @@ namespace DALRINOR.Common.PCL
                 }
             }
             T parsed;
-            return System.Enum.TryParse(description, out parsed) ? parsed : (T?)null;
+            return System.Enum.TryParse(description, out parsed) ? parsed : null;
         }
     }
 }

@@ -22,7 +22,7 @@ namespace Backend.Tests
     {
         private static void Accept(Form form)
         {
-            ((IButtonControl)form.AcceptButton).PerformClick();
+            form.AcceptButton.PerformClick();
         }
 
         [Fact]

@@ -31,7 +31,7 @@ namespace Backend.Tests
             DALUtils.Inline.ExecuteNonQuery(master, "IF DB_ID('" + name + "') IS NOT NULL DROP DATABASE [" + name + "]");
             DALUtils.Inline.ExecuteNonQuery(master, "CREATE DATABASE [" + name + "]");
             var db = new SqlDBConnectionInfo(master.Server, name, user, password, false);
-            new DBVersionInfo((Version)null).Bootstrap(db); // as start.sh makes the database: the version objects first
+            new DBVersionInfo(null).Bootstrap(db); // as start.sh makes the database: the version objects first
 
             var root = AppDomain.CurrentDomain.BaseDirectory;
             while (!Directory.Exists(Path.Combine(root, "019_VELVATECZENMEDORCore")))

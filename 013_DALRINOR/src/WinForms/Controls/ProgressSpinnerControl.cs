@@ -27,7 +27,7 @@ namespace DALRINOR.WinForms.Controls
     private Timer drawTimer;
 
     public ProgressSpinnerControl()
-      : this((IContainer)null)
+      : this(null)
     {
     }
 
@@ -96,7 +96,7 @@ namespace DALRINOR.WinForms.Controls
         }
 
         _AnimationSpeed = value;
-        drawTimer.Interval = (int)_AnimationSpeed;
+        drawTimer.Interval = _AnimationSpeed;
 
         this.Invalidate();
       }

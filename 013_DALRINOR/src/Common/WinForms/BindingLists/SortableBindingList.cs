@@ -273,7 +273,7 @@ namespace DALRINOR.Common.WinForms.BindingLists
 				this.RaiseListChangedEvents = false;
 				// call our extension method; easier to implement,
 				// reduces redundant code
-				((IList<T>)this.Items).Move(fromIndex, toIndex);
+				this.Items.Move(fromIndex, toIndex);
 
 				this.OnListChanged(new ListChangedEventArgs(
 				  ListChangedType.ItemMoved,
