@@ -210,9 +210,7 @@ namespace DALRINOR.Entity.Storage {
         public async Task<ICustomColumn> AddCustomField(string seedName, bool noInterface = false) {
             var col = new CustomColumn(true) { DisplayName = seedName };
             col.InitializeStorageContext(EntityStorageManager.CustomFieldDBContext);
-            var r = await AddCustomField(col, noInterface);
-
-            return r;
+            return await AddCustomField(col, noInterface);
         }
 
         public async Task<ICustomColumn> AddCustomField(ICustomColumn newColumn, bool noInterface = false) {

@@ -95,8 +95,7 @@ namespace DALRINOR.Entity.Storage
         public override object Random(IEnumerable<ICustomColumnValidation> validations)
         {
             // Next(0,2) returns 0 or 1 because the upper bound is exclusive.
-            var val = _Random.Next(0,2) == 0 ? false : true;
-            return val;
+            return _Random.Next(0,2) == 0 ? false : true;
         }
     }
 }

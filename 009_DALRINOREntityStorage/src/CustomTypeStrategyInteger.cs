@@ -27,8 +27,7 @@ namespace DALRINOR.Entity.Storage
         public override object Random(IEnumerable<ICustomColumnValidation> validations)
         {
             // The upper bound is exclusive, so int.MaxValue itself is never produced.
-            var val = _Random.Next(int.MinValue, int.MaxValue);
-            return val;
+            return _Random.Next(int.MinValue, int.MaxValue);
         }
 
         public override void ConfigureObjectPropertyInstance(ObjectPropertyInstance instance)

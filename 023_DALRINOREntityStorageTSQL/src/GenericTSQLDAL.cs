@@ -556,8 +556,7 @@ namespace DALRINOR.Entity.Storage.TSQL
             int count = int.Parse(results.ToString());
             // Any count above zero counts as initialized; only the table name is checked, not its
             // columns.
-            bool bVal = count > 0;
-            return bVal;
+            return count > 0;
         }
 
         /// <summary>

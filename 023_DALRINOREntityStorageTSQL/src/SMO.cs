@@ -2555,9 +2555,7 @@ namespace DALRINOR.Entity.Storage.TSQL
                              row["Name"].ToSafeString().EqualsIgnoreCase(tableName)
                         select new Urn(row["Urn"].ToSafeString()));
 
-            Urn theUrn = urns.FirstOrDefault();
-
-            return theUrn;
+            return urns.FirstOrDefault();
         }
 
         /// <summary>
@@ -2605,9 +2603,7 @@ namespace DALRINOR.Entity.Storage.TSQL
             StringCollection scripts = scriptEngine.Script(new[] { matchingUrn });
             // The last statement is taken, because SMO can place SET statements before the CREATE
             // statement in the collection.
-            string theScript = scripts[scripts.Count - 1];
-
-            return theScript;
+            return scripts[scripts.Count - 1];
         }
 
 

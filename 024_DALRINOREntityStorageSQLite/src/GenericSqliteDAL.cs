@@ -578,9 +578,7 @@ namespace DALRINOR.Entity.Storage.SQLite
 
             var num = Int32.Parse(result.ToString());
 
-            var exists = (num > 0);
-
-            return exists;
+            return num > 0;
         }
 
         public override List<T> Retrieve()

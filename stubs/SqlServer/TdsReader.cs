@@ -237,8 +237,7 @@ namespace SqlServerStandIn
                   var bits = new int[4];
                   for (int i = 0; i < 3 && 1 + i * 4 < b.Length; i++)
                      bits[i] = BitConverter.ToInt32(Pad(b, 1 + i * 4), 0);
-                  var d = new decimal(bits[0], bits[1], bits[2], b[0] == 0, ti.Scale);
-                  return d;
+                  return new decimal(bits[0], bits[1], bits[2], b[0] == 0, ti.Scale);
                }
             case 0x24: return new Guid(b);
             case 0x28: return DateTime.MinValue.AddDays(b[0] | (b[1] << 8) | (b[2] << 16));

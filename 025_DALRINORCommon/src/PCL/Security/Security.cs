@@ -35,8 +35,7 @@ namespace DALRINOR.Common.PCL.Security
         // ********************************************************************************
         private static byte[] CreateHash(string value)
         {
-            byte[] temp = CreateHash(System.Text.Encoding.ASCII.GetBytes(value));
-            return temp;
+            return CreateHash(System.Text.Encoding.ASCII.GetBytes(value));
         }
 
         // ********************************************************************************
