@@ -31,9 +31,9 @@ namespace DALRINOR.WinForms.Controls
     {
     }
 
-    private short _AnimationSpeed = 25;
+    private short _AnimationSpeed = DEFAULT_ANIMATE_SPEED;
     private Color _CirclesColor = Color.FromArgb(DEFAULT_ARGB_COLOR);
-    private int _NumOfCircles = 5;
+    private int _NumOfCircles = DEFAULT_NUM_CIRCLES;
 
     public ProgressSpinnerControl(IContainer container)
     {

@@ -94,7 +94,7 @@ namespace VELVATEC.Common.Forms
 		private Type _ExpectedType = null;
 		private short _MaxStringLength = 0;
 		private bool _Required = false;
-		private int _TextFileColumnIndex = -1;
+		private int _TextFileColumnIndex = NO_COLUMN_INDEX;
 
 		#endregion Fields
 
