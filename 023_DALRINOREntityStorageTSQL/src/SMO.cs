@@ -2117,7 +2117,7 @@ namespace DALRINOR.Entity.Storage.TSQL
                     {
                         // The duplicate check uses lower-cased names, so names that differ only in
                         // case appear once. The first spelling found is the one kept.
-                        if (isValidDB(db.Name) && !dbsAlreadyAdded.Contains(db.Name.ToLower()))    //Integration issue DE8286
+                        if (isValidDB(db.Name) && !dbsAlreadyAdded.Contains(db.Name.ToLower()))
                         {
                             result.Add(db.Name);
                             dbsAlreadyAdded.Add(db.Name.ToLower());
@@ -2280,7 +2280,7 @@ namespace DALRINOR.Entity.Storage.TSQL
         public static bool UpgradeDBCompatibility(Server smoServer, string database)
         {
             bool result = false;
-            //sp_dbcmptlevel added if statement for Integration DE7780
+            //sp_dbcmptlevel added if statement
             Database db = smoServer.Databases[database];
             int cl = (int)db.CompatibilityLevel;
             SqlServerVersion serverVersion = GetServerVersion(smoServer);
