@@ -1,14 +1,14 @@
 #!/usr/bin/env bash
 # Builds if needed and starts the program (under Xvfb where no display is set), with what it needs:
 # the SQL Server stand-in (stubs/SqlServer) on 127.0.0.1 holding the program's database, made on a first
-# start by the program's own classes (DBVersionInfo.Bootstrap, then 023's script engine running
-# 019_VELVATECZENMEDORCore/DatabaseScripts), and Azurite for the cloud features.
+# start by the program's own classes (DBVersionInfo.Bootstrap, then DALRINOR.Entity.Storage.TSQL's script engine running
+# VELVATEC.ZENMEDOR.Core/DatabaseScripts), and Azurite for the cloud features.
 # The program's settings (Mono's user.config) are pointed at them before each start.
 set -euo pipefail
 cd "$(dirname "$0")"
 ROOT=$(pwd)
 export MONO_IOMAP=all DOTNET_CLI_TELEMETRY_OPTOUT=1 DOTNET_NOLOGO=1
-EXE=$ROOT/020_VELVATECZENMEDOR/bin/Debug/VELVATEC.ZENMEDOR.exe
+EXE=$ROOT/VELVATEC.ZENMEDOR/bin/Debug/VELVATEC.ZENMEDOR.exe
 BIN=$(dirname "$EXE")
 RUN=$ROOT/.run
 PORT=${ZENMEDOR_SQL_PORT:-14300}
@@ -57,7 +57,7 @@ if [ "$FIRST" = 1 ]; then
     var version = new VELVATEC.ZENMEDOR.Core.DBVersionInfo(release.Version);
     version.Bootstrap(ci);
     new DALRINOR.Entity.Storage.TSQL.ScriptEngine.ScriptEngine<VELVATEC.ZENMEDOR.Core.Script>(version, ci,
-      \"$ROOT/019_VELVATECZENMEDORCore/DatabaseScripts\", new System.Threading.SynchronizationContext()).ExecuteScripts();
+      \"$ROOT/VELVATEC.ZENMEDOR.Core/DatabaseScripts\", new System.Threading.SynchronizationContext()).ExecuteScripts();
     VELVATEC.ZENMEDOR.Core.CoreDBUtils.ZENMEDOROverseer = new VELVATEC.ZENMEDOR.Core.ZENMEDOROverseer(ci, null, null);
     var admin = new VELVATEC.ZENMEDOR.Core.ZENMEDORUserInfo { UserName = \"$ADMIN\", IsPowerUser = true };
     admin.Password = DALRINOR.Common.PCL.Security.Security.CreateHashString(admin.UserName, \"$UPW\");

@@ -14,7 +14,7 @@ using Xunit;
 namespace Backend.Tests
 {
     /// <summary>
-    /// Part 028's database jobs on the SQL Server stand-in (stubs/SqlServer), which the start
+    /// VELVATEC.Common.DB's database jobs on the SQL Server stand-in (stubs/SqlServer), which the start
     /// script runs on 127.0.0.1 and names through SQLSERVER_STANDIN_PORT/_USER/_PASSWORD.
     /// </summary>
     public class CommonDBTests
@@ -34,7 +34,7 @@ namespace Backend.Tests
         public void BulkFileImporterLoadsDelimitedFileIntoTable()
         {
             var db = Database("CommonDBBulk");
-            DbDAL.Common = new CommonDbDAL(db); // as the program's start (020 Program.cs) registers it
+            DbDAL.Common = new CommonDbDAL(db); // as the program's start (VELVATEC.ZENMEDOR Program.cs) registers it
             DALUtils.Inline.ExecuteNonQuery(db, "IF OBJECT_ID('dbo.BidItem') IS NOT NULL DROP TABLE dbo.BidItem");
             DALUtils.Inline.ExecuteNonQuery(db, "CREATE TABLE dbo.BidItem (ID int IDENTITY(1,1) NOT NULL, ItemNo varchar(10) NOT NULL, Quantity int NOT NULL, Price decimal(10,2) NULL, Active bit NOT NULL DEFAULT ((1)))");
             DALUtils.Inline.ExecuteNonQuery(db, "INSERT INTO dbo.BidItem (ItemNo, Quantity, Price, Active) VALUES ('OLD', 1, 1, 1)");

@@ -20,7 +20,7 @@ using Xunit;
 namespace Backend.Tests
 {
     /// <summary>
-    /// Part 019's jobs: the bid letting filter's query and the shared report engine's report choice
+    /// VELVATEC.ZENMEDOR.Core's jobs: the bid letting filter's query and the shared report engine's report choice
     /// and data set; on the SQL Server stand-in users and their sessions, a contract loaded from the
     /// program's database and written to a SQLite file, and the bulk export of contracts to a zip.
     /// The tests that set the process-wide CoreDBUtils.ZENMEDOROverseer share one collection, which

@@ -11,8 +11,8 @@ using Xunit;
 namespace Backend.Tests
 {
     /// <summary>
-    /// Part 008's jobs (inline SQL, lookups, where clauses) on a SQLite file reached through part
-    /// 024's SQLiteConnectionInfo.
+    /// DALRINOR.Common.DB.PCL's jobs (inline SQL, lookups, where clauses) on a SQLite file reached through part
+    /// DALRINOR.Entity.Storage.SQLite's SQLiteConnectionInfo.
     /// </summary>
     public class DataLayerTests : IDisposable
     {
@@ -89,7 +89,7 @@ namespace Backend.Tests
         }
 
         /// <summary>
-        /// Entity metadata comes from part 009; a where clause reads only its TableKey.
+        /// Entity metadata comes from DALRINOR.Entity.Storage; a where clause reads only its TableKey.
         /// </summary>
         private static IEntityDBInitializer TableNamed(string tableKey)
         {

@@ -17,8 +17,8 @@ using Xunit;
 namespace Backend.Tests
 {
     /// <summary>
-    /// Part 009's entity storage: a DBContext's DBSets keeping entities, a relationship and a
-    /// custom field in a SQLite file (part 024's provider), and the T-SQL its relationship
+    /// DALRINOR.Entity.Storage's entity storage: a DBContext's DBSets keeping entities, a relationship and a
+    /// custom field in a SQLite file (DALRINOR.Entity.Storage.SQLite's provider), and the T-SQL its relationship
     /// strategies build for SQL Server.
     /// </summary>
     public class EntityStorageTests : IDisposable

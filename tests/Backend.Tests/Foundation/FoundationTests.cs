@@ -13,7 +13,7 @@ using Sec = DALRINOR.Common.PCL.Security.Security;
 namespace Backend.Tests
 {
     /// <summary>
-    /// The foundation parts (021, 025, 018, 012): what they offer every other part.
+    /// The foundation parts (DALRINOR.Common.Extensions.PCL, DALRINOR.Common.PCL, DALRINOR.Common, DALRINOR.Common.Utils): what they offer every other part.
     /// </summary>
     public class FoundationTests
     {

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Backend.Tests
 {
-    /// <summary>Tests of the built fragments of part 001 (C1.csproj).</summary>
+    /// <summary>Tests of the built fragments of C1 (C1.csproj).</summary>
     public class C1FragmentTests
     {
         [Fact]

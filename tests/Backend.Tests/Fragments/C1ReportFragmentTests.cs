@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Backend.Tests
 {
-    /// <summary>Tests of the built fragments of part 004 (C1.Report.csproj).</summary>
+    /// <summary>Tests of the built fragments of C1.Report (C1.Report.csproj).</summary>
     public class C1ReportFragmentTests
     {
         [Fact]

@@ -13,7 +13,7 @@ using Xunit;
 namespace Backend.Tests
 {
     /// <summary>
-    /// The project estimator's exports (027 ExportUtils), each writing its file from a contract with
+    /// The project estimator's exports (VELVATEC.ZENMEDOR.ProjectEstimator ExportUtils), each writing its file from a contract with
     /// one project, an estimate of two items and one bidder's bids on them, made on the SQL Server
     /// stand-in; ModalDriver accepts the save dialogs (their suggested name in the last export
     /// folder) and the messages.

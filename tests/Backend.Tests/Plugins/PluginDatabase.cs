@@ -11,7 +11,7 @@ namespace Backend.Tests
     /// <summary>
     /// A database of the program on the SQL Server stand-in (stubs/SqlServer, named through
     /// SQLSERVER_STANDIN_PORT/_USER/_PASSWORD), made from the program's scripts
-    /// (019_VELVATECZENMEDORCore/DatabaseScripts), batch by batch.
+    /// (VELVATEC.ZENMEDOR.Core/DatabaseScripts), batch by batch.
     /// </summary>
     internal static class PluginDatabase
     {
@@ -28,9 +28,9 @@ namespace Backend.Tests
             var db = new SqlDBConnectionInfo("127.0.0.1," + port, name, user, password, false);
 
             var root = AppDomain.CurrentDomain.BaseDirectory;
-            while (!Directory.Exists(Path.Combine(root, "019_VELVATECZENMEDORCore")))
+            while (!Directory.Exists(Path.Combine(root, "VELVATEC.ZENMEDOR.Core")))
                 root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
-            var scripts = Path.Combine(root, "019_VELVATECZENMEDORCore", "DatabaseScripts");
+            var scripts = Path.Combine(root, "VELVATEC.ZENMEDOR.Core", "DatabaseScripts");
             foreach (var file in Directory.GetFiles(scripts, "*.sql", SearchOption.AllDirectories).OrderBy(f => f, StringComparer.Ordinal))
             {
                 foreach (var batch in Regex.Split(File.ReadAllText(file), @"^\s*GO\s*$", RegexOptions.Multiline | RegexOptions.IgnoreCase))

@@ -10,7 +10,7 @@ using Xunit;
 namespace Backend.Tests
 {
     /// <summary>
-    /// The plug-ins (029 core menus, 030 local job manager) as the program joins them: PluginManager
+    /// The plug-ins (VELVATEC.ZENMEDOR.Core.Plugins core menus, VELVATEC.ZENMEDOR.LocalJobManager local job manager) as the program joins them: PluginManager
     /// finds their assemblies beside the program, creates and initializes the plug-ins, and builds
     /// their menus into the main window's menus.
     /// </summary>

@@ -25,7 +25,7 @@ using Sec = DALRINOR.Common.PCL.Security.Security;
 namespace Backend.Tests
 {
     /// <summary>
-    /// The program (020): its start-up arguments, its settings, its dock layout, its debug console, its update check, its start
+    /// The program (VELVATEC.ZENMEDOR): its start-up arguments, its settings, its dock layout, its debug console, its update check, its start
     /// (with the backup reminder) and its online backups.
     /// </summary>
     public class ProgramTests

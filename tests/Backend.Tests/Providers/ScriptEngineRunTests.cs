@@ -9,7 +9,7 @@ using Xunit;
 namespace Backend.Tests
 {
     /// <summary>
-    /// Part 023's script engine running the program's own database scripts (019_VELVATECZENMEDORCore/DatabaseScripts,
+    /// DALRINOR.Entity.Storage.TSQL's script engine running the program's own database scripts (VELVATEC.ZENMEDOR.Core/DatabaseScripts,
     /// versioned by VELVATEC.ZENMEDOR.Core.Script) on a new database of the SQL Server stand-in: GO batches through SMO's
     /// ServerConnection in one transaction, then its history and the new version.
     /// </summary>
@@ -33,13 +33,13 @@ namespace Backend.Tests
             string database = "Scripts_" + Guid.NewGuid().ToString("N");
             DALUtils.Inline.ExecuteNonQuery(master, "CREATE DATABASE [" + database + "]");
             var db = new SqlDBConnectionInfo(master.Server, database, user, password, false);
-            DbDAL.Common = new CommonDbDAL(db); // as the program's start (020 Program.cs) registers it
+            DbDAL.Common = new CommonDbDAL(db); // as the program's start (VELVATEC.ZENMEDOR Program.cs) registers it
             var root = AppDomain.CurrentDomain.BaseDirectory;
-            while (!Directory.Exists(Path.Combine(root, "019_VELVATECZENMEDORCore")))
+            while (!Directory.Exists(Path.Combine(root, "VELVATEC.ZENMEDOR.Core")))
                 root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
             var versionInfo = new VersionInfo { CurrentDBVersion = new Version(0, 0, 0, 1), ExpectedVersion = new Version(5, 0) };
 
-            var engine = new ScriptEngine<VELVATEC.ZENMEDOR.Core.Script>(versionInfo, db, Path.Combine(root, "019_VELVATECZENMEDORCore", "DatabaseScripts"), null);
+            var engine = new ScriptEngine<VELVATEC.ZENMEDOR.Core.Script>(versionInfo, db, Path.Combine(root, "VELVATEC.ZENMEDOR.Core", "DatabaseScripts"), null);
             int toRun = engine.GetScriptsToRun().Count();
             engine.ExecuteScripts();
 

@@ -8,7 +8,7 @@ using Xunit;
 namespace Backend.Tests
 {
     /// <summary>
-    /// Part 023's script engine choosing, from a folder of .sql files, the ones a database at a
+    /// DALRINOR.Entity.Storage.TSQL's script engine choosing, from a folder of .sql files, the ones a database at a
     /// given version still has to run, and in which order.
     /// </summary>
     public class ScriptEngineTests : IDisposable

@@ -10,7 +10,7 @@ using Xunit;
 namespace Backend.Tests
 {
     /// <summary>
-    /// Part 024's GenericSqliteDAL keeping an annotated entity in a SQLite file reached through
+    /// DALRINOR.Entity.Storage.SQLite's GenericSqliteDAL keeping an annotated entity in a SQLite file reached through
     /// SQLiteConnectionInfo.
     /// </summary>
     public class SqliteProviderTests : IDisposable

@@ -9,7 +9,7 @@ using Xunit;
 namespace Backend.Tests
 {
     /// <summary>
-    /// Part 023's GenericTSQLDAL keeping an annotated entity in a database of the SQL Server
+    /// DALRINOR.Entity.Storage.TSQL's GenericTSQLDAL keeping an annotated entity in a database of the SQL Server
     /// stand-in (stubs/SqlServer, started by test.sh), reached through SqlDBConnectionInfo's
     /// ordinary connection string.
     /// </summary>

@@ -12,7 +12,7 @@ using Xunit;
 namespace Backend.Tests
 {
     /// <summary>
-    /// The program's database as its own scripts (019_VELVATECZENMEDORCore/DatabaseScripts) make it on the
+    /// The program's database as its own scripts (VELVATEC.ZENMEDOR.Core/DatabaseScripts) make it on the
     /// SQL Server stand-in, serving the jobs' own classes.
     /// </summary>
     public class SchemaTests
@@ -34,9 +34,9 @@ namespace Backend.Tests
             new DBVersionInfo(null).Bootstrap(db); // as start.sh makes the database: the version objects first
 
             var root = AppDomain.CurrentDomain.BaseDirectory;
-            while (!Directory.Exists(Path.Combine(root, "019_VELVATECZENMEDORCore")))
+            while (!Directory.Exists(Path.Combine(root, "VELVATEC.ZENMEDOR.Core")))
                 root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
-            var engine = new ScriptEngine<VELVATEC.ZENMEDOR.Core.Script>(Path.Combine(root, "019_VELVATECZENMEDORCore", "DatabaseScripts"), null);
+            var engine = new ScriptEngine<VELVATEC.ZENMEDOR.Core.Script>(Path.Combine(root, "VELVATEC.ZENMEDOR.Core", "DatabaseScripts"), null);
             foreach (var script in engine.Scripts)
                 foreach (var batch in Regex.Split(script.Contents, @"^\s*GO\s*$", RegexOptions.Multiline | RegexOptions.IgnoreCase))
                     if (Regex.Replace(batch, "--[^\n]*", string.Empty).Trim().Length > 0)

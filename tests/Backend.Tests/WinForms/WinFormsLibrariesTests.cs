@@ -22,7 +22,7 @@ using SpgPropertyGrid = VisualHint.SmartPropertyGrid.PropertyGrid;
 namespace Backend.Tests
 {
     /// <summary>
-    /// The WinForms libraries (013 DALRINOR.Common.WinForms with DALRINOR.DockPanelSuite, 026
+    /// The WinForms libraries (DALRINOR.Common.WinForms DALRINOR.Common.WinForms with DALRINOR.DockPanelSuite, DALRINOR.SmartPropertyGrid
     /// DALRINOR.SmartPropertyGrid): their controls and forms driven on a real (Xvfb) display.
     /// </summary>
     public class WinFormsLibrariesTests
