@@ -258,11 +258,7 @@ namespace Backend.Tests
         /// </summary>
         private static CrewContext SavedCrew(out Crew crew)
         {
-            var port = Environment.GetEnvironmentVariable("SQLSERVER_STANDIN_PORT");
-            Assert.False(string.IsNullOrEmpty(port), "SQLSERVER_STANDIN_PORT is not set: source stubs/start-services.sh first");
-            var server = new SqlServerConnectionInfo("127.0.0.1," + port, Environment.GetEnvironmentVariable("SQLSERVER_STANDIN_USER"), Environment.GetEnvironmentVariable("SQLSERVER_STANDIN_PASSWORD"));
-            DALUtils.Inline.ExecuteNonQuery(server, "IF DB_ID('EntityStorageCrew') IS NULL CREATE DATABASE [EntityStorageCrew]");
-            var context = new CrewContext(new SqlDBConnectionInfo(server, "EntityStorageCrew"));
+            var context = new CrewContext(TsqlProviderTests.NewDatabase());
             new DBContextManager(context, TsqlLanguageService.Current).EnsureDBContextExists();
 
             crew = (Crew)context.Crews.Default();

@@ -39,7 +39,7 @@ namespace Backend.Tests
         }
 
         /// <summary>A new database on the stand-in, reached with its login.</summary>
-        private static SqlDBConnectionInfo NewDatabase()
+        internal static SqlDBConnectionInfo NewDatabase()
         {
             string port = Environment.GetEnvironmentVariable("SQLSERVER_STANDIN_PORT");
             Assert.False(string.IsNullOrEmpty(port), "SQLSERVER_STANDIN_PORT is not set: start the SQL Server stand-in (stubs/start-services.sh).");
