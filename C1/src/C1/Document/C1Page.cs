@@ -150,9 +150,9 @@ namespace C1.Document
                     data.containingDistance = d;
                 }
             }
-            else if (FC.L(r.Bottom, point.Y))
+            else if (FC.G(r.Top, point.Y))
             {
-                double d = point.Y - r.Bottom;
+                double d = r.Top - point.Y;
                 double e = GetOutsideDistance(point.X, r.Left, r.Right);
                 if (data.belowHit.target == null
                     || FC.G(data.belowDistance, d)
@@ -167,7 +167,7 @@ namespace C1.Document
             }
             else
             {
-                double d = r.Top - point.Y;
+                double d = point.Y - r.Bottom;
                 double e = GetOutsideDistance(point.X, r.Left, r.Right);
                 if (data.aboveHit.target == null
                     || FC.G(data.aboveDistance, d)
