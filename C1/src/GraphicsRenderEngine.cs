@@ -174,12 +174,12 @@ class GraphicsRenderEngine : ICustomRenderEngine, IDisposable
 				sink.EndFigure(FigureEnd.Closed);
 				sink.Close();
 			}
+			if (m_fill != null)
+				m_g.FillPath(m_fill, path);
 			if (m_strokePattern == null)
 				m_g.DrawPath(path, m_stroke, m_strokeThickness);
 			else
 				m_g.DrawPath(path, m_stroke, m_strokeThickness, m_strokePattern);
-			if (m_fill != null)
-				m_g.FillPath(m_fill, path);
 		}
 	}
 
