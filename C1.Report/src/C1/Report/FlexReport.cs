@@ -248,7 +248,7 @@ namespace C1.Report
             // Logic for backward compatibility last. Needs imported data.
             if (Layout.Columns > 1)
             { // We don't need to rearrange a single column.
-                bool rowLayout = Layout.ColumnLayout == ColumnLayoutEnum.Down;
+                bool rowLayout = Layout.ColumnLayout != ColumnLayoutEnum.Down;
                 foreach (Section s in _sections)
                 {
                     if (s.Type >= SectionTypeEnum.GroupHeader1)
