@@ -506,10 +506,9 @@ internal class AreaReference
             var end = _items[1];
             if (r >= start.Row && r <= end.Row && c >= start.Column && c <= end.Column)
             {
-                // The offset adds row and column distance rather than a row-major position, so
-                // different cells in a rectangle can share one offset; from B2, both C2 and B3
-                // give 1.
-                result = (r - start.Row) + (c - start.Column);
+                // The offset is the cell's row-major position in the rectangle; in B2:C3, C2
+                // gives 1 and B3 gives 2.
+                result = (r - start.Row) * (end.Column - start.Column + 1) + (c - start.Column);
                 return true;
             }
         }
