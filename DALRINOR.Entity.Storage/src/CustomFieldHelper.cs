@@ -84,9 +84,9 @@ namespace DALRINOR.Entity.Storage {
 
             CustomFieldHelper<T> h = null;
 
-            // The lock is taken on the given set object. Calls that pass different set objects do
-            // not wait for each other.
-            lock (ownerDBSet) {
+            // The lock is taken on the shared helper list, so calls that pass different set
+            // objects for the same table wait for each other and make one helper.
+            lock (_CreatedHelpers) {
                 h = _CreatedHelpers.FirstOrDefault(cust => cust.HostDBSet.EntityInitializer.Table == ownerDBSet.EntityInitializer.Table);
                 if (h == null) {
                     h = new CustomFieldHelper<T>(ownerDBSet, languageService);
@@ -98,7 +98,7 @@ namespace DALRINOR.Entity.Storage {
         public static CustomFieldHelper<T> GetCustomFieldHelper(DBSetInternal<T> ownerDBSet, ISQLLanguageService languageService) {
             CustomFieldHelper<T> h = null;
 
-            lock (ownerDBSet) {
+            lock (_CreatedHelpers) {
                 h = _CreatedHelpers.FirstOrDefault(cust => cust.HostDBSet.EntityInitializer.Table == ownerDBSet.EntityInitializer.Table);
                 if (h == null) {
                     h = new CustomFieldHelper<T>(ownerDBSet, languageService);

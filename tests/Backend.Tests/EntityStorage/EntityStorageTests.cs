@@ -5,8 +5,11 @@ using System.ComponentModel.DataAnnotations;
 using System.Data;
 using System.Data.Common;
 using System.Data.SqlClient;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using DALRINOR.Common.DB.PCL;
 using DALRINOR.Common.DB.PCL.CustomFields;
 using DALRINOR.Entity.Storage;
@@ -239,6 +242,49 @@ namespace Backend.Tests
             var stored = _Context.Sites.Retrieve(site.ID);
             Assert.Equal("Red", stored.CustomData["Color"]);
             Assert.Equal(0d, stored.CustomData["Area"]);
+        }
+
+        [Table("Depot", IncludeSettingsTable = false, IncludeCustomFieldsTable = false)]
+        public class Depot : DatabaseEntity
+        {
+            [Column("Name", SqlDbType.VarChar, 50)]
+            public string Name { get; set; } = "";
+        }
+
+        /// <summary>
+        /// Holds the making of a depot's custom field helper until a second one is being made
+        /// too, or two seconds have passed.
+        /// </summary>
+        private sealed class HelperMadeListener : TraceListener
+        {
+            private readonly Barrier _Barrier = new Barrier(2);
+
+            public override void Write(string message)
+            {
+            }
+
+            public override void WriteLine(string message)
+            {
+                if (message == "CustomFieldHelper Created For Type: " + typeof(Depot).FullName)
+                    _Barrier.SignalAndWait(2000);
+            }
+        }
+
+        [Fact]
+        public void TwoSetsOfOneTableAskedAtOnceShareOneCustomFieldHelper()
+        {
+            var sets = new[] { new DBSet<Depot>(_Connection, SQLiteLanguageService.Current), new DBSet<Depot>(_Connection, SQLiteLanguageService.Current) };
+            var listener = new HelperMadeListener();
+            Trace.Listeners.Add(listener);
+            try
+            {
+                var helpers = sets.Select(set => Task.Run(() => set.CustomFields)).ToArray();
+                Assert.Same(helpers[0].Result, helpers[1].Result);
+            }
+            finally
+            {
+                Trace.Listeners.Remove(listener);
+            }
         }
 
         public class CrewContext : DBContext
