@@ -113,18 +113,19 @@ namespace DALRINOR.Entity.Storage
                 connection.Open();
 
                 // The add-columns batch is committed separately because the next batch refers to
-                // DisplayName, which has to exist first.
+                // DisplayName, which has to exist first. Each ALTER is skipped when its column
+                // already exists; any other failure propagates, so Description is not dropped.
                 try
                 {
                     using (var transaction = connection.BeginTransaction())
                     {
-                        DALUtils.Inline.ExecuteNonQuery(transaction, @"ALTER TABLE CustomFields.CustomColumnTypeLookup ADD [DisplayName] VARCHAR(25) NOT NULL DEFAULT ''
-                              ALTER TABLE CustomFields.CustomColumnTypeLookup ADD [DetailedDescription] VARCHAR(max) NOT NULL DEFAULT ''
-                              ALTER TABLE CustomFields.CustomColumnTypeLookup ADD [Guid] VARCHAR(36) NOT NULL DEFAULT ''");
+                        DALUtils.Inline.ExecuteNonQuery(transaction, @"IF COL_LENGTH('CustomFields.CustomColumnTypeLookup', 'DisplayName') IS NULL ALTER TABLE CustomFields.CustomColumnTypeLookup ADD [DisplayName] VARCHAR(25) NOT NULL DEFAULT ''
+                              IF COL_LENGTH('CustomFields.CustomColumnTypeLookup', 'DetailedDescription') IS NULL ALTER TABLE CustomFields.CustomColumnTypeLookup ADD [DetailedDescription] VARCHAR(max) NOT NULL DEFAULT ''
+                              IF COL_LENGTH('CustomFields.CustomColumnTypeLookup', 'Guid') IS NULL ALTER TABLE CustomFields.CustomColumnTypeLookup ADD [Guid] VARCHAR(36) NOT NULL DEFAULT ''");
                         transaction.Commit();
                     }
                 }
-                catch (Exception) { }
+                catch (Exception) { throw; }
 
                 try
                 {
