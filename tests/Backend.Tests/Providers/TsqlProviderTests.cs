@@ -4,6 +4,7 @@ using System.Data;
 using System.Linq;
 using DALRINOR.Common.DB.PCL;
 using DALRINOR.Entity.Storage.TSQL;
+using DALRINOR.Entity.Storage.TSQL.ScriptEngine;
 using Xunit;
 
 namespace Backend.Tests
@@ -11,7 +12,7 @@ namespace Backend.Tests
     /// <summary>
     /// DALRINOR.Entity.Storage.TSQL's GenericTSQLDAL keeping an annotated entity in a database of the SQL Server
     /// stand-in (stubs/SqlServer, started by test.sh), reached through SqlDBConnectionInfo's
-    /// ordinary connection string.
+    /// ordinary connection string; and its AppVersionDAL's session-tracking scripts run there.
     /// </summary>
     public class TsqlProviderTests
     {
@@ -83,6 +84,22 @@ namespace Backend.Tests
             dal.Create(new Badge { Token = token });
 
             Assert.Equal(token, dal.Retrieve().Single().Token);
+        }
+
+        [Fact]
+        public void AppVersionDALScriptsMakeASessionUpsertThatRecordsTheSession()
+        {
+            var db = NewDatabase();
+            var scripts = new AppVersionDAL(db);
+            foreach (var sql in new[] { scripts.DBAppVersion_00SessionsTableSQL, scripts.DBAppVersion_01SessionAssemblyInfoTableSQL, scripts.DBAppVersion_02BigintVersionToStringFunctionSQL,
+                scripts.DBAppVersion_03VersionAsStringFunctionSQL, scripts.DBAppVersion_04VersionAsBigintFunctionSQL, scripts.DBAppVersion_05AssemblyVersionsViewSQL,
+                scripts.DBAppVersion_06LatestAssemblyVersionViewSQL, scripts.DBAppVersion_07SessionUpsertProcSQL })
+                DALUtils.Inline.ExecuteNonQuery(db, sql);
+
+            var session = Guid.NewGuid();
+            DALUtils.Inline.ExecuteNonQuery(db, "EXEC " + scripts.DBAppVersion_07SessionUpsertProcName + " @versionInfoXml, 0", "@versionInfoXml",
+                "<SessionInformation><SessionID>" + session + "</SessionID><UserID>4</UserID><WindowsUserID>ada</WindowsUserID><WorkstationName>YARD</WorkstationName></SessionInformation>");
+            Assert.Equal(4, Convert.ToInt32(DALUtils.Inline.GetScalar(db, "SELECT [UserID] FROM [dbo].[Sessions] WHERE [ID] = @ID", "@ID", session)));
         }
     }
 }
