@@ -69,6 +69,7 @@ namespace DALRINOR.Entity.View.Core
         #region Fields
 
         private const int _DEFAULT_ID = -1;
+        private int _ID;
 
         #endregion
 
@@ -103,9 +104,14 @@ namespace DALRINOR.Entity.View.Core
         public int DefaultID => _DEFAULT_ID;
 
         /// <summary>
-        /// Gets the ID of the underlying Model.
+        /// Gets the ID of the underlying Model; when the Model is not a TModel or is this object
+        /// itself, the ID set here.
         /// </summary>
-        public int ID { get; private set; }
+        public int ID
+        {
+            get => Model is TModel model && !ReferenceEquals(model, this) ? model.ID : _ID;
+            private set => _ID = value;
+        }
 
         #endregion
 
