@@ -376,7 +376,9 @@ namespace DALRINOR.Entity.Storage.SQLite
             string query;
             _Queries.TryGetValue("CreateOrUpdate", out query);
 
-            object[] parameters = ToParams(item);
+            // The existence check and the WHERE clause need the key parameter, so the identity
+            // pair is appended here.
+            object[] parameters = ToParams(item, true);
             DataTable dt = null;
 
             if (transaction == null)
