@@ -52,12 +52,12 @@ namespace VELVATEC.ZENMEDOR.Core
                     {
                         Directory.CreateDirectory(saveFolder);
                     }
-                }
-                // Every file already in the folder is deleted, including the user's chosen folder
-                // in uncompressed mode, so old files are not zipped or mixed with this export.
-                foreach (var file in Directory.GetFiles(saveFolder))
-                {
-                    File.Delete(file);
+                    // Every file already in the staging folder is deleted, so old files are not zipped
+                    // with this export; the user's chosen folder in uncompressed mode is left as it is.
+                    foreach (var file in Directory.GetFiles(saveFolder))
+                    {
+                        File.Delete(file);
+                    }
                 }
             }
             catch (Exception ex)

@@ -22,7 +22,7 @@ namespace Backend.Tests
     /// <summary>
     /// VELVATEC.ZENMEDOR.Core's jobs: the bid letting filter's query and the shared report engine's report choice
     /// and data set; on the SQL Server stand-in users and their sessions, a contract loaded from the
-    /// program's database and written to a SQLite file, and the bulk export of contracts to a zip.
+    /// program's database and written to a SQLite file, and the bulk export of contracts to a zip or a folder.
     /// The tests that set the process-wide CoreDBUtils.ZENMEDOROverseer share one collection, which
     /// runs alone, after the parallel ones.
     /// </summary>
@@ -294,7 +294,7 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void ContractBulkExporterZipsWebContractFiles()
+        public void ContractBulkExporterWritesWebContractFiles()
         {
             var db = Database("CoreBulkExport");
 
@@ -308,6 +308,7 @@ namespace Backend.Tests
 
             CoreDBUtils.ZENMEDOROverseer = new ZENMEDOROverseer(db, new ZENMEDORUserInfo(), SynchronizationContext.Current);
             var zipPath = Path.Combine(Path.GetTempPath(), "CoreBulkExport_" + Guid.NewGuid().ToString("N") + ".zip");
+            var folder = Path.ChangeExtension(zipPath, null);
             var progress = new List<string>();
             try
             {
@@ -326,11 +327,20 @@ namespace Backend.Tests
                     Assert.Equal("Resurfacing", data.Tables["Contract"].Rows[0]["Description"]);
                 }
                 Assert.False(Directory.Exists(Path.Combine(Path.GetTempPath(), "ZENMEDORBulkExport")));
+
+                // Uncompressed, the files go into the chosen folder beside what it already holds.
+                Directory.CreateDirectory(folder);
+                File.WriteAllText(Path.Combine(folder, "notes.txt"), "mine");
+                new ContractBulkExporter(new List<int> { 8 }, folder, ZENMEDORFileExtension.ZenmedorWebContract, true).Export();
+                var files = Directory.GetFiles(folder).Select(Path.GetFileName).OrderBy(n => n, StringComparer.Ordinal).ToList();
+                Assert.Equal(new[] { "C-2020-08.merlwebcontract", "notes.txt" }, files);
             }
             finally
             {
                 CoreDBUtils.ZENMEDOROverseer = null;
                 File.Delete(zipPath);
+                if (Directory.Exists(folder))
+                    Directory.Delete(folder, true);
             }
         }
 
