@@ -336,9 +336,9 @@ namespace VELVATEC.Common.DB
          }
          catch ( Exception ex )
          {
-            // This runs on the worker thread, so UI work is marshalled back. With
-            // waitForCompletion false, the worker ends without waiting for the error dialog to
-            // close.
+            // This runs on the worker thread, so UI work is marshalled back. The worker waits
+            // until the error dialog is closed and the disconnected view is shown, so completion
+            // sees isConnected false.
             this.DoOnUIThread( () =>
             {
                ex.DisplayException( this );
@@ -347,7 +347,7 @@ namespace VELVATEC.Common.DB
                UIManagerShowView( UIViews.DISCONNECTED );
                Cursor = Cursors.Default;
                _ProgressLabel.Visible = false;
-            }, runSynchronously: false );
+            }, runSynchronously: true );
          }
       }
 
@@ -397,17 +397,18 @@ namespace VELVATEC.Common.DB
                ex.DisplayException( this );
                isConnected = false;
                UIManagerShowView( UIViews.DISCONNECTED );
-            }, runSynchronously: false );
+            }, runSynchronously: true );
          }
       }
 
       /// <summary>
       /// Both workers share this handler, so the grid reloads after either statistics or index
-      /// work. It still runs after an error or a cancel.
+      /// work. It still runs after an error or a cancel, but reloads only while still connected.
       /// </summary>
       private void BW_RunWorkerCompleted( object sender, RunWorkerCompletedEventArgs e )
       {
-         UpdateDataView();
+         if ( isConnected )
+            UpdateDataView();
          _DiagnosticsProgressBar.Value = 0;
          Cursor = Cursors.Default;
          _ProgressLabel.Visible = false;

@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Data;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Windows.Forms;
 using DALRINOR.Common.DB.PCL;
 using DALRINOR.Common.PCL;
 using DALRINOR.Entity.Storage.TSQL;
@@ -15,7 +17,8 @@ namespace Backend.Tests
 {
     /// <summary>
     /// VELVATEC.Common.DB's database jobs on the SQL Server stand-in (stubs/SqlServer), which the start
-    /// script runs on 127.0.0.1 and names through SQLSERVER_STANDIN_PORT/_USER/_PASSWORD.
+    /// script runs on 127.0.0.1 and names through SQLSERVER_STANDIN_PORT/_USER/_PASSWORD; and its
+    /// database diagnostics window.
     /// </summary>
     public class CommonDBTests
     {
@@ -157,6 +160,51 @@ namespace Backend.Tests
             Assert.Equal("2.1.0.7", row["Expected Assembly Version"]);
             Assert.Equal("2.0.5.0", row["Your Assembly Version"]);
             Assert.True(DBAppVersionOverseer.IsAppUpToDate(db, true, new User { ID = 3 }, new Versions(new Version(2, 1, 0, 7)), out mismatched));
+        }
+
+        [Fact]
+        public void DatabaseDiagnosticsStaysDisconnectedAfterAFailedStatisticsUpdate()
+        {
+            var db = Database("CommonDBDiagnostics");
+            DALUtils.Inline.ExecuteNonQuery(db, "IF OBJECT_ID('dbo.Posting') IS NULL CREATE TABLE dbo.Posting (Name varchar(20) NULL)");
+
+            var errorClosed = false;
+            using (var other = db.CreateConnection())
+            using (var form = new DatabaseDiagnosticsForm(db))
+            using (var driver = new ModalDriver().Then("", f => { f.Close(); errorClosed = true; }))
+            {
+                // Another user's open transaction holds the write lock, so the statistics update
+                // fails (after the stand-in's 15 s wait for the lock); reading stays possible.
+                other.Open();
+                var insert = other.CreateCommand();
+                insert.Transaction = other.BeginTransaction();
+                insert.CommandText = "INSERT INTO dbo.Posting VALUES ('locked')";
+                insert.ExecuteNonQuery();
+
+                form.Show();
+                typeof(DatabaseDiagnosticsForm).GetField("isConnected", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(form, true);
+                var showView = typeof(DatabaseDiagnosticsForm).GetMethod("UIManagerShowView", BindingFlags.Instance | BindingFlags.NonPublic);
+                showView.Invoke(form, new[] { Enum.Parse(showView.GetParameters()[0].ParameterType, "CONNECTED") });
+
+                var updateStats = ModalDriver.Field<Button>(form, "_UpdateStatsButton");
+                var worker = ModalDriver.Field<BackgroundWorker>(form, "_updateStatisticsBW");
+                var connectedAgain = false;
+                updateStats.EnabledChanged += (s, e) => connectedAgain |= updateStats.Enabled;
+                updateStats.PerformClick();
+                // The error is shown and closed, the worker ends, and a reload would land well within 2 s.
+                var settled = DateTime.MaxValue;
+                for (var end = DateTime.UtcNow.AddSeconds(40); DateTime.UtcNow < end && DateTime.UtcNow < settled; System.Threading.Thread.Sleep(20))
+                {
+                    Application.DoEvents();
+                    if (settled == DateTime.MaxValue && errorClosed && !worker.IsBusy)
+                        settled = DateTime.UtcNow.AddSeconds(2);
+                }
+
+                Assert.True(errorClosed, "no error was shown");
+                Assert.False(connectedAgain, "the connected view came back after the failure");
+                Assert.False((bool)typeof(DatabaseDiagnosticsForm).GetField("isConnected", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form));
+                Assert.True(ModalDriver.Field<ComboBox>(form, "_ServerComboBox").Enabled);
+            }
         }
     }
 }
