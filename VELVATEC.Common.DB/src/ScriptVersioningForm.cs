@@ -271,13 +271,14 @@ namespace VELVATEC.Common.DB
 			var assemblyDirectoryPath = Path.GetDirectoryName(assemblyFullPath);
 			var allTypes = new List<Type>();
 			var scriptType = typeof(Script);
-			// Types are loaded through a separate AppDomain whose base directory is the assembly's
-			// folder, so that the assembly's dependencies can be resolved from there.
+			// The assembly is loaded into this domain, where ScriptEngine<> uses its types, from its
+			// own path, so that its dependencies are resolved from its folder. An assembly that a
+			// separate AppDomain loaded would come back here by name, through this domain's probing.
 			var domain = AppDomain.CreateDomain("ScriptVersioning_AppDomain", AppDomain.CurrentDomain.Evidence, assemblyDirectoryPath, string.Empty, false);
 			try
 			{
 				var assemblyName = AssemblyName.GetAssemblyName(assemblyFullPath);
-				var possibleScriptAssembly = domain.Load(assemblyName);
+				var possibleScriptAssembly = Assembly.LoadFrom(assemblyFullPath);
 				if (possibleScriptAssembly == null)
 				{
 					return allTypes;

@@ -5,6 +5,7 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Reflection.Emit;
 using System.Windows.Forms;
 using DALRINOR.Common.DB.PCL;
 using DALRINOR.Common.PCL;
@@ -18,7 +19,7 @@ namespace Backend.Tests
     /// <summary>
     /// VELVATEC.Common.DB's database jobs on the SQL Server stand-in (stubs/SqlServer), which the start
     /// script runs on 127.0.0.1 and names through SQLSERVER_STANDIN_PORT/_USER/_PASSWORD; and its
-    /// database diagnostics window.
+    /// database diagnostics and script versioning windows.
     /// </summary>
     public class CommonDBTests
     {
@@ -204,6 +205,37 @@ namespace Backend.Tests
                 Assert.False(connectedAgain, "the connected view came back after the failure");
                 Assert.False((bool)typeof(DatabaseDiagnosticsForm).GetField("isConnected", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form));
                 Assert.True(ModalDriver.Field<ComboBox>(form, "_ServerComboBox").Enabled);
+            }
+        }
+
+        [Fact]
+        public void ScriptVersioningListsTheScriptTypesOfAnAssemblyOutsideTheProgramFolder()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "ScriptVersioning_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            try
+            {
+                // A script assembly in a folder of its own, whose script base class is in a second assembly beside it.
+                var baseAssembly = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("ScriptVersioningBase"), AssemblyBuilderAccess.Save, folder);
+                var baseType = baseAssembly.DefineDynamicModule("ScriptVersioningBase", "ScriptVersioningBase.dll").DefineType("Outside.BaseScript", TypeAttributes.Public, typeof(VELVATEC.ZENMEDOR.Core.Script));
+                baseType.DefineDefaultConstructor(MethodAttributes.Public);
+                baseType.CreateType();
+                baseAssembly.Save("ScriptVersioningBase.dll");
+                var scriptAssembly = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("ScriptVersioningScripts"), AssemblyBuilderAccess.Save, folder);
+                var scriptType = scriptAssembly.DefineDynamicModule("ScriptVersioningScripts", "ScriptVersioningScripts.dll").DefineType("Outside.RoadScript", TypeAttributes.Public, baseType);
+                scriptType.DefineDefaultConstructor(MethodAttributes.Public);
+                scriptType.CreateType();
+                scriptAssembly.Save("ScriptVersioningScripts.dll");
+
+                using (var form = new ScriptVersioningForm(Path.Combine(folder, "ScriptVersioningScripts.dll"), folder))
+                {
+                    var types = ModalDriver.Field<BindingList<Type>>(form, "_ScriptTypesList");
+                    Assert.Equal(new[] { "Outside.RoadScript" }, types.Select(t => t.FullName));
+                }
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
             }
         }
     }
