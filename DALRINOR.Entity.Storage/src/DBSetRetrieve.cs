@@ -170,9 +170,9 @@ namespace DALRINOR.Entity.Storage
                     ColumnAttribute ca = propInfo.RelData.RelationshipColumns.First();
 
                     // Only one relationship column is supported; composite keys are rejected
-                    // above. A DBNull in this column makes Convert.ToInt32 return 0, so the lookup
-                    // is then done with key 0.
-                    int foreignKey = Convert.ToInt32(dr[ca.Name]);//foriegn key value, find its foreignKey value
+                    // above. A DBNull in this column is read as 0, the key an unset relationship
+                    // is saved with, so the lookup is then done with key 0.
+                    int foreignKey = dr[ca.Name] is DBNull ? 0 : Convert.ToInt32(dr[ca.Name]);//foriegn key value, find its foreignKey value
 
                     //RetrieveByIDFromDT the object (it will attempt to recruse back here to find this object)
                     object fItemInstance = fIDBSet.Retrieve(foreignKey, false, transaction);

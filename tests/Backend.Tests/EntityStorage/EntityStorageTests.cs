@@ -288,6 +288,15 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void CrewWhoseForemanKeyIsNullLoadsWithNoForeman()
+        {
+            var context = SavedCrew(out var crew);
+            // A NULL key, as a foreign key cleared on the foreman's delete leaves it.
+            DALUtils.Inline.ExecuteNonQuery(context.ConnectionProvider, "UPDATE [dbo].[Crew] SET [ForemanID] = NULL");
+            Assert.Null(context.Crews.Retrieve(crew.ID).Foreman);
+        }
+
+        [Fact]
         public void RolledBackCrewDeleteKeepsItsMembers()
         {
             var context = SavedCrew(out var crew);
