@@ -7,7 +7,7 @@ using DALRINOR.Common.DB.PCL;
 
 namespace DALRINOR.Entity.Storage
 {
-   [TableAttribute("EntityRelationship", "CustomFields", IncludeSettingsTable = false)]
+   [TableAttribute("EntityRelationship", "CustomFields", IncludeSettingsTable = false, IncludeCustomFieldsTable = false)]
     [DisplayName("Custom Entity Relationship")]
     public sealed class CustomEntityRelationship: DatabaseEntity
     {
@@ -204,7 +204,7 @@ namespace DALRINOR.Entity.Storage
     /// <summary>
     /// Each row names one key column of a relationship, at most 80 characters.
     /// </summary>
-    [TableAttribute("EntityRelationshipKeyColumn", "CustomFields", IncludeSettingsTable = false)]
+    [TableAttribute("EntityRelationshipKeyColumn", "CustomFields", IncludeSettingsTable = false, IncludeCustomFieldsTable = false)]
     [DisplayName("Custom Entity Relationship Key Column")]
     public sealed class CustomEntityRelationshipKeyColumn : DatabaseEntity
     {
@@ -222,9 +222,10 @@ namespace DALRINOR.Entity.Storage
         }
 
         /// <summary>
-        /// Not marked as a column here; the owning relationship's KeyColumns attribute names it as
-        /// the leaf key.
+        /// The owning relationship's KeyColumns attribute names it as the leaf key; its column has
+        /// the name that relationship gives its leaf column, after the EntityRelationship table.
         /// </summary>
+        [ColumnAttribute("EntityRelationshipID", SqlDbType.Int)]
         public int RelationshipID { get; set; }
     }
 }

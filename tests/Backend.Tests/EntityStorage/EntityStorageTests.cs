@@ -312,6 +312,41 @@ namespace Backend.Tests
             }
         }
 
+        public class RelationshipContext : DBContext
+        {
+            public RelationshipContext(IDBConnectionProvider connectionProvider) : base(connectionProvider, TsqlLanguageService.Current)
+            {
+            }
+
+            public DBSet<CustomEntityRelationship> Relationships { get; set; }
+
+            public DBSet<CustomEntityRelationshipKeyColumn> KeyColumns { get; set; }
+
+            public DBSet<CustomEntityRelationshipForeignKey> ForeignKeys { get; set; }
+        }
+
+        [Fact]
+        public void CustomRelationshipSavesAndLoadsItsKeyColumns()
+        {
+            // The relationship types it refers to are rows of the same database.
+            var database = TsqlProviderTests.NewDatabase();
+            var previousContext = EntityStorageManager.CustomFieldDBContext;
+            EntityStorageManager.Initialize(new CustomFieldDBContext(database, TsqlLanguageService.Current));
+            previousContext.Dispose();
+            var context = new RelationshipContext(database);
+            new DBContextManager(context, TsqlLanguageService.Current).EnsureDBContextExists();
+            var relationship = (CustomEntityRelationship)context.Relationships.Default();
+            relationship.RelationshipType = CustomEntityRelationshipType.Strategies.Keys.First();
+            var keyColumn = (CustomEntityRelationshipKeyColumn)context.KeyColumns.Default();
+            keyColumn.KeyColumn = "JobID";
+            relationship.KeyColumns.Add(keyColumn);
+            relationship.Save();
+
+            var stored = context.Relationships.Retrieve(relationship.ID);
+            Assert.Equal("JobID", stored.KeyColumns.Single().KeyColumn);
+            Assert.Equal(relationship.ID, stored.KeyColumns.Single().RelationshipID);
+        }
+
         [Fact]
         public void RelationshipStrategyBuildsGuardedTsqlForTheLeafColumn()
         {
