@@ -70,7 +70,7 @@ namespace DALRINOR.Entity.Storage
                 // assigned DBSet is kept, so only the table attribute drives a newly created one.
                 if (_Values == null)
                 {
-                    var ta = new TableAttribute(this.ForeignLookupAttribute.Table, this.ForeignLookupAttribute.Schema);
+                    var ta = new TableAttribute(this.ForeignLookupAttribute.Table, this.ForeignLookupAttribute.Schema) { IncludeCustomFieldsTable = false };
                     if (this.DBSet == null)
                     {
                         var langService = (ISQLLanguageService)StorageContext.ConnectionProvider.LanguageService;
@@ -139,7 +139,10 @@ namespace DALRINOR.Entity.Storage
         public event EventHandler Saved;
         public IDBSet DBSet { get; set; }
         public bool IsDirty { get; }
-        public DALRINOR.Common.DB.PCL.IStorageContext StorageContext { get; }
+        /// <summary>
+        /// The custom field storage, which keeps the lookup tables of its entities.
+        /// </summary>
+        public DALRINOR.Common.DB.PCL.IStorageContext StorageContext => EntityStorageManager.CustomFieldDBContext;
         public bool ShowNonEditWindowFeatures { get; set; }
     }
 }

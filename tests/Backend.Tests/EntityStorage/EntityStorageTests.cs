@@ -215,6 +215,15 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void NewCustomEntityListsTheStoredCategories()
+        {
+            DALUtils.Inline.ExecuteNonQuery(_Connection, "CREATE TABLE [CustomFields.CustomEntity_Category] (ID INTEGER PRIMARY KEY, Description TEXT, Abbreviation TEXT)");
+            DALUtils.Inline.ExecuteNonQuery(_Connection, "INSERT INTO [CustomFields.CustomEntity_Category] VALUES (1, 'Bridges', 'Br')");
+            // A new entity's category is the shared undefined one, which no set has read.
+            Assert.Equal("Bridges", new CustomEntity().Category.Values.Single().Description);
+        }
+
+        [Fact]
         public void SiteSavedBeforeANumberFieldWasAddedStillLoads()
         {
             var customFields = (CustomFieldsDBSet)_Context.Sites.CustomFieldHelper.CustomFieldsDBSet;
