@@ -10,7 +10,7 @@ namespace DALRINOR.Entity.Storage
 {
     [DebuggerDisplay("Column={Name} Type={Type}")]
     [AttributeUsage(AttributeTargets.Property, AllowMultiple = false)]
-    public sealed class ViewCalculatedColumnAttribute : Attribute, IEquatable<ColumnAttribute>
+    public sealed class ViewCalculatedColumnAttribute : Attribute, IEquatable<ViewCalculatedColumnAttribute>
     {
         private readonly string _Action;
 
@@ -91,7 +91,7 @@ namespace DALRINOR.Entity.Storage
                    };
         }
 
-        public bool Equals(ColumnAttribute other)
+        public bool Equals(ViewCalculatedColumnAttribute other)
         {
             if (ReferenceEquals(null , other))
             {
@@ -118,7 +118,7 @@ namespace DALRINOR.Entity.Storage
                 return true;
             }
 
-            return obj is ColumnAttribute && Equals((ColumnAttribute) obj);
+            return obj is ViewCalculatedColumnAttribute && Equals((ViewCalculatedColumnAttribute) obj);
         }
 
         public override int GetHashCode()

@@ -371,6 +371,13 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void CalculatedColumnAttributesWithTheSameSettingsAreEqual()
+        {
+            var total = new ViewCalculatedColumnAttribute("Total", SqlDbType.Int, "Lines", "SumLines");
+            Assert.True(total == new ViewCalculatedColumnAttribute("Total", SqlDbType.Int, "Lines", "SumLines"));
+        }
+
+        [Fact]
         public void BatchUpdateBuildsItsTsqlProcedureForTheColumn()
         {
             var connection = new RecordingConnectionProvider();
