@@ -236,7 +236,7 @@ namespace DALRINOR.Entity.Storage
       {
          foreach (var jtPair in initializer.DefinedJunctionTables)
          {
-            var pi = initializer.Type.GetRuntimeProperties().FirstOrDefault(rp => rp.GetCustomAttribute<JunctionTableAttribute>() != null);
+            var pi = initializer.Type.GetRuntimeProperties().FirstOrDefault(rp => rp.GetCustomAttribute<JunctionTableAttribute>() != null && RelationshipResolver.GetForeignType(initializer.Type, rp) == jtPair.EntityDescriptor.Type);
 
             Type jtaType = null;
             IEntityDBInitializer subsetDefinition = null;
