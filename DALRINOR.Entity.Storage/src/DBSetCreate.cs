@@ -395,9 +395,9 @@ namespace DALRINOR.Entity.Storage
         {
             foreach (JunctionTableDefinition def in initializer.DefinedJunctionTables)
             {
-                // Each defined junction table uses the first property carrying
-                // JunctionTableAttribute, whatever def is being processed.
-                PropertyInfo collectionProperty = initializer.Type.GetRuntimeProperties().FirstOrDefault(rp => rp.GetCustomAttribute<JunctionTableAttribute>() != null);
+                // Each defined junction table uses the property carrying JunctionTableAttribute
+                // whose items are of that table's type.
+                PropertyInfo collectionProperty = initializer.Type.GetRuntimeProperties().FirstOrDefault(rp => rp.GetCustomAttribute<JunctionTableAttribute>() != null && RelationshipResolver.GetForeignType(initializer.Type, rp) == def.EntityDescriptor.Type);
                 Type jtaType = null;
                 IEntityDBInitializer jtaInitializer = null;
                 jtaType = RelationshipResolver.GetForeignType(initializer.Type, collectionProperty);

@@ -62,11 +62,10 @@ namespace DALRINOR.Entity.Storage
             //grab the property info for the junction table decorated property
             foreach (JunctionTableDefinition juncTable in this.EntityInitializer.DefinedJunctionTables)
             {
-                // This takes the first junction-decorated property on the type, whatever the
-                // juncTable being processed. A type with several junction properties therefore
-                // maps every definition onto that same property.
+                // This takes the junction-decorated property whose items are of juncTable's type,
+                // so a type with several junction properties fills each from its own table.
                 PropertyInfo pi = this.EntityInitializer.Type.GetRuntimeProperties().FirstOrDefault<PropertyInfo>(
-                         rp => rp.GetCustomAttribute<JunctionTableAttribute>() != null
+                         rp => rp.GetCustomAttribute<JunctionTableAttribute>() != null && RelationshipResolver.GetForeignType(this.EntityInitializer.Type, rp) == juncTable.EntityDescriptor.Type
                         );
                 var jta = pi.GetCustomAttribute<JunctionTableAttribute>();
                 Type jtaType = null;
