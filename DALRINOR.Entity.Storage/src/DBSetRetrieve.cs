@@ -62,11 +62,10 @@ namespace DALRINOR.Entity.Storage
             //grab the property info for the junction table decorated property
             foreach (JunctionTableDefinition juncTable in this.EntityInitializer.DefinedJunctionTables)
             {
-                // This takes the first junction-decorated property on the type, whatever the
-                // juncTable being processed. A type with several junction properties therefore
-                // maps every definition onto that same property.
+                // This takes the junction-decorated property whose items are of juncTable's type,
+                // so a type with several junction properties fills each from its own table.
                 PropertyInfo pi = this.EntityInitializer.Type.GetRuntimeProperties().FirstOrDefault<PropertyInfo>(
-                         rp => rp.GetCustomAttribute<JunctionTableAttribute>() != null
+                         rp => rp.GetCustomAttribute<JunctionTableAttribute>() != null && RelationshipResolver.GetForeignType(this.EntityInitializer.Type, rp) == juncTable.EntityDescriptor.Type
                         );
                 var jta = pi.GetCustomAttribute<JunctionTableAttribute>();
                 Type jtaType = null;
@@ -170,9 +169,9 @@ namespace DALRINOR.Entity.Storage
                     ColumnAttribute ca = propInfo.RelData.RelationshipColumns.First();
 
                     // Only one relationship column is supported; composite keys are rejected
-                    // above. A DBNull in this column makes Convert.ToInt32 return 0, so the lookup
-                    // is then done with key 0.
-                    int foreignKey = Convert.ToInt32(dr[ca.Name]);//foriegn key value, find its foreignKey value
+                    // above. A DBNull in this column is read as 0, the key an unset relationship
+                    // is saved with, so the lookup is then done with key 0.
+                    int foreignKey = dr[ca.Name] is DBNull ? 0 : Convert.ToInt32(dr[ca.Name]);//foriegn key value, find its foreignKey value
 
                     //RetrieveByIDFromDT the object (it will attempt to recruse back here to find this object)
                     object fItemInstance = fIDBSet.Retrieve(foreignKey, false, transaction);

@@ -218,6 +218,15 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void NewCustomEntityListsTheStoredCategories()
+        {
+            DALUtils.Inline.ExecuteNonQuery(_Connection, "CREATE TABLE [CustomFields.CustomEntity_Category] (ID INTEGER PRIMARY KEY, Description TEXT, Abbreviation TEXT)");
+            DALUtils.Inline.ExecuteNonQuery(_Connection, "INSERT INTO [CustomFields.CustomEntity_Category] VALUES (1, 'Bridges', 'Br')");
+            // A new entity's category is the shared undefined one, which no set has read.
+            Assert.Equal("Bridges", new CustomEntity().Category.Values.Single().Description);
+        }
+
+        [Fact]
         public void SiteSavedBeforeANumberFieldWasAddedStillLoads()
         {
             var customFields = (CustomFieldsDBSet)_Context.Sites.CustomFieldHelper.CustomFieldsDBSet;
@@ -334,6 +343,15 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void CrewWhoseForemanKeyIsNullLoadsWithNoForeman()
+        {
+            var context = SavedCrew(out var crew);
+            // A NULL key, as a foreign key cleared on the foreman's delete leaves it.
+            DALUtils.Inline.ExecuteNonQuery(context.ConnectionProvider, "UPDATE [dbo].[Crew] SET [ForemanID] = NULL");
+            Assert.Null(context.Crews.Retrieve(crew.ID).Foreman);
+        }
+
+        [Fact]
         public void RolledBackCrewDeleteKeepsItsMembers()
         {
             var context = SavedCrew(out var crew);
@@ -349,6 +367,41 @@ namespace Backend.Tests
             }
         }
 
+        public class RelationshipContext : DBContext
+        {
+            public RelationshipContext(IDBConnectionProvider connectionProvider) : base(connectionProvider, TsqlLanguageService.Current)
+            {
+            }
+
+            public DBSet<CustomEntityRelationship> Relationships { get; set; }
+
+            public DBSet<CustomEntityRelationshipKeyColumn> KeyColumns { get; set; }
+
+            public DBSet<CustomEntityRelationshipForeignKey> ForeignKeys { get; set; }
+        }
+
+        [Fact]
+        public void CustomRelationshipSavesAndLoadsItsKeyColumns()
+        {
+            // The relationship types it refers to are rows of the same database.
+            var database = TsqlProviderTests.NewDatabase();
+            var previousContext = EntityStorageManager.CustomFieldDBContext;
+            EntityStorageManager.Initialize(new CustomFieldDBContext(database, TsqlLanguageService.Current));
+            previousContext.Dispose();
+            var context = new RelationshipContext(database);
+            new DBContextManager(context, TsqlLanguageService.Current).EnsureDBContextExists();
+            var relationship = (CustomEntityRelationship)context.Relationships.Default();
+            relationship.RelationshipType = CustomEntityRelationshipType.Strategies.Keys.First();
+            var keyColumn = (CustomEntityRelationshipKeyColumn)context.KeyColumns.Default();
+            keyColumn.KeyColumn = "JobID";
+            relationship.KeyColumns.Add(keyColumn);
+            relationship.Save();
+
+            var stored = context.Relationships.Retrieve(relationship.ID);
+            Assert.Equal("JobID", stored.KeyColumns.Single().KeyColumn);
+            Assert.Equal(relationship.ID, stored.KeyColumns.Single().RelationshipID);
+        }
+
         [Fact]
         public void RelationshipStrategyBuildsGuardedTsqlForTheLeafColumn()
         {
@@ -361,6 +414,13 @@ namespace Backend.Tests
             Assert.Contains("ALTER TABLE [dbo].[InvoiceLine] ADD", queries.CreateRelationship);
             Assert.Contains("REFERENCES", queries.CreateRelationship);
             Assert.Contains("SELECT 1", queries.IsRelationshipPresent);
+        }
+
+        [Fact]
+        public void CalculatedColumnAttributesWithTheSameSettingsAreEqual()
+        {
+            var total = new ViewCalculatedColumnAttribute("Total", SqlDbType.Int, "Lines", "SumLines");
+            Assert.True(total == new ViewCalculatedColumnAttribute("Total", SqlDbType.Int, "Lines", "SumLines"));
         }
 
         [Fact]
