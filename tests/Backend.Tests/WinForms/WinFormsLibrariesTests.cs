@@ -163,6 +163,25 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void ListViewBinder_BindsGroupsKeyedByNameWithoutADefaultGroup()
+        {
+            var bids = new BindingList<Bid> { new Bid("1", "Acme", 100m, 1), new Bid("3", null, 300m, 1), new Bid("2", "Baker", 200m, 1) };
+            using (var form = new Form())
+            using (var listView = new ListView { Dock = DockStyle.Fill, View = View.Details })
+            {
+                listView.Columns.Add("Bidder");
+                form.Controls.Add(listView);
+                form.Show();
+                using (new ListViewBinder<string, Bid>(listView, new Dictionary<string, string> { { "Acme", "Acme's" }, { "Baker", "Baker's" } }, bids, "Vendor", "Key", "Vendor"))
+                {
+                    Assert.Equal("Baker's", listView.Items["2"].Group.Header);
+                    // A bid with no bidder falls back to the first group.
+                    Assert.Equal("Acme's", listView.Items["3"].Group.Header);
+                }
+            }
+        }
+
+        [Fact]
         public void Utilities_ReadDisplayAttributesAndSpreadFontsOverAForm()
         {
             var bid = new Bid("1", "Acme", 1m, 1);

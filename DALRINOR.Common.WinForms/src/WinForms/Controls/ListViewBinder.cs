@@ -68,7 +68,10 @@ namespace DALRINOR.WinForms.Controls
 				throw new ArgumentException("items.RaiseListChangedEvents is false!");
 
 			// Items whose group value is not in the lookup fall back to this group, so it must
-			// exist. The caller's dictionary gains the entry when it is missing.
+			// exist. The caller's dictionary gains the entry when it is missing. A null key can not
+			// be looked up, so a reference-type group given no default falls back to the first group.
+			if (defaultGroup == null)
+				defaultGroup = groupsLookup.Keys.FirstOrDefault();
 			if (!groupsLookup.ContainsKey(defaultGroup))
 				groupsLookup.Add(defaultGroup, "[Default]");
 
@@ -372,7 +375,7 @@ namespace DALRINOR.WinForms.Controls
 		TGroupType GetGroupProperty(TItemType item)
 		{
 			TGroupType groupType = (TGroupType)_GroupBindingProperty.GetValue(item, null);
-			if (!_Groups.ContainsKey(groupType))
+			if (groupType == null || !_Groups.ContainsKey(groupType))
 				groupType = _DefaultGroup;
 			return groupType;
 		}
