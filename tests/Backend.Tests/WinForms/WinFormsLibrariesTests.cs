@@ -182,6 +182,28 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void DataGridView_PastesSpreadsheetCellsThatHoldSpaces()
+        {
+            using (var form = new Form())
+            using (var grid = new DataGridView { Dock = DockStyle.Fill, AllowUserToAddRows = false })
+            {
+                grid.Columns.Add("Bidder", "Bidder");
+                grid.Columns.Add("Amount", "Amount");
+                grid.Columns.Add("Note", "Note");
+                grid.Rows.Add(2);
+                form.Controls.Add(grid);
+                form.Show();
+                grid.CurrentCell = grid.Rows[0].Cells[0];
+                Clipboard.SetText("Crane Co\t300\r\nBaker Bros\t200");
+
+                grid.PasteFromClipboard();
+
+                Assert.Equal(new object[] { "Crane Co", "300", null, "Baker Bros", "200", null },
+                    grid.Rows.Cast<DataGridViewRow>().SelectMany(r => r.Cells.Cast<DataGridViewCell>().Select(c => c.Value)));
+            }
+        }
+
+        [Fact]
         public void Utilities_ReadDisplayAttributesAndSpreadFontsOverAForm()
         {
             var bid = new Bid("1", "Acme", 1m, 1);

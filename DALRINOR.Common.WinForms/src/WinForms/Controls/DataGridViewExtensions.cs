@@ -246,10 +246,10 @@ namespace DALRINOR.WinForms.Controls
                     break;
                 }
 
-                // With no delimiter given, Split(null) splits on any white space, so tab-separated
-                // text works but values containing spaces are split too. Example: "1\t2\r\n3\t4"
-                // pasted at row 2, column 1 fills (2,1)=1, (2,2)=2, (3,1)=3, (3,2)=4.
-                var columns = rows[rowIndex].Split(columnDelimiter);
+                // With no delimiter given, fields are split at tabs, as spreadsheets copy them, so
+                // values keep their spaces. Example: "1\t2\r\n3\t4" pasted at row 2, column 1
+                // fills (2,1)=1, (2,2)=2, (3,1)=3, (3,2)=4.
+                var columns = rows[rowIndex].Split(columnDelimiter ?? new[] { '\t' });
 
                 for (int columnIndex = 0; columnIndex < columns.Length; columnIndex++)
                 {
