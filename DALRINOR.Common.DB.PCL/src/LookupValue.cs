@@ -26,7 +26,7 @@ namespace DALRINOR.Common.DB.PCL
 		/// <summary>
 		/// The ID for the Null ('empty') value
 		/// </summary>
-		public static readonly int EMPTYID = -1;
+		public const int EMPTYID = -1;
 
 		/// <summary>
 		/// The Description for the Null ('empty') value

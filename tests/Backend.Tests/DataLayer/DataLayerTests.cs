@@ -65,6 +65,16 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void EmptyLookupValueMatchesNoRealEntry()
+        {
+            AddStatus(0, "None");
+            var lookup = new Lookup<LookupValue>("SELECT ID, Description FROM Status", _Db);
+
+            Assert.Equal(LookupValue.EMPTYID, LookupValue.Empty.ID);
+            Assert.NotEqual(lookup.GetByID(0), LookupValue.Empty);
+        }
+
+        [Fact]
         public void WhereExpressionBuildsParameterisedSql()
         {
             AddStatus(1, "Open");
