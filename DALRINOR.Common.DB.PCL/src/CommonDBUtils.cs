@@ -1053,7 +1053,8 @@ namespace DALRINOR.Common.DB.PCL
                                 // Parentheses and single quotes are removed from the stored
                                 // default expression. For example "((0))" becomes "0" and "('N')"
                                 // becomes "N". A default that calls a function, such as
-                                // "(getdate())", is evaluated on the server below.
+                                // "(getdate())", is evaluated on the server below; one of a
+                                // uniqueidentifier column, such as "(newid())", is made per row.
                                 value = value.Replace("(", string.Empty).Replace(")", string.Empty).Replace("'", string.Empty);
                                 columnsWithDefaults.Add(defaultReader["COLUMN_NAME"].ToString(), value);
                             }
@@ -1062,6 +1063,7 @@ namespace DALRINOR.Common.DB.PCL
 
                     foreach (var fn in functionDefaults)
                     {
+                        if (table.Columns[fn.Key].DataType == typeof(Guid)) continue;
                         defaultCommand.Parameters.Clear();
                         defaultCommand.CommandText = "select " + fn.Value;
                         columnsWithDefaults[fn.Key] = Convert.ToString(defaultCommand.ExecuteScalar());
@@ -1232,6 +1234,11 @@ namespace DALRINOR.Common.DB.PCL
                                             // colDefaults stores an "on"/"off" (1/0) rather than true/false, so conversion is necessary...
                                             row[j] = (columnsWithDefaults[col.ColumnName] == "1");
                                         }
+                                        else if (table.Columns[j].DataType == typeof(Guid))
+                                        {
+                                            // Convert.ChangeType makes no Guid from text, and each row needs its own new GUID.
+                                            row[j] = functionDefaults.ContainsKey(col.ColumnName) ? Guid.NewGuid() : new Guid(columnsWithDefaults[col.ColumnName]);
+                                        }
                                         else
                                         {
                                             row[j] = Convert.ChangeType(columnsWithDefaults[col.ColumnName], table.Columns[j].DataType);
@@ -1252,6 +1259,11 @@ namespace DALRINOR.Common.DB.PCL
                                         {
                                             // colDefaults stores an "on"/"off" (1/0) rather than true/false, so conversion is necessary...
                                             row[j] = (columnsWithDefaults[col.ColumnName] == @"1");
+                                        }
+                                        else if (table.Columns[j].DataType == typeof(Guid))
+                                        {
+                                            // Convert.ChangeType makes no Guid from text, and each row needs its own new GUID.
+                                            row[j] = functionDefaults.ContainsKey(col.ColumnName) ? Guid.NewGuid() : new Guid(columnsWithDefaults[col.ColumnName]);
                                         }
                                         else
                                         {
