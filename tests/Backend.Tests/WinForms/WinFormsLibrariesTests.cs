@@ -163,6 +163,47 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void ListViewBinder_BindsGroupsKeyedByNameWithoutADefaultGroup()
+        {
+            var bids = new BindingList<Bid> { new Bid("1", "Acme", 100m, 1), new Bid("3", null, 300m, 1), new Bid("2", "Baker", 200m, 1) };
+            using (var form = new Form())
+            using (var listView = new ListView { Dock = DockStyle.Fill, View = View.Details })
+            {
+                listView.Columns.Add("Bidder");
+                form.Controls.Add(listView);
+                form.Show();
+                using (new ListViewBinder<string, Bid>(listView, new Dictionary<string, string> { { "Acme", "Acme's" }, { "Baker", "Baker's" } }, bids, "Vendor", "Key", "Vendor"))
+                {
+                    Assert.Equal("Baker's", listView.Items["2"].Group.Header);
+                    // A bid with no bidder falls back to the first group.
+                    Assert.Equal("Acme's", listView.Items["3"].Group.Header);
+                }
+            }
+        }
+
+        [Fact]
+        public void DataGridView_PastesSpreadsheetCellsThatHoldSpaces()
+        {
+            using (var form = new Form())
+            using (var grid = new DataGridView { Dock = DockStyle.Fill, AllowUserToAddRows = false })
+            {
+                grid.Columns.Add("Bidder", "Bidder");
+                grid.Columns.Add("Amount", "Amount");
+                grid.Columns.Add("Note", "Note");
+                grid.Rows.Add(2);
+                form.Controls.Add(grid);
+                form.Show();
+                grid.CurrentCell = grid.Rows[0].Cells[0];
+                Clipboard.SetText("Crane Co\t300\r\nBaker Bros\t200");
+
+                grid.PasteFromClipboard();
+
+                Assert.Equal(new object[] { "Crane Co", "300", null, "Baker Bros", "200", null },
+                    grid.Rows.Cast<DataGridViewRow>().SelectMany(r => r.Cells.Cast<DataGridViewCell>().Select(c => c.Value)));
+            }
+        }
+
+        [Fact]
         public void Utilities_ReadDisplayAttributesAndSpreadFontsOverAForm()
         {
             var bid = new Bid("1", "Acme", 1m, 1);
