@@ -282,7 +282,8 @@ namespace Backend.Tests
                 string label = null;
                 for (var wait = Stopwatch.StartNew(); wait.Elapsed < TimeSpan.FromSeconds(60) && !(label ?? "").Contains(until ?? db.Database); Thread.Sleep(200))
                 {
-                    domain.DoCallBack(read ?? ReadConnectionLabel);
+                    // The window list can change under a read from this thread: the next read tries again.
+                    try { domain.DoCallBack(read ?? ReadConnectionLabel); } catch (InvalidOperationException) { continue; }
                     label = (string)domain.GetData("label");
                 }
                 check(domain);
