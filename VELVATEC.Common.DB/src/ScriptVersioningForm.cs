@@ -277,7 +277,6 @@ namespace VELVATEC.Common.DB
 			var domain = AppDomain.CreateDomain("ScriptVersioning_AppDomain", AppDomain.CurrentDomain.Evidence, assemblyDirectoryPath, string.Empty, false);
 			try
 			{
-				var assemblyName = AssemblyName.GetAssemblyName(assemblyFullPath);
 				var possibleScriptAssembly = Assembly.LoadFrom(assemblyFullPath);
 				if (possibleScriptAssembly == null)
 				{
