@@ -203,7 +203,7 @@ namespace Backend.Tests
 
                 Assert.True(errorClosed, "no error was shown");
                 Assert.False(connectedAgain, "the connected view came back after the failure");
-                Assert.False((bool)typeof(DatabaseDiagnosticsForm).GetField("isConnected", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form));
+                Assert.False(ModalDriver.Field<bool>(form, "isConnected"));
                 Assert.True(ModalDriver.Field<ComboBox>(form, "_ServerComboBox").Enabled);
             }
         }
