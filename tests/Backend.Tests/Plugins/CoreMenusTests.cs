@@ -45,7 +45,13 @@ namespace Backend.Tests
             var tools = Tools("PluginUsers", out db, out manager);
             using (manager)
             using (var driver = new ModalDriver()
-                .Then("ZENMEDOR Users List", f => { ModalDriver.Press(f, "Add User"); f.Close(); })
+                .Then("ZENMEDOR Users List", f =>
+                {
+                    // The list loads users when shown; until then a press does nothing.
+                    ModalDriver.WaitFor(() => ModalDriver.Field<Button>(f, "_AddButton").CanSelect, "the users list");
+                    ModalDriver.Press(f, "Add User");
+                    f.Close();
+                })
                 .Then("UserAddEditForm", f =>
                 {
                     ModalDriver.Field<TextBox>(f, "_LoginIDTextBox").Text = "bsmith";
