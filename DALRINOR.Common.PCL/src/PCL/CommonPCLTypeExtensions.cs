@@ -544,8 +544,9 @@ namespace DALRINOR.Common.PCL
 
         /// <summary>
         /// Each entry builds its own view model and runs every validator on every validated
-        /// property. A single failing validator marks that property invalid. An empty or null-free
-        /// but empty collection leaves both flags false, so AllValid succeeds and AnyValid fails.
+        /// property. A single failing validator marks that property, and so its entry, invalid; an
+        /// entry is valid when none fails. An empty collection leaves both flags false, so AllValid
+        /// succeeds and AnyValid fails.
         /// </summary>
         protected override ValidationResult IsValid(object value, ValidationContext validationContext)
         {
@@ -556,6 +557,7 @@ namespace DALRINOR.Common.PCL
             {   
                 var model = validForGridView.GetType().BuildModelForView();
                 var propsWithValidation = model.Where(p => p.Validators.Any());
+                bool entryValid = true;
 
                 foreach (var prop in propsWithValidation)
                 {
@@ -571,14 +573,18 @@ namespace DALRINOR.Common.PCL
                             propValid = false;
                         }
                     }
-                    if (propValid)
+                    if (!propValid)
                     {
-                        anyValid = true;
+                        entryValid = false;
                     }
-                    else
-                    {
-                        anyInvalid = true;
-                    }
+                }
+                if (entryValid)
+                {
+                    anyValid = true;
+                }
+                else
+                {
+                    anyInvalid = true;
                 }
             }
             return GetValidationResult(anyInvalid, anyValid);

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.ComponentModel.DataAnnotations;
 using System.Drawing;
 using System.Linq;
 using DALRINOR.Common.Extensions.PCL;
@@ -108,6 +109,25 @@ namespace Backend.Tests
             Assert.Equal(ViewType.UpDown, quantity.Editor);
             Assert.Equal(1, quantity.HeightMultiplier);
             Assert.DoesNotContain(model, p => p.Property == "Hidden");
+        }
+
+        class BidLine
+        {
+            [Required]
+            public string Code { get; set; }
+            [Range(1, 10)]
+            public int Quantity { get; set; }
+        }
+
+        [Fact]
+        public void ListValidation_AnyValidNeedsOneEntryWithEveryPropertyValid()
+        {
+            var anyValid = new ListValidationAttribute(ListValidationAttribute.ValidationType.AnyValid);
+            var lines = new List<BidLine> { new BidLine { Code = "A1", Quantity = 0 }, new BidLine { Code = null, Quantity = 5 } };
+            Assert.NotEqual(ValidationResult.Success, anyValid.GetValidationResult(lines, new ValidationContext(lines)));
+
+            lines.Add(new BidLine { Code = "B2", Quantity = 3 });
+            Assert.Equal(ValidationResult.Success, anyValid.GetValidationResult(lines, new ValidationContext(lines)));
         }
     
         class GridSettings : ISettingsContainer
