@@ -437,7 +437,7 @@ namespace DALRINOR.Entity.Storage.TSQL
                                                     List<PropertyInfo> foreignObjects,
                                                     bool inherit)
         {
-            keyIsIdentity = false;
+            keyIsIdentity = true;
             keyPair = new KeyValuePair<PropertyInfo, ColumnAttribute>(null, null);
 
             tableAttribute = type.GetTypeInfo().GetCustomAttribute<TableAttribute>();
@@ -488,9 +488,9 @@ namespace DALRINOR.Entity.Storage.TSQL
                         if (idens.Any())
                         {
                             var by = idens.First();
-                            // keyIsIdentity stays false unless the key carries an
-                            // IdentityAttribute with IsIdentity set, and this value overwrites the
-                            // field's initial true.
+                            // keyIsIdentity stays true, as BuildInitializeTable makes such a key
+                            // IDENTITY(1,1), unless the key carries an IdentityAttribute with
+                            // IsIdentity false.
                             keyIsIdentity = by.IsIdentity;
                         }
                     }

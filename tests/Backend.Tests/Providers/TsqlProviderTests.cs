@@ -39,6 +39,16 @@ namespace Backend.Tests
             public Guid Token { get; set; }
         }
 
+        [Table("Shift", "field")]
+        public class Shift
+        {
+            [Key, Column("ShiftID", SqlDbType.Int)]
+            public int ID { get; set; }
+
+            [Column("Hours", SqlDbType.Int)]
+            public int Hours { get; set; }
+        }
+
         /// <summary>A new database on the stand-in, reached with its login.</summary>
         internal static SqlDBConnectionInfo NewDatabase()
         {
@@ -73,6 +83,19 @@ namespace Backend.Tests
             CrewMember left = dal.Retrieve().Single();
             Assert.Equal(second, left.ID);
             Assert.Equal(10, left.Hours);
+        }
+
+        [Fact]
+        public void GenericTSQLDALReturnsTheGeneratedKeyOfAKeyWithoutIdentityAttribute()
+        {
+            var dal = new GenericTSQLDAL<Shift>(NewDatabase());
+            // Without an IdentityAttribute the key column is made IDENTITY(1,1).
+            dal.InitializeTable();
+            int first = dal.Create(new Shift { Hours = 8 });
+            int second = dal.Create(new Shift { Hours = 6 });
+
+            Assert.Equal(6, dal.Retrieve().Single(s => s.ID == second).Hours);
+            Assert.Equal(8, dal.Retrieve().Single(s => s.ID == first).Hours);
         }
 
         [Fact]
