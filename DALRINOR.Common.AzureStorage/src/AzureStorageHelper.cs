@@ -412,11 +412,7 @@ namespace DALRINOR.Common.AzureStorage {
 			var blob = _BlobClientList[$"{blobPathToFile}{fileName}"];
 			var localFileName = Path.Combine(destinationPath, fileName);
 
-			if(File.Exists(localFileName)) {
-				File.Delete(localFileName);
-			}
-
-			// Writes to the caller's stream. The local file is deleted but never created again.
+			// Writes to the caller's stream only; a local file of that name is left as it is.
 			await blob.DownloadToAsync(dataStream);
 		}
 

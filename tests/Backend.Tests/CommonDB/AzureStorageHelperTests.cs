@@ -55,6 +55,34 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public async Task StreamDownloadKeepsALocalFileOfTheSameName()
+        {
+            var helper = new AzureStorageHelper(ConnectionString());
+            var key = "test-" + Guid.NewGuid().ToString("N").Substring(0, 12);
+            var work = Path.Combine(Path.GetTempPath(), key);
+            Directory.CreateDirectory(work);
+            try
+            {
+                await helper.CreateContainer(key, "Agency A", "");
+                var file = Path.Combine(work, "posting.xml");
+                File.WriteAllText(file, "<JobPosting/>");
+                await helper.UploadFileToContainer(key, file, "postings/");
+
+                File.WriteAllText(file, "<LocalEdit/>");
+                using (var data = new MemoryStream())
+                {
+                    await helper.DownloadFileFromContainer(data, key, "posting.xml", work, "postings/");
+                    Assert.Equal("<JobPosting/>", System.Text.Encoding.UTF8.GetString(data.ToArray()));
+                }
+                Assert.Equal("<LocalEdit/>", File.ReadAllText(file));
+            }
+            finally
+            {
+                Directory.Delete(work, true);
+            }
+        }
+
+        [Fact]
         public async Task DownloadsABlobInAVirtualFolderFromAnotherContainerThanTheOneListed()
         {
             var helper = new AzureStorageHelper(ConnectionString());
