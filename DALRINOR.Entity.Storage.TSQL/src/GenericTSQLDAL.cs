@@ -328,7 +328,8 @@ namespace DALRINOR.Entity.Storage.TSQL
 
             // Every column, the key included, is sent as a parameter even when the key is left out
             // of the INSERT list; the extra parameter is simply not referenced by the statement.
-            object results = Inline.GetScalar(base.ConnectionProvider, sql, _CommandTimeout, paramaters);
+            object results = transaction == null ? Inline.GetScalar(base.ConnectionProvider, sql, _CommandTimeout, paramaters)
+                                                  : Inline.GetScalar(transaction, sql, _CommandTimeout, paramaters);
 
             // With a non-identity key the scalar read back is not used and -1 is returned, so
             // callers must take the key from the item they passed in.
@@ -344,7 +345,8 @@ namespace DALRINOR.Entity.Storage.TSQL
 
             object[] paramaters = ToParams(item);
 
-            DataTable dt = Inline.GetDataTable(base.ConnectionProvider, true, sql, _CommandTimeout, paramaters);
+            DataTable dt = transaction == null ? Inline.GetDataTable(base.ConnectionProvider, true, sql, _CommandTimeout, paramaters)
+                                               : Inline.GetDataTable(transaction, sql, _CommandTimeout, paramaters);
             DataRow dr = dt.Rows[0];
             // The upsert script always returns one row with a Created bit, so Rows[0] exists
             // whichever branch ran; the bit is rendered as "True" or "False", which bool.Parse
@@ -385,8 +387,9 @@ namespace DALRINOR.Entity.Storage.TSQL
             string sql;
             _Queries.TryGetValue("Delete", out sql);
 
-            var results = Inline.ExecuteNonQuery(base.ConnectionProvider, sql, _CommandTimeout,
-                                                                                                "@" + _KeyPair.Value.Name, _KeyPair.Key.GetValue(item));
+            var results = transaction == null ? Inline.ExecuteNonQuery(base.ConnectionProvider, sql, _CommandTimeout,
+                                                                                                "@" + _KeyPair.Value.Name, _KeyPair.Key.GetValue(item))
+                                              : Inline.ExecuteNonQuery(transaction, sql, _CommandTimeout, "@" + _KeyPair.Value.Name, _KeyPair.Key.GetValue(item));
         }
 
         /// <summary>
@@ -649,7 +652,8 @@ namespace DALRINOR.Entity.Storage.TSQL
 
             object[] paramaters = ToParams(item);
 
-            var results = Inline.ExecuteNonQuery(base.ConnectionProvider, sql, _CommandTimeout, paramaters);
+            var results = transaction == null ? Inline.ExecuteNonQuery(base.ConnectionProvider, sql, _CommandTimeout, paramaters)
+                                              : Inline.ExecuteNonQuery(transaction, sql, _CommandTimeout, paramaters);
         }
     }
 }

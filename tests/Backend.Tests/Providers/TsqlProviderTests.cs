@@ -99,6 +99,24 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void GenericTSQLDALWritesInTheCallersTransaction()
+        {
+            var db = NewDatabase();
+            var dal = new GenericTSQLDAL<CrewMember>(db);
+            dal.InitializeTable();
+            using (var connection = db.CreateConnection())
+            {
+                connection.Open();
+                using (var transaction = connection.BeginTransaction())
+                {
+                    dal.Create(new CrewMember { Name = "Ada", Hours = 8 }, transaction);
+                    transaction.Rollback();
+                }
+            }
+            Assert.Empty(dal.Retrieve());
+        }
+
+        [Fact]
         public void GenericTSQLDALReadsUniqueIdentifierColumns()
         {
             var dal = new GenericTSQLDAL<Badge>(NewDatabase());
