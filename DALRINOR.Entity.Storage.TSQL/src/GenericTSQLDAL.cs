@@ -356,9 +356,9 @@ namespace DALRINOR.Entity.Storage.TSQL
             var ca = _KeyPair.Value;
             var pi = _KeyPair.Key;
 
-            // The key is written back only after an insert, because after an update the item
-            // already holds the key it was matched on.
-            if (wasCreated)
+            // The key is written back only after an insert of an identity key, because after an
+            // update, or an insert with a non-identity key, the item already holds its key.
+            if (wasCreated && _KeyIsIdentity)
             {
                 pi.SetValue(item, SQLToDotNETUtils.ToDotNET(dr[ca.Name], ca.Type));
             }

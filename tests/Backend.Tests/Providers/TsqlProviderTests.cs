@@ -49,6 +49,16 @@ namespace Backend.Tests
             public int Hours { get; set; }
         }
 
+        [Table("Permit", "field")]
+        public class Permit
+        {
+            [Key, Identity(false), Column("PermitNo", SqlDbType.Int)]
+            public int Number { get; set; }
+
+            [Column("Hours", SqlDbType.Int)]
+            public int Hours { get; set; }
+        }
+
         /// <summary>A new database on the stand-in, reached with its login.</summary>
         internal static SqlDBConnectionInfo NewDatabase()
         {
@@ -114,6 +124,19 @@ namespace Backend.Tests
                 }
             }
             Assert.Empty(dal.Retrieve());
+        }
+
+        [Fact]
+        public void GenericTSQLDALUpsertKeepsTheKeyOfANonIdentityKey()
+        {
+            var dal = new GenericTSQLDAL<Permit>(NewDatabase());
+            dal.InitializeTable();
+            var permit = new Permit { Number = 4711, Hours = 8 };
+            dal.CreateOrUpdate(permit, out bool created);
+
+            Assert.True(created);
+            Assert.Equal(4711, permit.Number);
+            Assert.Equal(8, dal.Retrieve().Single(p => p.Number == 4711).Hours);
         }
 
         [Fact]
