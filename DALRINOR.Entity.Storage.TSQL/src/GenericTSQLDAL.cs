@@ -328,7 +328,8 @@ namespace DALRINOR.Entity.Storage.TSQL
 
             // Every column, the key included, is sent as a parameter even when the key is left out
             // of the INSERT list; the extra parameter is simply not referenced by the statement.
-            object results = Inline.GetScalar(base.ConnectionProvider, sql, _CommandTimeout, paramaters);
+            object results = transaction == null ? Inline.GetScalar(base.ConnectionProvider, sql, _CommandTimeout, paramaters)
+                                                  : Inline.GetScalar(transaction, sql, _CommandTimeout, paramaters);
 
             // With a non-identity key the scalar read back is not used and -1 is returned, so
             // callers must take the key from the item they passed in.
@@ -344,7 +345,8 @@ namespace DALRINOR.Entity.Storage.TSQL
 
             object[] paramaters = ToParams(item);
 
-            DataTable dt = Inline.GetDataTable(base.ConnectionProvider, true, sql, _CommandTimeout, paramaters);
+            DataTable dt = transaction == null ? Inline.GetDataTable(base.ConnectionProvider, true, sql, _CommandTimeout, paramaters)
+                                               : Inline.GetDataTable(transaction, sql, _CommandTimeout, paramaters);
             DataRow dr = dt.Rows[0];
             // The upsert script always returns one row with a Created bit, so Rows[0] exists
             // whichever branch ran; the bit is rendered as "True" or "False", which bool.Parse
@@ -354,9 +356,9 @@ namespace DALRINOR.Entity.Storage.TSQL
             var ca = _KeyPair.Value;
             var pi = _KeyPair.Key;
 
-            // The key is written back only after an insert, because after an update the item
-            // already holds the key it was matched on.
-            if (wasCreated)
+            // The key is written back only after an insert of an identity key, because after an
+            // update, or an insert with a non-identity key, the item already holds its key.
+            if (wasCreated && _KeyIsIdentity)
             {
                 pi.SetValue(item, SQLToDotNETUtils.ToDotNET(dr[ca.Name], ca.Type));
             }
@@ -385,8 +387,9 @@ namespace DALRINOR.Entity.Storage.TSQL
             string sql;
             _Queries.TryGetValue("Delete", out sql);
 
-            var results = Inline.ExecuteNonQuery(base.ConnectionProvider, sql, _CommandTimeout,
-                                                                                                "@" + _KeyPair.Value.Name, _KeyPair.Key.GetValue(item));
+            var results = transaction == null ? Inline.ExecuteNonQuery(base.ConnectionProvider, sql, _CommandTimeout,
+                                                                                                "@" + _KeyPair.Value.Name, _KeyPair.Key.GetValue(item))
+                                              : Inline.ExecuteNonQuery(transaction, sql, _CommandTimeout, "@" + _KeyPair.Value.Name, _KeyPair.Key.GetValue(item));
         }
 
         /// <summary>
@@ -437,7 +440,7 @@ namespace DALRINOR.Entity.Storage.TSQL
                                                     List<PropertyInfo> foreignObjects,
                                                     bool inherit)
         {
-            keyIsIdentity = false;
+            keyIsIdentity = true;
             keyPair = new KeyValuePair<PropertyInfo, ColumnAttribute>(null, null);
 
             tableAttribute = type.GetTypeInfo().GetCustomAttribute<TableAttribute>();
@@ -488,9 +491,9 @@ namespace DALRINOR.Entity.Storage.TSQL
                         if (idens.Any())
                         {
                             var by = idens.First();
-                            // keyIsIdentity stays false unless the key carries an
-                            // IdentityAttribute with IsIdentity set, and this value overwrites the
-                            // field's initial true.
+                            // keyIsIdentity stays true, as BuildInitializeTable makes such a key
+                            // IDENTITY(1,1), unless the key carries an IdentityAttribute with
+                            // IsIdentity false.
                             keyIsIdentity = by.IsIdentity;
                         }
                     }
@@ -649,7 +652,8 @@ namespace DALRINOR.Entity.Storage.TSQL
 
             object[] paramaters = ToParams(item);
 
-            var results = Inline.ExecuteNonQuery(base.ConnectionProvider, sql, _CommandTimeout, paramaters);
+            var results = transaction == null ? Inline.ExecuteNonQuery(base.ConnectionProvider, sql, _CommandTimeout, paramaters)
+                                              : Inline.ExecuteNonQuery(transaction, sql, _CommandTimeout, paramaters);
         }
     }
 }

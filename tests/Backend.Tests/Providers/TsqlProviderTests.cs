@@ -39,6 +39,26 @@ namespace Backend.Tests
             public Guid Token { get; set; }
         }
 
+        [Table("Shift", "field")]
+        public class Shift
+        {
+            [Key, Column("ShiftID", SqlDbType.Int)]
+            public int ID { get; set; }
+
+            [Column("Hours", SqlDbType.Int)]
+            public int Hours { get; set; }
+        }
+
+        [Table("Permit", "field")]
+        public class Permit
+        {
+            [Key, Identity(false), Column("PermitNo", SqlDbType.Int)]
+            public int Number { get; set; }
+
+            [Column("Hours", SqlDbType.Int)]
+            public int Hours { get; set; }
+        }
+
         /// <summary>A new database on the stand-in, reached with its login.</summary>
         internal static SqlDBConnectionInfo NewDatabase()
         {
@@ -73,6 +93,50 @@ namespace Backend.Tests
             CrewMember left = dal.Retrieve().Single();
             Assert.Equal(second, left.ID);
             Assert.Equal(10, left.Hours);
+        }
+
+        [Fact]
+        public void GenericTSQLDALReturnsTheGeneratedKeyOfAKeyWithoutIdentityAttribute()
+        {
+            var dal = new GenericTSQLDAL<Shift>(NewDatabase());
+            // Without an IdentityAttribute the key column is made IDENTITY(1,1).
+            dal.InitializeTable();
+            int first = dal.Create(new Shift { Hours = 8 });
+            int second = dal.Create(new Shift { Hours = 6 });
+
+            Assert.Equal(6, dal.Retrieve().Single(s => s.ID == second).Hours);
+            Assert.Equal(8, dal.Retrieve().Single(s => s.ID == first).Hours);
+        }
+
+        [Fact]
+        public void GenericTSQLDALWritesInTheCallersTransaction()
+        {
+            var db = NewDatabase();
+            var dal = new GenericTSQLDAL<CrewMember>(db);
+            dal.InitializeTable();
+            using (var connection = db.CreateConnection())
+            {
+                connection.Open();
+                using (var transaction = connection.BeginTransaction())
+                {
+                    dal.Create(new CrewMember { Name = "Ada", Hours = 8 }, transaction);
+                    transaction.Rollback();
+                }
+            }
+            Assert.Empty(dal.Retrieve());
+        }
+
+        [Fact]
+        public void GenericTSQLDALUpsertKeepsTheKeyOfANonIdentityKey()
+        {
+            var dal = new GenericTSQLDAL<Permit>(NewDatabase());
+            dal.InitializeTable();
+            var permit = new Permit { Number = 4711, Hours = 8 };
+            dal.CreateOrUpdate(permit, out bool created);
+
+            Assert.True(created);
+            Assert.Equal(4711, permit.Number);
+            Assert.Equal(8, dal.Retrieve().Single(p => p.Number == 4711).Hours);
         }
 
         [Fact]
