@@ -506,6 +506,7 @@ namespace VELVATEC.Common.DB
                     {
 
                         this._IsDisposing = true;
+                        TransactionAbortedException aborted = null;
 
 
                         OnDisposing();
@@ -528,13 +529,14 @@ namespace VELVATEC.Common.DB
                             {
                                 // An aborted transaction (an inner scope that never called
                                 // Complete, or a timeout) surfaces as TransactionAbortedException
-                                // on the root's dispose; it is traced and swallowed, so the root
-                                // never throws for that. Nested disposal has no such catch.
+                                // on the root's dispose; it is traced and thrown again once the
+                                // connection is closed. Nested disposal has no such catch.
                                 this._TransactionScope.Dispose();
                             }
                             catch (System.Transactions.TransactionAbortedException sTAEx)
                             {
-                                System.Diagnostics.Trace.WriteLine("Swallowed exception (" + sTAEx.GetType().Name + "). I bet the transaction timed out, didn't it: " + sTAEx.ToString(), typeof(LocalTransactionScope).Name);
+                                System.Diagnostics.Trace.WriteLine("Rolled back (" + sTAEx.GetType().Name + "). I bet the transaction timed out, didn't it: " + sTAEx.ToString(), typeof(LocalTransactionScope).Name);
+                                aborted = sTAEx;
                             }
 
                             // The connection is closed after the root TransactionScope is
@@ -575,6 +577,7 @@ namespace VELVATEC.Common.DB
 
 
                         OnDisposed();
+                        if (aborted != null) throw aborted;
                     }
                 }
 

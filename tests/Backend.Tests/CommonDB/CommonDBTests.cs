@@ -92,21 +92,24 @@ namespace Backend.Tests
 
             foreach (var inner in new[] { "none", "complete", "abandon" })
             {
-                using (var outer = new LocalTransactionScope(db))
+                var outer = new LocalTransactionScope(db);
+                DALUtils.Inline.ExecuteNonQuery(outer, "INSERT INTO dbo.Posting VALUES (@Name)", "@Name", "outer-" + inner);
+                if (inner != "none")
                 {
-                    DALUtils.Inline.ExecuteNonQuery(outer, "INSERT INTO dbo.Posting VALUES (@Name)", "@Name", "outer-" + inner);
-                    if (inner != "none")
+                    using (var nested = new LocalTransactionScope(db))
                     {
-                        using (var nested = new LocalTransactionScope(db))
-                        {
-                            Assert.Same(outer.Connection, nested.Connection);
-                            DALUtils.Inline.ExecuteNonQuery(nested, "INSERT INTO dbo.Posting VALUES (@Name)", "@Name", "inner-" + inner);
-                            if (inner == "complete")
-                                nested.Complete();
-                        }
+                        Assert.Same(outer.Connection, nested.Connection);
+                        DALUtils.Inline.ExecuteNonQuery(nested, "INSERT INTO dbo.Posting VALUES (@Name)", "@Name", "inner-" + inner);
+                        if (inner == "complete")
+                            nested.Complete();
                     }
-                    outer.Complete();
                 }
+                outer.Complete();
+                // The completed root tells of the rollback an incomplete inner scope caused.
+                if (inner == "abandon")
+                    Assert.Throws<System.Transactions.TransactionAbortedException>(() => outer.Dispose());
+                else
+                    outer.Dispose();
                 Assert.False(LocalTransactionScope.IsScopeCurrentlyDefined);
             }
 
