@@ -4,6 +4,7 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 
 using static DALRINOR.Common.DB.PCL.DALUtils;
 using DALRINOR.Common.PCL;
@@ -101,6 +102,7 @@ namespace VELVATEC.Common.DB
 			using (DataTable table = transaction.GetDataTable($"SELECT * FROM {tableName} WHERE 1=0"))
 			{
 				Dictionary<string, string> tableColumnsDefault = new Dictionary<string, string>();
+				List<string> functionDefaults = new List<string>();
 
 				string strSel = "select COLUMN_NAME, COLUMN_DEFAULT " +
 							 "from INFORMATION_SCHEMA.COLUMNS " +
@@ -122,8 +124,24 @@ namespace VELVATEC.Common.DB
 					{
 						string ColumnDefaultValue = dr["COLUMN_DEFAULT"].ToString();
 						// SQL Server stores defaults wrapped in parentheses and quotes, e.g. ((0))
-						// or ('N'); stripping these leaves 0 or N for later conversion.
-						ColumnDefaultValue = ColumnDefaultValue.Replace("(", string.Empty).Replace(")", string.Empty).Replace("'", string.Empty);
+						// or ('N'); stripping these leaves 0 or N for later conversion. A default that
+						// calls a function, such as (getdate()), is evaluated on the server instead;
+						// one of a uniqueidentifier column, such as (newid()), is made per row.
+						if (Regex.IsMatch(ColumnDefaultValue, @"\w\s*\("))
+						{
+							functionDefaults.Add(dr["COLUMN_NAME"].ToString());
+							if (table.Columns[dr["COLUMN_NAME"].ToString()].DataType != typeof(Guid))
+							{
+								using (SqlCommand cmd = new SqlCommand("select " + ColumnDefaultValue, transaction.Connection, transaction))
+								{
+									ColumnDefaultValue = Convert.ToString(cmd.ExecuteScalar());
+								}
+							}
+						}
+						else
+						{
+							ColumnDefaultValue = ColumnDefaultValue.Replace("(", string.Empty).Replace(")", string.Empty).Replace("'", string.Empty);
+						}
 						tableColumnsDefault.Add(dr["COLUMN_NAME"].ToString(), ColumnDefaultValue);
 					}
 				}
@@ -215,6 +233,11 @@ namespace VELVATEC.Common.DB
 												{
 													dataRow[i] = tableColumnsDefault[dc.ColumnName] == "1" ? true : false;
 												}
+												else if (table.Columns[i].DataType == typeof(Guid))
+												{
+													// Convert.ChangeType makes no Guid from text, and each row needs its own new GUID.
+													dataRow[i] = functionDefaults.Contains(dc.ColumnName) ? Guid.NewGuid() : new Guid(tableColumnsDefault[dc.ColumnName]);
+												}
 												else
 												{
 													dataRow[i] = Convert.ChangeType(tableColumnsDefault[dc.ColumnName], table.Columns[i].DataType);
@@ -246,6 +269,10 @@ namespace VELVATEC.Common.DB
 										if (table.Columns[i].DataType == typeof(bool))
 										{
 											dataRow[i] = tableColumnsDefault[dc.ColumnName] == "1" ? true : false;
+										}
+										else if (table.Columns[i].DataType == typeof(Guid))
+										{
+											dataRow[i] = functionDefaults.Contains(dc.ColumnName) ? Guid.NewGuid() : new Guid(tableColumnsDefault[dc.ColumnName]);
 										}
 										else
 										{
