@@ -257,7 +257,8 @@ namespace VELVATEC.Common.DB
 
 							// Columns the line does not reach are filled the same way, except that
 							// a non-nullable column without a default gets the CLR default of its
-							// type, such as 0 or DateTime.MinValue.
+							// type, such as 0 or DateTime.MinValue, or an empty string for a
+							// string column.
 							for (int i = arrRow.Length; i < table.Columns.Count; ++i)
 							{
 								DataColumn dc = table.Columns[i];
@@ -281,7 +282,7 @@ namespace VELVATEC.Common.DB
 									}
 									else
 									{
-										dataRow[i] = Activator.CreateInstance(table.Columns[i].DataType);
+										dataRow[i] = table.Columns[i].DataType == typeof(string) ? string.Empty : Activator.CreateInstance(table.Columns[i].DataType);
 									}
 								}
 							}
