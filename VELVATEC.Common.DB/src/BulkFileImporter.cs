@@ -327,7 +327,7 @@ namespace VELVATEC.Common.DB
 				}
 				catch (Exception ex)
 				{
-					throw new Exception("Exception importing text file (Line #" + lineCount.ToString() + 1.ToString() + ")", ex);
+					throw new Exception("Exception importing text file (Line #" + lineCount.ToString() + ")", ex);
 				}
 			}
 		}
