@@ -4,6 +4,7 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 
 using static DALRINOR.Common.DB.PCL.DALUtils;
 using DALRINOR.Common.PCL;
@@ -101,6 +102,7 @@ namespace VELVATEC.Common.DB
 			using (DataTable table = transaction.GetDataTable($"SELECT * FROM {tableName} WHERE 1=0"))
 			{
 				Dictionary<string, string> tableColumnsDefault = new Dictionary<string, string>();
+				List<string> functionDefaults = new List<string>();
 
 				string strSel = "select COLUMN_NAME, COLUMN_DEFAULT " +
 							 "from INFORMATION_SCHEMA.COLUMNS " +
@@ -122,8 +124,24 @@ namespace VELVATEC.Common.DB
 					{
 						string ColumnDefaultValue = dr["COLUMN_DEFAULT"].ToString();
 						// SQL Server stores defaults wrapped in parentheses and quotes, e.g. ((0))
-						// or ('N'); stripping these leaves 0 or N for later conversion.
-						ColumnDefaultValue = ColumnDefaultValue.Replace("(", string.Empty).Replace(")", string.Empty).Replace("'", string.Empty);
+						// or ('N'); stripping these leaves 0 or N for later conversion. A default that
+						// calls a function, such as (getdate()), is evaluated on the server instead;
+						// one of a uniqueidentifier column, such as (newid()), is made per row.
+						if (Regex.IsMatch(ColumnDefaultValue, @"\w\s*\("))
+						{
+							functionDefaults.Add(dr["COLUMN_NAME"].ToString());
+							if (table.Columns[dr["COLUMN_NAME"].ToString()].DataType != typeof(Guid))
+							{
+								using (SqlCommand cmd = new SqlCommand("select " + ColumnDefaultValue, transaction.Connection, transaction))
+								{
+									ColumnDefaultValue = Convert.ToString(cmd.ExecuteScalar());
+								}
+							}
+						}
+						else
+						{
+							ColumnDefaultValue = ColumnDefaultValue.Replace("(", string.Empty).Replace(")", string.Empty).Replace("'", string.Empty);
+						}
 						tableColumnsDefault.Add(dr["COLUMN_NAME"].ToString(), ColumnDefaultValue);
 					}
 				}
@@ -215,6 +233,11 @@ namespace VELVATEC.Common.DB
 												{
 													dataRow[i] = tableColumnsDefault[dc.ColumnName] == "1" ? true : false;
 												}
+												else if (table.Columns[i].DataType == typeof(Guid))
+												{
+													// Convert.ChangeType makes no Guid from text, and each row needs its own new GUID.
+													dataRow[i] = functionDefaults.Contains(dc.ColumnName) ? Guid.NewGuid() : new Guid(tableColumnsDefault[dc.ColumnName]);
+												}
 												else
 												{
 													dataRow[i] = Convert.ChangeType(tableColumnsDefault[dc.ColumnName], table.Columns[i].DataType);
@@ -234,7 +257,8 @@ namespace VELVATEC.Common.DB
 
 							// Columns the line does not reach are filled the same way, except that
 							// a non-nullable column without a default gets the CLR default of its
-							// type, such as 0 or DateTime.MinValue.
+							// type, such as 0 or DateTime.MinValue, or an empty string for a
+							// string column.
 							for (int i = arrRow.Length; i < table.Columns.Count; ++i)
 							{
 								DataColumn dc = table.Columns[i];
@@ -247,6 +271,10 @@ namespace VELVATEC.Common.DB
 										{
 											dataRow[i] = tableColumnsDefault[dc.ColumnName] == "1" ? true : false;
 										}
+										else if (table.Columns[i].DataType == typeof(Guid))
+										{
+											dataRow[i] = functionDefaults.Contains(dc.ColumnName) ? Guid.NewGuid() : new Guid(tableColumnsDefault[dc.ColumnName]);
+										}
 										else
 										{
 											dataRow[i] = tableColumnsDefault[dc.ColumnName];
@@ -254,7 +282,7 @@ namespace VELVATEC.Common.DB
 									}
 									else
 									{
-										dataRow[i] = Activator.CreateInstance(table.Columns[i].DataType);
+										dataRow[i] = table.Columns[i].DataType == typeof(string) ? string.Empty : Activator.CreateInstance(table.Columns[i].DataType);
 									}
 								}
 							}
@@ -299,7 +327,7 @@ namespace VELVATEC.Common.DB
 				}
 				catch (Exception ex)
 				{
-					throw new Exception("Exception importing text file (Line #" + lineCount.ToString() + 1.ToString() + ")", ex);
+					throw new Exception("Exception importing text file (Line #" + lineCount.ToString() + ")", ex);
 				}
 			}
 		}
