@@ -117,19 +117,18 @@ namespace DALRINOR.Entity.Storage.SQLite
                 case SqlDbType.VarChar:
 
                     def += "[" + ca.Type.ToString().ToLower() + "]";
-                    var valTypes = pi.ValidationAttributes();
+                    // Only a length attribute sizes the column, so one beside Required gives one suffix.
+                    var valTypes = pi.ValidationAttributes().Where(vt => vt is StringLengthAttribute);
                     if (valTypes.Any())
                     {
-                        // this loop doesnt handle multiple attributes correctly but considering it doesnt now it is fine.
                         foreach (var vt in valTypes)
                         {
                             if (vt is StringLengthAttribute)
                             {
                                 var sla = vt as StringLengthAttribute;
                                 // Lengths under 8000 become an explicit size, e.g.
-                                // StringLength(50) gives "(50) NOT NULL". Larger lengths, and any
-                                // other validation attribute, give "(MAX)". With several
-                                // validation attributes a suffix is appended for each one.
+                                // StringLength(50) gives "(50) NOT NULL". Larger lengths, and a
+                                // column without a length attribute, give "(MAX)".
                                 if (sla.MaximumLength < 8000)
                                 {
                                     def += string.Format("({0}) NOT NULL", sla.MaximumLength);

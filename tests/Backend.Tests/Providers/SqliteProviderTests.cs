@@ -28,6 +28,16 @@ namespace Backend.Tests
             public int Hours { get; set; }
         }
 
+        [Table("Site")]
+        public class Site
+        {
+            [Key, Identity(true), Column("SiteID", SqlDbType.Int)]
+            public int ID { get; set; }
+
+            [Column("Name", SqlDbType.VarChar), Required, StringLength(40)]
+            public string Name { get; set; }
+        }
+
         private readonly string _File = Path.Combine(Path.GetTempPath(), "sqliteprovider_" + Guid.NewGuid().ToString("N") + ".db");
 
         public void Dispose()
@@ -57,6 +67,16 @@ namespace Backend.Tests
             Assert.Equal(second, left.ID);
             Assert.Equal(10, left.Hours);
             Assert.True(File.Exists(_File));
+        }
+
+        [Fact]
+        public void GenericSqliteDALCreatesTheTableOfARequiredVarcharWithALength()
+        {
+            var dal = new GenericSqliteDAL<Site>(new SQLiteConnectionInfo(_File));
+            dal.InitializeTable();
+
+            dal.Create(new Site { Name = "North yard" });
+            Assert.Equal("North yard", dal.Retrieve().Single().Name);
         }
     }
 }
