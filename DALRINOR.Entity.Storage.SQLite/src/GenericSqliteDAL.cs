@@ -128,25 +128,26 @@ namespace DALRINOR.Entity.Storage.SQLite
                                 var sla = vt as StringLengthAttribute;
                                 // Lengths under 8000 become an explicit size, e.g.
                                 // StringLength(50) gives "(50) NOT NULL". Larger lengths, and a
-                                // column without a length attribute, give "(MAX)".
+                                // column without a length attribute, give "(7999)": SQLite reads
+                                // no "(MAX)".
                                 if (sla.MaximumLength < 8000)
                                 {
                                     def += string.Format("({0}) NOT NULL", sla.MaximumLength);
                                 }
                                 else
                                 {
-                                    def += "(MAX) NOT NULL";
+                                    def += "(7999) NOT NULL";
                                 }
                             }
                             else
                             {
-                                def += "(MAX) NOT NULL";
+                                def += "(7999) NOT NULL";
                             }
                         }
                     }
                     else
                     {
-                        def += "(MAX) NOT NULL";
+                        def += "(7999) NOT NULL";
                     }
                     break;
                 case SqlDbType.DateTime:

@@ -36,6 +36,9 @@ namespace Backend.Tests
 
             [Column("Name", SqlDbType.VarChar), Required, StringLength(40)]
             public string Name { get; set; }
+
+            [Column("Notes", SqlDbType.VarChar)]
+            public string Notes { get; set; }
         }
 
         private readonly string _File = Path.Combine(Path.GetTempPath(), "sqliteprovider_" + Guid.NewGuid().ToString("N") + ".db");
@@ -70,13 +73,14 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void GenericSqliteDALCreatesTheTableOfARequiredVarcharWithALength()
+        public void GenericSqliteDALCreatesTheTableOfVarcharColumnsWithAndWithoutALength()
         {
             var dal = new GenericSqliteDAL<Site>(new SQLiteConnectionInfo(_File));
             dal.InitializeTable();
 
-            dal.Create(new Site { Name = "North yard" });
-            Assert.Equal("North yard", dal.Retrieve().Single().Name);
+            dal.Create(new Site { Name = "North yard", Notes = "Gate code at the office" });
+            Site site = dal.Retrieve().Single();
+            Assert.Equal(("North yard", "Gate code at the office"), (site.Name, site.Notes));
         }
     }
 }
