@@ -572,11 +572,11 @@ namespace DALRINOR.Entity.Storage.SQLite
         {
             InitializeOMDAL();
 
-            string q = "select count(*) from information_schema.tables where TABLE_SCHEMA=@schemaName AND TABLE_NAME=@tableName";
+            string q = "select count(*) from sqlite_master where type='table' AND name=@tableName";
 
-            // Both schema and table name come from the TableAttribute. A null Schema is passed as
-            // the parameter value unchanged.
-            var result = Inline.GetScalar(ConnectionProvider, q, "@schemaName", _TableAttribute.Schema, "@tableName", _TableAttribute.Name);
+            // SQLite has no information_schema: the table is looked up under the name
+            // InitializeTable gave it, schema and name joined as Combine joins them.
+            var result = Inline.GetScalar(ConnectionProvider, q, "@tableName", Combine(_TableAttribute, _appendSchema));
 
             var num = Int32.Parse(result.ToString());
 

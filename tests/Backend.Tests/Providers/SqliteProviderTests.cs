@@ -52,7 +52,9 @@ namespace Backend.Tests
         public void GenericSqliteDALCreatesReadsUpdatesAndDeletesRows()
         {
             var dal = new GenericSqliteDAL<CrewMember>(new SQLiteConnectionInfo(_File));
+            Assert.False(dal.IsTableInitialized());
             dal.InitializeTable();
+            Assert.True(dal.IsTableInitialized());
 
             // The key is computed by the INSERT itself: one more than the highest so far.
             int first = dal.Create(new CrewMember { Name = "Ada", Hours = 8 });
