@@ -77,11 +77,11 @@ namespace DALRINOR.Entity.Storage.SQLite
             {
                 identityKeyColumnDefinition = CreateColumnDefinition(keyPair.Value, keyPair.Key);
             }
-            // The key column always comes first; the column list already ends in ", " plus a
-            // newline, so the closing parenthesis follows a trailing separator.
+            // The key column always comes first; the separator left after the last column is cut,
+            // as SQLite takes none before the closing parenthesis.
             var script = "CREATE TABLE IF NOT EXISTS [" + TableKey(ta) + "] (\r\n" +
-                "                " + identityKeyColumnDefinition + ", \r\n" +
-                "                " + columns +
+                ("                " + identityKeyColumnDefinition + ", \r\n" +
+                "                " + columns).TrimEnd(',', ' ', '\r', '\n') +
                 ")"; 
             return script;
         }

@@ -4,6 +4,7 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using DALRINOR.Common.DB.PCL;
+using DALRINOR.Entity.Storage;
 using DALRINOR.Entity.Storage.SQLite;
 using Xunit;
 
@@ -39,6 +40,23 @@ namespace Backend.Tests
 
             [Column("Notes", SqlDbType.VarChar)]
             public string Notes { get; set; }
+        }
+
+        [Table("Vehicle", IncludeSettingsTable = false, IncludeCustomFieldsTable = false)]
+        public class Vehicle
+        {
+            [Key, Identity(false), Column("ID", SqlDbType.Int)]
+            public int ID { get; set; }
+
+            [Column("Make", SqlDbType.VarChar, 30)]
+            public string Make { get; set; } = "";
+        }
+
+        [Table("Truck", TableAttribute.InheritanceRule.CREATEBASE, IncludeSettingsTable = false, IncludeCustomFieldsTable = false)]
+        public class Truck : Vehicle
+        {
+            [Column("Axles", SqlDbType.Int)]
+            public int Axles { get; set; }
         }
 
         private readonly string _File = Path.Combine(Path.GetTempPath(), "sqliteprovider_" + Guid.NewGuid().ToString("N") + ".db");
@@ -83,6 +101,19 @@ namespace Backend.Tests
             dal.Create(new Site { Name = "North yard", Notes = "Gate code at the office" });
             Site site = dal.Retrieve().Single();
             Assert.Equal(("North yard", "Gate code at the office"), (site.Name, site.Notes));
+        }
+
+        [Fact]
+        [Obsolete("Calls the obsolete SQLiteScriptDefinitions.")]
+        public void ScriptDefinitionsCreateTheTablesOfADerivedEntity()
+        {
+            var connection = new SQLiteConnectionInfo(_File);
+            var truck = EntityDBInitializer.GetOrCreate(typeof(Truck), SQLiteLanguageService.Current);
+            foreach (var table in new[] { truck.BaseInitializer, truck })
+            {
+                DALUtils.Inline.ExecuteNonQuery(connection, SQLiteScriptDefinitions.CreateTable(table.Table, table.ColumnAttributes, table.KeyPair, table.BaseInitializer, !table.HasBaseTypeTables));
+                Assert.Equal(1, Convert.ToInt32(DALUtils.Inline.GetScalar(connection, SQLiteScriptDefinitions.TableExists(table.Table))));
+            }
         }
     }
 }
