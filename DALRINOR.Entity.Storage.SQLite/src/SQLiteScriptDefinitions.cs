@@ -140,6 +140,8 @@ namespace DALRINOR.Entity.Storage.SQLite
                 // empty table, otherwise the current MAX(ID) plus one, so existing keys 1, 2 and 7
                 // give 8.
                 var insert = "CASE WHEN (SELECT COUNT(*) FROM [" + TableKey(typeInitializer.Table) + "]) = 0 THEN 1 ELSE (SELECT MAX(ID)+1 FROM [" + TableKey(typeInitializer.Table) + "]) END";
+                // A derived row takes the key its base row was just given, the base table's MAX(ID).
+                if (typeInitializer.HasBaseTypeTables) insert = "SELECT MAX(ID) FROM [" + TableKey(baseType.Table) + "]";
                 // Only the text "@ID" is replaced, so this takes effect only when the key column's
                 // parameter is named ID; a differently named key keeps its plain parameter.
                 values = (values + ", ").Replace("@ID, ", "(" + insert + "), ").Trim(',', ' ');
@@ -176,14 +178,8 @@ namespace DALRINOR.Entity.Storage.SQLite
                 // The base type's insert script is generated first and recursively, so the
                 // statements for the deepest base table come before those of each derived table.
                 script += CreateEntity(baseType, useIdentityInsert) + System.Environment.NewLine;
-                var baseKeyDeclaration = "DECLARE @" + keyPair.Value.Name + " [int]" + System.Environment.NewLine +
-                                         "SET @" + keyPair.Value.Name + " = (SELECT MAX(ID) FROM [" + TableKey(typeInitializer.Table) + "])" + System.Environment.NewLine;
-                // The key declaration is appended only when the exact same text is not already in
-                // the script.
-                if (!script.Contains(baseKeyDeclaration))
-                {
-                    script += baseKeyDeclaration;
-                }
+                // SQLite has no variables: the base row's key reaches the derived row through its
+                // key value, the parameter with identity insert, else the base table's MAX(ID).
                 script += "INSERT INTO [" + TableKey(ta) + "] (" + cols + ") VALUES(" + values + "); " + System.Environment.NewLine;
             }
             return script;

@@ -105,7 +105,7 @@ namespace Backend.Tests
 
         [Fact]
         [Obsolete("Calls the obsolete SQLiteScriptDefinitions.")]
-        public void ScriptDefinitionsCreateTheTablesOfADerivedEntity()
+        public void ScriptDefinitionsCreateTheTablesOfADerivedEntityAndInsertItUnderItsBaseRowsKey()
         {
             var connection = new SQLiteConnectionInfo(_File);
             var truck = EntityDBInitializer.GetOrCreate(typeof(Truck), SQLiteLanguageService.Current);
@@ -114,6 +114,14 @@ namespace Backend.Tests
                 DALUtils.Inline.ExecuteNonQuery(connection, SQLiteScriptDefinitions.CreateTable(table.Table, table.ColumnAttributes, table.KeyPair, table.BaseInitializer, !table.HasBaseTypeTables));
                 Assert.Equal(1, Convert.ToInt32(DALUtils.Inline.GetScalar(connection, SQLiteScriptDefinitions.TableExists(table.Table))));
             }
+
+            // A plain vehicle first takes key 1, so the truck's base row gets 2 while its own
+            // table is still empty.
+            DALUtils.Inline.ExecuteNonQuery(connection, SQLiteScriptDefinitions.CreateEntity(truck.BaseInitializer, false), "@Make", "Ford");
+            DALUtils.Inline.ExecuteNonQuery(connection, SQLiteScriptDefinitions.CreateEntity(truck, false), "@Make", "Mack", "@Axles", 3);
+
+            DataRow row = DALUtils.Inline.GetDataTable(connection, true, SQLiteScriptDefinitions.RetrieveEntities(truck)).Rows.Cast<DataRow>().Single();
+            Assert.Equal((2, "Mack", 3), (Convert.ToInt32(row["ID"]), (string)row["Make"], Convert.ToInt32(row["Axles"])));
         }
     }
 }
