@@ -117,37 +117,37 @@ namespace DALRINOR.Entity.Storage.SQLite
                 case SqlDbType.VarChar:
 
                     def += "[" + ca.Type.ToString().ToLower() + "]";
-                    var valTypes = pi.ValidationAttributes();
+                    // Only a length attribute sizes the column, so one beside Required gives one suffix.
+                    var valTypes = pi.ValidationAttributes().Where(vt => vt is StringLengthAttribute);
                     if (valTypes.Any())
                     {
-                        // this loop doesnt handle multiple attributes correctly but considering it doesnt now it is fine.
                         foreach (var vt in valTypes)
                         {
                             if (vt is StringLengthAttribute)
                             {
                                 var sla = vt as StringLengthAttribute;
                                 // Lengths under 8000 become an explicit size, e.g.
-                                // StringLength(50) gives "(50) NOT NULL". Larger lengths, and any
-                                // other validation attribute, give "(MAX)". With several
-                                // validation attributes a suffix is appended for each one.
+                                // StringLength(50) gives "(50) NOT NULL". Larger lengths, and a
+                                // column without a length attribute, give "(7999)": SQLite reads
+                                // no "(MAX)".
                                 if (sla.MaximumLength < 8000)
                                 {
                                     def += string.Format("({0}) NOT NULL", sla.MaximumLength);
                                 }
                                 else
                                 {
-                                    def += "(MAX) NOT NULL";
+                                    def += "(7999) NOT NULL";
                                 }
                             }
                             else
                             {
-                                def += "(MAX) NOT NULL";
+                                def += "(7999) NOT NULL";
                             }
                         }
                     }
                     else
                     {
-                        def += "(MAX) NOT NULL";
+                        def += "(7999) NOT NULL";
                     }
                     break;
                 case SqlDbType.DateTime:
@@ -572,11 +572,11 @@ namespace DALRINOR.Entity.Storage.SQLite
         {
             InitializeOMDAL();
 
-            string q = "select count(*) from information_schema.tables where TABLE_SCHEMA=@schemaName AND TABLE_NAME=@tableName";
+            string q = "select count(*) from sqlite_master where type='table' AND name=@tableName";
 
-            // Both schema and table name come from the TableAttribute. A null Schema is passed as
-            // the parameter value unchanged.
-            var result = Inline.GetScalar(ConnectionProvider, q, "@schemaName", _TableAttribute.Schema, "@tableName", _TableAttribute.Name);
+            // SQLite has no information_schema: the table is looked up under the name
+            // InitializeTable gave it, schema and name joined as Combine joins them.
+            var result = Inline.GetScalar(ConnectionProvider, q, "@tableName", Combine(_TableAttribute, _appendSchema));
 
             var num = Int32.Parse(result.ToString());
 

@@ -4,6 +4,7 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using DALRINOR.Common.DB.PCL;
+using DALRINOR.Entity.Storage;
 using DALRINOR.Entity.Storage.SQLite;
 using Xunit;
 
@@ -28,6 +29,36 @@ namespace Backend.Tests
             public int Hours { get; set; }
         }
 
+        [Table("Site")]
+        public class Site
+        {
+            [Key, Identity(true), Column("SiteID", SqlDbType.Int)]
+            public int ID { get; set; }
+
+            [Column("Name", SqlDbType.VarChar), Required, StringLength(40)]
+            public string Name { get; set; }
+
+            [Column("Notes", SqlDbType.VarChar)]
+            public string Notes { get; set; }
+        }
+
+        [Table("Vehicle", IncludeSettingsTable = false, IncludeCustomFieldsTable = false)]
+        public class Vehicle
+        {
+            [Key, Identity(false), Column("ID", SqlDbType.Int)]
+            public int ID { get; set; }
+
+            [Column("Make", SqlDbType.VarChar, 30)]
+            public string Make { get; set; } = "";
+        }
+
+        [Table("Truck", TableAttribute.InheritanceRule.CREATEBASE, IncludeSettingsTable = false, IncludeCustomFieldsTable = false)]
+        public class Truck : Vehicle
+        {
+            [Column("Axles", SqlDbType.Int)]
+            public int Axles { get; set; }
+        }
+
         private readonly string _File = Path.Combine(Path.GetTempPath(), "sqliteprovider_" + Guid.NewGuid().ToString("N") + ".db");
 
         public void Dispose()
@@ -39,7 +70,9 @@ namespace Backend.Tests
         public void GenericSqliteDALCreatesReadsUpdatesAndDeletesRows()
         {
             var dal = new GenericSqliteDAL<CrewMember>(new SQLiteConnectionInfo(_File));
+            Assert.False(dal.IsTableInitialized());
             dal.InitializeTable();
+            Assert.True(dal.IsTableInitialized());
 
             // The key is computed by the INSERT itself: one more than the highest so far.
             int first = dal.Create(new CrewMember { Name = "Ada", Hours = 8 });
@@ -57,6 +90,38 @@ namespace Backend.Tests
             Assert.Equal(second, left.ID);
             Assert.Equal(10, left.Hours);
             Assert.True(File.Exists(_File));
+        }
+
+        [Fact]
+        public void GenericSqliteDALCreatesTheTableOfVarcharColumnsWithAndWithoutALength()
+        {
+            var dal = new GenericSqliteDAL<Site>(new SQLiteConnectionInfo(_File));
+            dal.InitializeTable();
+
+            dal.Create(new Site { Name = "North yard", Notes = "Gate code at the office" });
+            Site site = dal.Retrieve().Single();
+            Assert.Equal(("North yard", "Gate code at the office"), (site.Name, site.Notes));
+        }
+
+        [Fact]
+        [Obsolete("Calls the obsolete SQLiteScriptDefinitions.")]
+        public void ScriptDefinitionsCreateTheTablesOfADerivedEntityAndInsertItUnderItsBaseRowsKey()
+        {
+            var connection = new SQLiteConnectionInfo(_File);
+            var truck = EntityDBInitializer.GetOrCreate(typeof(Truck), SQLiteLanguageService.Current);
+            foreach (var table in new[] { truck.BaseInitializer, truck })
+            {
+                DALUtils.Inline.ExecuteNonQuery(connection, SQLiteScriptDefinitions.CreateTable(table.Table, table.ColumnAttributes, table.KeyPair, table.BaseInitializer, !table.HasBaseTypeTables));
+                Assert.Equal(1, Convert.ToInt32(DALUtils.Inline.GetScalar(connection, SQLiteScriptDefinitions.TableExists(table.Table))));
+            }
+
+            // A plain vehicle first takes key 1, so the truck's base row gets 2 while its own
+            // table is still empty.
+            DALUtils.Inline.ExecuteNonQuery(connection, SQLiteScriptDefinitions.CreateEntity(truck.BaseInitializer, false), "@Make", "Ford");
+            DALUtils.Inline.ExecuteNonQuery(connection, SQLiteScriptDefinitions.CreateEntity(truck, false), "@Make", "Mack", "@Axles", 3);
+
+            DataRow row = DALUtils.Inline.GetDataTable(connection, true, SQLiteScriptDefinitions.RetrieveEntities(truck)).Rows.Cast<DataRow>().Single();
+            Assert.Equal((2, "Mack", 3), (Convert.ToInt32(row["ID"]), (string)row["Make"], Convert.ToInt32(row["Axles"])));
         }
     }
 }
