@@ -530,10 +530,9 @@ namespace DALRINOR.Entity.Storage
                 }
                 // Only the first row is used. Any extra rows for the same key are ignored.
                 DataRow dr = dataTbl.Rows[0];
-                // The transaction is not passed on here. Any reads made while the row is
-                // initialized, such as foreign items and custom data, run outside the caller's
-                // transaction.
-                TEntity item = this.InitializeEntityFromRow(dr, false, foreignData, populateCollections);
+                // The transaction is passed on, so the foreign item and junction reads made while
+                // the row is initialized run inside it. ToEntity's custom data read takes none.
+                TEntity item = this.InitializeEntityFromRow(dr, false, foreignData, populateCollections, transaction);
                 return item;
 
             }

@@ -367,6 +367,25 @@ namespace Backend.Tests
             }
         }
 
+        [Fact]
+        public void CrewReadInsideATransactionHasTheForemanSetInIt()
+        {
+            var context = SavedCrew(out var crew);
+            using (var connection = context.ConnectionProvider.CreateConnection())
+            {
+                connection.Open();
+                using (var transaction = connection.BeginTransaction())
+                {
+                    var foreman = (Job)context.Jobs.Default();
+                    foreman.Name = "Lead";
+                    context.Jobs.Create(foreman, transaction);
+                    DALUtils.Inline.ExecuteNonQuery(transaction, "UPDATE [dbo].[Crew] SET [ForemanID] = @ID", "@ID", foreman.ID);
+                    Assert.Equal("Lead", context.Crews.Retrieve(crew.ID, true, transaction).Foreman?.Name);
+                    transaction.Rollback();
+                }
+            }
+        }
+
         public class RelationshipContext : DBContext
         {
             public RelationshipContext(IDBConnectionProvider connectionProvider) : base(connectionProvider, TsqlLanguageService.Current)
