@@ -563,9 +563,9 @@ namespace DALRINOR.Entity.Storage
             }
             using (dataRows)
             {
-                // The transaction is not passed to the conversion step. Relationship loading for
-                // these rows runs on separate connections.
-                return this.ConvertRetreivedDataRowsToObjects(dataRows);
+                // The transaction is passed to the conversion step, so relationship loading for
+                // these rows runs inside it.
+                return this.ConvertRetreivedDataRowsToObjects(dataRows, transaction);
             }
         }
 

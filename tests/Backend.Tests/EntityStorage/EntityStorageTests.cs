@@ -381,6 +381,7 @@ namespace Backend.Tests
                     context.Jobs.Create(foreman, transaction);
                     DALUtils.Inline.ExecuteNonQuery(transaction, "UPDATE [dbo].[Crew] SET [ForemanID] = @ID", "@ID", foreman.ID);
                     Assert.Equal("Lead", context.Crews.Retrieve(crew.ID, true, transaction).Foreman?.Name);
+                    Assert.Equal("Lead", ((Crew)context.Crews.Retrieve("ID=@ID", new List<object> { "@ID", crew.ID }, transaction).Single()).Foreman?.Name);
                     transaction.Rollback();
                 }
             }
