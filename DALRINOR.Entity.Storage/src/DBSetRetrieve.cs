@@ -608,11 +608,17 @@ namespace DALRINOR.Entity.Storage
                 query = builder.QueryCustomization(this.EntityInitializer, this._LanguageService, query, "");
             }
 
-            // The transaction argument is not used here. The query always runs on a new
-            // connection.
-            dataRows = Inline.GetDataTable(this.ConnectionProvider, true,
-                query,
-                queryBuilder.Where.Arguments.ToArray());
+            // The query runs inside the transaction when one is given, else on a new connection.
+            if (transaction != null)
+            {
+                dataRows = Inline.GetDataTable(transaction, query, queryBuilder.Where.Arguments.ToArray());
+            }
+            else
+            {
+                dataRows = Inline.GetDataTable(this.ConnectionProvider, true,
+                    query,
+                    queryBuilder.Where.Arguments.ToArray());
+            }
             return dataRows;
         }
 
@@ -620,7 +626,7 @@ namespace DALRINOR.Entity.Storage
         {
             using (DataTable dataRows = this.RetrieveDataTable(queryBuilder, transaction))
             {
-                var items = this.ConvertRetreivedDataRowsToObjects(dataRows);
+                var items = this.ConvertRetreivedDataRowsToObjects(dataRows, transaction);
                 return items;
             }
         }
@@ -636,7 +642,7 @@ namespace DALRINOR.Entity.Storage
                 // that ConvertRetreivedDataRowsToObjects would otherwise run.
                 if (dataRows.Rows.Count > 0)
                 {
-                    return this.ConvertRetreivedDataRowsToObjects(dataRows);
+                    return this.ConvertRetreivedDataRowsToObjects(dataRows, transaction);
                 }
                 else
                 {                    
