@@ -187,7 +187,12 @@ namespace DALRINOR.Entity.Storage {
                         // is attached only after it is in the list.
                         columnCollection.Add(customCol);
                         isValidOrCancelled = true;
-                        ApplyCustomFieldChanges(columnCollection, CustomFieldsDBSet.EntityInitializer.Table);
+                        // A failed apply takes the column out of the list again and reports it as
+                        // not added.
+                        if (!ApplyCustomFieldChanges(columnCollection, CustomFieldsDBSet.EntityInitializer.Table)) {
+                            columnCollection.Remove(customCol);
+                            res = DialogResult.Cancel;
+                        }
                         customCol.DeleteRequested += (sender, args) => {
                             ApplyCustomFieldChanges(columnCollection, CustomFieldsDBSet.EntityInitializer.Table);
                         };
@@ -232,8 +237,9 @@ namespace DALRINOR.Entity.Storage {
                 }
                 else {
                     cols.Add((CustomColumn)newColumn);
-                    ApplyCustomFieldChanges(cols, customFieldsTA);
-                    return newColumn;
+                    if (ApplyCustomFieldChanges(cols, customFieldsTA)) {
+                        return newColumn;
+                    }
                 }
             }
             catch (Exception er) {
@@ -242,16 +248,17 @@ namespace DALRINOR.Entity.Storage {
                 throw new Exception("Failed to create the custom field.", er);
             }
 
-            // Reached only when the dialog returns something other than OK or Apply, so null means
-            // the field was not added.
+            // Reached only when the dialog returns something other than OK or Apply, or the change
+            // was not applied, so null means the field was not added.
             return null;
         }
 
         /// <summary>
         /// Opens its own connection and transaction for one apply. The error is shown to the user
-        /// and not rethrown, so callers cannot tell a failed apply from a good one.
+        /// and not rethrown; the result tells whether the change was committed.
         /// </summary>
-        private void ApplyCustomFieldChanges(IList<CustomColumn> cols, TableAttribute customFieldsTA) {
+        private bool ApplyCustomFieldChanges(IList<CustomColumn> cols, TableAttribute customFieldsTA) {
+            var applied = false;
             try {
                 IEnumerable<ICustomColumn> newFields = new List<ICustomColumn>();
 
@@ -261,6 +268,7 @@ namespace DALRINOR.Entity.Storage {
                         try {
                             newFields = ApplyCustomFieldChanges(cols, customFieldsTA, dbTransaction);
                             dbTransaction.Commit();
+                            applied = true;
                         }
                         catch (Exception e) {
                             dbTransaction.Rollback();
@@ -283,6 +291,7 @@ namespace DALRINOR.Entity.Storage {
             catch (Exception ex) {
                 PortableUtils.DisplayException(ex);
             }
+            return applied;
         }
 
 

@@ -387,6 +387,42 @@ namespace Backend.Tests
             }
         }
 
+        /// <summary>
+        /// Keeps user-defined fields in a YardCustomFields table on the SQL Server stand-in.
+        /// </summary>
+        [Table("Yard", IncludeSettingsTable = false)]
+        public class Yard : CustomDataEntity
+        {
+            [Column("Name", SqlDbType.VarChar, 50)]
+            public string Name { get; set; } = "";
+        }
+
+        public class YardsContext : DBContext
+        {
+            public YardsContext(IDBConnectionProvider connectionProvider) : base(connectionProvider, TsqlLanguageService.Current)
+            {
+            }
+
+            public DBSet<Yard> Yards { get; set; }
+        }
+
+        [Fact]
+        public void CustomFieldIsReportedAddedOnlyWhenItsColumnWasAdded()
+        {
+            var database = TsqlProviderTests.NewDatabase();
+            var previousContext = EntityStorageManager.CustomFieldDBContext;
+            EntityStorageManager.Initialize(new CustomFieldDBContext(database, TsqlLanguageService.Current));
+            previousContext.Dispose();
+            var context = new YardsContext(database);
+            new DBContextManager(context, TsqlLanguageService.Current).EnsureDBContextExists();
+
+            var color = new CustomColumn(true) { DisplayName = "Color", AbbreviatedName = "Col", CustomType = CustomType.DefaultCustomTypes.String };
+            var added = context.Yards.CustomFieldHelper.AddCustomField(color, true).Result;
+            // Added or not, the field is reported added only when its table has the column.
+            var columns = DALUtils.Inline.GetScalar(database, "SELECT COUNT(*) FROM INFORMATION_SCHEMA.COLUMNS WHERE TABLE_NAME = 'YardCustomFields' AND COLUMN_NAME = @Name", "@Name", color.Name);
+            Assert.Equal(Convert.ToInt32(columns) == 1, added != null);
+        }
+
         public class RelationshipContext : DBContext
         {
             public RelationshipContext(IDBConnectionProvider connectionProvider) : base(connectionProvider, TsqlLanguageService.Current)
