@@ -331,7 +331,7 @@ namespace DALRINOR.Entity.Storage
                         // every later resolver in this loop. Collections for those resolvers are
                         // then left out of foreignData, which stops self-referencing junctions
                         // from recursing forever.
-                        digDeeper = fDBSet != this;
+                        digDeeper = fDBSet != this._DBSet;
                         Dictionary<int, List<object>> fCollectionData =
                             fDBSet.InstantiateForeignCollectionEntities(propInfo.RelData.JunctionTable, recursionShield, digDeeper, transaction);
                         foreignData.Add(propInfo, fCollectionData);

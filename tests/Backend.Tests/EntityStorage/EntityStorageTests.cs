@@ -76,6 +76,16 @@ namespace Backend.Tests
             public Job Foreman { get; set; }
         }
 
+        [Table("Team", IncludeSettingsTable = false, IncludeCustomFieldsTable = false)]
+        public class Team : DatabaseEntity
+        {
+            [Column("Name", SqlDbType.VarChar, 50)]
+            public string Name { get; set; } = "";
+
+            [Foreign(OneToManyJunctionTableStrategy.ATTRIBUTE_TAG, "Partners")]
+            public ObservableCollection<Team> Partners { get; set; } = new ObservableCollection<Team>();
+        }
+
         /// <summary>
         /// Keeps user-defined fields in a SiteCustomFields table.
         /// </summary>
@@ -305,6 +315,8 @@ namespace Backend.Tests
             public DBSet<Job> Jobs { get; set; }
 
             public DBSet<Crew> Crews { get; set; }
+
+            public DBSet<Team> Teams { get; set; }
         }
 
         /// <summary>
@@ -421,6 +433,21 @@ namespace Backend.Tests
             // Added or not, the field is reported added only when its table has the column.
             var columns = DALUtils.Inline.GetScalar(database, "SELECT COUNT(*) FROM INFORMATION_SCHEMA.COLUMNS WHERE TABLE_NAME = 'YardCustomFields' AND COLUMN_NAME = @Name", "@Name", color.Name);
             Assert.Equal(Convert.ToInt32(columns) == 1, added != null);
+        }
+
+        [Fact]
+        public void TeamsWhosePartnersAreTeamsLoad()
+        {
+            var context = new CrewContext(TsqlProviderTests.NewDatabase());
+            new DBContextManager(context, TsqlLanguageService.Current).EnsureDBContextExists();
+            var team = (Team)context.Teams.Default();
+            team.Name = "North";
+            var partner = (Team)context.Teams.Default();
+            partner.Name = "South";
+            team.Partners.Add(partner);
+            team.Save();
+            // A junction to the set's own type is read one level deep.
+            Assert.Equal("South", context.Teams.Retrieve().Single(t => t.Name == "North").Partners.Single().Name);
         }
 
         public class RelationshipContext : DBContext
