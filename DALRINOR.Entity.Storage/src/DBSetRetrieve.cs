@@ -331,7 +331,7 @@ namespace DALRINOR.Entity.Storage
                         // every later resolver in this loop. Collections for those resolvers are
                         // then left out of foreignData, which stops self-referencing junctions
                         // from recursing forever.
-                        digDeeper = fDBSet != this;
+                        digDeeper = fDBSet != this._DBSet;
                         Dictionary<int, List<object>> fCollectionData =
                             fDBSet.InstantiateForeignCollectionEntities(propInfo.RelData.JunctionTable, recursionShield, digDeeper, transaction);
                         foreignData.Add(propInfo, fCollectionData);
@@ -530,10 +530,9 @@ namespace DALRINOR.Entity.Storage
                 }
                 // Only the first row is used. Any extra rows for the same key are ignored.
                 DataRow dr = dataTbl.Rows[0];
-                // The transaction is not passed on here. Any reads made while the row is
-                // initialized, such as foreign items and custom data, run outside the caller's
-                // transaction.
-                TEntity item = this.InitializeEntityFromRow(dr, false, foreignData, populateCollections);
+                // The transaction is passed on, so the foreign item and junction reads made while
+                // the row is initialized run inside it. ToEntity's custom data read takes none.
+                TEntity item = this.InitializeEntityFromRow(dr, false, foreignData, populateCollections, transaction);
                 return item;
 
             }
@@ -564,9 +563,9 @@ namespace DALRINOR.Entity.Storage
             }
             using (dataRows)
             {
-                // The transaction is not passed to the conversion step. Relationship loading for
-                // these rows runs on separate connections.
-                return this.ConvertRetreivedDataRowsToObjects(dataRows);
+                // The transaction is passed to the conversion step, so relationship loading for
+                // these rows runs inside it.
+                return this.ConvertRetreivedDataRowsToObjects(dataRows, transaction);
             }
         }
 
@@ -609,11 +608,17 @@ namespace DALRINOR.Entity.Storage
                 query = builder.QueryCustomization(this.EntityInitializer, this._LanguageService, query, "");
             }
 
-            // The transaction argument is not used here. The query always runs on a new
-            // connection.
-            dataRows = Inline.GetDataTable(this.ConnectionProvider, true,
-                query,
-                queryBuilder.Where.Arguments.ToArray());
+            // The query runs inside the transaction when one is given, else on a new connection.
+            if (transaction != null)
+            {
+                dataRows = Inline.GetDataTable(transaction, query, queryBuilder.Where.Arguments.ToArray());
+            }
+            else
+            {
+                dataRows = Inline.GetDataTable(this.ConnectionProvider, true,
+                    query,
+                    queryBuilder.Where.Arguments.ToArray());
+            }
             return dataRows;
         }
 
@@ -621,7 +626,7 @@ namespace DALRINOR.Entity.Storage
         {
             using (DataTable dataRows = this.RetrieveDataTable(queryBuilder, transaction))
             {
-                var items = this.ConvertRetreivedDataRowsToObjects(dataRows);
+                var items = this.ConvertRetreivedDataRowsToObjects(dataRows, transaction);
                 return items;
             }
         }
@@ -637,7 +642,7 @@ namespace DALRINOR.Entity.Storage
                 // that ConvertRetreivedDataRowsToObjects would otherwise run.
                 if (dataRows.Rows.Count > 0)
                 {
-                    return this.ConvertRetreivedDataRowsToObjects(dataRows);
+                    return this.ConvertRetreivedDataRowsToObjects(dataRows, transaction);
                 }
                 else
                 {                    

@@ -76,6 +76,16 @@ namespace Backend.Tests
             public Job Foreman { get; set; }
         }
 
+        [Table("Team", IncludeSettingsTable = false, IncludeCustomFieldsTable = false)]
+        public class Team : DatabaseEntity
+        {
+            [Column("Name", SqlDbType.VarChar, 50)]
+            public string Name { get; set; } = "";
+
+            [Foreign(OneToManyJunctionTableStrategy.ATTRIBUTE_TAG, "Partners")]
+            public ObservableCollection<Team> Partners { get; set; } = new ObservableCollection<Team>();
+        }
+
         /// <summary>
         /// Keeps user-defined fields in a SiteCustomFields table.
         /// </summary>
@@ -305,6 +315,8 @@ namespace Backend.Tests
             public DBSet<Job> Jobs { get; set; }
 
             public DBSet<Crew> Crews { get; set; }
+
+            public DBSet<Team> Teams { get; set; }
         }
 
         /// <summary>
@@ -365,6 +377,77 @@ namespace Backend.Tests
                 }
                 Assert.Equal(2, context.Crews.Retrieve(crew.ID).Members.Count);
             }
+        }
+
+        [Fact]
+        public void CrewReadInsideATransactionHasTheForemanSetInIt()
+        {
+            var context = SavedCrew(out var crew);
+            using (var connection = context.ConnectionProvider.CreateConnection())
+            {
+                connection.Open();
+                using (var transaction = connection.BeginTransaction())
+                {
+                    var foreman = (Job)context.Jobs.Default();
+                    foreman.Name = "Lead";
+                    context.Jobs.Create(foreman, transaction);
+                    DALUtils.Inline.ExecuteNonQuery(transaction, "UPDATE [dbo].[Crew] SET [ForemanID] = @ID", "@ID", foreman.ID);
+                    Assert.Equal("Lead", context.Crews.Retrieve(crew.ID, true, transaction).Foreman?.Name);
+                    Assert.Equal("Lead", ((Crew)context.Crews.Retrieve("ID=@ID", new List<object> { "@ID", crew.ID }, transaction).Single()).Foreman?.Name);
+                    transaction.Rollback();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Keeps user-defined fields in a YardCustomFields table on the SQL Server stand-in.
+        /// </summary>
+        [Table("Yard", IncludeSettingsTable = false)]
+        public class Yard : CustomDataEntity
+        {
+            [Column("Name", SqlDbType.VarChar, 50)]
+            public string Name { get; set; } = "";
+        }
+
+        public class YardsContext : DBContext
+        {
+            public YardsContext(IDBConnectionProvider connectionProvider) : base(connectionProvider, TsqlLanguageService.Current)
+            {
+            }
+
+            public DBSet<Yard> Yards { get; set; }
+        }
+
+        [Fact]
+        public void CustomFieldIsReportedAddedOnlyWhenItsColumnWasAdded()
+        {
+            var database = TsqlProviderTests.NewDatabase();
+            var previousContext = EntityStorageManager.CustomFieldDBContext;
+            EntityStorageManager.Initialize(new CustomFieldDBContext(database, TsqlLanguageService.Current));
+            previousContext.Dispose();
+            var context = new YardsContext(database);
+            new DBContextManager(context, TsqlLanguageService.Current).EnsureDBContextExists();
+
+            var color = new CustomColumn(true) { DisplayName = "Color", AbbreviatedName = "Col", CustomType = CustomType.DefaultCustomTypes.String };
+            var added = context.Yards.CustomFieldHelper.AddCustomField(color, true).Result;
+            // Added or not, the field is reported added only when its table has the column.
+            var columns = DALUtils.Inline.GetScalar(database, "SELECT COUNT(*) FROM INFORMATION_SCHEMA.COLUMNS WHERE TABLE_NAME = 'YardCustomFields' AND COLUMN_NAME = @Name", "@Name", color.Name);
+            Assert.Equal(Convert.ToInt32(columns) == 1, added != null);
+        }
+
+        [Fact]
+        public void TeamsWhosePartnersAreTeamsLoad()
+        {
+            var context = new CrewContext(TsqlProviderTests.NewDatabase());
+            new DBContextManager(context, TsqlLanguageService.Current).EnsureDBContextExists();
+            var team = (Team)context.Teams.Default();
+            team.Name = "North";
+            var partner = (Team)context.Teams.Default();
+            partner.Name = "South";
+            team.Partners.Add(partner);
+            team.Save();
+            // A junction to the set's own type is read one level deep.
+            Assert.Equal("South", context.Teams.Retrieve().Single(t => t.Name == "North").Partners.Single().Name);
         }
 
         public class RelationshipContext : DBContext
