@@ -77,7 +77,7 @@ namespace DALRINOR.Entity.Storage
         /// Needs a non-null inst with DataPairs already built, because the row is mapped onto it; a
         /// null inst throws.
         /// </summary>
-        public override CustomFieldTableInstance ToEntity(DataRow row, bool enforceColumnPropertyPresence = true, CustomFieldTableInstance inst = null)
+        public override CustomFieldTableInstance ToEntity(DataRow row, bool enforceColumnPropertyPresence = true, CustomFieldTableInstance inst = null, DbTransaction transaction = null)
         {
             foreach (var defData in inst.DataPairs)
             {

@@ -271,7 +271,7 @@ namespace DALRINOR.Entity.Storage
 
 
             //convert this row to an item first
-            TEntity item = this.ToEntity(dr, enforeceColumnPropertyPresence);
+            TEntity item = this.ToEntity(dr, enforeceColumnPropertyPresence, default(TEntity), transaction);
 
             // Collections are added before single foreign items. AddForeignItems may recurse into
             // other sets while this item is only partly filled.
@@ -531,7 +531,7 @@ namespace DALRINOR.Entity.Storage
                 // Only the first row is used. Any extra rows for the same key are ignored.
                 DataRow dr = dataTbl.Rows[0];
                 // The transaction is passed on, so the foreign item and junction reads made while
-                // the row is initialized run inside it. ToEntity's custom data read takes none.
+                // the row is initialized run inside it, ToEntity's custom data read among them.
                 TEntity item = this.InitializeEntityFromRow(dr, false, foreignData, populateCollections, transaction);
                 return item;
 
@@ -656,7 +656,7 @@ namespace DALRINOR.Entity.Storage
         /// Populates the given TEntity instance (or the instantiated instance of T) from the given datarow, only populating simple properties (no receursion here!)
         /// Throws excpetion if any data in the row cannot be cast to the proper property type in the instance.
         /// </summary>        
-        public virtual TEntity ToEntity(DataRow dr, bool enforceColumnPropertyPresence = true, TEntity item = default(TEntity))
+        public virtual TEntity ToEntity(DataRow dr, bool enforceColumnPropertyPresence = true, TEntity item = default(TEntity), DbTransaction transaction = null)
         {
 
             // When no instance is supplied, a new one is made. A given instance is filled in place
@@ -726,15 +726,15 @@ namespace DALRINOR.Entity.Storage
                     ICustomFieldTableInstance data;
                     // If the row already carries the custom columns, for example through the join
                     // added in RetrieveDataTable, they are read from the row. Otherwise a separate
-                    // query by item.ID is made. That query relies on the key being set by the loop
-                    // above.
+                    // query by item.ID is made, inside the given transaction. That query relies on
+                    // the key being set by the loop above.
                     if (CustomFields.CustomFieldsDBSet.DataRowContainsCustomFields(dr))
                     {
                         data = CustomFields.CustomFieldsDBSet.ToEntity(dr, enforceColumnPropertyPresence);
                     }
                     else
                     {
-                        data = (ICustomFieldTableInstance)CustomFields.CustomFieldsDBSet.Retrieve(item.ID);
+                        data = ((CustomFieldsDBSet)CustomFields.CustomFieldsDBSet).Retrieve(item.ID, true, transaction);
                     }
 
                     if (data != null)

@@ -225,6 +225,18 @@ namespace Backend.Tests
             Assert.Equal("North yard", stored.Name);
             Assert.Equal("Red", stored.CustomData["Color"]);
             Assert.Equal(site.ID, stored.CustomData.ID);
+
+            // Read inside a transaction, the custom data is the transaction's.
+            using (var connection = _Connection.CreateConnection())
+            {
+                connection.Open();
+                using (var transaction = connection.BeginTransaction())
+                {
+                    DALUtils.Inline.ExecuteNonQuery(transaction, "UPDATE " + language.TableKey(table.Table) + " SET [" + color.Attribute.Name + "] = 'Blue'");
+                    Assert.Equal("Blue", _Context.Sites.Retrieve(site.ID, true, transaction).CustomData["Color"]);
+                    transaction.Rollback();
+                }
+            }
         }
 
         [Fact]
