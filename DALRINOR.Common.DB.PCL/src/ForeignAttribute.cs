@@ -5,6 +5,7 @@ using System.Data.Common;
 using System.Diagnostics;
 using System.Reflection;
 using System.Text;
+using System.Text.RegularExpressions;
 using DALRINOR.Common.Extensions.PCL;
 
 namespace DALRINOR.Common.DB.PCL
@@ -569,6 +570,7 @@ namespace DALRINOR.Common.DB.PCL
             using (DataTable data = DALUtils.Inline.GetDataTable(transaction, String.Format("SELECT * FROM {0} WHERE 1=0", tableName)))
             {
                 Dictionary<string, string> defaultDbValues = new Dictionary<string, string>();
+                List<string> functionDefaults = new List<string>();
 
                 // Only columns in the dbo schema that have a default constraint are read. Single
                 // quotes are doubled for the string literal.
@@ -589,8 +591,21 @@ namespace DALRINOR.Common.DB.PCL
                     {
                         string cleanDefault = row["COLUMN_DEFAULT"].ToString();
                         // Strips every parenthesis and single quote. For example, ((0)) becomes 0
-                        // and ('abc') becomes abc.
-                        cleanDefault = cleanDefault.Replace("(", string.Empty).Replace(")", string.Empty).Replace("'", string.Empty);
+                        // and ('abc') becomes abc. A default that calls a function, such as
+                        // (getdate()), is evaluated on the server instead; one of a
+                        // uniqueidentifier column, such as (newid()), is made per row.
+                        if (Regex.IsMatch(cleanDefault, @"\w\s*\("))
+                        {
+                            functionDefaults.Add(row["COLUMN_NAME"].ToString());
+                            if (data.Columns[row["COLUMN_NAME"].ToString()].DataType != typeof(Guid))
+                            {
+                                cleanDefault = Convert.ToString(DALUtils.Inline.GetScalar(transaction, "select " + cleanDefault));
+                            }
+                        }
+                        else
+                        {
+                            cleanDefault = cleanDefault.Replace("(", string.Empty).Replace(")", string.Empty).Replace("'", string.Empty);
+                        }
 						defaultDbValues.Add(row["COLUMN_NAME"].ToString(), cleanDefault);
                     }
                 }
@@ -676,6 +691,11 @@ namespace DALRINOR.Common.DB.PCL
                                                 {
                                                     dataRow[columnCounter] = defaultDbValues[currColumn.ColumnName] == "1";
                                                 }
+                                                else if (data.Columns[columnCounter].DataType == typeof(Guid))
+                                                {
+                                                    // Convert.ChangeType makes no Guid from text, and each row needs its own new GUID.
+                                                    dataRow[columnCounter] = functionDefaults.Contains(currColumn.ColumnName) ? Guid.NewGuid() : new Guid(defaultDbValues[currColumn.ColumnName]);
+                                                }
                                                 else
                                                 {
                                                     dataRow[columnCounter] = Convert.ChangeType(defaultDbValues[currColumn.ColumnName], data.Columns[columnCounter].DataType);
@@ -706,6 +726,10 @@ namespace DALRINOR.Common.DB.PCL
                                         if (data.Columns[completeColumns].DataType == typeof(bool))
                                         {
                                             dataRow[completeColumns] = defaultDbValues[currColumn.ColumnName] == "1";
+                                        }
+                                        else if (data.Columns[completeColumns].DataType == typeof(Guid))
+                                        {
+                                            dataRow[completeColumns] = functionDefaults.Contains(currColumn.ColumnName) ? Guid.NewGuid() : new Guid(defaultDbValues[currColumn.ColumnName]);
                                         }
                                         else
                                         {
