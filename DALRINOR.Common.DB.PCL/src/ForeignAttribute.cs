@@ -713,7 +713,7 @@ namespace DALRINOR.Common.DB.PCL
 
                             // Columns after the last field are filled only when they are not
                             // nullable: first from the database default, otherwise from the CLR
-                            // default such as 0 or false.
+                            // default such as 0 or false, or an empty string for a string column.
                             for (int completeColumns = parts.Length; completeColumns < data.Columns.Count; completeColumns++)
                             {
                                 DataColumn currColumn = data.Columns[completeColumns];
@@ -739,7 +739,7 @@ namespace DALRINOR.Common.DB.PCL
                                     else
                                     {
                                         //If the column has no default constraint...we need to supply at a bare minimium a value for instances not-null constraints.
-                                        dataRow[completeColumns] = Activator.CreateInstance(data.Columns[completeColumns].DataType);
+                                        dataRow[completeColumns] = data.Columns[completeColumns].DataType == typeof(string) ? string.Empty : Activator.CreateInstance(data.Columns[completeColumns].DataType);
                                     }
                                 }
                             }
