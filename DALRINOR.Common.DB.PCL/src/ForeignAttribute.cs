@@ -572,9 +572,9 @@ namespace DALRINOR.Common.DB.PCL
                 Dictionary<string, string> defaultDbValues = new Dictionary<string, string>();
                 List<string> functionDefaults = new List<string>();
 
-                // Only columns in the dbo schema that have a default constraint are read. Single
-                // quotes are doubled for the string literal.
-                string defaultQuery = String.Format("select COLUMN_NAME, COLUMN_DEFAULT from INFORMATION_SCHEMA.COLUMNS where TABLE_SCHEMA = 'dbo' and TABLE_NAME = '{0}' and COLUMN_DEFAULT is not null", tableName.Replace("'", "''"));
+                // Only columns that have a default constraint are read. The schema and name are
+                // resolved from the table name, the same way the table itself is selected.
+                string defaultQuery = "select COLUMN_NAME, COLUMN_DEFAULT from INFORMATION_SCHEMA.COLUMNS where TABLE_SCHEMA = (select SCHEMA_NAME(schema_id) from sys.objects where object_id = OBJECT_ID(@tableName)) and TABLE_NAME = OBJECT_NAME(OBJECT_ID(@tableName)) and COLUMN_DEFAULT is not null";
 
                 //In case, we are dealing with a temporary named table
                 if (tableName.StartsWith("#"))
