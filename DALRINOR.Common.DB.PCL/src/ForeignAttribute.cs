@@ -5,6 +5,7 @@ using System.Data.Common;
 using System.Diagnostics;
 using System.Reflection;
 using System.Text;
+using System.Text.RegularExpressions;
 using DALRINOR.Common.Extensions.PCL;
 
 namespace DALRINOR.Common.DB.PCL
@@ -569,10 +570,11 @@ namespace DALRINOR.Common.DB.PCL
             using (DataTable data = DALUtils.Inline.GetDataTable(transaction, String.Format("SELECT * FROM {0} WHERE 1=0", tableName)))
             {
                 Dictionary<string, string> defaultDbValues = new Dictionary<string, string>();
+                List<string> functionDefaults = new List<string>();
 
-                // Only columns in the dbo schema that have a default constraint are read. Single
-                // quotes are doubled for the string literal.
-                string defaultQuery = String.Format("select COLUMN_NAME, COLUMN_DEFAULT from INFORMATION_SCHEMA.COLUMNS where TABLE_SCHEMA = 'dbo' and TABLE_NAME = '{0}' and COLUMN_DEFAULT is not null", tableName.Replace("'", "''"));
+                // Only columns that have a default constraint are read. The schema and name are
+                // resolved from the table name, the same way the table itself is selected.
+                string defaultQuery = "select COLUMN_NAME, COLUMN_DEFAULT from INFORMATION_SCHEMA.COLUMNS where TABLE_SCHEMA = (select SCHEMA_NAME(schema_id) from sys.objects where object_id = OBJECT_ID(@tableName)) and TABLE_NAME = OBJECT_NAME(OBJECT_ID(@tableName)) and COLUMN_DEFAULT is not null";
 
                 //In case, we are dealing with a temporary named table
                 if (tableName.StartsWith("#"))
@@ -589,8 +591,21 @@ namespace DALRINOR.Common.DB.PCL
                     {
                         string cleanDefault = row["COLUMN_DEFAULT"].ToString();
                         // Strips every parenthesis and single quote. For example, ((0)) becomes 0
-                        // and ('abc') becomes abc.
-                        cleanDefault = cleanDefault.Replace("(", string.Empty).Replace(")", string.Empty).Replace("'", string.Empty);
+                        // and ('abc') becomes abc. A default that calls a function, such as
+                        // (getdate()), is evaluated on the server instead; one of a
+                        // uniqueidentifier column, such as (newid()), is made per row.
+                        if (Regex.IsMatch(cleanDefault, @"\w\s*\("))
+                        {
+                            functionDefaults.Add(row["COLUMN_NAME"].ToString());
+                            if (data.Columns[row["COLUMN_NAME"].ToString()].DataType != typeof(Guid))
+                            {
+                                cleanDefault = Convert.ToString(DALUtils.Inline.GetScalar(transaction, "select " + cleanDefault));
+                            }
+                        }
+                        else
+                        {
+                            cleanDefault = cleanDefault.Replace("(", string.Empty).Replace(")", string.Empty).Replace("'", string.Empty);
+                        }
 						defaultDbValues.Add(row["COLUMN_NAME"].ToString(), cleanDefault);
                     }
                 }
@@ -676,6 +691,11 @@ namespace DALRINOR.Common.DB.PCL
                                                 {
                                                     dataRow[columnCounter] = defaultDbValues[currColumn.ColumnName] == "1";
                                                 }
+                                                else if (data.Columns[columnCounter].DataType == typeof(Guid))
+                                                {
+                                                    // Convert.ChangeType makes no Guid from text, and each row needs its own new GUID.
+                                                    dataRow[columnCounter] = functionDefaults.Contains(currColumn.ColumnName) ? Guid.NewGuid() : new Guid(defaultDbValues[currColumn.ColumnName]);
+                                                }
                                                 else
                                                 {
                                                     dataRow[columnCounter] = Convert.ChangeType(defaultDbValues[currColumn.ColumnName], data.Columns[columnCounter].DataType);
@@ -693,7 +713,7 @@ namespace DALRINOR.Common.DB.PCL
 
                             // Columns after the last field are filled only when they are not
                             // nullable: first from the database default, otherwise from the CLR
-                            // default such as 0 or false.
+                            // default such as 0 or false, or an empty string for a string column.
                             for (int completeColumns = parts.Length; completeColumns < data.Columns.Count; completeColumns++)
                             {
                                 DataColumn currColumn = data.Columns[completeColumns];
@@ -707,6 +727,10 @@ namespace DALRINOR.Common.DB.PCL
                                         {
                                             dataRow[completeColumns] = defaultDbValues[currColumn.ColumnName] == "1";
                                         }
+                                        else if (data.Columns[completeColumns].DataType == typeof(Guid))
+                                        {
+                                            dataRow[completeColumns] = functionDefaults.Contains(currColumn.ColumnName) ? Guid.NewGuid() : new Guid(defaultDbValues[currColumn.ColumnName]);
+                                        }
                                         else
                                         {
                                             dataRow[completeColumns] = Convert.ChangeType(defaultDbValues[currColumn.ColumnName], data.Columns[completeColumns].DataType);
@@ -715,7 +739,7 @@ namespace DALRINOR.Common.DB.PCL
                                     else
                                     {
                                         //If the column has no default constraint...we need to supply at a bare minimium a value for instances not-null constraints.
-                                        dataRow[completeColumns] = Activator.CreateInstance(data.Columns[completeColumns].DataType);
+                                        dataRow[completeColumns] = data.Columns[completeColumns].DataType == typeof(string) ? string.Empty : Activator.CreateInstance(data.Columns[completeColumns].DataType);
                                     }
                                 }
                             }
