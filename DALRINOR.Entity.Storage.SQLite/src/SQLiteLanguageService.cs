@@ -525,6 +525,8 @@ namespace DALRINOR.Entity.Storage.SQLite
             {
                 // Get next available ID
                 string count = "CASE WHEN (SELECT COUNT(*) FROM " + TableKey(typeInitializer.Table) + ") = 0 THEN 1 ELSE (SELECT MAX(ID)+1 FROM " + TableKey(typeInitializer.Table) + ") END";
+                // A derived row takes the key its base row was just given, the base table's MAX(ID).
+                if (typeInitializer.HasBaseTypeTables) count = "SELECT MAX(ID) FROM " + TableKey(tiBaseInitializer.Table);
                 insertVars = (insertVars + ", ").Replace("@ID, ", "(" + count + "), ").Trim(',', ' ');
             }
 
@@ -553,11 +555,8 @@ namespace DALRINOR.Entity.Storage.SQLite
                 // exists before the subtype row that shares its key.
                 createStatement +=
                     CreateEntity(tiBaseInitializer, useIdentityInsert) + Environment.NewLine;
-                string declarer = "DECLARE @" + tiKeyPair.Value.Name + " [int]" + Environment.NewLine + "SET @" + tiKeyPair.Value.Name + " = (SELECT MAX(ID) FROM " + TableKey(typeInitializer.Table) + ")" + Environment.NewLine;
-                // In deep chains the recursive insert may already contain the same declaration.
-                // Skipping the repeat keeps the variable declared once.
-                if (!createStatement.Contains(declarer)) // avoid redeclarations of lower level inserts
-                    createStatement += declarer;
+                // SQLite has no variables: the base row's key reaches the derived row through its
+                // key value, the parameter with identity insert, else the base table's MAX(ID).
                 createStatement += "INSERT INTO " + TableKey(tiTable) + " (" +
                         insertCols + ") VALUES(" + insertVars + "); " + Environment.NewLine;
             }

@@ -123,5 +123,22 @@ namespace Backend.Tests
             DataRow row = DALUtils.Inline.GetDataTable(connection, true, SQLiteScriptDefinitions.RetrieveEntities(truck)).Rows.Cast<DataRow>().Single();
             Assert.Equal((2, "Mack", 3), (Convert.ToInt32(row["ID"]), (string)row["Make"], Convert.ToInt32(row["Axles"])));
         }
+
+        [Fact]
+        public void LanguageServiceInsertsADerivedEntityUnderItsBaseRowsKey()
+        {
+            var connection = new SQLiteConnectionInfo(_File);
+            var language = SQLiteLanguageService.Current;
+            var truck = EntityDBInitializer.GetOrCreate(typeof(Truck), language);
+            foreach (var table in new[] { truck.BaseInitializer, truck })
+                DALUtils.Inline.ExecuteNonQuery(connection, language.CreateTable(table.Table, table.ColumnAttributes, table.KeyPair, table.BaseInitializer, !table.HasBaseTypeTables));
+
+            // As above: the truck's base row gets 2 after a plain vehicle, its own table still empty.
+            DALUtils.Inline.ExecuteNonQuery(connection, language.CreateEntity(truck.BaseInitializer, false), "@Make", "Ford");
+            DALUtils.Inline.ExecuteNonQuery(connection, language.CreateEntity(truck, false), "@Make", "Mack", "@Axles", 3);
+
+            DataRow row = DALUtils.Inline.GetDataTable(connection, true, language.RetrieveEntities(truck)).Rows.Cast<DataRow>().Single();
+            Assert.Equal((2, "Mack", 3), (Convert.ToInt32(row["ID"]), (string)row["Make"], Convert.ToInt32(row["Axles"])));
+        }
     }
 }
