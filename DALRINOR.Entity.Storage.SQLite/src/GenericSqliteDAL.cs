@@ -477,7 +477,7 @@ namespace DALRINOR.Entity.Storage.SQLite
         /// </summary>
         private static void ParseEntityDefinition(Type type, out KeyValuePair<PropertyInfo, ColumnAttribute> keyPair, out TableAttribute tableAttribute, Dictionary<PropertyInfo, ColumnAttribute> columnAttributes, Dictionary<string, PropertyInfo> colNamePropInfo, Dictionary<string, ColumnAttribute> colNameColAttributes, out bool keyIsIdentity, List<PropertyInfo> foreignObjects, bool inherit)
         {
-            keyIsIdentity = false;
+            keyIsIdentity = true;
             keyPair = new KeyValuePair<PropertyInfo, ColumnAttribute>(null, null);
             tableAttribute = type.GetTypeInfo().GetCustomAttribute<TableAttribute>();
             columnAttributes.Clear();
@@ -520,6 +520,9 @@ namespace DALRINOR.Entity.Storage.SQLite
                         }
                         keyPair = new KeyValuePair<PropertyInfo, ColumnAttribute>(pi, attributes.First());
                         var idents = pi.GetCustomAttributes<IdentityAttribute>(true);
+                        // keyIsIdentity stays true, as BuildInitializeTable makes a key without
+                        // IdentityAttribute the PRIMARY KEY whose value BuildCreate computes,
+                        // unless the key carries an IdentityAttribute with IsIdentity false.
                         if (idents.Any())
                         {
                             var ident = idents.First();

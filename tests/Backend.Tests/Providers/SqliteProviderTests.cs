@@ -42,6 +42,16 @@ namespace Backend.Tests
             public string Notes { get; set; }
         }
 
+        [Table("Shift")]
+        public class Shift
+        {
+            [Key, Column("ShiftID", SqlDbType.Int)]
+            public int ID { get; set; }
+
+            [Column("Hours", SqlDbType.Int)]
+            public int Hours { get; set; }
+        }
+
         [Table("Vehicle", IncludeSettingsTable = false, IncludeCustomFieldsTable = false)]
         public class Vehicle
         {
@@ -101,6 +111,19 @@ namespace Backend.Tests
             dal.Create(new Site { Name = "North yard", Notes = "Gate code at the office" });
             Site site = dal.Retrieve().Single();
             Assert.Equal(("North yard", "Gate code at the office"), (site.Name, site.Notes));
+        }
+
+        [Fact]
+        public void GenericSqliteDALReturnsTheGeneratedKeyOfAKeyWithoutIdentityAttribute()
+        {
+            var dal = new GenericSqliteDAL<Shift>(new SQLiteConnectionInfo(_File));
+            // Without an IdentityAttribute the key column is made the PRIMARY KEY.
+            dal.InitializeTable();
+            int first = dal.Create(new Shift { Hours = 8 });
+            int second = dal.Create(new Shift { Hours = 6 });
+
+            Assert.Equal(new[] { 1, 2 }, new[] { first, second });
+            Assert.Equal(6, dal.Retrieve(second).Hours);
         }
 
         [Fact]
