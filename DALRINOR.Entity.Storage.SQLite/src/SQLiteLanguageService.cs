@@ -226,8 +226,8 @@ namespace DALRINOR.Entity.Storage.SQLite
         /// <returns>SQL Alter table statements</returns>
         public string CreateAlterTable(IEntityDBInitializer entityInitializer, IEnumerable<ICustomColumn> cols)
         {
-            // declare variables
-            string sql = "DECLARE @ConstraintName varchar(200)" + Environment.NewLine;
+            // SQLite has no variables, and adding a column needs none: the script starts empty.
+            string sql = "";
 
             TableAttribute table = entityInitializer.Table;
             string alterCmd = "";
@@ -266,8 +266,8 @@ namespace DALRINOR.Entity.Storage.SQLite
         /// <returns>SQL Alter table statements</returns>
         public string CreateAlterTable(DBContextUpdate update)
         {
-            // declare variables
-            string sql = "DECLARE @ConstraintName varchar(200)" + Environment.NewLine;
+            // SQLite has no variables, and adding a column needs none: the script starts empty.
+            string sql = "";
 
             TableAttribute table = update.Initer.Table;
             string alterCmd = "";

@@ -4,6 +4,7 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using DALRINOR.Common.DB.PCL;
+using DALRINOR.Common.DB.PCL.CustomFields;
 using DALRINOR.Entity.Storage;
 using DALRINOR.Entity.Storage.SQLite;
 using Xunit;
@@ -162,6 +163,19 @@ namespace Backend.Tests
 
             DataRow row = DALUtils.Inline.GetDataTable(connection, true, language.RetrieveEntities(truck)).Rows.Cast<DataRow>().Single();
             Assert.Equal((2, "Mack", 3), (Convert.ToInt32(row["ID"]), (string)row["Make"], Convert.ToInt32(row["Axles"])));
+        }
+
+        [Fact]
+        public void LanguageServiceAddsANewCustomFieldsColumn()
+        {
+            var connection = new SQLiteConnectionInfo(_File);
+            var language = SQLiteLanguageService.Current;
+            var vehicle = EntityDBInitializer.GetOrCreate(typeof(Vehicle), language);
+            DALUtils.Inline.ExecuteNonQuery(connection, language.CreateTable(vehicle.Table, vehicle.ColumnAttributes, vehicle.KeyPair, null));
+
+            var color = new CustomColumn(true) { DisplayName = "Color", AbbreviatedName = "Col", CustomType = CustomType.DefaultCustomTypes.String };
+            DALUtils.Inline.ExecuteNonQuery(connection, language.CreateAlterTable(vehicle, new ICustomColumn[] { color }));
+            Assert.Equal(1, Convert.ToInt32(DALUtils.Inline.GetScalar(connection, language.ColumnExists(vehicle.Table, color.Attribute))));
         }
     }
 }
