@@ -4,6 +4,7 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using DALRINOR.Common.DB.PCL;
+using DALRINOR.Common.DB.PCL.CustomFields;
 using DALRINOR.Entity.Storage;
 using DALRINOR.Entity.Storage.SQLite;
 using Xunit;
@@ -40,6 +41,16 @@ namespace Backend.Tests
 
             [Column("Notes", SqlDbType.VarChar)]
             public string Notes { get; set; }
+        }
+
+        [Table("Shift")]
+        public class Shift
+        {
+            [Key, Column("ShiftID", SqlDbType.Int)]
+            public int ID { get; set; }
+
+            [Column("Hours", SqlDbType.Int)]
+            public int Hours { get; set; }
         }
 
         [Table("Vehicle", IncludeSettingsTable = false, IncludeCustomFieldsTable = false)]
@@ -104,6 +115,19 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void GenericSqliteDALReturnsTheGeneratedKeyOfAKeyWithoutIdentityAttribute()
+        {
+            var dal = new GenericSqliteDAL<Shift>(new SQLiteConnectionInfo(_File));
+            // Without an IdentityAttribute the key column is made the PRIMARY KEY.
+            dal.InitializeTable();
+            int first = dal.Create(new Shift { Hours = 8 });
+            int second = dal.Create(new Shift { Hours = 6 });
+
+            Assert.Equal(new[] { 1, 2 }, new[] { first, second });
+            Assert.Equal(6, dal.Retrieve(second).Hours);
+        }
+
+        [Fact]
         [Obsolete("Calls the obsolete SQLiteScriptDefinitions.")]
         public void ScriptDefinitionsCreateTheTablesOfADerivedEntityAndInsertItUnderItsBaseRowsKey()
         {
@@ -122,6 +146,36 @@ namespace Backend.Tests
 
             DataRow row = DALUtils.Inline.GetDataTable(connection, true, SQLiteScriptDefinitions.RetrieveEntities(truck)).Rows.Cast<DataRow>().Single();
             Assert.Equal((2, "Mack", 3), (Convert.ToInt32(row["ID"]), (string)row["Make"], Convert.ToInt32(row["Axles"])));
+        }
+
+        [Fact]
+        public void LanguageServiceInsertsADerivedEntityUnderItsBaseRowsKey()
+        {
+            var connection = new SQLiteConnectionInfo(_File);
+            var language = SQLiteLanguageService.Current;
+            var truck = EntityDBInitializer.GetOrCreate(typeof(Truck), language);
+            foreach (var table in new[] { truck.BaseInitializer, truck })
+                DALUtils.Inline.ExecuteNonQuery(connection, language.CreateTable(table.Table, table.ColumnAttributes, table.KeyPair, table.BaseInitializer, !table.HasBaseTypeTables));
+
+            // As above: the truck's base row gets 2 after a plain vehicle, its own table still empty.
+            DALUtils.Inline.ExecuteNonQuery(connection, language.CreateEntity(truck.BaseInitializer, false), "@Make", "Ford");
+            DALUtils.Inline.ExecuteNonQuery(connection, language.CreateEntity(truck, false), "@Make", "Mack", "@Axles", 3);
+
+            DataRow row = DALUtils.Inline.GetDataTable(connection, true, language.RetrieveEntities(truck)).Rows.Cast<DataRow>().Single();
+            Assert.Equal((2, "Mack", 3), (Convert.ToInt32(row["ID"]), (string)row["Make"], Convert.ToInt32(row["Axles"])));
+        }
+
+        [Fact]
+        public void LanguageServiceAddsANewCustomFieldsColumn()
+        {
+            var connection = new SQLiteConnectionInfo(_File);
+            var language = SQLiteLanguageService.Current;
+            var vehicle = EntityDBInitializer.GetOrCreate(typeof(Vehicle), language);
+            DALUtils.Inline.ExecuteNonQuery(connection, language.CreateTable(vehicle.Table, vehicle.ColumnAttributes, vehicle.KeyPair, null));
+
+            var color = new CustomColumn(true) { DisplayName = "Color", AbbreviatedName = "Col", CustomType = CustomType.DefaultCustomTypes.String };
+            DALUtils.Inline.ExecuteNonQuery(connection, language.CreateAlterTable(vehicle, new ICustomColumn[] { color }));
+            Assert.Equal(1, Convert.ToInt32(DALUtils.Inline.GetScalar(connection, language.ColumnExists(vehicle.Table, color.Attribute))));
         }
     }
 }
