@@ -260,13 +260,19 @@ namespace DALRINOR.Entity.Storage
                 q = this._Queries.Create;
             if (this.ConnectionProvider.Implementation == SqlImplementation.SQLite)
             {
-                // On SQLite the key is computed in the insert itself: an empty table gets 1,
-                // otherwise MAX(ID)+1, so a table holding IDs 3 and 7 gives the new row 8.
-                var s = "CASE WHEN (SELECT COUNT(*) FROM " + this._LanguageService.TableKey(this.EntityInitializer.Table) + ") = 0 THEN 1 ELSE (SELECT MAX(ID)+1 FROM "
-                        + this._LanguageService.TableKey(this.EntityInitializer.Table) + ") END";
+                // On SQLite the key is computed in the insert itself from the root base table, which
+                // holds every row of the chain: an empty table gets 1, otherwise MAX(ID)+1, so a
+                // table holding IDs 3 and 7 gives the new row 8.
+                var root = this.EntityInitializer;
+                while (root.HasBaseTypeTables)
+                    root = root.BaseInitializer;
+                var s = "CASE WHEN (SELECT COUNT(*) FROM " + this._LanguageService.TableKey(root.Table) + ") = 0 THEN 1 ELSE (SELECT MAX(ID)+1 FROM "
+                        + this._LanguageService.TableKey(root.Table) + ") END";
                 // Every whole @ID parameter in the text is replaced, so the ID parameter from
-                // ToParams is passed but not read by the SQL.
-                q = System.Text.RegularExpressions.Regex.Replace(q, @"@ID\b", "(" + s + ")");
+                // ToParams is passed but not read by the SQL. The first, the root row's, gets the
+                // new key; each derived row's after it takes that row's key, the root's MAX(ID).
+                q = new System.Text.RegularExpressions.Regex(@"@ID\b").Replace(q, "(" + s + ")", 1);
+                q = System.Text.RegularExpressions.Regex.Replace(q, @"@ID\b", "(SELECT MAX(ID) FROM " + this._LanguageService.TableKey(root.Table) + ")");
             }
 
             List<IRelationshipResolver> junctions = null;

@@ -170,6 +170,53 @@ namespace Backend.Tests
             Assert.Equal("P-12", _Context.Permits.Retrieve(permit.ID).IDNumber);
         }
 
+        [Table("Machine", IncludeSettingsTable = false, IncludeCustomFieldsTable = false)]
+        public class Machine : DatabaseEntity
+        {
+            [Column("Make", SqlDbType.VarChar, 30)]
+            public string Make { get; set; } = "";
+        }
+
+        [Table("Paver", TableAttribute.InheritanceRule.CREATEBASE, IncludeSettingsTable = false, IncludeCustomFieldsTable = false)]
+        public class Paver : Machine
+        {
+            [Column("Width", SqlDbType.Int)]
+            public int Width { get; set; }
+        }
+
+        public class MachineContext : DBContext
+        {
+            public MachineContext(IDBConnectionProvider connectionProvider) : base(connectionProvider, SQLiteLanguageService.Current)
+            {
+            }
+
+            public DBSet<Machine> Machines { get; set; }
+
+            public DBSet<Paver> Pavers { get; set; }
+        }
+
+        [Fact]
+        public void PaverSavedAfterPlainMachinesTakesTheNextMachineKey()
+        {
+            var language = SQLiteLanguageService.Current;
+            var context = new MachineContext(_Connection);
+            foreach (var table in new[] { context.Machines.EntityInitializer, context.Pavers.EntityInitializer })
+                DALUtils.Inline.ExecuteNonQuery(_Connection, language.CreateTable(table.Table, table.ColumnAttributes, table.KeyPair, table.BaseInitializer, !table.HasBaseTypeTables));
+            foreach (var make in new[] { "Cat", "Deere" })
+            {
+                var machine = (Machine)context.Machines.Default();
+                machine.Make = make;
+                machine.Save();
+            }
+            var paver = (Paver)context.Pavers.Default();
+            paver.Make = "Vogele";
+            paver.Width = 3;
+            paver.Save();
+
+            Assert.Equal(3, paver.ID);
+            Assert.Equal(("Vogele", 3), (context.Pavers.Retrieve(3).Make, context.Pavers.Retrieve(3).Width));
+        }
+
         [Fact]
         public void RelationshipSavesAndLoadsTheHostsCollection()
         {
